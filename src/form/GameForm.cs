@@ -1,0 +1,809 @@
+using ext.util;
+using game;
+using game.map;
+using java.lang;
+using java.util;
+using kairo.unity.form;
+using kairo.unity.graph;
+using kairo.unity.surface;
+using kairo.unity.ui;
+using kairo.unity.util;
+using main;
+using surface;
+namespace form
+{
+public partial class GameForm : MapFormBase
+{
+	private bool _update(int frameCount, bool normalFrame)
+	{
+		this.errLine_ = 1;
+		this.errLine_ = 2;
+		if (this.dialog_ != null)
+		{
+			return true;
+		}
+		// When called with frameCount above zero, the update stops as soon as another form is on
+		// top of this one.
+		if (0 < frameCount && this.formMan_.GetTopForm() != this)
+		{
+			return false;
+		}
+		this.errLine_ = 5;
+		// Wraps below int.MaxValue so the counter never overflows to a negative value; after
+		// 2147483646 it returns to 0.
+		this.frame_ = (this.frame_ + 1) % 2147483647;
+		this.errLine_ = 6;
+		MyFormBase.apdat_.UpdataEffect();
+		// Popups, the piste score and achievement banners advance only on the frameCount 0 call,
+		// so several calls in one display frame do not speed them up.
+		if (frameCount == 0)
+		{
+			MyFormBase.apdat_.eventList_[0].ExeEvent(-99, 0, string.Empty);
+			if (this.state_ != 11)
+			{
+				MyFormBase.apdat_.UpdataPopup(true);
+			}
+			if (this.IsMainState())
+			{
+				if (!MyFormBase.apdat_.player_.ProWairoTicketInfo() && !MyFormBase.apdat_.player_.ProMenuOpen() && !MyFormBase.apdat_.player_.ProSponsorSupport())
+				{
+					// Only one banner advances per frame, in priority order: piste score, monthly
+					// report, achievement, then the generic get popup. The drawing in _draw
+					// follows the same order, so the two must stay in step.
+					if (MyFormBase.apdat_.frmGame_.pisteScoreEffect_ != null)
+					{
+						int[] array = MyFormBase.apdat_.frmGame_.pisteScoreEffect_;
+						// Phases 0 and 1 each last 41 frames, because the counter is reset only
+						// once it exceeds 40. Any other phase ends the effect.
+						if (array[0] == 0 || array[0] == 1)
+						{
+							array[1]++;
+							if (40 < array[1])
+							{
+								array[1] = 0;
+								array[0]++;
+							}
+						}
+						else
+						{
+							MyFormBase.apdat_.frmGame_.pisteScoreEffect_ = null;
+						}
+					}
+					else if (MyFormBase.apdat_.player_.monthlyReport_ != null)
+					{
+						MyFormBase.apdat_.player_.ProMonthlyReport();
+					}
+					else if (0 < MyFormBase.apdat_.player_.achievePopup_.Count)
+					{
+						int[] array2 = MyFormBase.apdat_.player_.achievePopup_[0];
+						// Each achievement banner runs phases 0 and 1 for 61 frames each and is
+						// removed in phase 2. _draw scrolls by 18 pixels per phase from array2[1]
+						// and array2[2].
+						if (array2[1] < 2)
+						{
+							array2[2]++;
+							if (60 < array2[2])
+							{
+								array2[2] = 0;
+								array2[1]++;
+							}
+						}
+						else
+						{
+							MyFormBase.apdat_.player_.achievePopup_.RemoveAt(0);
+						}
+					}
+					else
+					{
+						MyFormBase.apdat_.UpdateGetPopup();
+					}
+				}
+			}
+		}
+		((Map)MyFormBase.apdat_.player_.GetCurrentMap()).ProScoreEffect();
+		if (this.IsMainState())
+		{
+			Lib.BeginSample("event");
+			// A true result returns before EndSample, so the "event" sample is left open on that
+			// path.
+			if (MyFormBase.apdat_.ExeEvent(base.GetId()))
+			{
+				return false;
+			}
+			Lib.EndSample();
+			Lib.BeginSample("map");
+			MyFormBase.apdat_.player_.MapFrame(frameCount);
+			Lib.EndSample();
+			Lib.BeginSample("human");
+			for (int i = 0; i < MyFormBase.apdat_.humans_.Length; i++)
+			{
+				Vector<HumanBase> vector = MyFormBase.apdat_.humans_[i];
+				// Iterates backwards so that RemoveElementAt(j) does not shift the indices still
+				// to be visited.
+				for (int j = vector.Size() - 1; 0 <= j; j--)
+				{
+					HumanBase humanBase = vector.ElementAt(j);
+					humanBase.Control(j);
+				}
+				for (int j = vector.Size() - 1; 0 <= j; j--)
+				{
+					HumanBase humanBase = vector.ElementAt(j);
+					if (!humanBase.Update(j))
+					{
+						humanBase = null;
+						vector.RemoveElementAt(j);
+					}
+					else
+					{
+						humanBase.RecordPosition();
+					}
+				}
+			}
+			Lib.EndSample();
+			int opt_ = 19;
+			Lib.BeginSample("progress");
+			this.ProgressTime(opt_, frameCount);
+			Lib.EndSample();
+			// Processing events or advancing time may push another form. In that case input is
+			// skipped for this frame.
+			if (!MyFormBase.apdat_.IsTopForm(this))
+			{
+				return false;
+			}
+		}
+		else if (this.IsBuildState() && this.buildEffectWait_ > 0)
+		{
+			this.buildEffectWait_--;
+		}
+		// Key() is called only on the frameCount 0 pass. Its result is never read.
+		bool flag = true;
+		if (frameCount == 0)
+		{
+			flag = this.Key();
+			this.SetStateSoftLabel();
+		}
+		return true;
+	}
+	public bool Key()
+	{
+		long num = JSystem.CurrentTimeMillis();
+		// The time between key handling calls is clamped to between 0 and 1000 ms. A long pause,
+		// or a clock that steps backwards, then gives at most 1 second.
+		this.diffKeyTime_ = AppData.Clamp(num - this.lastKeyTime_, 0L, 1000L);
+		this.lastKeyTime_ = num;
+		// Key pulse 2 or 4 switches between state 0 and state 9. Any other main state goes to 0.
+		if (this.IsMainState() && (this.canvas_.CheckKeyPulse(2) || this.canvas_.CheckKeyPulse(4)))
+		{
+			// State 9 is the mini-map view. It exits on soft label 3 or on key pulse 1048576.
+			this.ChangeState((this.state_ == 0) ? 9 : 0);
+		}
+		if (this.state_ == 9)
+		{
+			this.UpdateMiniMapInfo();
+			if (MyFormBase.apdat_.IsPushSoftLabel(3) || this.canvas_.CheckKeyPulse(1048576))
+			{
+				this.ChangeState(0);
+				return true;
+			}
+		}
+		else if (this.state_ == 0)
+		{
+			int[] drugPos = this.GetDrugPos();
+			int num2 = drugPos[0];
+			int num3 = drugPos[1];
+			bool flag = this.canvas_.CheckKeyPulse(1048576);
+			// Moving the cursor by hand cancels any follow target and puts the camera back in
+			// normal mode.
+			if (this.MoveCursor())
+			{
+				this.focus_ = null;
+				this.cameraMode_ = CAMERA_MODE_NORMAL;
+			}
+			if (this.buildCommand_ != null)
+			{
+				object opt_ = null;
+				if (this.focus_ != null)
+				{
+					opt_ = this.focus_;
+				}
+				else
+				{
+					opt_ = (MapChip)this.GetCursorChip();
+				}
+				if (this.buildCommand_.Update(opt_))
+				{
+					// Click type 6 keeps the command open and only resets its click type. Any
+					// other handled click closes the command.
+					if (this.buildCommand_.clickButtonType_ != 6)
+					{
+						this.buildCommand_ = null;
+						return true;
+					}
+					this.buildCommand_.clickButtonType_ = -1;
+				}
+			}
+			// Focus checks and picking run only when no drag is in progress or just finished.
+			if (this.drugPos_ == null && this.drugEndPos_ == null)
+			{
+				bool flag2 = false;
+				// A focused lift, or a focused human, is kept only while it still belongs to a
+				// lift set or a human list. Otherwise the camera stops following a removed object.
+				if (this.focus_ is LiftSet.Lift)
+				{
+					Map map = (Map)MyFormBase.apdat_.player_.GetCurrentMap();
+					for (int i = 0; i < map.liftSet_.Count; i++)
+					{
+						LiftSet liftSet = map.liftSet_[i];
+						if (liftSet.lift_.Contains((LiftSet.Lift)this.focus_))
+						{
+							flag2 = true;
+							break;
+						}
+					}
+				}
+				else if (this.focus_ != null && this.focus_.FocusLock() && this.focus_.map_ == this.GetCurrentMap())
+				{
+					for (int j = 0; j < MyFormBase.apdat_.humans_.Length; j++)
+					{
+						if (MyFormBase.apdat_.humans_[j].IndexOf(this.focus_) != -1)
+						{
+							flag2 = true;
+							break;
+						}
+					}
+				}
+				if (!flag2)
+				{
+					this.focus_ = null;
+					this.cameraMode_ = CAMERA_MODE_NORMAL;
+				}
+				// While the cursor-hide timer is running, looks for a human whose 20x30 hit box
+				// sits above its head and holds the drag point. Humans are checked first, then
+				// lifts, and the first match wins.
+				if (this.focus_ == null && 0 < this.cursorHideWait_)
+				{
+					int num4 = 20;
+					int num5 = 30;
+					for (int k = 0; k < MyFormBase.apdat_.humans_.Length; k++)
+					{
+						for (int l = 0; l < MyFormBase.apdat_.humans_[k].Size(); l++)
+						{
+							HumanBase humanBase = MyFormBase.apdat_.humans_[k].ElementAt(l);
+							int[] drawPos = humanBase.GetDrawPos();
+							int num6 = drawPos[0] - num4 / 2;
+							int num7 = drawPos[1] - humanBase.GetHeight()[0] - num5;
+							// Uses strict comparisons, so a point exactly on the edge of the box
+							// does not hit.
+							bool flag3 = num6 < num2 && num2 < num6 + num4 && num7 < num3 && num3 < num7 + num5;
+							if (flag3 && humanBase.FocusLock())
+							{
+								this.focus_ = humanBase;
+								break;
+							}
+						}
+						if (this.focus_ != null)
+						{
+							break;
+						}
+					}
+					if (this.focus_ == null)
+					{
+						Map map2 = (Map)MyFormBase.apdat_.player_.GetCurrentMap();
+						for (int m = 0; m < map2.liftSet_.Count; m++)
+						{
+							LiftSet liftSet2 = map2.liftSet_[m];
+							for (int n = 0; n < liftSet2.lift_.Count; n++)
+							{
+								LiftSet.Lift lift = liftSet2.lift_[n];
+								int[] drawPos2 = lift.GetDrawPos();
+								int num8 = drawPos2[0] - num4 / 2;
+								int num9 = drawPos2[1] - lift.GetHeight()[0] - num5;
+								if (num8 < num2 && num2 < num8 + num4 && num9 < num3 && num3 < num9 + num5)
+								{
+									this.focus_ = lift;
+									break;
+								}
+							}
+							if (this.focus_ != null)
+							{
+								break;
+							}
+						}
+					}
+				}
+				if (this.cameraMode_ == CAMERA_MODE_PURSUIT)
+				{
+					if (this.focus_ != null)
+					{
+						if (!flag)
+						{
+							int[] array = this.GetDrugPos();
+							int[] drawPos3 = this.focus_.GetDrawPos();
+							int num10 = drawPos3[0] - array[0];
+							int num11 = drawPos3[1] - this.focus_.GetHeight()[0] - array[1];
+							int num12 = num10 * num10 + num11 * num11;
+							// If the cursor is more than 8 pixels from the target, it moves half
+							// the distance each frame. Otherwise it snaps onto the target.
+							if (8 * 8 < num12)
+							{
+								this.DirectSetCursor(array[0] + num10 / 2, array[1] + num11 / 2);
+							}
+							else
+							{
+								this.DirectSetCursor(drawPos3[0], drawPos3[1] - this.focus_.GetHeight()[0]);
+							}
+							array = this.GetDrugPos();
+							this.SetCursor(array[0], array[1]);
+						}
+					}
+					else
+					{
+						this.cameraMode_ = CAMERA_MODE_NORMAL;
+					}
+				}
+			}
+			if (flag)
+			{
+				// The first tap on a focused object starts following it. A second tap while
+				// following opens customer details, but only for customers whose school_ is null.
+				if (this.focus_ != null)
+				{
+					if (this.cameraMode_ == CAMERA_MODE_NORMAL)
+					{
+						this.cameraMode_ = CAMERA_MODE_PURSUIT;
+						int[] drawPos4 = this.focus_.GetDrawPos();
+						this.AddCommandCamera(drawPos4[0], drawPos4[1], 5, true);
+					}
+					else if (this.cameraMode_ == CAMERA_MODE_PURSUIT)
+					{
+						this.drugEndPos_ = null;
+						this.drugPos_ = null;
+						if (this.focus_ is HumanCustomer && ((HumanCustomer)this.focus_).school_ == null)
+						{
+							return base.Push(SubForm.CreateCustomerDetail((HumanCustomer)this.focus_));
+						}
+					}
+				}
+				else
+				{
+					ChipBase cursorChip = this.GetCursorChip();
+					if (!(cursorChip is MapChip))
+					{
+						return true;
+					}
+					MapChip mapChip = (MapChip)cursorChip;
+					if (mapChip.building_ is Building && this.buildCommand_ == null)
+					{
+						Building building = (Building)mapChip.building_;
+						// firstHarvest holds a resource index in [0] and an amount in [2]. The
+						// amount is added to the stock, shown as an effect above the building's
+						// first area chip, and then set to 0 so it cannot be collected twice.
+						int[] firstHarvest = building.GetFirstHarvest();
+						if (firstHarvest != null)
+						{
+							MyFormBase.apdat_.harvestList_[firstHarvest[0]].Add(firstHarvest[2]);
+							int opt_ = building.areaChips_[0][0].x_ + Map.STEP_X - 4;
+							int opt_2 = building.areaChips_[0][0].y_ + Map.STEP_Y - 20 - 16 - 4 - 4;
+							MyFormBase.apdat_.AddHarvestGetEffect(opt_, opt_2, firstHarvest[0], firstHarvest[2]);
+							firstHarvest[2] = 0;
+							MyFormBase.apdat_.AddPopup(MyFormBase.LT("施設から資源を回収しました"), null);
+							return true;
+						}
+					}
+					// Tapping the object the open command already targets shows building info, or
+					// lift info for a lift node that can be destructed. Tapping anything else
+					// opens a new command.
+					if (this.buildCommand_ != null && this.buildCommand_.CheckObject(mapChip))
+					{
+						if (mapChip.building_ is Building)
+						{
+							this.buildCommand_ = null;
+							return base.Push(SubForm.CreateMapChipInfo(mapChip));
+						}
+						if (mapChip.building_ is LiftSet.Node && ((LiftSet.Node)mapChip.building_).IsDestruct())
+						{
+							this.buildCommand_ = null;
+							return base.Push(SubForm.CreateLiftInfo(mapChip));
+						}
+						return true;
+					}
+					else
+					{
+						this.buildCommand_ = new BuildCommand(this);
+						if (!this.buildCommand_.Init(mapChip))
+						{
+							this.buildCommand_ = null;
+						}
+						else if (mapChip.GetDevelopArea() != null || mapChip.IsHarvestChip(false))
+						{
+							this.AddCommandMoveToChip(mapChip);
+							return true;
+						}
+					}
+				}
+			}
+		}
+		else if (this.state_ == 1 || this.state_ == 3 || this.state_ == 2 || this.state_ == 4 || this.state_ == 6 || this.state_ == 7 || this.state_ == 10)
+		{
+			this.ProcessBuild();
+		}
+		else if (this.state_ == 5)
+		{
+			this.MoveCursor();
+		}
+		else if (this.state_ == 11)
+		{
+			this.ProCapture();
+		}
+		return true;
+	}
+	public void MapChangeUpdate(bool flag = false)
+	{
+		MapBase currentMap = this.GetCurrentMap();
+		currentMap.UpdateMapChipView(false);
+		MyFormBase.apdat_.player_.UpdataMapInfo(flag, true);
+		int[] cursor = this.GetCursor();
+		this.SetCursor(cursor[0], cursor[1]);
+		this.SetScale(this.GetScale());
+		this.ResetOffscreen();
+	}
+	public void UpdateOffscreenTopBar(Graphics g, bool offscreen = false)
+	{
+		Lib.DrawWide(g, MyFormBase.apdat_.resGame_, 2, 0, 0, MyFormBase.view_.GetGameWidth());
+		MyFormBase.apdat_.resCom_.DrawSeb(g, 2f, 4f, 41, MyFormBase.apdat_.GetSeason(MyFormBase.apdat_.save_.ints[2]));
+		int num = 10;
+		MyFormBase.apdat_.DrawNumImage(g, 59, (long)MyFormBase.apdat_.save_.ints[1], (float)(34 + num), 5f, 0, 4, null, 1f);
+		MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(36 + num), 7f, 59, 10);
+		MyFormBase.apdat_.DrawNumImage(g, 59, (long)MyFormBase.apdat_.save_.ints[2], (float)(68 + num), 5f, 0, 4, null, 1f);
+		MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(70 + num), 7f, 59, 11);
+		// save_.ints[3] is a count of seconds. Hours are shown along with minutes rounded down to
+		// 10. For example, 4500 becomes 1 and 10.
+		int num2 = MyFormBase.apdat_.save_.ints[3] / 3600;
+		int num3 = MyFormBase.apdat_.save_.ints[3] % 3600 / 60;
+		num3 = num3 / 10 * 10;
+		int num4 = 2;
+		num4--;
+		MyFormBase.apdat_.DrawNumImage(g, 58, (long)num2, (float)(104 + num4 + 1), 8f, -1, 4, null, 1f);
+		MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(104 + num4 + 2), 9f, 58, 10);
+		MyFormBase.apdat_.DrawNumImage(g, 58, StringUtil.FormatString(string.Concat(num3), 2, '0'), (float)(124 + num4 + 2), 8f, -1, 4);
+		int num5 = MyFormBase.view_.GetGameWidth() - 240;
+		g.SetColor((MyFormBase.apdat_.player_.GetMoney() < 0L) ? Graphics.GetColorOfRGB(255, 0, 0) : AppData.COLOR_FONT_BLACK);
+		g.DrawString(MyFormBase.LT("<0>Ｇ", AppData.CommaSeparate(MyFormBase.apdat_.player_.GetMoney())), (float)(233 + num5), 7f, 4);
+	}
+	public int[][] UpdateOffscreen()
+	{
+		return this.updateOffscreen_tmp;
+	}
+	public void SetView()
+	{
+		MapFormBase.VIEW_X = 0;
+		MapFormBase.VIEW_Y = 25;
+		MapFormBase.VIEW_W = MyFormBase.view_.GetGameWidth() - MapFormBase.VIEW_X;
+		MapFormBase.VIEW_H = MyFormBase.view_.GetGameHeight() - MapFormBase.VIEW_Y;
+	}
+	public override void Draw(Graphics g)
+	{
+		base.Draw(g);
+		// drawTime_ first holds the start time, and at the end the time spent drawing.
+		GameForm.drawTime_ = JSystem.CurrentTimeMillis();
+		if (this.IsNoDraw())
+		{
+			return;
+		}
+		try
+		{
+			this._draw(g);
+		}
+		catch (System.Exception ex)
+		{
+			if (kairo.common.cfg.Config.PRINT)
+			{
+				Lib.Log("errLine=" + this.errLine_);
+			}
+			// Rethrows after logging the step reached in errLine_. BalloonData.ENABLE is set back
+			// to true whether or not drawing fails.
+			throw ex;
+		}
+		finally
+		{
+			data.BalloonData.ENABLE = true;
+		}
+		if (this.fadeType_ != GameForm.FADE_NONE)
+		{
+			int num = 0;
+			// Fade out darkens from alpha 0 to 255 over FADE_MAX_FRAME frames, and fade in does
+			// the reverse. At alpha 0 nothing is drawn.
+			if (this.fadeType_ == GameForm.FADE_OUT)
+			{
+				num = Graph.Easing(0, 255, GameForm.FADE_MAX_FRAME, this.fadeFrame_, 0);
+			}
+			else
+			{
+				num = Graph.Easing(255, 0, GameForm.FADE_MAX_FRAME, this.fadeFrame_, 0);
+			}
+			if (num != 0)
+			{
+				g.SetRenderMode(1, num, 255 - num);
+				g.SetColor(0, 0, 0);
+				g.FillRect(0f, 0f, (float)MyFormBase.view_.GetGameWidth(), (float)MyFormBase.view_.GetGameHeight());
+				g.SetRenderMode();
+			}
+		}
+		GameForm.drawTime_ = JSystem.CurrentTimeMillis() - GameForm.drawTime_;
+	}
+	public void _draw(Graphics g)
+	{
+		MapFormBase.VIEW_W = MyFormBase.view_.GetGameWidth() - MapFormBase.VIEW_X;
+		MapFormBase.VIEW_H = MyFormBase.view_.GetGameHeight() - MapFormBase.VIEW_Y;
+		this.UpdateOffscreenTopBar(g, false);
+		if (MyFormBase.apdat_.IsTopForm(this) && (this.IsMainState() || this.state_ == 6 || this.IsBuildState() || this.state_ == 10 || this.state_ == 11))
+		{
+			// On the first touch the drag area covers a 2000x2000 region starting at -1000,-1000.
+			// After that, drags are limited to the view below the top bar.
+			if (MyFormBase.view_.CheckFirstTouch(17))
+			{
+				GameView.AddTouch(g, 17, -1000, -1000, 2000, 2000, 0, TouchOption.Drag(1, 1).Flag(40));
+			}
+			else
+			{
+				GameView.AddTouch(g, 17, MapFormBase.VIEW_X, MapFormBase.VIEW_Y, MapFormBase.VIEW_W, MapFormBase.VIEW_H, 0, TouchOption.Drag(1, 1));
+			}
+		}
+		if (MyFormBase.apdat_.IsTopForm(this) && this.IsMainState())
+		{
+			int num = 2;
+			int num2 = 1;
+			bool flag = true;
+			if (flag)
+			{
+				// The top bar is split into a left and a right half. They take touch IDs 2 and 1,
+				// which are the map change buttons.
+				GameView.AddTouch(g, 30, MapFormBase.VIEW_X, 0, MapFormBase.VIEW_W / 2, MapFormBase.VIEW_Y, num);
+				GameView.AddTouch(g, 30, MapFormBase.VIEW_X + MapFormBase.VIEW_W / 2, 0, MapFormBase.VIEW_W / 2, MapFormBase.VIEW_Y, num2);
+				for (int i = 0; i < 2; i++)
+				{
+					int num3 = MapFormBase.VIEW_W / 4 - 35 + i * (MapFormBase.VIEW_W * 2 / 4) + MapFormBase.VIEW_X;
+					int num4 = this.showAllMapButtonFrame_;
+					this.DrawMapChangeButton(g, num3, 2, i, (i == 0) ? num : num2, this.state_ == 0, num4);
+				}
+			}
+		}
+		if (this.oldDrawAreaW_ != MyFormBase.view_.GetGameWidth() || this.oldDrawAreaH_ != MyFormBase.view_.GetGameHeight())
+		{
+			this.oldDrawAreaW_ = MyFormBase.view_.GetGameWidth();
+			this.oldDrawAreaH_ = MyFormBase.view_.GetGameHeight();
+		}
+		this.DrawMainArea(g);
+		if (MyFormBase.apdat_.IsTopForm(this))
+		{
+			MapChip mapChip = (MapChip)this.GetCursorChip();
+			int num5 = 0;
+			int num7 = 0;
+			if (this.state_ != 11)
+			{
+				MyFormBase.apdat_.DrawPopup(g, 0, MyFormBase.view_.GetGameHeight() - num5 - 28, true);
+			}
+			// An open command panel raises the achievement banner by 36 pixels, so the banner does
+			// not overlap the panel.
+			if (this.buildCommand_ != null && ((this.buildCommand_.obj_ is MapChip && ((MapChip)this.buildCommand_.obj_).GetDevelopArea() == null) || this.buildCommand_.obj_ is HumanCustomer))
+			{
+				num7 = -36;
+			}
+			if (this.IsMainState())
+			{
+				if (!MyFormBase.apdat_.player_.DrawWairoTicketInfo(g, MyFormBase.view_.GetGameWidth(), MapFormBase.VIEW_Y) && !MyFormBase.apdat_.player_.DrawMenuOpen(g, MyFormBase.view_.GetGameWidth(), MapFormBase.VIEW_Y) && !MyFormBase.apdat_.player_.DrawSponsorSupport(g, MyFormBase.view_.GetGameWidth(), MapFormBase.VIEW_Y))
+				{
+					if (MyFormBase.apdat_.frmGame_.pisteScoreEffect_ != null)
+					{
+						this.DrawPisteScore(g);
+					}
+					else if (MyFormBase.apdat_.player_.monthlyReport_ != null)
+					{
+						MyFormBase.apdat_.player_.DrawMonthlyReport(g, MyFormBase.view_.GetGameWidth(), MapFormBase.VIEW_Y);
+					}
+					else if (0 < MyFormBase.apdat_.player_.achievePopup_.Count)
+					{
+						int[] array2 = MyFormBase.apdat_.player_.achievePopup_[0];
+						int num10 = MyFormBase.apdat_.resCom_.seb[79].GetBoundingRect()[2];
+						int num11 = MyFormBase.view_.GetGameWidth() - num10;
+						int num12 = MyFormBase.view_.GetGameHeight() - 40 - 13;
+						int num13 = -Graph.Easing(18 * array2[1], 18 * (array2[1] + 1), 10, array2[2], 80);
+						// The clip shows two 18-pixel rows. Scrolling the pair by 18 per phase
+						// makes each row slide in and then out.
+						g.PushClip((float)num11, (float)(num12 - 36 - 2 + num7), (float)num10, 36f);
+						g.PushFont(10);
+						for (int j = 0; j < 2; j++)
+						{
+							int num14 = num11;
+							int num15 = num12 + num13 + j * 18 + num7;
+							MyFormBase.apdat_.resCom_.DrawSeb(g, (float)num14, (float)num15, 79);
+							MyFormBase.apdat_.resWindow_.DrawSeb(g, (float)(num14 + 2), (float)(num15 - 1), 52, 0);
+							g.SetColor(AppData.COLOR_FONT_BLACK);
+							if (j == 0)
+							{
+								g.DrawString(MyFormBase.LT("実績が達成されました"), (float)(num14 + 15), (float)(num15 + 1));
+							}
+							else
+							{
+								string str = MyFormBase.apdat_.achieveList_[array2[0]].GetName();
+								g.DrawString(str, (float)(num14 + 19), (float)(num15 + 1));
+							}
+						}
+						g.PopFont();
+						g.PopClip();
+					}
+					else if (!MyFormBase.apdat_.DrawGetPopup(g, MyFormBase.view_.GetGameWidth(), MapFormBase.VIEW_Y))
+					{
+						int gameWidth = MyFormBase.view_.GetGameWidth();
+						int gameHeight = MapFormBase.VIEW_Y;
+						int num16 = MyFormBase.apdat_.resGame_.seb[49].GetSprite(0, 0)[4];
+						int num8 = MyFormBase.apdat_.resGame_.seb[49].GetSprite(0, 0)[5];
+						int num17 = num8;
+						int num18 = 0;
+						// Up to three warning rows stack downward. The research point, fever and
+						// worker displays appear only when no warning is shown.
+						for (int k = 0; k < 3; k++)
+						{
+							string text = string.Empty;
+							if (k == 1 && MyFormBase.apdat_.player_.IsRoomWarning())
+							{
+								text = MyFormBase.LT("客室が不足しています");
+							}
+							else if (k == 0 && MyFormBase.apdat_.player_.IsLockerWarning())
+							{
+								text = MyFormBase.LT("ﾛｯｶｰが不足しています");
+							}
+							else if (k == 2 && MyFormBase.apdat_.player_.CheckRankUp())
+							{
+								text = MyFormBase.LT("ランクアップ可能です");
+							}
+							int num19 = gameWidth;
+							int num20 = gameHeight + num18 * num17;
+							if (0 < text.Length)
+							{
+								MyFormBase.apdat_.resGame_.DrawSeb(g, (float)num19, (float)num20, 49, k);
+								g.PushFont(10);
+								g.SetColor(AppData.COLOR_FONT_BLACK);
+								g.DrawString(text, (float)(num19 + 15 - num16 + 8), (float)(num20 + 3));
+								g.PopFont();
+								num18++;
+							}
+						}
+						if (num18 == 0)
+						{
+							Lib.DrawNumAnime(g, (long)MyFormBase.apdat_.player_.GetResearchPoint(), gameWidth - 3, gameHeight + 4, 4, 38, -1, BuildCommand.NUM_ANIME_TABLE, MyFormBase.apdat_.player_.researchPointAnimeFrame_[0], 1);
+							MyFormBase.apdat_.player_.DrawResearchIcon(g, (float)(gameWidth - 44), (float)(gameHeight + 1));
+							if (MyFormBase.apdat_.player_.IsFever())
+							{
+								int num21 = gameWidth - 99;
+								int num22 = gameHeight + 2;
+								int[] boundingRect = MyFormBase.apdat_.resGame_.seb[53].GetBoundingRect();
+								// state_[8] is measured in units of 64800. The meter shows the
+								// remainder, and the count of full units is drawn as a multiplier
+								// of the count plus 1.
+								Lib.DrawMater(g, MyFormBase.apdat_.resGame_, 53, (float)num21, (float)num22, Lib.GetRatio((long)((int)MyFormBase.apdat_.player_.state_[8] % 64800), 64800L), null);
+								int num23 = (int)MyFormBase.apdat_.player_.state_[8] / 64800;
+								g.SetColor(111, 0, 0);
+								g.PushFont(12);
+								g.DrawStringBold((0 < num23) ? MyFormBase.LF("11,,-1") : null, "fever", (float)(num21 + boundingRect[2] / 2 + ((0 < num23) ? -10 : 0)), (float)(num22 + boundingRect[3] / 2), Graphics.GetColorOfRGB(255, 255, 255), 34);
+								g.PopFont();
+								if (0 < num23)
+								{
+									Lib.DrawSignNum(g, num23 + 1, num21 + 36 - 6 + 2, num22 + 4, 1, 14, 13);
+								}
+								MyFormBase.apdat_.resGame_.DrawSeb(g, (float)num21, (float)num22, 54);
+							}
+							int num24 = (int)MyFormBase.apdat_.player_.state_[7];
+							// Worker rows move down 20 pixels when the spare worker count is shown
+							// above them.
+							int num25 = num24 - MyFormBase.apdat_.player_.workers_.Count;
+							if (0 < num25 && MyFormBase.apdat_.player_.CheckEventFlag(7))
+							{
+								int num26 = MyFormBase.view_.GetGameWidth() - 40;
+								int num27 = MapFormBase.VIEW_Y + 34 + 2;
+								MyFormBase.apdat_.resGame_.DrawSeb(g, (float)num26, (float)num27, 34);
+								num26 += 3;
+								num27 -= 14;
+								MyFormBase.apdat_.DrawNumImage(g, 14, (long)num25, (float)(num26 + 20), (float)num27, 0, 4, null, 1f);
+								MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(num26 + 20), (float)num27, 14, 16);
+								MyFormBase.apdat_.DrawNumImage(g, 14, (long)num24, (float)(num26 + 20 + 7 + 7 + 2), (float)num27, 0, 4, null, 1f);
+							}
+							for (int l = 0; l < MyFormBase.apdat_.player_.workers_.Count; l++)
+							{
+								int devChipNum = MyFormBase.apdat_.player_.workers_[l].GetDevChipNum();
+								int devChipMaxNum = MyFormBase.apdat_.player_.workers_[l].GetDevChipMaxNum();
+								for (int m = 0; m < MyFormBase.apdat_.player_.workers_[l].workers_.Count; m++)
+								{
+									WorkerManager.Worker worker = MyFormBase.apdat_.player_.workers_[l].workers_[m];
+									int num28 = MyFormBase.view_.GetGameWidth() - 40;
+									int num29 = MapFormBase.VIEW_Y + 34 + l * 20 + ((0 < num25) ? 20 : 0) + 2;
+									// The meter shows the used share of the worker's life as a
+									// percentage.
+									int num30 = 100 - Lib.GetRatio((long)worker.life_, (long)worker.GetChipModel().GetLife());
+									Lib.DrawMater(g, 95, (float)(num28 - 2), (float)(num29 - 4), num30, null);
+									num28 += 3;
+									num29 -= 15;
+									MyFormBase.apdat_.DrawNumImage(g, 14, (long)devChipNum, (float)(num28 + 20), (float)num29, 0, 4, null, 1f);
+									MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(num28 + 20), (float)num29, 14, 16);
+									MyFormBase.apdat_.DrawNumImage(g, 14, (long)devChipMaxNum, (float)(num28 + 20 + 7 + 7 + 2), (float)num29, 0, 4, null, 1f);
+									g.PushFont(10);
+									if (MyFormBase.Jp())
+									{
+										g.SetColor(AppData.COLOR_FONT_BLACK);
+										g.DrawString(MyFormBase.LT("開拓中"), (float)(num28 - 19 + 1), (float)(num29 + 1));
+										g.SetColor(255, 255, 255);
+										g.DrawString(MyFormBase.LT("開拓中"), (float)(num28 - 19), (float)num29);
+									}
+									else
+									{
+										g.SetColor(AppData.COLOR_FONT_BLACK);
+										g.DrawString(MyFormBase.LT("開拓中"), (float)(num28 - 19 + 1 + 24), (float)(num29 + 1 - 2), 4);
+										g.SetColor(255, 255, 255);
+										g.DrawString(MyFormBase.LT("開拓中"), (float)(num28 - 19 + 24), (float)(num29 - 2), 4);
+									}
+									g.PopFont();
+								}
+							}
+						}
+					}
+				}
+			}
+			else
+			{
+				this.DrawBuildCaution(g);
+			}
+			if (this.buildCommand_ != null)
+			{
+				object obj = this.buildCommand_.obj_;
+				bool flag2 = false;
+				if (obj is MapChip)
+				{
+					flag2 = (((MapChip)obj).GetDevelopArea() == null);
+				}
+				else if (obj is HumanCustomer)
+				{
+					flag2 = true;
+				}
+				if (flag2)
+				{
+					this.buildCommand_.Draw(g, MyFormBase.view_.GetGameWidth(), MyFormBase.view_.GetGameHeight() - 4);
+				}
+			}
+			int num31 = 4;
+			int num9 = MapFormBase.VIEW_Y + 10 - 6;
+			// For the first 30 weather frames, the current and next icons scroll up 22 pixels
+			// inside a 22x22 clip.
+			if (MyFormBase.apdat_.player_.weatherFrame_ < 30)
+			{
+				int num32 = Graph.Easing(0, -22, 30, MyFormBase.apdat_.player_.weatherFrame_, 80);
+				g.PushClip((float)num31, (float)num9, 22f, 22f);
+				for (int n = 0; n < 2; n++)
+				{
+					MyFormBase.apdat_.resCom_.DrawSeb(g, (float)num31, (float)(num9 + n * 22 + num32), 71, (n == 0) ? MyFormBase.apdat_.player_.weather_ : MyFormBase.apdat_.player_.weatherNext_);
+				}
+				g.PopClip();
+			}
+			else
+			{
+				MyFormBase.apdat_.resCom_.DrawSeb(g, (float)num31, (float)num9, 71, MyFormBase.apdat_.player_.weather_);
+			}
+			if (this.state_ == 11 && !this.captured_)
+			{
+				int[] sprite = MyFormBase.apdat_.resWindow_.seb[15].GetSprite(0, 0);
+				int num33 = sprite[4];
+				int num34 = sprite[5];
+				int x = (MyFormBase.view_.GetGameWidth() - num33) / 2;
+				int num35 = MyFormBase.view_.GetGameHeight() - num34 - 12;
+				MyFormBase.apdat_.resWindow_.DrawSeb(g, (float)x, (float)num35, 15, 1);
+				g.SetColor(20, 20, 255);
+				g.DrawString(MyFormBase.LT("撮影"), x + num33 / 2, (float)(num35 + num34 / 2 - (MyFormBase.En() ? 1 : 0)), 34);
+				this.AddTouch(g, x, num35, num33, num34, MyFormBase.Click(0, 0, 1));
+			}
+		}
+	}
+	public int AddSubX()
+	{
+		return MyFormBase.view_.GetGameWidth() - 240;
+	}
+}
+}

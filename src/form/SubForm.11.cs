@@ -1,0 +1,608 @@
+using System;
+using System.Collections.Generic;
+using kairo.unity.form;
+using kairo.unity.ui;
+using ext.util;
+using util;
+using main;
+using surface;
+using data;
+using game;
+using ext.ui;
+
+namespace form
+{
+	//==========================================================
+	/*
+	===========================================================
+	SubForm
+
+	===========================================================
+	*/
+	public partial class SubForm : MyFormBase, java.lang.JRunnable
+	{
+		private void _DrawAchieve(kairo.unity.ui.Graphics g, int page = 1, int pageMax = 1)
+		{
+			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("実績一覧"), page, pageMax);
+			int[] box = apdat_.DrawBox(g, TYPE_START_GAME, TYPE_BALANCE_TABLE, 203, 131, false);
+			g.SetColor(main.AppData.COLOR_FONT_BLACK);
+			int num = 0;
+			for (int i = 0; i < this.scrollList_.list_.Count; i++) {
+				Achieve achieve = (Achieve)this.scrollList_.list_[i];
+				if (achieve.clear_ == 0) {
+					num++;
+				}
+			}
+			g.PushFont(TYPE_START_GAME);
+			g.DrawString(LT("<0>/<1>達成", num + "\t" + this.scrollList_.list_.Count), (float)(box[0] + box[2]), (float)(box[1] - 14), 4);
+			g.PopOrigin();
+			this.scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE, 130, true, true);
+			this.scrollList_.DrawList(g, TYPE_WEB, 39, 1, 39, 221, 129, new ScrollList.DrawItem(this.DrawListBox), false, false, true);
+			if (this.scrollList_.list_.Count <= 0) {
+				g.SetColor(main.AppData.COLOR_FONT_BLACK);
+				g.DrawString(LT("実績はありません"), 112f, (float)(box[1] + 24), 2);
+			}
+			Achieve selectItem = this.scrollList_.GetSelectItem<Achieve>();
+			if (selectItem == null) {
+				return;
+			}
+			g.SetOrigin(MyFormBase.view_.GetSideSoftWidth(false), MyFormBase.view_.GetGameHeight() - TYPE_SPONSOR);
+			int num2 = MyFormBase.view_.GetGameWidth() - MyFormBase.view_.GetSideSoftWidth(false) * 2;
+			Lib.DrawWide(g, apdat_.resGame_, TYPE_MOVE_CAMERA, 0, 0, num2);
+			g.SetColor(main.AppData.COLOR_FONT_BLACK);
+			g.DrawString(selectItem.explain_, (float)(num2 / 2), (float)(12 - 5), 2);
+		}
+		private void InitBuildList()
+		{
+			if (gb == null) {
+				gb = new ScrollList.SetList(he);
+			}
+			this.scrollList_ = new ScrollList(gb, 6, TYPE_ADVERT, 1, 0);
+		}
+		private bool ProBuildList()
+		{
+			this.scrollList_.Update();
+			if (canvas_.CheckKeyPulse(1048576)) {
+				// 選択した施設の中心点を表示する指示
+				game.map.Building selectItem = this.scrollList_.GetSelectItem<game.map.Building>();
+				int[] cellCenter = selectItem.parent_.GetCellCenter();
+				apdat_.frmGame_.AddCommandCamera(cellCenter[0], cellCenter[1], TYPE_START_GAME, true);
+				return Pop();
+			} else {
+				if (apdat_.IsPushSoftLabel(3)) {
+					return Pop();
+				}
+			}
+			return true;
+		}
+		private void DrawBuildList(kairo.unity.ui.Graphics g)
+		{
+			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("施設一覧"));
+			int num = 4;
+			g.SetColor(128, 128, 128);
+			g.DrawString(LT("名前"), 6 + 8, 6 + 19);
+			g.DrawString(LT("人気"), 6 + 8 + 95, 6 + 19);
+			g.DrawString(LT("環境"), 6 + 8 + 125, 6 + 19);
+			g.DrawString(LT("客数"), 6 + 8 + 163, 6 + 19);
+			int[] box = apdat_.DrawBox(g, TYPE_START_GAME, 35 + num, 203, 113, false);
+			this.scrollList_.DrawScrollBar(g, box[0] + box[2], box[1], box[3], true, true);
+			this.scrollList_.DrawList(g, TYPE_WEB, 37 + num, 1, 37 + num, 221, 111, new ScrollList.DrawItem(this.DrawListBox), true, false, true);
+			game.map.Building selectItem = this.scrollList_.GetSelectItem<game.map.Building>();
+			data.ChipModel model = selectItem.GetModel();
+			int num2 = 0;
+			for (int i = 0; i < this.scrollList_.list_.Count; i++) {
+				if (((game.map.Building)this.scrollList_.list_[i]).GetModel().id_ == model.id_) {
+					num2++;
+				}
+			}
+			g.SetColor(main.AppData.COLOR_FONT_BLACK);
+			g.DrawString(LT("<0>の総数", model.name_), (float)(6 + 6), (float)(6 + 151));
+			g.DrawString(LT("", num2), (float)(box[0] + box[2]), (float)(6 + 151), 4);
+		}
+		private void InitRankUp()
+		{
+			apdat_.player_.EventFlagOn(TYPE_START_GAME);
+		}
+		private bool ProRankUp()
+		{
+			if (apdat_.player_.rank_ == null) {
+				Pop();
+				return this.Push(MakeDialog(LT("これ以上ランクアップ<br>できません")));
+			}
+			if (canvas_.CheckKeyPulse(1048576)) {
+				data.Rank rank = apdat_.player_.rank_;
+				// 申請費用が足りない
+				if (apdat_.player_.GetMoney() < rank.requestCost_) {
+					return Push(game.Player.CreateLowMoneyDialog(0));
+				}
+				// 昇格条件未達成
+				for (int i = 0; i < rank.GetTermNum(); i++) {
+					if (!rank.CheckTerm(i)) {
+						return this.Push(SubForm.MakeDialog(LT("条件を満たしていません")));
+					}
+				}
+				// 昇格完了確定
+				apdat_.player_.AddMoney(6, -rank.requestCost_);
+				rank.clear_ = 0;
+				for (int i = 0; i < rank.openAchieve_.Length; i++) {
+					apdat_.achieveList_[rank.openAchieve_[i]].find_ = 0;
+				}
+				return Pop();
+			} else {
+				if (apdat_.IsPushSoftLabel(3)) {
+					return Pop();
+				}
+				if (apdat_.IsPushSoftLabel(TYPE_CHIP_UPDATE_EVENT_2)) {
+					return Push(new SubForm(TYPE_ACHIEVE));
+				}
+			}
+			return true;
+		}
+		private void DrawRankUp(kairo.unity.ui.Graphics g)
+		{
+			if (apdat_.player_.rank_ == null) {
+				return;
+			}
+			data.Rank rank = apdat_.player_.rank_;
+			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, kairo.unity.util.StringUtil.Replace(LT("<0>ランクアップ"), apdat_.player_.saveName_));
+			apdat_.DrawBox(g, 9, 6 + 19, 209, 113, false);
+			apdat_.resWindow_.DrawSeb(g, (float)(6 + 4), (float)(6 + 22), TYPE_FIND_INVENTION, 0);
+			for (int j = 0; j < 2; j++) {
+				for (int k = 0; k < 3; k++) {
+					int x = ((j == 0) ? 38 : 146) + k * TYPE_INVENTION;
+					int y = 27;
+					apdat_.resWindow_.DrawSeb(g, (float)x, (float)y, TYPE_CREATE_FOOD, 2 + j);
+				}
+			}
+			g.SetColor(29, 32, 136);
+			g.DrawString(LT("昇格条件"), 112, 30, 2);
+			apdat_.DrawNumImage(g, 83, rank.id_ + 1, 162, 29 + 21 - 2, 0, 4, null, 1f);
+			apdat_.resWindow_.DrawSeb(g, 162 + 5, 29 + 21, TYPE_CREATE_FOOD, 0);
+			apdat_.DrawNumImage(g, 83, rank.id_ + 2, 200, 29 + 21 - 2, 0, 4, null, 1f);
+			g.SetColor(24, 33, 140);
+			g.DrawString(LT("次ランク"), 25, 50);
+			for (int j = 0; j < rank.GetTermNum(); j++) {
+				int termValue = rank.GetTermValue(j);
+				bool flag = rank.CheckTerm(j);
+				int num2 = 25;
+				int num3 = 72 + j * 22;
+				g.SetColor(24, 33, 140);
+				g.DrawString(rank.GetTerm(j), num2, num3);
+				g.SetColor(main.AppData.COLOR_FONT_BLACK);
+				g.DrawString(kairo.unity.util.StringUtil.Replace(rank.GetTermFooter(j), AppData.CommaSeparate(termValue)), num2 + 142, num3, 4);
+				g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(135, 139, 145));
+				g.DrawRect(num2 + 155, num3 - 4, 19f, 19f);
+				g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
+				g.FillRect(num2 + 155 + 1, num3 - 4 + 1, 18f, 18f);
+				apdat_.resWindow_.DrawSeb(g, (float)(num2 + 155 + 3), (float)(num3 - 4 + 3), TYPE_RANKING, (!flag) ? 1 : 0);
+			}
+			apdat_.DrawBox(g, 9, 6 + 136, 209, 24, false);
+			apdat_.resWindow_.DrawSeb(g, 25f, (float)(6 + 139), TYPE_CREATE_FOOD, 1);
+			g.SetColor(24, 33, 140);
+			g.DrawString(LT("申請費用"), 6 + 46, 6 + 143);
+			long oldCost = rank.requestCost_;
+			if (apdat_.player_.GetMoney() < rank.requestCost_) {
+				oldCost = -oldCost;
+			}
+			Lib.DrawCommaNum(g, oldCost, 201f, 149, 4, 1, 0, 1);
+			bool flag3 = rank.CheckAll();
+			base.DrawDecideButton(g, LT("ランクアップ"), 112, 175, flag3, flag3, true, MyFormBase.Click(20, 1, 1));
+		}
+		private void InitGameFormEvent()
+		{
+			backAlpha_ = false;
+		}
+		private bool ProGameFormEvent()
+		{
+			if (!MyFormBase.apdat_.frmGame_.Script()) {
+				return this.Pop();
+			}
+			return true;
+		}
+		private void DrawGameFormEvent(kairo.unity.ui.Graphics g)
+		{
+		}
+		public static SubForm CreateLinkget(List<int[]> get)
+		{
+			return new SubForm(47) {
+				linkGet_ = get
+			};
+		}
+		private static SubForm CreateSponsorReward(List<int[]> get)
+		{
+			return new SubForm(47) {
+				linkGet_ = get,
+				mode_ = 1
+			};
+		}
+		private void InitLinkGet()
+		{
+			this.list_ = new List<object>();
+			for (int i = 0; i < this.linkGet_.Count; i++) {
+				int num = this.list_.Count * TYPE_START_GAME;
+				int[] array = this.EventToGet(this.linkGet_[i]);
+				if (array[0] == 8) {
+					data.WallDoor wallDoor = apdat_.wallDoorList_[array[1]];
+					if (wallDoor.type_ != 0) {
+						Get.Add(array);
+						continue;
+					}
+				}
+				this.list_.Add(new int[][] {
+					new int[] {
+						0,
+						0,
+						num
+					},
+					array
+				});
+			}
+			this.scrollList_ = new ScrollList(new java.util.Vector(), 4, TYPE_CHIP_INFO, 1, 0);
+		}
+		private int[] EventToGet(int[] scr)
+		{
+			if (scr[0] == 6) {
+				return data.EventData.GetScriptToGet(scr, 0);
+			}
+			if (scr[0] == 9) {
+				return Get.Invention(scr[1]);
+			}
+			if (scr[0] == 12) {
+				return Get.Equip(scr[1]);
+			}
+			if (scr[0] == 18) {
+				return Get.Ad(scr[1]);
+			}
+			if (scr[0] == 15) {
+				return Get.Lift(scr[1]);
+			}
+			if (scr[0] == 14) {
+				return Get.WallDoor(scr[1]);
+			}
+			return null;
+		}
+		private bool ProLinkGet()
+		{
+			if (this.processStep_ == 0) {
+				bool flag = canvas_.CheckKeyPulse(1048576);
+				while (true) {
+					for (int i = this.list_.Count - 1; 0 <= i; i--) {
+						int[][] array = (int[][])this.list_[i];
+						int[] array2 = array[0];
+						array2[2]--;
+						if (0 < array2[2]) {
+							continue;
+						}
+						this.scrollList_.list_.Add(array);
+						this.scrollList_.select_ = this.scrollList_.list_.Count - 1;
+						this.scrollList_.ResetCamera();
+						this.list_.RemoveAt(i);
+					}
+					bool flag2 = this.list_.Count == 0;
+					for (int i = 0; i < this.scrollList_.list_.Count; i++) {
+						int[][] array = (int[][])this.scrollList_.list_[i];
+						int[] array2 = array[0];
+						if (array2[0] != 2) {
+							flag2 = false;
+						}
+						if (array2[0] == 0) {
+							array2[1]++;
+							if (20 < array2[1]) {
+								array2[1] = 0;
+								array2[0] = 1;
+							}
+						} else if (array2[0] == 1) {
+							if (array2[1] == 0) {
+								apdat_.PlaySe(TYPE_RACE);
+							}
+							array2[1]++;
+							if (apdat_.GetEffectMaxFrame(5) - 1 < array2[1]) {
+								array2[1] = 0;
+								array2[0] = 2;
+							}
+						}
+					}
+					if (flag2) {
+						this.processStep_ = 1;
+						return true;
+					}
+					if (!flag) {
+						break;
+					}
+				}
+			}
+			else if (this.processStep_ == 1) {
+				this.scrollList_.Update();
+				if (canvas_.CheckKeyPulse(1048576)) {
+					for (int i = 0; i < this.scrollList_.list_.Count; i++) {
+						int[][] array = (int[][])this.scrollList_.list_[i];
+						int[] get = array[1];
+						Get.Add(get);
+					}
+					return Pop();
+				}
+			}
+			return true;
+		}
+		private void DrawLinkGet(kairo.unity.ui.Graphics g)
+		{
+			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, (this.mode_ != 0) ? LT("スポンサー報酬") : LT("ランクアップ報酬"));
+			g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(0, 84, 255));
+			g.PushFont(TYPE_AUTO_SAVE);
+			g.DrawString(LT("◆報酬をたくさんもらいました◆"), 112, 6 + 17, 2);
+			g.PopFont();
+			apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 131, false);
+			this.scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE, 130, true, true);
+			this.scrollList_.DrawList(g, TYPE_WEB, 36 + 1, TYPE_START_GAME, 36 + 1, 221, 129, new ScrollList.DrawItem(this.DrawLinkGetList), false, true, this.processStep_ == 1);
+			if (this.processStep_ == 1) {
+				base.DrawDecideButton(g, "OK", 112, 175, true, true, true, MyFormBase.Click(20, 1, 1));
+			}
+			else {
+				// ダイアログが動いていない時も報酬をスキップできるように、ここに書く
+				GameView.AddTouch(4);
+			}
+		}
+		private int[] DrawLinkGetList(kairo.unity.ui.Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
+		{
+			int[][] array = (int[][])obj;
+			int[] array2 = array[0];
+			int[] scr = array[1];
+			if (select && this.processStep_ == 1) {
+				g.SetColor(main.AppData.COLOR_COMMAND_BG);
+				g.FillRect((float)x, (float)y, 199f, 30f);
+			}
+			if (array2[0] == 0) {
+				x += kairo.unity.graph.Graph.Easing(-199, 0, 20, array2[1], 80);
+			}
+			else if (array2[0] == 1 || array2[0] == 2) {
+				int num = x + 10 + 173;
+				int num2 = y + 2 + 14;
+				apdat_.resCom_.DrawSeb(g, (float)(num - 14), (float)(num2 - 6), 6);
+				if (array2[0] == 1) {
+					apdat_.DrawEffect(g, (float)num, (float)num2, 5, array2[1]);
+				}
+			}
+			string str = Get.DrawIcon(g, x + 10 - 4, y + 2, scr, true);
+			g.SetColor(29, 32, 136);
+			g.PushFont(TYPE_AUTO_SAVE);
+			g.DrawString2(str, (float)(x + 10 + 34 - 4), (float)(y + 15), 32);
+			g.PopFont();
+			g.SetColor(62, 67, 75);
+			g.FillRect((float)x, (float)(y + 31), 199f, 1f);
+			if (select && this.processStep_ == 1) {
+				apdat_.resCom_.DrawSeb(g, (float)(x + 199), (float)(y + 15), 2);
+			}
+			return new int[] {
+				199,
+				30
+			};
+		}
+		public static SubForm CreateHarvestInfo(data.DevelopArea area)
+		{
+			return new SubForm(48) {
+				developArea_ = area
+			};
+		}
+		private void InitHarvestInfo()
+		{
+			this.value1_ = (this.tab_ = apdat_.GetSeason());
+			this.ChangeHarvestInfo(this.tab_);
+			this.button_ = new MyFormBase.Button(this, null);
+			this.button_.SetArea(delegate(object obj) {
+				return apdat_.resWindow_.seb[6].GetBoundingRect();
+			});
+			this.button_.SetRender(delegate(kairo.unity.ui.Graphics g, float x, float y, object obj) {
+				int num = ((int[])obj)[0];
+				apdat_.resWindow_.DrawSeb(g, x, y, 6, (this.tab_ != num) ? 0 : 1);
+				int num2 = 45;
+				int num3 = 24;
+				bool flag = num == apdat_.GetSeason();
+				g.SetColor((this.tab_ != num) ? kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255) : main.AppData.COLOR_FONT_BLACK);
+				g.PushFont(TYPE_AUTO_SAVE);
+				g.DrawString2(main.AppData.SEASON_LIST[num], x + (float)(num2 / 2) + (float)((!flag) ? 0 : 10), y + (float)(num3 / 2) - 2f, 34);
+				g.PopFont();
+				if (flag) {
+					apdat_.resCom_.DrawSeb(g, x + 2f, y + 2f, TYPE_TUNE_LIST, num);
+				}
+			});
+		}
+		private void ChangeHarvestInfo(int season)
+		{
+			this.scrollList_ = new ScrollList(new ScrollList.SetList(() => {
+				List<object> list = new List<object>();
+				int[][] harvestListSeason = this.developArea_.GetHarvestListSeason(season);
+				for (int i = 0; i < harvestListSeason.Length; i++) {
+					list.Add(harvestListSeason[i]);
+				}
+				return list;
+			}), 6, 20, 1, 0);
+		}
+		private bool ProHarvestInfo()
+		{
+			if (canvas_.CheckKeyRepeat(65536) || canvas_.CheckKeyRepeat(262144)) {
+				this.page_ = (this.page_ + 1) % 2;
+			}
+			if (this.page_ != this.value2_) {
+				this.value2_ = this.page_;
+				if (this.page_ == 0) {
+					this.ChangeHarvestInfo(this.tab_);
+				}
+				else {
+					this.scrollList_ = new ScrollList(new ScrollList.SetList(() => {
+						List<object> list = new List<object>();
+						List<int[]> harvestAllSeason = this.developArea_.GetHarvestAllSeason();
+						for (int i = 0; i < harvestAllSeason.Count; i++) {
+							list.Add(harvestAllSeason[i]);
+						}
+						return list;
+					} ), 6, 20, 1, 0);
+				}
+			}
+			if (this.value1_ != this.tab_) {
+				this.value1_ = this.tab_;
+				this.ChangeHarvestInfo(this.tab_);
+			}
+			this.scrollList_.Update();
+			if (apdat_.IsPushSoftLabel(3)) {
+				return Pop();
+			}
+			return true;
+		}
+		private void DrawHarvestInfo(kairo.unity.ui.Graphics g)
+		{
+			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("獲得資源情報"), this.page_, 2);
+			if (this.page_ == 0) {
+				int[] box = apdat_.DrawBox(g, TYPE_CHIP_UPDATE_EVENT_2, TYPE_LIFT_INFO, 6 + 139, 6 + 126, false);
+				g.SetColor(128, 128, 128);
+				g.DrawString(LT("所持数"), (float)(box[0] + box[2] - 4), (float)(6 + 17), 4);
+				for (int i = 0; i < main.AppData.SEASON_LIST.Length; i++) {
+					this.button_.Draw(g, (float)(6 + 8), (float)(box[1] + i * TYPE_LIFT_INFO), MyFormBase.Enter(1703936 | i), new int[] {
+						i
+					});
+				}
+				this.scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE, 130, true, true);
+				this.scrollList_.DrawList(g, box[0] + 4, box[1] + 8, box[0], box[1] + 2, box[2], box[3] - 4, new ScrollList.DrawItem(this.DrawHarvestInfoBox), false, true, true);
+			}
+			else {
+				int[] box = apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 6 + 197, 6 + 126, false);
+				g.SetColor(128, 128, 128);
+				g.DrawString(LT("所持数"), (float)(box[0] + box[2] - 4 - 60), (float)(6 + 17), 4);
+				g.DrawString(LT("獲得時期"), (float)(box[0] + box[2] - 4), (float)(6 + 17), 4);
+				this.scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1], box[3], true, true);
+				this.scrollList_.DrawList(g, box[0] + 4, box[1] + 8, box[0], box[1] + 2, box[2], box[3] - 4, new ScrollList.DrawItem(this.DrawHarvestInfoBox), false, true, true);
+			}
+		}
+		private int[] DrawHarvestInfoBox(kairo.unity.ui.Graphics g, int x, int y, object obj, bool select, int index, int touchType, int touchValue)
+		{
+			int num = 145;
+			int num2 = 20;
+			if (obj is int) {
+				data.Harvest harvest = apdat_.harvestList_[(int)obj];
+				harvest.DrawIcon(g, (float)x, (float)y);
+				g.SetColor(main.AppData.COLOR_FONT_BLACK);
+				g.DrawString(harvest.name_, (float)(x + num2), (float)(y + 4));
+				g.SetColor((harvest.find_ != 1) ? main.AppData.COLOR_FONT_BLACK : kairo.unity.ui.Graphics.GetColorOfRGB(128, 128, 128));
+				g.DrawString((harvest.find_ != 1) ? LT("<0>個", harvest.GetNum()) : LT("未取得"), (float)(x + num - 8), (float)(y + 4), 4);
+			}
+			else if (obj is int[]) {
+				num = 203;
+				int[] array = (int[])obj;
+				int num3 = array[0];
+				int num4 = array[1];
+				if ((num4 & main.AppData.SEASON_FLAG[(int)apdat_.GetSeason()]) != 0) {
+					g.SetColor(200, 255, 200);
+					g.FillRect((float)(x + 2 - 2), (float)(y + 2 - 2 - 1 + 1), (float)(num - 12 + 4), (float)(num2 - 3 + 2 + 1 - 2));
+				}
+				data.Harvest harvest = apdat_.harvestList_[num3];
+				harvest.DrawIcon(g, (float)x, (float)y);
+				g.SetColor(main.AppData.COLOR_FONT_BLACK);
+				g.DrawString(harvest.name_, (float)(x + num2), (float)(y + 4 - 1));
+				g.SetColor((harvest.find_ != 1) ? main.AppData.COLOR_FONT_BLACK : kairo.unity.ui.Graphics.GetColorOfRGB(128, 128, 128));
+				g.DrawString((harvest.find_ != 1) ? LT("<0>個", harvest.GetNum()) : LT("未取得"), (float)(x + num - 8 - 60), (float)(y + 4 - 1), 4);
+				string str = string.Empty;
+				for (int i = 0; i < main.AppData.SEASON_LIST.Length; i++) {
+					if ((num4 & main.AppData.SEASON_FLAG[i]) != 0) {
+						str += main.AppData.SEASON_LIST[i];
+					} else {
+						str += "　";
+					}
+				}
+				g.SetColor(main.AppData.COLOR_FONT_BLACK);
+				g.DrawString2(str, (float)(x + num - 8), (float)(y + 4 - 1), 4);
+			}
+			return new int[] {
+				num,
+				num2
+			};
+		}
+		private void InitPumpkin()
+		{
+			this.list_ = new List<object>();
+			for (int i = 0; i < MyFormBase.apdat_.pumpkinList_.Length; i++) {
+				data.Pumpkin pumpkin = MyFormBase.apdat_.pumpkinList_[i];
+				List<object[]> lineupList = pumpkin.GetLineupList();
+				for (int j = 0; j < lineupList.Count; j++) {
+					this.list_.Add(lineupList[j]);
+				}
+			}
+		}
+		private bool IsHalfDay()
+		{
+			return (int)MyFormBase.apdat_.player_.state_[4] == 0;
+		}
+		private bool ProPumpkin()
+		{
+			if (this.processStep_ == 0) {
+				this.processStep_ = 1;
+				if (this.IsHalfDay()) {
+					MyFormBase.apdat_.eventList_[39].ExeEvent(-99, 0, string.Empty);
+				}
+				else {
+					MyFormBase.apdat_.eventList_[38].ExeEvent(-99, 0, string.Empty);
+				}
+				return true;
+			}
+			if (this.processStep_ == 1) {
+				if (this.list_.Count <= 0) {
+					this.processStep_ = 2;
+					return Pop();
+				}
+				if (canvas_.CheckKeyPulse(65536)) {
+					this.focus_ = (this.focus_ - 1 + this.list_.Count) % this.list_.Count;
+				}
+				if (canvas_.CheckKeyRepeat(262144)) {
+					this.focus_ = (this.focus_ + 1 + this.list_.Count) % this.list_.Count;
+				}
+				if (canvas_.CheckKeyPulse(1048576)) {
+					object[] array = (object[])this.list_[this.focus_];
+					int[] array2 = (int[])array[0];
+					int num = array2[0];
+					int num2 = array2[1];
+					if (this.IsHalfDay()) {
+						num2 /= 2;
+					}
+					// ムギ払えない
+					if (MyFormBase.apdat_.player_.GetMoney() < num2) {
+						return Push(game.Player.CreateLowMoneyDialog(0));
+					}
+					MyFormBase.apdat_.player_.AddMoney(6, -num2);
+					int[] get = null;
+					if (num == 0) {
+						get = Get.Harvest(array2[2], array2[3]);
+					}
+					else if (num == 1) {
+						get = Get.RallyItem(array2[2], array2[3]);
+					}
+					else if (num == 2) {
+						get = Get.MapChip(array2[2], array2[3]);
+					}
+					else if (num == 3) {
+						get = Get.Equip(array2[2]);
+					}
+					else if (num == 4) {
+						get = Get.Spot(array2[2]);
+					}
+					if (get != null) {
+						Get.Add(get);
+					}
+					this.list_.RemoveAt(this.focus_);
+					if (this.list_.Count - 1 < this.focus_) {
+						this.focus_ = this.list_.Count - 1;
+					}
+					this.value1_++;
+					if (5 <= this.value1_ || this.list_.Count <= 0) {
+						this.processStep_ = 2;
+					}
+					MyFormBase.apdat_.eventList_[40].ExeEvent(-99, 0, string.Empty);
+				} else if (apdat_.IsPushSoftLabel(3)) {
+					this.processStep_ = 2;
+				}
+			}
+			else if (this.processStep_ == 2) {
+				MyFormBase.apdat_.eventList_[41].ExeEvent(-99, 0, string.Empty);
+				return Pop();
+			}
+			return true;
+		}
+	}
+}

@@ -1,0 +1,749 @@
+using System;
+using System.Collections.Generic;
+using java.lang;
+using java.util;
+using bririlin.unity;
+using bririlin.unity.form;
+using bririlin.unity.graph;
+using bririlin.unity.ui;
+using bririlin.unity.util;
+using surface;
+using data;
+using data.battle;
+using data.mail;
+using data.npc;
+using main;
+using ext.ui;
+using ext.util;
+using ext.net;
+
+namespace form
+{
+
+//##############################################################
+//# class SubForm
+//##############################################################
+//==============================================================
+/// <summary>
+/// サブフォーム
+/// </summary>
+//==============================================================
+    public partial class SubForm : MyFormBase, JRunnable
+    {
+    	private bool ProContractEnd()
+    	{
+    		bool touch = canvas_.CheckKeyPulse(1048576);
+    		if (processStep_ == 0) {
+    			processStep_ = 1;
+    			apdat_.eventList_[2].ExeEvent(2, sponsor_.eventChar_, sponsor_.name_);
+    		} else if (processStep_ == 1) {
+    			frame_ = frame_ + 1;
+    			if (30 < frame_ || touch) {
+    				frame_ = 0;
+    				processStep_ = 2;
+    			}
+    		} else if (processStep_ == 2) {
+    			if (touch) {
+    				frame_ = 30;
+    			}
+    			frame_ = frame_ + 1;
+    			// Friendship meter eases from oldFriendship_ to friendship_ over 80 frames; a
+    			// touch jumps frame_ to 30 so the meter advances and the continue prompt appears
+    			// sooner.
+    			int easing = Graph.Easing(this.sponsor_.oldFriendship_, this.sponsor_.friendship_, 20, this.frame_, 80);
+    			int ratio = Lib.GetRatio((long)easing, (long)this.sponsor_.friendshipMax_);
+    			for (int i = 0; i < this.sponsor_.invention_.Length; i++) {
+    				// An invention unlocks once the eased meter ratio reaches its threshold
+    				// percentage and its inventionOk_ flag is still set; effect_[i][3] reset to 0
+    				// keeps the same index from being queued twice while the meter keeps easing.
+    				if (ratio < this.sponsor_.invention_[i][0] || this.sponsor_.inventionOk_[i] == 0) {
+    					continue;
+    				}
+    				if (this.effect_[i][3] == 0) {
+    					continue;
+    				}
+    				this.effect_[i][3] = 0;
+    				this.indexs_.Add(i);
+    			}
+    			// Pending unlocks are shown before the reward step, so the reward summary is only
+    			// built once no invention is waiting in indexs_.
+    			if (0 < this.indexs_.Count) {
+    				this.processStep_ = 3;
+    			} else if (30 < this.frame_ && touch) {
+    				int num = this.sponsor_.GetFriendPointRatio();
+    				int ratio2 = Lib.GetRatio((long)this.sponsor_.evaluation_, (long)this.sponsor_.evaluationMax_);
+    				this.effect_ = new List<int[]>();
+    				List<int[]> list = new List<int[]>();
+    				// Sponsor fee scales donations_ by the evaluation percentage with a floor of
+    				// 500; e.g. donations 2000 at 40% gives 800, at 10% gives 200 and is raised to
+    				// 500.
+    				int num2 = this.sponsor_.donations_ * ratio2 / 100;
+    				if (num2 < 500) {
+    					num2 = 500;
+    				}
+    				// effect_ is rebuilt here as reward rows: [0]=kind (0 fee, 1 resource),
+    				// [1]=amount or resource id, [2]=resource count, [3]=start delay,
+    				// [4]=animation frame, [5]=state.
+    				this.effect_.Add(new int[]
+    				{
+    					0,
+    					num2,
+    					0,
+    					0,
+    					0,
+    					0
+    				});
+    				list.Add(new int[]
+    				{
+    					6,
+    					0,
+    					num2
+    				});
+    				for (int i = 0; i < this.sponsor_.harvest_.Length; i++) {
+    					int num3 = this.sponsor_.harvest_[i][0];
+    					int num4 = this.sponsor_.harvest_[i][1];
+    					int num5 = this.sponsor_.harvest_[i][2];
+    					// A resource reward is granted only when the friend-point ratio has
+    					// reached its threshold, then scaled by the evaluation percentage; rows
+    					// that round to zero are dropped.
+    					if (num >= num3) {
+    						num5 = num5 * ratio2 / 100;
+    						if (num5 > 0) {
+    							// Each row gets a start delay ten times its row index, so rows
+    							// slide in one after another.
+    							int num6 = this.effect_.Count * 10;
+    							this.effect_.Add(new int[]
+    							{
+    								1,
+    								num4,
+    								num5,
+    								num6,
+    								0,
+    								0
+    							});
+    							list.Add(new int[]
+    							{
+    								6,
+    								1,
+    								num4,
+    								num5
+    							});
+    						}
+    					}
+    				}
+    				this.frame_ = 0;
+    				this.processStep_ = 4;
+    				// processStep_ is set to 4 before pushing the reward form, so the event and
+    				// follow-up step runs when control returns here.
+    				return this.Push(SubForm.CreateSponsorReward(list));
+    			}
+    		} else if (processStep_ == 3) {
+    			// An empty queue returns to the meter step, which may queue further unlocks as
+    			// easing continues.
+    			if (this.indexs_.Count <= 0) {
+    				this.processStep_ = 2;
+    			} else {
+    				int index = this.indexs_[0];
+    				int[] array = this.effect_[index];
+    				// Clearing inventionOk_ here makes the draw code show the marker as used and
+    				// start the rising icon; array[1] counts that icon's animation frames.
+    				this.sponsor_.inventionOk_[index] = 0;
+    				array[1]++;
+    				if (30 < array[1]) {
+    					array[0] = 1;
+    					this.indexs_.RemoveAt(0);
+    					// After 30 frames the icon is marked finished (array[0]=1) and the find
+    					// dialogue for that invention is pushed.
+    					return this.Push(SubForm.CreateFindInvention(this.apdat_.inventionList_[this.sponsor_.invention_[index][1]], 0, 0));
+    				}
+    			}
+    		} else if (processStep_ == 4) {
+    			int num7 = this.sponsor_.GetFriendPointRatio();
+    			// Each sponsor event fires once: its flag is cleared before StartEvent, so
+    			// re-entering this step cannot start it again.
+    			for (int j = 0; j < this.sponsor_.event_.Length; j++) {
+    				if (this.sponsor_.eventOk_[j] != 0) {
+    					int[] array2 = this.sponsor_.event_[j];
+    					if (num7 >= array2[0]) {
+    						this.sponsor_.eventOk_[j] = 0;
+    						this.apdat_.StartEvent(array2[1]);
+    					}
+    				}
+    			}
+    			// The second event only runs when the first one reports it did not execute.
+    			if (!this.apdat_.eventList_[31].ExeEvent(-99, 0, string.Empty)) {
+    				this.apdat_.eventList_[37].ExeEvent(-99, 0, string.Empty);
+    			}
+    			// The next form is pushed before this one pops itself.
+    			this.Push(new SubForm(26));
+    			return this.Pop();
+    		}
+    		return true;
+    	}
+    	
+    	/// <summary>
+    	/// Draws either the rating meters (steps 1–3) or the reward list (step 4); step 0 draws
+    	/// nothing because the opening event is still showing.
+    	/// </summary>
+    	private void DrawContractEnd(Graphics g)
+    	{
+    		if (processStep_ == 0) {
+    			return;
+    		}
+    		DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("スポンサー評価"));
+    		GameView.AddTouch(4);
+    		if (processStep_ != 4) {
+    			apdat_.DrawBox(g, 10, 22, 203, 131, false);
+    			apdat_.resWindow_.DrawSeb(g, 10f, 23f, 30, 0);
+    			g.SetColor(AppData.COLOR_FONT_BLACK);
+    			g.DrawString(sponsor_.name_, 112f, 25f, 2);
+    			sponsor_.Draw(g, 58f, 72f, false);
+    			g.SetColor(AppData.COLOR_FONT_BLACK);
+    			g.DrawString(LT("今期契約の評価"), 141f, 51f, 2);
+    			g.PushFont(8);
+    			g.SetColor(AppData.COLOR_FONT_BLACK);
+    			g.DrawString(LT("評価"), 18f, 78f);
+    			g.PopFont();
+    			int num = 23;
+    			int num2 = 97;
+    			int num3 = 177;
+    			int value = 8;
+    			int num4 = sponsor_.evaluation_;
+    			if (processStep_ == 1) {
+    				// The evaluation meter only animates during step 1, easing from zero; later
+    				// steps show the final value.
+    				num4 = Graph.Easing(0, sponsor_.evaluation_, 20, frame_, 80);
+    			}
+    			DrawSponsorMater(g, num, num2, Lib.GetRatio((long)num4, (long)sponsor_.evaluationMax_), false);
+    			apdat_.DrawNumImage(g, 17, (long)num4, (float)(num + num3 - 2), (float)(num2 + 4), 0, 4, null);
+    			g.PushFont(8);
+    			g.SetColor(AppData.COLOR_FONT_BLACK);
+    			g.DrawString(LT("友好度"), 18f, 110f);
+    			g.PopFont();
+    			num = 23;
+    			num2 = 139;
+    			num3 = 177;
+    			value = 8;
+    			num4 = sponsor_.oldFriendship_;
+    			if (processStep_ == 2 || processStep_ == 3) {
+    				num4 = Graph.Easing(sponsor_.oldFriendship_, sponsor_.friendship_, 20, frame_, 80);
+    			}
+    			DrawSponsorMater(g, num, num2, Lib.GetRatio((long)num4, (long)sponsor_.friendshipMax_), true);
+    			apdat_.DrawNumImage(g, 17, (long)num4, (float)(num + num3 - 2), (float)(num2 + 4), 0, 4, null);
+    			for (int i = 0; i < sponsor_.invention_.Length; i++) {
+    				// Marker x is the threshold percentage of the 175-pixel inner bar width; e.g.
+    				// a 40% threshold lands 70 pixels in.
+    				int num5 = (num3 - 2) * sponsor_.invention_[i][0] / 100;
+    				apdat_.resWindow_.DrawSeb(g, (float)(num + num5), (float)num2, 47, (sponsor_.inventionOk_[i] == 0) ? 1 : 0);
+    				if (processStep_ == 3 && sponsor_.inventionOk_[i] == 0) {
+    					int[] array2 = effect_[i];
+    					Invention invention = apdat_.inventionList_[sponsor_.invention_[i][1]];
+    					if (array2[0] != 1) {
+    						// The icon rises along a curve driven by array[1] times 204; it is
+    						// hidden once array[0] is 1.
+    						int num6 = 204 * array2[1];
+    						invention.DrawIcon(g, (float)(num + num5 - 14), (float)(num2 - 28 - 4 + Lib.Bezier(0L, -40L, 0L, (long)num6)));
+    					}
+    				}
+    			}
+    			for (int i = 0; i < sponsor_.event_.Length; i++) {
+    				int num7 = (num3 - 2) * sponsor_.event_[i][0] / 100;
+    				apdat_.resWindow_.DrawSeb(g, (float)(num + num7), (float)num2, 47, (sponsor_.eventOk_[i] == 0) ? 1 : 0);
+    			}
+    			if (processStep_ == 2 && 30 < frame_) {
+    				apdat_.resCom_.DrawSeb(g, 204f, 165f, 12);
+    				return;
+    			}
+    		} else {
+    			int[] array3 = apdat_.DrawBox(g, 10, 22, 203, 131, false);
+    			apdat_.resWindow_.DrawSeb(g, 10f, 23f, 30, 0);
+    			g.SetColor(AppData.COLOR_FONT_BLACK);
+    			g.DrawString(LT("報酬内容"), 112f, 25f, 2);
+    			for (int i = 0; i < effect_.Count; i++) {
+    				int[] array4 = effect_[i];
+    				int num9 = 37 + i * 20 + 10;
+    				int num10 = 0;
+    				int value2 = -20;
+    				// A row is drawn only once its start delay effect_[i][3] has counted down to
+    				// zero or below.
+    				if (0 >= array4[3]) {
+    					if (array4[5] == 0) {
+    						// Rows in state 0 slide in from the left by the box width, easing to
+    						// their resting x over 80 frames.
+    						num10 = Graph.Easing(-array3[2], 0, 20, array4[4], 80);
+    					}
+    					// Clipping to the box interior keeps sliding text from being drawn outside
+    					// the window.
+    					g.SetClip((float)(array3[0] + 4), (float)array3[1], (float)(array3[2] - 8), (float)array3[3]);
+    					if (array4[0] == 0) {
+    						g.SetColor(AppData.COLOR_FONT_BLACK);
+    						g.DrawString(LT("スポンサー料"), (float)(array3[0] + 4 + 16 + num10), (float)num9);
+    						Lib.DrawCommaNum(g, (long)array4[1], (float)(array3[0] + array3[2] - 5 + num10 + value2), (float)num9, 4, 1, 0);
+    					} else if (array4[0] == 1) {
+    						Harvest harvest = apdat_.harvestList_[array4[1]];
+    						int num11 = array4[2];
+    						g.SetColor(AppData.COLOR_FONT_BLACK);
+    						harvest.DrawIcon(g, (float)(array3[0] + 4 + num10), (float)(num9 - 2));
+    						g.DrawString(harvest.name_, (float)(array3[0] + 4 + 16 + num10), (float)num9);
+    						apdat_.DrawNumImage(g, 57, ":" + num11, (float)(array3[0] + array3[2] - 5 + num10 + value2), (float)num9, 0, 4);
+    					}
+    					g.ClearClip();
+    					if (array4[5] == 1 || array4[5] == 2) {
+    						int x = array3[0] + array3[2] - 10 + 3;
+    						int num12 = num9 + 10;
+    						if (array4[5] == 1) {
+    							apdat_.DrawEffect(g, (float)x, (float)(num12 - 6), 5, array4[4]);
+    						}
+    						apdat_.resCom_.DrawSeb(g, (float)(x - 14), (float)(num12 - 12), 6);
+    					}
+    				}
+    			}
+    			apdat_.resCom_.DrawSeb(g, 204f, 165f, 12);
+    		}
+    	}
+    	
+    	/// <summary>
+    	/// Draws a 177×8 meter and fills ratio percent of the 175-pixel interior, orange for
+    	/// friendship and blue for evaluation. Returns the meter width.
+    	/// </summary>
+    	private int DrawSponsorMater(Graphics g, int x, int y, int ratio, bool friendship)
+    	{
+    		int num = x;
+    		int num2 = y;
+    		int num3 = 177;
+    		int num4 = 8;
+    		g.FillRect((float)num, (float)num2, (float)num3, (float)num4);
+    		Lib.FillGradationRectV(g, num + 1, num2 + 1, num3 - 2, num4 - 2, Lib.GetColorOfRGB(91, 91, 91), Lib.GetColorOfRGB(63, 63, 63), 2);
+    		// At 0% nothing is filled; a ratio above 100 would run past the frame.
+    		int num5 = (num3 - 2) * ratio / 100;
+    		if (num5 > 0) {
+    			g.SetColor(friendship ? Graphics.GetColorOfRGB(255, 126, 0) : Graphics.GetColorOfRGB(0, 126, 255));
+    			g.FillRect((float)(num + 1), (float)(num2 + 1), (float)num5, (float)(num4 - 2));
+    		}
+    		return num3;
+    	}
+    	
+    	private static SubForm CreateContractEvent(Sponsor sp)
+    	{
+    		SubForm subForm = new SubForm(28);
+    		subForm.sponsor_ = sp;
+    		return subForm;
+    	}
+    	
+    	private void InitContractEvent()
+    	{
+    		evMessage_ = apdat_.evMessageList_[1];
+    		resEvent_ = evMessage_.GetResource();
+    		text_ = apdat_.Replace(evMessage_.text_, sponsor_.name_);
+    		value1_ = 1;
+    	}
+    	
+    	private bool ProContractEvent()
+    	{
+    		if (frame_ == 0) {
+    			apdat_.PlayJingle(evMessage_.GetJingleSe());
+    		}
+    		// A sprite id of -99 in the current frame marks the point where the message may be
+    		// closed.
+    		if (resEvent_.seb[0].GetSprite(frame_, 0)[1] == -99) {
+    			value1_ = 0;
+    		}
+    		bool flag = canvas_.CheckKeyPulse(1048576);
+    		frame_++;
+    		// Frame is clamped to the last animation frame; reaching it allows closing. A touch
+    		// before the end skips to the last frame without closing on that same touch.
+    		if (resEvent_.seb[0].GetMaxFrame() - 1 < frame_) {
+    			frame_ = resEvent_.seb[0].GetMaxFrame() - 1;
+    			value1_ = 0;
+    		} else if (flag) {
+    			frame_ = resEvent_.seb[0].GetMaxFrame() - 1;
+    			return true;
+    		}
+    		// Pops only when closing is allowed and the key was pressed this frame.
+    		return (value1_ != 0 || !flag) || Pop();
+    	}
+    	
+    	private void DrawContractEvent(Graphics g)
+    	{
+    		DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("イベント"));
+    		int[] array = apdat_.DrawBox(g, 10, 31, 203, 131, false);
+    		int[][] sprites = resEvent_.seb[0].GetSprites(frame_);
+    		Customer customer = sponsor_.GetCustomer();
+    		for (int i = 0; i < sprites.Length; i++) {
+    			int[] array2 = sprites[i];
+    			if (0 <= array2[1]) {
+    				int num = array2[1];
+    				Image image = null;
+    				int num2 = 0;
+    				int num3 = 0;
+    				// Sprite ids 2, 3 and 5 are replaced by the sponsor customer's head, the body
+    				// and the secretary jump image; other listed ids come from the event's own
+    				// images.
+    				if (num == 0 || num == 1 || num == 4 || num == 6) {
+    					image = resEvent_.img[num];
+    				} else if (num == 2) {
+    					image = apdat_.resHead_.img[customer.imgHead_];
+    					customer.GetHeadOffset(ref num2, ref num3, array2[2], array2[4], array2[8]);
+    				} else if (num == 3) {
+    					image = apdat_.resBody_.img[customer.GetBodyImgID()];
+    				} else if (num == 5) {
+    					image = Hisyo.GetHisyo().GetJumpImg();
+    				}
+    				if (image != null) {
+    					Lib.DrawSprite(g, image, array2, (float)(array[0] + num2), (float)(array[1] + num3), 1f);
+    				}
+    			}
+    		}
+    		apdat_.resWindow_.DrawSeb(g, 10f, 100f, 30, 0);
+    		g.SetColor(AppData.COLOR_FONT_BLACK);
+    		g.DrawString(sponsor_.name_, 112f, 102f, 2);
+    		int num4 = 12;
+    		int num5 = 117;
+    		int num6 = 199;
+    		int num7 = 44;
+    		DrawBoard(g, num4, num5, 1, 199);
+    		// The message window unrolls 3 pixels per frame, reaching its full 44-pixel height
+    		// after 15 frames.
+    		int num8 = frame_ * 3;
+    		if (num7 < num8) {
+    			num8 = num7;
+    		}
+    		g.SetClip((float)num4, (float)num5, (float)num6, (float)num8);
+    		g.SetColor(255, 255, 255);
+    		Lib.DrawString2(g, text_, num4 + num6 / 2, num5 + num7 / 2, 34, 4);
+    		if (value1_ == 0) {
+    			apdat_.resCom_.DrawSeb(g, (float)(num4 + num6 - 10), (float)(num5 + num7 - 10 + 2), 12);
+    		}
+    		g.ClearClip();
+    		GameView.AddTouch(4);
+    	}
+    	
+    	private void InitHarvestList()
+    	{
+    		List<object> list = new List<object>();
+    		for (int i = 0; i < apdat_.harvestList_.Length; i++) {
+    			list.Add(apdat_.harvestList_[i]);
+    		}
+    		scrollList_ = new ScrollList(list, 15, 39, 5, 38);
+    		button_ = new Button(this, null);
+    		button_.SetArea((object obj) => {
+    			buttonArea_[0] = 0;
+    			buttonArea_[1] = 0;
+    			buttonArea_[2] = 34;
+    			buttonArea_[3] = 34;
+    			return buttonArea_;
+    		});
+    		button_.SetRender(delegate(Graphics g, float x, float y, object obj) {
+    			object[] array = (object[])obj;
+    			Harvest harvest = (Harvest)array[0];
+    			bool flag = (bool)array[1];
+    			if (flag) {
+    				DrawSelectBox(g, x, y, 34, 34);
+    			}
+    			int[] pColor = SubForm.COLOR_TABLE[2];
+    			// find_ == 0 means discovered here: only discovered resources show their icon and
+    			// count, and undiscovered ones get a fixed colour.
+    			if (harvest.find_ == 0) {
+    				pColor = (flag ? SubForm.COLOR_TABLE[0] : SubForm.COLOR_TABLE[1]);
+    			}
+    			Lib.DrawBox(g, x, y, 34f, 34f, pColor);
+    			if (harvest.find_ == 0) {
+    				if (harvest.create_.Length > 0) {
+    					harvest.DrawIcon(g, x + 9f, y + 9f, 1f, false);
+    				} else {
+    					harvest.DrawIcon(g, x + 9f, y + 9f);
+    				}
+    				apdat_.DrawNumImage(g, flag ? 14 : 15, (long)harvest.GetNum(), x + 34f, y + 34f - 10f, 0, 4, null);
+    			}
+    		});
+    	}
+    	
+    	private bool ProHarvestList()
+    	{
+    		scrollList_.Update();
+    		// Returns true while the soft label is not pressed, otherwise the result of Pop.
+    		return (!apdat_.IsPushSoftLabel(3)) || Pop();
+    	}
+    	
+    	private void DrawHarvestList(Graphics g)
+    	{
+    		DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y + ((!view_.IsSideMode()) ? 0 : (-MapFormBase.VIEW_Y / 2)), LT("資源"));
+    		g.PushOrigin(g.GetOriginX(), g.GetOriginY() - 6, false);
+    		apdat_.DrawBox(g, 10, 30, 203, 143, false);
+    		scrollList_.DrawScrollBar(g, 215, 31, 136, true, true);
+    		scrollList_.DrawList(g, 20, 51, 16, 47, 193, 120, delegate(Graphics render, int x, int y, object obj, bool select, int index, int touchType, int touchValue) {
+    			return button_.DrawScrollList(render, x, y, new int[]
+    			{
+    				touchType,
+    				touchValue
+    			}, new object[]
+    			{
+    				obj,
+    				select
+    			});
+    		}, false, false, true);
+    		g.PopOrigin();
+    		Harvest harvest = scrollList_.GetSelectItem<Harvest>();
+    		g.SetColor(AppData.COLOR_FONT_BLACK);
+    		g.PushFont(10);
+    		// Undiscovered resources show a placeholder name and no description box.
+    		g.DrawString((harvest.find_ == 0) ? harvest.name_ : LT("未発見"), 112f, 28f, 2);
+    		g.PopFont();
+    		if (harvest.find_ == 1) {
+    			return;
+    		}
+    		DrawHarvestExplainBox(g, harvest, 173);
+    	}
+    	
+    	private void DrawHarvestExplainBox(Graphics g, Harvest h, int height)
+    	{
+    		int num = 12;
+    		int num2 = height + 2;
+    		int num3 = 199;
+    		int num4 = 44;
+    		DrawBoard(g, num, num2, 0, 199);
+    		g.SetColor(255, 255, 255);
+    		g.PushFont(9);
+    		Lib.DrawString2(g, h.explain_, num + (num3 >> 1), num2 + (num4 >> 1), 34, 3);
+    		g.PopFont();
+    	}
+    	
+    	public static SubForm CreateFindInvention(Invention inv, int eventFlag, int eventID = 0)
+    	{
+    		return _CreateFindInvention(inv, 0, eventFlag, eventID);
+    	}
+    	
+    	public static SubForm CreateStartInvention(Invention inv)
+    	{
+    		return _CreateFindInvention(inv, 1, 1, -1);
+    	}
+    	
+    	public static SubForm CreateEndInvention(Invention inv)
+    	{
+    		return _CreateFindInvention(inv, 2, 1, -1);
+    	}
+    	
+    	/// <summary>
+    	/// value1_ holds the dialogue kind (0 find, 1 start, 2 end), value2_ the event flag and
+    	/// value3_ the event message index, with -1 meaning none.
+    	/// </summary>
+    	private static SubForm _CreateFindInvention(Invention inv, int type, int eventFlag = 1, int eventID = -1)
+    	{
+    		SubForm subForm = new SubForm(30);
+    		subForm.inv_ = inv;
+    		subForm.value1_ = type;
+    		subForm.value2_ = eventFlag;
+    		subForm.value3_ = eventID;
+    		return subForm;
+    	}
+    	
+    	private void InitFindInvention()
+    	{
+    	}
+    	
+    	private bool ProFindInvention()
+    	{
+    		int[] array = null;
+    		if (value1_ == 0) {
+    			// Finding marks the invention discovered before its talk is queued.
+    			inv_.find_ = 0;
+    		}
+    		if (value1_ == 0) {
+    			array = inv_.findTalk_;
+    		}
+    		if (value1_ == 1) {
+    			array = inv_.startTalk_;
+    		}
+    		if (value1_ == 2) {
+    			array = inv_.endTalk_;
+    		}
+    		if (array == null) {
+    			return this.Pop();
+    		}
+    		// Every talk line is pushed in one frame and this form then pops at once; the pushed
+    		// forms carry the dialogue.
+    		for (int i = 0; i < array.Length; i++) {
+    			int type = -99;
+    			this.Push(MyFormBase.MakeTalkForm(array[i], type, -1, inv_.GetItemName(), null, null));
+    		}
+    		if (value1_ == 0) {
+    			// An event message replaces the popup only when eventFlag is 0 and an event id is
+    			// given.
+    			if (value2_ == 0 && value3_ != -1) {
+    				this.Push(MyFormBase.MakeEvent(this.apdat_.evMessageList_[value3_], inv_.name_));
+    			} else {
+    				this.apdat_.AddPopup(StringUtil.Replace(MyFormBase.LT("<co=20,20,255>発明</co> <0> を発見"), inv_.name_), null);
+    			}
+    		}
+    		return this.Pop();
+    	}
+    	
+    	private void DrawFindInvention(Graphics g)
+    	{
+    	}
+    	
+    	public static SubForm CreateAdvertEffect(Advert ad)
+    	{
+    		SubForm subForm = new SubForm(31);
+    		subForm.advert_ = ad;
+    		return subForm;
+    	}
+    	
+    	public static SubForm CreateAddFan(int[][] add)
+    	{
+    		return new SubForm(31)
+    		{
+    			qlist1_ = add
+    		};
+    	}
+    	
+    	public static SubForm CreateLookFanList()
+    	{
+    		SubForm subForm = new SubForm(31);
+    		return subForm;
+    	}
+    	
+    	private void InitAdvertEffect()
+    	{
+    		value1_ = 1;
+    		if (advert_ != null) {
+    			// Increases are stored per fan group, sized from the advert's age table, which
+    			// must have at least one row.
+    			qlist1_ = JTool.MakeArray<int[][]>(new int[]
+    			{
+    				advert_.age_.Length,
+    				advert_.age_[0].Length
+    			});
+    			for (int i = 0; i < apdat_.player_.fan_.Length; i++) {
+    				for (int j = 0; j < apdat_.player_.fan_[i].Length; j++) {
+    					// Groups already at the 9999 cap get no increase and keep zero.
+    					if (9999 > apdat_.player_.fan_[i][j]) {
+    						int num = advert_.effect_ * advert_.age_[i][j] / 10;
+    						// Gain is advert effect times the group's age weight / 10, randomised
+    						// into 80–120% and raised 20% in good weather; e.g. effect 50, weight
+    						// 4 gives 20, then 16–24.
+    						num = Lib.GetRatioValue(num, 80, 120);
+    						if (advert_.IsWeatherUp()) {
+    							num = num * 120 / 100;
+    						}
+    						if (0 < num) {
+    							int num2 = apdat_.player_.fan_[i][j] + num;
+    							// Above effectMax_ the gain drops to 0–2, and to zero once even
+    							// that would pass 120% of effectMax_.
+    							if (advert_.effectMax_ < num2) {
+    								num = Lib.Random(9) / 3;
+    								if (advert_.effectMax_ * 120 / 100 < apdat_.player_.fan_[i][j] + num) {
+    									num = 0;
+    								}
+    							}
+    						}
+    						if (num != 0) {
+    							value1_ = 0;
+    						}
+    						qlist1_[i][j] = num;
+    					}
+    				}
+    			}
+    		}
+    		// value1_ stays 1 only when every group's change is zero; it then suppresses the sound
+    		// effect.
+    		if (qlist1_ != null) {
+    			for (int i = 0; i < qlist1_.Length; i++) {
+    				for (int j = 0; j < qlist1_[i].Length; j++) {
+    					if (qlist1_[i][j] != 0) {
+    						value1_ = 0;
+    					}
+    				}
+    			}
+    		}
+    	}
+    	
+    	private bool ProAdvertEffect()
+    	{
+    		if (qlist1_ != null) {
+    			bool flag = canvas_.CheckKeyPulse(1048576);
+    			if (this.processStep_ == 0) {
+    				frame_ = frame_ + 1;
+    				if (40 <= frame_ || flag) {
+    					if (value1_ == 0) {
+    						apdat_.PlaySe(18);
+    					}
+    					frame_ = 0;
+    					processStep_ = 1;
+    					return true;
+    				}
+    			} else if (processStep_ == 1) {
+    				this.frame_++;
+    				if (20 < frame_ || flag) {
+    					int num = 0;
+    					int num2 = 0;
+    					for (int i = 0; i < apdat_.player_.fan_.Length; i++) {
+    						for (int j = 0; j < apdat_.player_.fan_[i].Length; j++) {
+    							// New counts are clamped to 0–9999, but only positive changes
+    							// count toward fever experience.
+    							int num3 = apdat_.player_.fan_[i][j] + qlist1_[i][j];
+    							if (num3 < 0) {
+    								num3 = 0;
+    							}
+    							if (9999 < num3) {
+    								num3 = 9999;
+    							}
+    							if (0 < qlist1_[i][j]) {
+    								num += qlist1_[i][j];
+    							}
+    							apdat_.player_.fan_[i][j] = num3;
+    						}
+    					}
+    					// value2_ holds the number of fevers earned; each one starts a fever in
+    					// step 3.
+    					value2_ = apdat_.player_.feverExp_.AddExp(num);
+    					frame_ = 0;
+    					processStep_ = 2;
+    					return true;
+    				}
+    			} else if (processStep_ == 2) {
+    				if (flag) {
+    					if (advert_ != null) {
+    						for (int k = 0; k < advert_.event_.Length; k++) {
+    							int[] array = advert_.event_[k];
+    							if (array[0] == advert_.exeNum_) {
+    								apdat_.eventList_[array[1]].ExeEvent(-99, 0, string.Empty);
+    							}
+    						}
+    					}
+    					if (0 < value2_) {
+    						processStep_ = 3;
+    					} else {
+    						return Pop();
+    					}
+    				}
+    			} else {
+    				if (processStep_ == 3) {
+    					processStep_ = 4;
+    					for (int i = 0; i < value2_; i++) {
+    						apdat_.player_.StartFever();
+    					}
+    					return base.Push(MyFormBase.MakeEvent(apdat_.evMessageList_[20], string.Empty));
+    				}
+    				if (processStep_ == 4) {
+    					// After the fever event closes, the game form becomes current instead of
+    					// returning to the previous form.
+    					return MyFormBase.formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
+    				}
+    			}
+    		} else {
+    			// Without a change table this form is only a viewer closed by the soft label.
+    			SetSoftLabel(0, 3);
+    			if (apdat_.IsPushSoftLabel(3)) {
+    				return Pop();
+    			}
+    		}
+    		return true;
+    	}
+    	
+    	private void DrawAdvertEffect(Graphics g)
+    	{
+    		_DrawAdvertEffect(g, 1, 1);
+    	}
+    }
+}
