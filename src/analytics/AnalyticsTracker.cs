@@ -1,4 +1,4 @@
-using bririlin.unity.analytics;
+using kairo.unity.analytics;
 
 namespace analytics
 {
@@ -24,7 +24,7 @@ namespace analytics
 				if(i != 0) path += "/";
 				path += p[i];
 			}
-			bririlin.unity.analytics.AnalyticsTracker.TrackPageView(packageName, id, new string[]{ path });
+			kairo.unity.analytics.AnalyticsTracker.TrackPageView(packageName, id, new string[]{ path });
 			
 		}
 		

@@ -1,5 +1,5 @@
 using UnityEngine;
-using bririlin.common.cfg;
+using kairo.common.cfg;
 
 namespace cfg
 {

@@ -139,7 +139,7 @@ namespace data
 			else if(type == TERM_ACHIEVE_ALL){
 			}
 			
-			return bririlin.unity.util.StringUtil.Replace(name_, name);
+			return kairo.unity.util.StringUtil.Replace(name_, name);
 		}
 		
 		/// <summary>
@@ -254,7 +254,7 @@ namespace data
 			return prize;
 		}
 		
-		public void DrawIcon(bririlin.unity.ui.Graphics g, int x, int y){
+		public void DrawIcon(kairo.unity.ui.Graphics g, int x, int y){
 			Lib.DrawSebUV(g, apdat_.resWindow_, (int)BaseData.RES_WINDOW.ACHIEVE, x, y, iconU_, iconV_, 0);	
 		}
 		
@@ -264,13 +264,13 @@ namespace data
 		public override void Save (java.io.OutputStream os)
 		{
 			base.Save (os);
-			bririlin.unity.util.StreamUtil.WriteByte(os, clear_);
+			kairo.unity.util.StreamUtil.WriteByte(os, clear_);
 		}
 		
 		public override void Load (java.io.InputStream ism)
 		{
 			base.Load (ism);
-			clear_ = bririlin.unity.util.StreamUtil.ReadByte(ism);
+			clear_ = kairo.unity.util.StreamUtil.ReadByte(ism);
 		}
 	}
 }

@@ -1,6 +1,6 @@
 using System;
 using ext.util;
-using bririlin.unity.ui;
+using kairo.unity.ui;
 using main;
 
 namespace data
@@ -93,13 +93,13 @@ namespace data
 		{
 			base.Save (os);
 			// Must mirror the read order in Load.
-			bririlin.unity.util.StreamUtil.WriteInt (os, this.exeNum_);
+			kairo.unity.util.StreamUtil.WriteInt (os, this.exeNum_);
 		}
 
 		public override void Load (java.io.InputStream ism)
 		{
 			base.Load (ism);
-			this.exeNum_ = bririlin.unity.util.StreamUtil.ReadInt (ism);
+			this.exeNum_ = kairo.unity.util.StreamUtil.ReadInt (ism);
 		}
 	}
 }

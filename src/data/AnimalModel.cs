@@ -1,7 +1,7 @@
 using main;
 using ext.util;
 using game.effect;
-using bririlin.unity.ui;
+using kairo.unity.ui;
 
 namespace data
 {
@@ -35,7 +35,7 @@ namespace data
 			for(int i = 0; i < sps.Length; i++){
 				int[] s = sps[i];
 				int imgID = s[1];
-				bririlin.unity.ui.Image img = null;
+				kairo.unity.ui.Image img = null;
 				//アニマルのスプライトはアニメ差分用の0の画像が存在するため」、特別な処理魏
 				if(imgID == 0)
 				{

@@ -1,6 +1,6 @@
-using bririlin.unity.ui;
-using bririlin.unity.util;
-using bririlin.common.cfg;
+using kairo.unity.ui;
+using kairo.unity.util;
+using kairo.common.cfg;
 using ext.ui;
 using ext.util;
 using System.Collections.Generic;

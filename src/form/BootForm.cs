@@ -1,9 +1,9 @@
 namespace form {
-using bririlin.unity.form;
-using bririlin.unity.io;
-using bririlin.unity.ui;
-using bririlin.unity.util;
-using bririlin.unity.ad;
+using kairo.unity.form;
+using kairo.unity.io;
+using kairo.unity.ui;
+using kairo.unity.util;
+using kairo.unity.ad;
 using system;
 using main;
 using ext.util;
@@ -12,11 +12,11 @@ using java.util;
 using analytics;
 using java.io;
 using java.text;
-using bririlin.common.cfg;
-using bririlin.unity;
+using kairo.common.cfg;
+using kairo.unity;
 using ext.escutils;
 using ext;
-using bririlin;
+using kairo;
 
 
 using System.Threading;
@@ -69,7 +69,7 @@ public class BootForm : MyFormBase , JRunnable {
         }
         bool isPhone = true;
         if (form.MyFormBase.Jp()) {
-            if (bririlin.common.cfg.Config.DEBUG) {
+            if (kairo.common.cfg.Config.DEBUG) {
                 isPhone = false;
             }
         } else if (form.MyFormBase.En()) {
@@ -78,7 +78,7 @@ public class BootForm : MyFormBase , JRunnable {
         byte[] stores = form.MyFormBase.apdat_.sysSave_.bins[0];
         BririlinService bririlinService = BririlinService.GetInstance();
         bririlinService.Init(113, "test-server.example", "game-server.example", stores, 0, isPhone);
-        if (!bririlin.common.cfg.Config.DEBUG) {
+        if (!kairo.common.cfg.Config.DEBUG) {
             ext.util.Lib.SetHost("game-server.example");
         } else {
             ext.util.Lib.SetHost("test-server.example");
@@ -90,7 +90,7 @@ public class BootForm : MyFormBase , JRunnable {
         this.canvas_.SetKeyRepeatInterval(10);
         this.canvas_.SetKeyDoubleInterval(4);
         this.resLoad_ = new ResourceManager();
-        this.resLoad_.Load(bririlin.unity.io.Storage.Read(3, false, "load.dat"), 3);
+        this.resLoad_.Load(kairo.unity.io.Storage.Read(3, false, "load.dat"), 3);
         this.loop_ = 0;
         this.bowWait_ = 0;
         this.slideWait_ = 0;
@@ -139,7 +139,7 @@ public class BootForm : MyFormBase , JRunnable {
     public override bool Update() {
         base.Update();
         if (this.canvas_.CheckKeyPulse(2)) {
-            bririlin.common.cfg.Config.SHOW_DEBUG = !bririlin.common.cfg.Config.SHOW_DEBUG;
+            kairo.common.cfg.Config.SHOW_DEBUG = !kairo.common.cfg.Config.SHOW_DEBUG;
         }
         this.frame_ = (this.frame_ + 1) % (BootForm.WAIT * 4);
         bool ret = true;
@@ -152,7 +152,7 @@ public class BootForm : MyFormBase , JRunnable {
             }
             string msg = form.MyFormBase.LT("<0>\nｴﾗｰｺｰﾄﾞ(<1>)", this.error_ + "\t" + this.errLine_);
             if (form.MyFormBase.apdat_.resCom_ != null) {
-                if (bririlin.unity.io.Http.GetErrorCode() == -1) {
+                if (kairo.unity.io.Http.GetErrorCode() == -1) {
                     this.dialog_ = form.SubForm.MakeNoMymenu(this.error_);
                 } else {
                     this.dialog_ = form.SubForm.MakeDialog(this.error_);
@@ -160,11 +160,11 @@ public class BootForm : MyFormBase , JRunnable {
                 return this.formMan_.Push(this.dialog_);
             }
             msg = StringUtil.Replace(msg, "<br>", "\n");
-            if (bririlin.unity.io.Http.GetErrorCode() == -1) {
+            if (kairo.unity.io.Http.GetErrorCode() == -1) {
                 Dialog d = new Dialog(3, form.MyFormBase.LT("ｴﾗｰ"));
                 d.SetText(msg);
                 if (d.Show() == 4) {
-                    Canvas.OpenBrowser(bririlin.common.cfg.Config.URL_SITE);
+                    Canvas.OpenBrowser(kairo.common.cfg.Config.URL_SITE);
                 }
             } else {
                 if (form.MyFormBase.apdat_.sysSave_.ints[6] != -1) {
@@ -187,20 +187,20 @@ public class BootForm : MyFormBase , JRunnable {
                         } catch (System.Exception) {
                         }
                         main.AppData.GetInstance().AddErrorLog("e:" + this.e_ + "" + '\n');
-                        main.AppData.GetInstance().AddErrorLog("http_utl:" + bririlin.unity.io.Http.GetErrorUrl() + "" + '\n');
-                        main.AppData.GetInstance().AddErrorLog("http_err:" + bririlin.unity.io.Http.GetErrorText() + "" + '\n');
+                        main.AppData.GetInstance().AddErrorLog("http_utl:" + kairo.unity.io.Http.GetErrorUrl() + "" + '\n');
+                        main.AppData.GetInstance().AddErrorLog("http_err:" + kairo.unity.io.Http.GetErrorText() + "" + '\n');
                         return form.SpForm.Show(this.e_, true);
                     }
                 }
             }
             return this.formMan_.RemoveAllForms();
         } else if (this.state_ == BootForm.STATE_VERSIONUP) {
-            Canvas.VersionUp(bririlin.common.cfg.Config.URL_VERSIONUP);
+            Canvas.VersionUp(kairo.common.cfg.Config.URL_VERSIONUP);
             return this.formMan_.RemoveAllForms();
         } else if (this.state_ == BootForm.STATE_FINISH) {
             this.formMan_.ChangeCurrentForm(form.MyFormBase.apdat_.frmTitle_, false);
         } else if (this.state_ == BootForm.STATE_RE_LOAD) {
-            if (bririlin.common.cfg.Config.DEBUG) {
+            if (kairo.common.cfg.Config.DEBUG) {
                 ext.util.Lib.ShowDialog(this.error_);
                 ChangeState(BootForm.STATE_LOAD);
                 this.error_ = null;
@@ -213,7 +213,7 @@ public class BootForm : MyFormBase , JRunnable {
         }
         return ret;
     }
-    public override void Draw(bririlin.unity.ui.Graphics g) {
+    public override void Draw(kairo.unity.ui.Graphics g) {
         base.Draw(g);
         if (this.state_ == BootForm.STATE_BOOT) {
         } else if (this.state_ == BootForm.STATE_LOAD) {
@@ -223,7 +223,7 @@ public class BootForm : MyFormBase , JRunnable {
             }
             LoadBox(g, str, loadCnt_, loadMax_);
         } else if (this.state_ == BootForm.STATE_REGIST) {
-            if (bririlin.common.cfg.Config.REGIST_ENABLE) {
+            if (kairo.common.cfg.Config.REGIST_ENABLE) {
                 string str = form.MyFormBase.LT("  認証中");
                 for (int i = BootForm.WAIT; i < this.frame_ && this.bowWait_ == 0; i += BootForm.WAIT) {
                     str += ".";
@@ -246,7 +246,7 @@ public class BootForm : MyFormBase , JRunnable {
         this.resLoad_ = null;
         return true;
     }
-    public void LoadBox(bririlin.unity.ui.Graphics g, string str, int cnt, int num) {
+    public void LoadBox(kairo.unity.ui.Graphics g, string str, int cnt, int num) {
         this.loop_ = (this.loop_ + 1) % int.MaxValue;
         if (this.snows_ == null) {
             this.snows_ = new System.Collections.Generic.List<Snow>();
@@ -277,7 +277,7 @@ public class BootForm : MyFormBase , JRunnable {
         g.SetColor(72, 89, 171);
         g.DrawString(str, (form.MyFormBase.view_.GetGameWidth() - w) / 2 + 5, centery - 10, 64);
     }
-    void DrawGauge(bririlin.unity.ui.Graphics g, int x, int y, int ratio) {
+    void DrawGauge(kairo.unity.ui.Graphics g, int x, int y, int ratio) {
         ext.util.Lib.DrawMater(g, this.resLoad_, 1, x, y, ratio, ext.util.ThreadLoadResource.LOAD_ATLAS_COLOR);
     }
     private void ChangeState(int state) {
@@ -320,13 +320,13 @@ public class BootForm : MyFormBase , JRunnable {
                     }
                     form.MyFormBase.apdat_.sysSave_.ints[5]--;
                     form.MyFormBase.apdat_.SaveSystem();
-                    if (form.MyFormBase.apdat_.sysSave_.ints[5] <= 0 && bririlin.common.cfg.Config.REGIST_ENABLE) {
+                    if (form.MyFormBase.apdat_.sysSave_.ints[5] <= 0 && kairo.common.cfg.Config.REGIST_ENABLE) {
                         ChangeState(BootForm.STATE_REGIST);
                     } else {
                         ChangeState(BootForm.STATE_LOAD);
                     }
                 } catch (System.Exception e) {
-                    if (bririlin.common.cfg.Config.PRINT) {
+                    if (kairo.common.cfg.Config.PRINT) {
                         Log.Info(e);
                     }
                     this.e_ = e;
@@ -342,7 +342,7 @@ public class BootForm : MyFormBase , JRunnable {
                     form.MyFormBase.apdat_.SaveSystem();
                     ChangeState(BootForm.STATE_LOAD);
                 } catch (System.Exception e) {
-                    if (bririlin.common.cfg.Config.PRINT) {
+                    if (kairo.common.cfg.Config.PRINT) {
                         Log.Info(e);
                     }
                     this.e_ = e;
@@ -356,7 +356,7 @@ public class BootForm : MyFormBase , JRunnable {
                     int next = BootForm.STATE_LOAD;
                     ChangeState(next);
                 } catch (System.Exception e) {
-                    if (bririlin.common.cfg.Config.PRINT) {
+                    if (kairo.common.cfg.Config.PRINT) {
                         Log.Info(e);
                     }
                     this.e_ = e;
@@ -369,7 +369,7 @@ public class BootForm : MyFormBase , JRunnable {
                 try {
                     this.Load();
                 } catch (System.Exception e) {
-                    if (bririlin.common.cfg.Config.PRINT) {
+                    if (kairo.common.cfg.Config.PRINT) {
                         Log.Info(e);
                     }
                     this.e_ = e;
@@ -381,7 +381,7 @@ public class BootForm : MyFormBase , JRunnable {
             }
             try {
                 system.BririlinService miniLib = system.BririlinService.GetInstance();
-                if (miniLib.CheckRoot() && !bririlin.common.cfg.Config.DEBUG) {
+                if (miniLib.CheckRoot() && !kairo.common.cfg.Config.DEBUG) {
                     form.MyFormBase.apdat_.sysSave_.ints[17] = 0;
                     form.MyFormBase.apdat_.SaveSystem();
                     this.error_ = form.MyFormBase.LT("起動できません \n Root端末の場合は解除して下さい");
@@ -397,11 +397,11 @@ public class BootForm : MyFormBase , JRunnable {
                 // 調査したいので（課金とは関係ないはずの)このタイミングでpageviewを送る
                 AnalyticsTracker.DispatchPageView();
             } catch (System.Exception e) {
-                if (bririlin.common.cfg.Config.PRINT) {
+                if (kairo.common.cfg.Config.PRINT) {
                     Log.Info(e);
                 }
                 this.e_ = e;
-                this.error_ = bririlin.unity.io.Http.GetErrorText();
+                this.error_ = kairo.unity.io.Http.GetErrorText();
                 ChangeState(BootForm.STATE_ERROR);
                 return;
             }
@@ -496,7 +496,7 @@ public class BootForm : MyFormBase , JRunnable {
             form.MyFormBase.apdat_.LoadData(new JarInflater(data));
         }, null);
         while(ext.util.ThreadPool.IsWork()) {}
-        if (bririlin.common.cfg.Config.DEBUG) {
+        if (kairo.common.cfg.Config.DEBUG) {
             ext.util.Lib.Log("free=" + (freeMem - runtime.FreeMemory()) / 1024);
             ext.util.Lib.Log("load end" + (JSystem.CurrentTimeMillis() - totalTime) + "ms");
             ext.util.Lib.Log("loadMax=" + loadCnt_);

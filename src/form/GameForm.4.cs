@@ -1,17 +1,17 @@
 using System;
 using System.Collections.Generic;
-using bririlin.unity;
+using kairo.unity;
 using game;
 using game.map;
 using main;
-using bririlin.common.cfg;
+using kairo.common.cfg;
 using ext.util;
-using bririlin.unity.form;
-using bririlin.unity.ui;
-using bririlin.unity.list;
-using bririlin.unity.graphics;
-using bririlin.unity.effect;
-using bririlin.unity.util;
+using kairo.unity.form;
+using kairo.unity.ui;
+using kairo.unity.list;
+using kairo.unity.graphics;
+using kairo.unity.effect;
+using kairo.unity.util;
 using java.lang;
 using java.util;
 using data;
@@ -791,7 +791,7 @@ public partial class GameForm : MapFormBase
         }
     }
 
-    public override void  ScreenLayout(out int width, out int height, out bririlin.unity.ui.Image.Format format, out bririlin.unity.ui.Image.Filter filterMode)
+    public override void  ScreenLayout(out int width, out int height, out kairo.unity.ui.Image.Format format, out kairo.unity.ui.Image.Filter filterMode)
     {
         // The buffer is sized for the smallest zoom, with the scale taken as a percent, e.g. width
         // 960 at scale 50 gives 960 * 100 / 50 + 1 = 1921.

@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using data;
 using game;
 using game.map;
-using bririlin.unity.ui;
-using bririlin.unity.graphics;
-using bririlin.unity.graph;
-using bririlin.unity.math;
+using kairo.unity.ui;
+using kairo.unity.graphics;
+using kairo.unity.graph;
+using kairo.unity.math;
 using ext.util;
 
 namespace form {
@@ -755,7 +755,7 @@ namespace form {
 						for (int ibx = -num; ibx < height + num; ibx++) {
 							if (k == 0) {
 								int space = 2;
-								if (BririlinMath.CheckHitPointRect(ibx, iby,
+								if (KairoMath.CheckHitPointRect(ibx, iby,
 										-space - 1, -space - 1, space + height + 2 + 1, space + width + 2 + 1)) {
 									continue;
 								}

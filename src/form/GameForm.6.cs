@@ -1,16 +1,16 @@
 using System;
 using System.Collections.Generic;
-using bririlin.unity.ui;
-using bririlin.unity.surface;
-using bririlin.unity.storage;
-using bririlin.unity.graph;
+using kairo.unity.ui;
+using kairo.unity.surface;
+using kairo.unity.storage;
+using kairo.unity.graph;
 using game;
 using data;
 using html;
 using ext.data;
 using ext.util;
-using bririlin.unity.graphics;
-using bririlin.unity.math;
+using kairo.unity.graphics;
+using kairo.unity.math;
 using game.map;
 using main;
 
@@ -448,7 +448,7 @@ namespace form
 						}
 					}
 					// Cells are culled against the map view box only after their sprite is chosen.
-					if (!BririlinMath.CheckHitRect(x, y, 8, 4, drawX, drawY, drawW, drawH)) {
+					if (!KairoMath.CheckHitRect(x, y, 8, 4, drawX, drawY, drawW, drawH)) {
 						continue;
 					}
 					// Floors and walls always stay lit. At night, other cells dim unless
@@ -620,7 +620,7 @@ namespace form
 			int h = (int)(map.viewH_ * MINI_SCALE);
 			// Only touches inside the minimap return a point, in map units. All other touches
 			// return null.
-			if (BririlinMath.CheckHitPointRect(e.x, e.y, x + ofsX, y + ofsY, w, h)) {
+			if (KairoMath.CheckHitPointRect(e.x, e.y, x + ofsX, y + ofsY, w, h)) {
 				int touchX = e.x - ofsX;
 				int touchY = e.y - ofsY;
 				int drugW = (int)(MyFormBase.view_.GetGameWidth() * MINI_SCALE);

@@ -2,9 +2,9 @@ using java.lang;
 using Runnable = java.lang.JRunnable;
 using System.Collections.Generic;
 
-using bririlin.lib;
-using bririlin.unity.ui;
-using bririlin.unity.graph;
+using kairo.lib;
+using kairo.unity.ui;
+using kairo.unity.graph;
 using ext.ui;
 using ext.util;
 using game;
@@ -86,7 +86,7 @@ namespace form {
 		}
 		private void InitNewMenu(){
 			food_.buildFind_ = true;
-			eventText_ = bririlin.unity.util.StringUtil.Replace(LT("新メニュー<br><0> 発売開始!!"), food_.name_);
+			eventText_ = kairo.unity.util.StringUtil.Replace(LT("新メニュー<br><0> 発売開始!!"), food_.name_);
 		}
 		private bool ProNewMenu(){
 
@@ -548,7 +548,7 @@ namespace form {
 			}
 		}
 		private void DrawTuneEvent(Graphics g){
-			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, bririlin.unity.util.StringUtil.Replace(LT("<0>をチューン"), equip_.name_));
+			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, kairo.unity.util.StringUtil.Replace(LT("<0>をチューン"), equip_.name_));
 
 			int[] rect = apdat_.DrawBox (g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 131, false);
 
@@ -709,7 +709,7 @@ namespace form {
 					continue;
 				}
 				int num = sprite [1];
-				bririlin.unity.ui.Image img = null;
+				kairo.unity.ui.Image img = null;
 				bool isSki = false;
 				bool isRally = false;
 				// Sprite image ids select a layer: 0 clerk, 5 and the last case fixed props, and

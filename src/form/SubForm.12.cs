@@ -1,16 +1,16 @@
 using System;
 using System.Collections.Generic;
-using bririlin.unity.ui;
+using kairo.unity.ui;
 using ext.util;
 using ext.ui;
-using bririlin.unity.math;
-using bririlin.unity.action;
-using bririlin.unity.graph;
+using kairo.unity.math;
+using kairo.unity.action;
+using kairo.unity.graph;
 using surface;
-using bririlin.unity.sound;
+using kairo.unity.sound;
 using data;
 using ext.ad;
-using bririlin.unity.util;
+using kairo.unity.util;
 using game.map;
 using main;
 
@@ -71,9 +71,9 @@ namespace form
 			}
 			// The display name is merged into the message string. For type 4 the tags are removed
 			// from the name first.
-			str = bririlin.unity.util.StringUtil.Replace( str, imageName );
+			str = kairo.unity.util.StringUtil.Replace( str, imageName );
 			g.SetColor( AppData.COLOR_FONT_BLACK );
-			g.DrawString2( itemName, 112, 23, bririlin.unity.ui.Graphics.HCENTER );
+			g.DrawString2( itemName, 112, 23, kairo.unity.ui.Graphics.HCENTER );
 			int x = 68, y = 40, w = 90, h = 63;
 			int drawColor = 0;
 			if( type == 0 )

@@ -5,15 +5,15 @@ namespace form
     using game.action.component;
     using game.battle;
     using game.map;
-    using bririlin.android.form;
-    using bririlin.common.cfg;
-    using bririlin.common.data.file;
-    using bririlin.common.item;
-    using bririlin.map;
-    using bririlin.unity.form;
-    using bririlin.unity.i18n;
-    using bririlin.unity.map;
-    using bririlin.unity.ui;
+    using kairo.android.form;
+    using kairo.common.cfg;
+    using kairo.common.data.file;
+    using kairo.common.item;
+    using kairo.map;
+    using kairo.unity.form;
+    using kairo.unity.i18n;
+    using kairo.unity.map;
+    using kairo.unity.ui;
     using main;
     using System;
     using System.Collections.Generic;
@@ -23,8 +23,8 @@ namespace form
 
     public partial class SubForm : MyFormBase, java.lang.JRunnable
     {
-        private void DrawSeasonString(bririlin.unity.ui.Graphics g, string text, int x, int y, int anchor,
-            int fontSize = 14, bririlin.unity.ui.TextFormat lf = null)
+        private void DrawSeasonString(kairo.unity.ui.Graphics g, string text, int x, int y, int anchor,
+            int fontSize = 14, kairo.unity.ui.TextFormat lf = null)
         {
             g.PushFont(fontSize);
             g.SetColor(0, TYPE_FOOD_ADD_EXP, 132);
@@ -154,7 +154,7 @@ namespace form
             }
             return true;
         }
-        void DrawGoodsList(bririlin.unity.ui.Graphics g)
+        void DrawGoodsList(kairo.unity.ui.Graphics g)
         {
             int boxX = TYPE_START_GAME;
             int boxY = TYPE_RALLY_CEREMONY;
@@ -213,8 +213,8 @@ namespace form
                     data.Harvest harvest = apdat_.harvestList_[food1.script_[j][0]];
                     int num = food1.script_[j][1];
                     int word_w_offset = TYPE_WEB;
-                    g.SetColor(harvest.find_ == 1 ? bririlin.unity.ui.Graphics.GetColorOfRGB(200, 200, 200) :
-                        bririlin.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
+                    g.SetColor(harvest.find_ == 1 ? kairo.unity.ui.Graphics.GetColorOfRGB(200, 200, 200) :
+                        kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
                     g.DrawString(LT("資源<0>: <1>",
                         (j + 1) + "\t" + harvest.name_), TYPE_CHIP_INFO + add_xx, px);
                     word_w_offset = TYPE_START_GAME;
@@ -258,7 +258,7 @@ namespace form
                 DrawDecideButton(g, costStr, 224 / 2, 182 - 7, check_ok, check_ok, true, null);
             }
         }
-        int[] DrawGoodsListBox(bririlin.unity.ui.Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
+        int[] DrawGoodsListBox(kairo.unity.ui.Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
         {
             object[] obj1 = (object[])obj;
             int ADV_Y = 2;
@@ -375,10 +375,10 @@ namespace form
                     processStep_ = 1;
                     data.Help help = scrollList_.GetSelectItem<data.Help>();
                     page_ = 0;
-                    textLay_ = new bririlin.unity.ui.TextLayout();
+                    textLay_ = new kairo.unity.ui.TextLayout();
                     textLay_.SetSize(HELP_WIDTH - TYPE_CUSTOMER_DETAIL + (Jp() ? 0 : TYPE_WEB), 124);
                     textLay_.SetLineSpace(6);
-                    textLay_.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_FIND_INVENTION, TYPE_FIND_INVENTION, TYPE_FIND_INVENTION));
+                    textLay_.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(TYPE_FIND_INVENTION, TYPE_FIND_INVENTION, TYPE_FIND_INVENTION));
                     textLay_.SetText(help.text_[page_]);
                     textLay_.Flush();
                 }
@@ -429,7 +429,7 @@ namespace form
             }
             return true;
         }
-        void DrawHelp2(bririlin.unity.ui.Graphics g)
+        void DrawHelp2(kairo.unity.ui.Graphics g)
         {
             int w_ = HELP_WIDTH;
             if (processStep_ == 0)
@@ -449,14 +449,14 @@ namespace form
                 int[] pos = apdat_.DrawBox(g, 8, TYPE_CONTRACT_END, w_ - TYPE_MOVE_CAMERA, 147, false);
                 if (scrollList_.list_.Count - 1 == scrollList_.select_)
                 {
-                    g.SetColor(bririlin.unity.ui.Graphics.GetColorOfRGB(TYPE_FIND_INVENTION, TYPE_FIND_INVENTION, TYPE_FIND_INVENTION));
+                    g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(TYPE_FIND_INVENTION, TYPE_FIND_INVENTION, TYPE_FIND_INVENTION));
                     g.DrawString(LT("このゲームについて"), w_ / 2, 53 - 10, 2);
                     g.SetClip(pos[0] + 5, pos[1], pos[2] - TYPE_START_GAME, pos[3]);
                     apdat_.resWindow_.seb[TYPE_BUILD_LIST_PAGE_2].Frame();
                     ext.util.Lib.DrawAnchorSeb(g, apdat_.resWindow_, w_ / 2, TYPE_ALL_INFO, TYPE_BUILD_LIST_PAGE_2, 2);
                     g.ClearClip();
                     g.SetColor(AppData.COLOR_FONT_BLACK);
-                    g.DrawString(cfg.MyConfig.APPLICATION_NAME + (bririlin.common.cfg.Config.TRIAL_VERSION ? LT(" 体験版") : string.Empty), w_ / 2, 134, 2);
+                    g.DrawString(cfg.MyConfig.APPLICATION_NAME + (kairo.common.cfg.Config.TRIAL_VERSION ? LT(" 体験版") : string.Empty), w_ / 2, 134, 2);
                     g.DrawString(LT("(C)カイロソフト"), w_ / 2, 150, 2);
                 }
                 else
@@ -465,7 +465,7 @@ namespace form
                 }
             }
         }
-        int[] DrawHelpListBox(bririlin.unity.ui.Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
+        int[] DrawHelpListBox(kairo.unity.ui.Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
         {
             int w = HELP_WIDTH;
             int listW = w - TYPE_MOVE_CAMERA - 8 - 6;
@@ -593,7 +593,7 @@ namespace form
             }
             return true;
         }
-        void DrawHarvestProcess(bririlin.unity.ui.Graphics g)
+        void DrawHarvestProcess(kairo.unity.ui.Graphics g)
         {
             if (processStep_ == 0)
             {
@@ -728,7 +728,7 @@ namespace form
             return true;
         }
 
-        void DrawCreateFood(bririlin.unity.ui.Graphics g)
+        void DrawCreateFood(kairo.unity.ui.Graphics g)
         {
             DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("商品開発"));
             g.SetColor(0, 84, 255);

@@ -3,9 +3,9 @@ using data;
 using ext.ui;
 using ext.util;
 using game.map;
-using bririlin.unity.graph;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.graph;
+using kairo.unity.ui;
+using kairo.unity.util;
 
 namespace form
 {

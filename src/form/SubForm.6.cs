@@ -2,10 +2,10 @@ using ext.ui;
 using ext.util;
 using form.apear;
 using form.pop.menu;
-using bririlin.unity.form;
-using bririlin.unity.graph;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.unity.form;
+using kairo.unity.graph;
+using kairo.unity.ui;
+using kairo.unity.util;
 using main;
 using surface;
 

@@ -1,9 +1,9 @@
 using ext.util;
 using java.util;
-using bririlin.common.cfg;
-using bririlin.unity.graph;
-using bririlin.unity.ui;
-using bririlin.unity.util;
+using kairo.common.cfg;
+using kairo.unity.graph;
+using kairo.unity.ui;
+using kairo.unity.util;
 using main;
 using surface;
 using System.Collections.Generic;

@@ -4,7 +4,7 @@ using game;
 using game.map;
 using UnityEngine;
 using java.io;
-using bririlin.unity.util;
+using kairo.unity.util;
 
 namespace game
 {

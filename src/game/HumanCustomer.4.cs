@@ -3,8 +3,8 @@ using System;
 using System.Collections.Generic;
 using Beltelio;
 using ext;
-using bririlin;
-using bririlin.unity;
+using kairo;
+using kairo.unity;
 using game;
 using data;
 using game.map;
@@ -166,7 +166,7 @@ internal override bool Script( int thisIndex )
 				// 0..4096 scale, so tick 20 is roughly halfway along the curve.
 				if( script[ 9 ] <= 40 )
 				{
-					int easing = bririlin.unity.graph.Graph.Easing( 0, 4096, 40, script[ 9 ], 100 );
+					int easing = kairo.unity.graph.Graph.Easing( 0, 4096, 40, script[ 9 ], 100 );
 					int ax = script[ 5 ];
 					int ay = script[ 6 ];
 					int bx = script[ 7 ];
@@ -178,12 +178,12 @@ internal override bool Script( int thisIndex )
 					int vy = -Map.CHIP_H;
 					if( isUpSpeed )
 						vx = -vx * 2;	//上は速度アップ
-					int[] point = bririlin.unity.graph.Graph.Bezier( ax, ay, ax + vx, ay + vy, bx, by, easing, null );
+					int[] point = kairo.unity.graph.Graph.Bezier( ax, ay, ax + vx, ay + vy, bx, by, easing, null );
 					int seb = this.GetLiftGetOffseb( isUpSpeed );
 					int max = ScriptObjectBase.apdat_.resWear_.seb[ seb ].GetMaxFrame();
 					// The animation frame eases over 36 ticks while the motion takes 40, so the
 					// pose reaches its last frame before the guest stops moving.
-					int frame = bririlin.unity.graph.Graph.Easing( 0, max, 36, script[ 9 ], 0 );
+					int frame = kairo.unity.graph.Graph.Easing( 0, max, 36, script[ 9 ], 0 );
 					overwriteSeb_ = seb;
 					// The frame only ever moves forward. Clamps apply only when it advances: at
 					// most 3 when moving upward, so the sprite does not sink into the slope, and
@@ -463,7 +463,7 @@ internal override bool Script( int thisIndex )
 									if( script[ 16 ] == data.ChipModel.pokoPoint_.Count - 1 ) {
 										for( int i = 0; i < sebMax / 2; i++ ) {	//ジャンプ
 											var easing = 4096 / ( sebMax / 2 ) * ( i + 1 );
-											int[] p = bririlin.unity.graph.Graph.Bezier( sx, sy, hx, hy, ex, ey, easing, null );
+											int[] p = kairo.unity.graph.Graph.Bezier( sx, sy, hx, hy, ex, ey, easing, null );
 											chipTrickNode_.Add( new int[]{ p[ 0 ], p[ 1 ], seb, i, pattern } );
 										}
 									}
@@ -471,7 +471,7 @@ internal override bool Script( int thisIndex )
 										int delay = 2;
 										for( int i = 0; i < sebMax / delay; i++ ) {//開始
 											var easing = 4096 / ( sebMax / delay ) * ( i + 1 );
-											int[] p = bririlin.unity.graph.Graph.Bezier( sx, sy, hx, hy, ex, ey, easing, null );
+											int[] p = kairo.unity.graph.Graph.Bezier( sx, sy, hx, hy, ex, ey, easing, null );
 											chipTrickNode_.Add( new int[]{ p[ 0 ], p[ 1 ], seb, i * delay, pattern } );
 										}
 									}
@@ -584,7 +584,7 @@ internal override bool Script( int thisIndex )
 										this.jumpEvent_.modelID_ = jump.id_;
 										float vx = info[ 2 ][ 0 ] - info[1][0];
 										float vy = info[ 2 ][ 1 ] - info[1][1];
-										float speed = bririlin.unity.m3d4.util3d.FastMath.Sqrt( vx * vx + vy * vy ); 
+										float speed = kairo.unity.m3d4.util3d.FastMath.Sqrt( vx * vx + vy * vy ); 
 										this.jumpEvent_.vx_ = vx * skiSpeed_ / speed;	//移動角度量
 										this.jumpEvent_.vy_ = vy * skiSpeed_ / speed;
 										this.jumpEvent_.jumpSeb_ = this.GetJumpInfo( isHard, 1, ( ( Building )under.building_ ).dir_ );
@@ -892,7 +892,7 @@ internal override bool Script( int thisIndex )
 				//完全に止まったら体力を回復する
 				if( skiSpeed_ <= 0 && max - 1 <= frame_ ) {
 					script[ 3 ]++;
-					physical_ = bririlin.unity.graph.Graph.Easing( 0, GetPhysicalMax(), 40, script[ 3 ], 80 );
+					physical_ = kairo.unity.graph.Graph.Easing( 0, GetPhysicalMax(), 40, script[ 3 ], 80 );
 
 					if( 40 < script[ 3 ] ) {
 						this.skiNode_.RemoveAt( 0 );
@@ -986,8 +986,8 @@ internal override bool Script( int thisIndex )
 				// LOCKER_RUCK_OUT. Otherwise they leave. Lodgers always use the chosen building.
 				if( !lodging_ ) {
 					if( locker == null ) {
-						if( bririlin.unity.util.BitUtil.Check( script[ 3 ], 4 ) ||
-							bririlin.unity.util.BitUtil.Check( script[ 3 ], LOCKER_RUCK_OUT ) ) {
+						if( kairo.unity.util.BitUtil.Check( script[ 3 ], 4 ) ||
+							kairo.unity.util.BitUtil.Check( script[ 3 ], LOCKER_RUCK_OUT ) ) {
 							locker = build.parent_;
 						}
 						else {
@@ -1123,7 +1123,7 @@ internal override bool Script( int thisIndex )
 					// locker.
 					if( model.type_ == 7 &&
 						model.buildHotelType_ == 3 ) {
-						work = bririlin.unity.util.BitUtil.Check( script[ 7 ], 1 ) && GetLockerChip() != null;
+						work = kairo.unity.util.BitUtil.Check( script[ 7 ], 1 ) && GetLockerChip() != null;
 					}
 					if( work ) {
 						data.Customer cus = GetModel();
@@ -1512,7 +1512,7 @@ internal override bool Script( int thisIndex )
 
 						if( script[ 8 ] == 0 ) {
 							//荷物を預ける
-							if( bririlin.unity.util.BitUtil.Check( script[ 7 ], 1 ) && lr != null ) {
+							if( kairo.unity.util.BitUtil.Check( script[ 7 ], 1 ) && lr != null ) {
 								var parentBuild = (Building)( lr.building_ );
 								var setBuilds = parentBuild.GetModel();
 								// The locker index must exist in the building, or the deposit step
@@ -1550,7 +1550,7 @@ internal override bool Script( int thisIndex )
 						else
 						if( script[ 8 ] == 1 ) {
 							//着替え（脱ぐ）
-							if( bririlin.unity.util.BitUtil.Check( script[ 7 ], 2 ) && wearEquip_ == 1 ) {
+							if( kairo.unity.util.BitUtil.Check( script[ 7 ], 2 ) && wearEquip_ == 1 ) {
 								script[ 2 ]++;
 								if( script[ 2 ] % 2 == 0 ) {
 									// Changing clothes spins the guest one direction every two
@@ -1570,7 +1570,7 @@ internal override bool Script( int thisIndex )
 						else
 						if( script[ 8 ] == 2 ) {
 							//着替え（着る）
-							if( bririlin.unity.util.BitUtil.Check( script[ 7 ], 4 ) && wearEquip_ == 0 ) {
+							if( kairo.unity.util.BitUtil.Check( script[ 7 ], 4 ) && wearEquip_ == 0 ) {
 								script[ 2 ]++;
 								if( script[ 2 ] % 2 == 0 ) {
 									dir_ = ( dir_ + 1 ) % ext.util.Lib.DIR_LIST.Length;
@@ -1587,7 +1587,7 @@ internal override bool Script( int thisIndex )
 						else
 						if( script[ 8 ] == 3 ) {
 							//荷物を取り出す
-							if( bririlin.unity.util.BitUtil.Check( script[ 7 ], 8 ) && lr != null ) {
+							if( kairo.unity.util.BitUtil.Check( script[ 7 ], 8 ) && lr != null ) {
 								var parentBuild = (Building)( lr.building_ );
 
 								var setBuilds = parentBuild.GetModel();
@@ -1625,7 +1625,7 @@ internal override bool Script( int thisIndex )
 						else
 						if( script[ 8 ] == 4 ) {
 							//リュックをおろす
-							if( bririlin.unity.util.BitUtil.Check( script[ 7 ], LOCKER_RUCK_EQUIP ) && this.equipRuck_ == 1 ) {
+							if( kairo.unity.util.BitUtil.Check( script[ 7 ], LOCKER_RUCK_EQUIP ) && this.equipRuck_ == 1 ) {
 								script[ 2 ]++;
 								if( script[ 2 ] % 2 == 0 ) {
 									dir_ = ( dir_ + 1 ) % ext.util.Lib.DIR_LIST.Length;
@@ -1642,7 +1642,7 @@ internal override bool Script( int thisIndex )
 						else
 						if( script[ 8 ] == 5 ) {
 							//リュックを背負う
-							if(	bririlin.unity.util.BitUtil.Check( script[ 7 ], LOCKER_RUCK_OUT ) && this.equipRuck_ == 0 ) {
+							if(	kairo.unity.util.BitUtil.Check( script[ 7 ], LOCKER_RUCK_OUT ) && this.equipRuck_ == 0 ) {
 								script[ 2 ]++;
 								if( script[ 2 ] % 2 == 0 ) {
 									dir_ = ( dir_ + 1 ) % ext.util.Lib.DIR_LIST.Length;
@@ -2823,7 +2823,7 @@ internal override bool Script( int thisIndex )
 		//スキー準備施設に向かう
 		case 115 :
 		{
-			if( wearEquip_ == 0 || bririlin.unity.util.BitUtil.Check( script[ 2 ], 8 ) ) {
+			if( wearEquip_ == 0 || kairo.unity.util.BitUtil.Check( script[ 2 ], 8 ) ) {
 				MapChip chip = this.GetUnderChip();
 				if( chip != null && chip.baseType_ == 3 ) {
 					int[] cl = this.GetCellLocation();
@@ -2991,8 +2991,8 @@ internal override bool Script( int thisIndex )
 				// command ends after tick 30.
 				if( 0 < script[ 2 ] - 10 ) {
 					int tmpCount = script[ 2 ] - 10;
-					var easingPreview = bririlin.unity.graph.Graph.Easing( 0, script[ 6 ], 20, tmpCount - 1, 0 );
-					var easing = bririlin.unity.graph.Graph.Easing( 0, script[ 6 ], 20, tmpCount, 0 );
+					var easingPreview = kairo.unity.graph.Graph.Easing( 0, script[ 6 ], 20, tmpCount - 1, 0 );
+					var easing = kairo.unity.graph.Graph.Easing( 0, script[ 6 ], 20, tmpCount, 0 );
 					var interests = easing - easingPreview;
 					if( 0 < interests ) {
 						//満足度アップ
@@ -3004,7 +3004,7 @@ internal override bool Script( int thisIndex )
 							if( cus.GetSatisfactionNextExp() <= cus.satisfaction_ ) {
 								cus.satisfaction_ = 0;
 								cus.satisfactionLv_ ++;
-								ScriptObjectBase.apdat_.AddPopup( bririlin.unity.util.Language.LT( "<co=20,20,255><0></co>の所持金アップ", cus.name_ ), null );
+								ScriptObjectBase.apdat_.AddPopup( kairo.unity.util.Language.LT( "<co=20,20,255><0></co>の所持金アップ", cus.name_ ), null );
 							}
 						}
 
@@ -3019,7 +3019,7 @@ internal override bool Script( int thisIndex )
 
 							if( cus.maxInterest_ <= cus.interest_ ) {
 								cus.interest_ = cus.maxInterest_;
-								ScriptObjectBase.apdat_.AddPopup( bririlin.unity.util.Language.LT( "<co=20,20,255><0></co>の興味が最大", cus.name_ ), null );
+								ScriptObjectBase.apdat_.AddPopup( kairo.unity.util.Language.LT( "<co=20,20,255><0></co>の興味が最大", cus.name_ ), null );
 							}
 						}
 					}
@@ -3058,8 +3058,8 @@ internal override bool Script( int thisIndex )
 				// experience script[4].
 				if( 0 < script[ 2 ] - 10 ) {
 					int tmpCount = script[ 2 ] - 10;
-					var easingPreview = bririlin.unity.graph.Graph.Easing( 0, script[ 3 ], 20, tmpCount - 1, 0 );
-					var easing = bririlin.unity.graph.Graph.Easing( 0, script[ 3 ], 20, tmpCount, 0 );
+					var easingPreview = kairo.unity.graph.Graph.Easing( 0, script[ 3 ], 20, tmpCount - 1, 0 );
+					var easing = kairo.unity.graph.Graph.Easing( 0, script[ 3 ], 20, tmpCount, 0 );
 					var exps = easing - easingPreview;
 					if( 0 < exps ) {
 						cus.lvo_[ script[ 4 ] ].AddExp( exps );
