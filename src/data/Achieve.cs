@@ -1,7 +1,6 @@
 using System;
 using main;
 using game.map;
-using util;
 using ext.util;
 
 namespace data

@@ -1,6 +1,5 @@
 using main;
 using ext.util;
-using game.effect;
 using kairo.unity.ui;
 
 namespace data

@@ -1,4 +1,4 @@
-using Talk = specific.Talk;
+using Talk = data.Talk;
 using System.Collections.Generic;
 using Math = System.Math;
 
@@ -10,7 +10,6 @@ using UnityEngine;
 
 using game;
 using game.map;
-using specific;
 using ext.util;
 using form;
 using java.util;

@@ -11,10 +11,8 @@ using java.lang;
 using java.util;
 using analytics;
 using java.io;
-using java.text;
 using kairo.common.cfg;
 using kairo.unity;
-using ext.escutils;
 using ext;
 using kairo;
 

@@ -10,7 +10,6 @@ namespace form
 	using kairo.unity.graphics;
 	using kairo.unity.util;
 	using kairo.unity.graph;
-	using kairo.unity.sound;
 	using kairo.unity;
 	using kairo.common.cfg;
 	public partial class GameForm : MapFormBase
@@ -325,7 +324,7 @@ namespace form
 								if (0 < java.lang.StringEx.Length(message))
 								{
 									g.SetColor(AppData.COLOR_FONT_BLACK);
-									g.DrawString2(message, (float)this.ANCRX(232), 224f, 4);
+									g.DrawString2(message, (float)ANCRX(232), 224f, 4);
 								}
 								if (0 < price)
 								{
@@ -397,8 +396,8 @@ namespace form
 				}
 				if (trickExp == null)
 				{
-					MyFormBase.apdat_.resCom_.DrawSeb(g, (float)this.ANCRX(179), 5f, 69, 0);
-					ext.util.Lib.DrawMater(g, 70, (float)this.ANCRX(208), 7f, customer.GetPhysicalRatio(), null);
+					MyFormBase.apdat_.resCom_.DrawSeb(g, (float)ANCRX(179), 5f, 69, 0);
+					ext.util.Lib.DrawMater(g, 70, (float)ANCRX(208), 7f, customer.GetPhysicalRatio(), null);
 				}
 				else
 				{
@@ -494,7 +493,7 @@ namespace form
 					g.PushOrigin(MyFormBase.view_.GetSideSoftWidth(false), MyFormBase.view_.GetGameHeight() - 26 + 4 + barOffset, false);
 					ext.util.Lib.DrawWide(g, MyFormBase.apdat_.resGame_, 14, 0, 0, MyFormBase.view_.GetGameWidth() - MyFormBase.view_.GetSideSoftWidth(false) * 2);
 					g.SetColor(AppData.COLOR_FONT_BLACK);
-					g.DrawString2(MyFormBase.LT("標高") + " " + ext.util.Lib.GetFt(elevation) + " " + chip.GetElevationRankText(), (float)this.ANCRX(236), 6f, 4);
+					g.DrawString2(MyFormBase.LT("標高") + " " + ext.util.Lib.GetFt(elevation) + " " + chip.GetElevationRankText(), (float)ANCRX(236), 6f, 4);
 					g.PopOrigin();
 					return true;
 				}
@@ -539,7 +538,7 @@ namespace form
 					{
 						int type = pairs[i][0];
 						int value = pairs[i][1];
-						int itemX = this.ANCRX(236) - 100 + i * 50;
+						int itemX = ANCRX(236) - 100 + i * 50;
 						MyFormBase.apdat_.DrawManageIcon(g, itemX, 4f, type, false);
 						MyFormBase.apdat_.DrawNumImage(g, 38, (long)value, (float)(itemX + 16 + 24 + 4), 6f, 0, 4, null, 1f);
 					}
@@ -610,7 +609,7 @@ namespace form
 				}
 				int yofs = 223;
 				g.SetColor(AppData.COLOR_FONT_BLACK);
-				g.DrawString(name, (float)this.ANCRX(232), (float)(yofs + offsetY), 4);
+				g.DrawString(name, (float)ANCRX(232), (float)(yofs + offsetY), 4);
 			}
 			finally
 			{

@@ -8,15 +8,11 @@ using kairo.common.cfg;
 using ext.util;
 using kairo.unity.form;
 using kairo.unity.ui;
-using kairo.unity.list;
 using kairo.unity.graphics;
-using kairo.unity.effect;
 using kairo.unity.util;
 using java.lang;
 using java.util;
 using data;
-using event_;
-using common.effect;
 
 namespace form
 {
@@ -450,9 +446,8 @@ public partial class GameForm : MapFormBase
         //お金を払って
         if (payMoney)
         {
-            // The cost is added as a negative amount to this month's money, and only when payMoney
-            // is set.
-            apdat_.player_.AddMoney(Player.MONEY_MONTHLY, - model.buildCost_);
+            // The cost is booked as a negative build expense, and only when payMoney is set.
+            apdat_.player_.AddMoney(Player.MONEY_TYPE_BUILD, - model.buildCost_);
             if (model.buildCostHarvest_ != null)
             {
                 for (int i = 0; i < model.buildCostHarvest_.Length; i++)
@@ -754,7 +749,7 @@ public partial class GameForm : MapFormBase
 
                 // The first-painting event is queued only when its flag is set and it has not run
                 // yet.
-                if (apdat_.player_.CheckEventFlag(Player.EVENT_FLAG_DRAW_PAINTING)
+                if (apdat_.player_.CheckEventFlag(Player.FLAG_CAPTURE)
                     &&  !apdat_.eventList_[DataKeys.EVSEQ_FIRST_DRAW_PAINTING].CheckEvent()
                 ) {
                     AddCommandWait(20);

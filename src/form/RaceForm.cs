@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using ext.util;
-using kairo.common.graph;
 using kairo.common.cfg;
 using kairo.unity.form;
 using kairo.unity.graphics;
@@ -13,7 +12,6 @@ using kairo.unity.m3d4.util3d;
 using kairo.unity.graph;
 using image = kairo.unity.ui.Image;
 using app = main.AppData;
-using form.gadgets;
 using ext.ui;
 namespace form {
 public class RaceForm : MapFormBase {
@@ -897,7 +895,7 @@ public class RaceForm : MapFormBase {
 				continue;
 			}
 			int ulr = (int)Math.Abs(racer.GetGoalLength()-swn.GetGoalLength());
-			racer.targetMeter_ = data.RallyData.GetMaterLength(ulr*10);
+			racer.targetMeter_ = data.RallyData.GetMeterLength(ulr*10);
 			if ( i != 0 ) {
 				racer.targetMeter_ *= -1;
 			}

@@ -2,7 +2,6 @@ using java.lang;
 using Runnable = java.lang.JRunnable;
 using System.Collections.Generic;
 
-using kairo.lib;
 using kairo.unity.ui;
 using kairo.unity.graph;
 using ext.ui;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using kairo.unity.form;
 using kairo.unity.ui;
 using ext.util;
-using util;
 using main;
 using surface;
 using data;
@@ -35,7 +34,7 @@ namespace form
 			}
 			g.PushFont(TYPE_START_GAME);
 			g.DrawString(LT("<0>/<1>達成", num + "\t" + this.scrollList_.list_.Count), (float)(box[0] + box[2]), (float)(box[1] - 14), 4);
-			g.PopOrigin();
+			g.PopFont();
 			this.scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE, 130, true, true);
 			this.scrollList_.DrawList(g, TYPE_WEB, 39, 1, 39, 221, 129, new ScrollList.DrawItem(this.DrawListBox), false, false, true);
 			if (this.scrollList_.list_.Count <= 0) {

@@ -4,12 +4,9 @@ using kairo.unity.ui;
 using ext.util;
 using ext.ui;
 using kairo.unity.math;
-using kairo.unity.action;
 using kairo.unity.graph;
 using surface;
-using kairo.unity.sound;
 using data;
-using ext.ad;
 using kairo.unity.util;
 using game.map;
 using main;
@@ -224,7 +221,7 @@ namespace form
 		/// </summary>
 		private bool ProFoodAddExp( )
 		{
-			java.util.Vector v0 = qary1_[page_];
+			java.util.Vector<object> v0 = qary1_[page_];
 			// value1_ keeps counting up and drives the 8-frame blink. Taking it modulo
 			// int.MaxValue keeps it non-negative when it would otherwise overflow.
 			value1_ = ( value1_+1 ) % int.MaxValue;
@@ -403,7 +400,7 @@ namespace form
 
 		private void DrawFoodAddExp( Graphics g )
 		{
-			java.util.Vector v0 = qary1_[page_];
+			java.util.Vector<object> v0 = qary1_[page_];
 			GameView.AddTouch( 4 );
 			string text = LT( "経験値<0>ゲット!", main.AppData.CommaSeparate( value2_ ) );
 			// The page counter is shown only when the foods span more than one page.

@@ -371,10 +371,10 @@ namespace form {
 		}
 
 		private void ChangeRankList(int type) {
-			// The callback fills scroll.list_, so the player's entry is appended when their name
+			// The callback builds the list, so the player's entry is appended when their name
 			// is missing, then everything is sorted descending by the chosen type.
-			scrollList_ = new ext.ui.ScrollList((scroll) => {
-				System.Collections.Generic.List<data.Ranking> list = scroll.list_;
+			scrollList_ = new ext.ui.ScrollList(() => {
+				System.Collections.Generic.List<data.Ranking> list = new();
 				list.AddRange(data.Ranking.CopyList(MyFormBase.apdat_.rankingList_));
 				data.Ranking myRankInfo = null;
 				foreach(data.Ranking rankInfo in list) {
@@ -399,7 +399,7 @@ namespace form {
 					// 大きい方が上
 					return valY.CompareTo(valX);
 				});
-				MyFormBase.apdat_.rankViewList_ = list;
+				return MyFormBase.apdat_.rankViewList_ = list;
 			}, 7, TYPE_INVENTION_COMPLETE, 1, 0);
 			int size = scrollList_.list_.Count;
 			for (int i = 0; i < size; i++) {

@@ -1,24 +1,14 @@
 namespace form
 {
     using data;
-    using game.action.command;
-    using game.action.component;
-    using game.battle;
     using game.map;
-    using kairo.android.form;
     using kairo.common.cfg;
-    using kairo.common.data.file;
-    using kairo.common.item;
-    using kairo.map;
     using kairo.unity.form;
-    using kairo.unity.i18n;
-    using kairo.unity.map;
     using kairo.unity.ui;
     using main;
     using System;
     using System.Collections.Generic;
     using System.IO.Compression;
-    using ui;
     using UnityEngine;
 
     public partial class SubForm : MyFormBase, java.lang.JRunnable

@@ -6,14 +6,8 @@ using kairo.unity.ui;
 using kairo.unity.util;
 using data;
 using game;
-using game.ai;
 using game.map;
-using game.person;
-using game.timer;
-using game.uiObject;
-using game.difficulty;
 using main;
-using ui.window;
 using system.form;
 
 using java.lang;
@@ -600,7 +594,7 @@ namespace form
 		}
 		private void InitBuild2()
 		{
-			this.ary1_ = new ArrayList();
+			this.ary1_ = new();
 			for (int i = 0; i < BuildTab.TAB_LIST.Length; i++)
 			{
 				this.ary1_.Add(new BuildTab(i));

@@ -1,6 +1,5 @@
 using ext.ui;
 using ext.util;
-using game.entity;
 using game.map;
 using System;
 using System.Collections.Generic;

@@ -1,6 +1,5 @@
 using game.map;
 using ext;
-using ext.cs;
 using ext.ui;
 using ext.util;
 using kairo.unity.form;
@@ -11,7 +10,6 @@ using data;
 using game;
 using kairo.unity.util;
 using kairo.unity.graph;
-using Stores;
 
 namespace form {
 
@@ -761,8 +759,8 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 	}
 
 	/// <summary>
-	/// mode 0 sorts by rank, 1 by sponsor name, 2 by guest name; the first argument of Lib.Sort is
-	/// true for modes 0 and 2 only.
+	/// mode 0 sorts by customer id, 1 by skill name, 2 by guest name; the first argument of Lib.Sort
+	/// is true for modes 0 and 2 only.
 	/// </summary>
 	void ChangeRallyEntrant(int mode) {
     	System.Collections.Generic.List<object> entrant	= rally_.GetEntrant(false);
@@ -771,14 +769,14 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
     		int result		= 0;
     		
     		if(mode == 0) {
-    			// ランク表示
-    			result		= (t1 as Entrant).rank_ - (t2 as Entrant).rank_;
+    			// 番号順
+    			result		= (t1 as Customer).id_ - (t2 as Customer).id_;
     		} else if(mode == 1) {
-    			// スポンサー名で並び替え
-    			result		= (t1 as Entrant).cust_.GetSponsorName().CompareTo((t2 as Entrant).cust_.GetSponsorName());
+    			// スキル名で並び替え
+    			result		= (t1 as Customer).GetSkillName().CompareTo((t2 as Customer).GetSkillName());
     		} else if(mode == 2) {
     			// 来賓名で並び替え
-    			result		= (t1 as Entrant).cust_.GetName_().CompareTo((t2 as Entrant).cust_.GetName_());
+    			result		= (t1 as Customer).name_.CompareTo((t2 as Customer).name_);
     		}
     		
     		return result;

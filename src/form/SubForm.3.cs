@@ -19,7 +19,7 @@ namespace form {
       // An empty list is checked first because both steps index into the list and the modulo
       // arithmetic below would divide by zero on a count of 0.
       if (scrollList_.list_.Count <= 0) {
-        Push(LT("参加可能な選手がいません"));
+        Push(MakeDialog(LT("参加可能な選手がいません")));
         return Pop();
       }
 

@@ -7,26 +7,14 @@ using kairo.unity.ui;
 using kairo.unity.form;
 using main;
 using surface;
-using template;
-using template.scene;
 
-using template.scene.Demo;
 
-using ext.script;
 using ext.util;
 using game;
 using ext.ui;
-using game.ui;
-using game.ui.button;
 using game.map;
-using game.acc;
 using game.race;
-using game.render;
-using rule;
 using data;
-using ext.net;
-using Stores;
-using com.xpn.xlsdkf028;
 
 
 namespace form {

@@ -9,13 +9,9 @@ using kairo.unity.ui;
 using kairo.unity.util;
 using surface;
 using data;
-using data.battle;
-using data.mail;
-using data.npc;
 using main;
 using ext.ui;
 using ext.util;
-using ext.net;
 
 namespace form
 {
@@ -154,7 +150,7 @@ namespace form
     					this.indexs_.RemoveAt(0);
     					// After 30 frames the icon is marked finished (array[0]=1) and the find
     					// dialogue for that invention is pushed.
-    					return this.Push(SubForm.CreateFindInvention(this.apdat_.inventionList_[this.sponsor_.invention_[index][1]], 0, 0));
+    					return this.Push(SubForm.CreateFindInvention(apdat_.inventionList_[this.sponsor_.invention_[index][1]], 0, 0));
     				}
     			}
     		} else if (processStep_ == 4) {
@@ -166,13 +162,13 @@ namespace form
     					int[] array2 = this.sponsor_.event_[j];
     					if (num7 >= array2[0]) {
     						this.sponsor_.eventOk_[j] = 0;
-    						this.apdat_.StartEvent(array2[1]);
+    						apdat_.StartEvent(array2[1]);
     					}
     				}
     			}
     			// The second event only runs when the first one reports it did not execute.
-    			if (!this.apdat_.eventList_[31].ExeEvent(-99, 0, string.Empty)) {
-    				this.apdat_.eventList_[37].ExeEvent(-99, 0, string.Empty);
+    			if (!apdat_.eventList_[31].ExeEvent(-99, 0, string.Empty)) {
+    				apdat_.eventList_[37].ExeEvent(-99, 0, string.Empty);
     			}
     			// The next form is pushed before this one pops itself.
     			this.Push(new SubForm(26));
@@ -570,9 +566,9 @@ namespace form
     			// An event message replaces the popup only when eventFlag is 0 and an event id is
     			// given.
     			if (value2_ == 0 && value3_ != -1) {
-    				this.Push(MyFormBase.MakeEvent(this.apdat_.evMessageList_[value3_], inv_.name_));
+    				this.Push(MyFormBase.MakeEvent(apdat_.evMessageList_[value3_], inv_.name_));
     			} else {
-    				this.apdat_.AddPopup(StringUtil.Replace(MyFormBase.LT("<co=20,20,255>発明</co> <0> を発見"), inv_.name_), null);
+    				apdat_.AddPopup(StringUtil.Replace(MyFormBase.LT("<co=20,20,255>発明</co> <0> を発見"), inv_.name_), null);
     			}
     		}
     		return this.Pop();
@@ -728,7 +724,7 @@ namespace form
     				if (processStep_ == 4) {
     					// After the fever event closes, the game form becomes current instead of
     					// returning to the previous form.
-    					return MyFormBase.formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
+    					return formMan_.ChangeCurrentForm(apdat_.frmGame_, false);
     				}
     			}
     		} else {

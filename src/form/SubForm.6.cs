@@ -1,7 +1,5 @@
 using ext.ui;
 using ext.util;
-using form.apear;
-using form.pop.menu;
 using kairo.unity.form;
 using kairo.unity.graph;
 using kairo.unity.ui;

@@ -251,8 +251,8 @@ namespace form {
             g.SetColor(main.AppData.COLOR_FONT_BLACK);
             if ((this.select_ == 0)) {
                 g.DrawString(customer.name_, ((float)((aryInfo[0] + 12))), 28f, 1);
-                g.DrawString2(game.map.Map.ELEVATION_LIST[this.human_.GetClassLevel()], ((float)(((aryInfo[0] 
-                                + (aryInfo[2] - 12)))), ((float)(28))), 4);
+                g.DrawString2(game.map.Map.ELEVATION_LIST[this.human_.GetClassLevel()], (float)(((aryInfo[0] 
+                                + (aryInfo[2] - 12)))), ((float)(28)), 4);
             }
             else {
                 g.DrawString(MyFormBase.LT("レンタルしている装備品"), 112f, 28f, 2);
@@ -714,7 +714,7 @@ namespace form {
                     // The tab separates the two values that are put into <0> and <1>: the old name
                     // and the new name.
                     text = kairo.unity.util.StringUtil.Replace(text, (this.liftSet_.GetModel().name_ + ("\t" + ((data.LiftModel)(this.list_[this.value1_])).name_)));
-                    this.dialog_ = this.MakeDialog(text, BUTTONSTR_HAI_IIE);
+                    this.dialog_ = MakeDialog(text, BUTTONSTR_HAI_IIE);
                     return base.Push(this.dialog_);
                 }
                 if (MyFormBase.apdat_.IsPushSoftLabel(3)) {

@@ -1,16 +1,12 @@
 using System;
 using System.Collections.Generic;
 
-using ext.singleton;
 
 using kairo.unity.form;
-using kairo.unity.geom;
 using kairo.unity.ui;
 using kairo.unity.util;
 
 using main;
-using ui;
-using common;
 using data;
 using game.map;
 

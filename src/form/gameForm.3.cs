@@ -2,14 +2,11 @@ using System;
 using kairo.common.cfg;
 using kairo.unity;
 using kairo.unity.form;
-using kairo.unity.m2d2;
 using kairo.unity.math;
 using kairo.unity.surface;
 using kairo.unity.util;
 using km = kairo.unity.math.KairoMath;
 using ext.util;
-using ui;
-using view;
 using surface;
 using main;
 using kairo.unity.m3d4.util3d;
@@ -252,13 +249,13 @@ namespace form
                 apdat_.player_.count_[DATA_PLY_SALE_MONTH] = 0;
                 apdat_.player_.count_[DATA_PLY_HOTEL_MON_NEW] = 0;	//月内での新規顧客数初期化
                 apdat_.player_.InitMoneyTable(true);
-                // Rollover state is only flagged for saving here, not written immediately.
+                // Rollover state is only flagged for saving here; Update saves it after the frame.
                 reserveSave_ = true;
 
                 //支出 設備費
                 int[] facilityCost = map.GetRunningCost();
                 // Only the first entry of the running cost array is charged and reported.
-                apdat_.player_.AddMoney(Player.MONEY_TYPE_1, -facilityCost[0]);
+                apdat_.player_.AddMoney(Player.MONEY_TYPE_RUNNING, -facilityCost[0]);
 
                 // The report must follow the cost deduction and the counter rotation, using the
                 // values captured before the reset.

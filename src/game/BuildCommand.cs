@@ -829,7 +829,7 @@ namespace game {
 			int ofs = 0;
 			int page = Lib.GetPageMax(listLength, showMax);
 			if (TYPE_MOVE < page) {
-				ofs = (parent_.loopCounter_ / 40) % page;
+				ofs = (GameForm.loopCounter_ / 40) % page;
 				ofs *= showMax;
 			}
 			main(pos[0], pos[1], pos[2], pos[3], ofs, showMax, STEP);
@@ -837,7 +837,7 @@ namespace game {
 				int ay = pos[1] + showMax * STEP + 4 + 2;
 				g.SetColor(AppData.COLOR_FONT_BLACK);
 				g.DrawString((ofs / showMax) + 1 + "/" + page, pos[0] + pos[2] - 4, ay, 4);
-				int delay = (parent_.loopCounter_ % 40) * 100 / 40;
+				int delay = (GameForm.loopCounter_ % 40) * 100 / 40;
 				int wid = 18 * delay / 100;
 				if (0 < wid) {
 					g.SetColor(0, 255, 0);

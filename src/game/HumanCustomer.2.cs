@@ -186,7 +186,7 @@ namespace game
 				g.SetColor(255, 0, 0);
 				// The balloon bobs using the loop counter: (counter / 4) % 8 % 4 steps through
 				// 0..3 and back to 0.
-				BalloonData.DrawFukidashi(g, 118, sx, sy - 28 + apdat_.frmGame_.loopCounter_ / 4 % 8 % 4, false);
+				BalloonData.DrawFukidashi(g, 118, sx, sy - 28 + form.GameForm.loopCounter_ / 4 % 8 % 4, false);
 			}
 			else
 			{
@@ -686,7 +686,7 @@ namespace game
 							{
 								// About one step in a hundred on a hiking trail shows a hiking
 								// balloon, and then only at a 50 chance.
-								int rnd = (apdat_.frmGame_.loopCounter_ + ext.util.Lib.Random(40)) % 100;
+								int rnd = (form.GameForm.loopCounter_ + ext.util.Lib.Random(40)) % 100;
 								if (rnd == 0)
 								{
 									SetFukidashiRnd(data.BalloonData.HIKING_WALK, 50);

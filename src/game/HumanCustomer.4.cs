@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
-using Beltelio;
 using ext;
 using kairo;
 using kairo.unity;
@@ -1447,7 +1446,7 @@ internal override bool Script( int thisIndex )
 						}
 					}
 					else if( model.buildHotelType_ == 1 ) {	//リフト券売り場
-						this.overwriteSeb_ = ( build.reverse_ == 1 ? 4 : 5 );
+						this.overwriteSeb_ = ( build.reverse_ ? 4 : 5 );
 						// The ticket animation loops. The sprite marked -99 charges the fee each
 						// time it is shown, and the visit ends when the frame wraps to 0.
 						script[ 2 ] = ( script[ 2 ] + 1 ) % ScriptObjectBase.apdat_.resBody_.seb[ this.overwriteSeb_ ].GetMaxFrame();
@@ -1739,7 +1738,7 @@ internal override bool Script( int thisIndex )
 						if( script[ 8 ] == 0 ) {
 							sp1.Reset();
 							sp2.Reset();
-							dir_ = ( build.reverse_ == 1 ) ? 2 : 1;
+							dir_ = ( build.reverse_ ) ? 2 : 1;
 							script[ 8 ] = 1;
 							continue;
 						}
@@ -2664,7 +2663,7 @@ internal override bool Script( int thisIndex )
 			if( script[ 1 ] == 1 ) {
 				int subRet = SubScript();
 				if( subRet == 2 ) {
-					this.dir_ = build.GetVisitDir( this.visitBuildIndex_ );
+					this.dir_ = build.GetVisitDir( this.roomBedIndex_ );
 					this.frame_ = 0;
 					script[ 1 ] = 2;
 					continue;

@@ -7,7 +7,6 @@ namespace game
 	using kairo.unity.math;
 	using kairo.unity.ui;
 	using kairo.unity.util;
-	using kairo.util;
 
 	public partial class HumanCustomer : HumanBase
 	{
@@ -511,7 +510,7 @@ namespace game
 		{
 			int style = this.GetStyle();
 			List<int> list = new List<int>();
-			int param = base.GetParam(0x1);
+			int param = GetParam(0x1);
 			bool flag = this.IsSchoolPlay();
 			if (list.Count <= 0)
 			{

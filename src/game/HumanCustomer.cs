@@ -8,7 +8,6 @@ using ext;
 using ext.util;
 
 using UnityEngine;
-using UnityEngine.SceneManagement;
 
 using Random = UnityEngine.Random;
 using Transform = UnityEngine.Transform;
@@ -1155,7 +1154,7 @@ public partial class HumanCustomer : HumanBase
         }
 
         var rand = Lib.GetRandTable(visit.Length);
-        for (var i = 0; i < rand.Count; i++)
+        for (var i = 0; i < rand.Length; i++)
         {
             if (visit[rand[i]] != null)
                 continue;

@@ -655,6 +655,14 @@ namespace game {
 			return fan_.Length * fan_[0].Length * 9999;
 		}
 
+		/// <summary>
+		/// The player's name and id in the season ranking (data.Ranking).
+		/// </summary>
+		public string rankName_ {
+			get { return saveName_; }
+		}
+		public long uniqueId_ = -1;
+
 		public SeasonInfo seasonInfo {
 			get {
 				if (seasonInfoList_ == null || seasonInfoList_.Count <= 0) {
@@ -2084,6 +2092,12 @@ namespace game {
 					return mood_;
 				}
 				return 0;
+			}
+			/// <summary>
+			/// GetValue of every ranking type.
+			/// </summary>
+			public long[] GetValues() {
+				return new long[] { GetValue(0), GetValue(1), GetValue(2) };
 			}
 			public int GetRanking(int type) {
 				if (type == 0) {

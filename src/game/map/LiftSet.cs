@@ -8,7 +8,7 @@ using java.io;
 using kairo.unity.ui;
 using kairo.unity.math;
 
-using game.data;
+using data;
 using ext.util;
 using main;
 using kairo.unity;
@@ -172,9 +172,7 @@ namespace game.map
 			
 			for (int i = 0; i < set.riseLink_.Count; i++) {
 				LiftSet val = set.riseLink_[i];
-				// Indexes val's node list using the length of set's node list, so the two sets
-				// need the same node count or this goes out of range.
-				MapChip cell = val.node_[set.node_.Count - 1].parent_;
+				MapChip cell = val.node_[val.node_.Count - 1].parent_;
 				if (ColRank(cell.GetElevationRank(), rank)) {
 					check = true;
 					return;

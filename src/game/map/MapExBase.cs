@@ -1,24 +1,13 @@
 using game.map;
 using game.race;
-using game.game;
 using java.io;
-using session;
-using net.game;
 using kairo.unity.ui;
 using kairo.unity.graph;
-using kairo.unity.route;
 using kairo.unity.math;
-using kairo.unity.texture;
 using kairo.unity.m3d4.util3d;
-using kairo.unity.bvm;
-using math;
-using kairo.unity.math.lha;
 using main;
-using main.sound;
 using java.util;
-using data.race;
 using data;
-using server;
 
 
 

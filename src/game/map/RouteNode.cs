@@ -1,7 +1,6 @@
 using java.io;
 using game.race;
 using data;
-using net.game;
 
 namespace game.map
 {

@@ -4,7 +4,6 @@ using data;
 using kairo.unity.ui;
 using main;
 using game.map;
-using net.game;
 
 namespace game.race
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using game.race;
-using game.game;
 using java.io;
 using java.lang;
 using main;
@@ -10,9 +9,7 @@ using kairo.unity.math;
 using kairo.unity.m3d4.util3d;
 using game.map;
 using java.util;
-using net.game;
 using data;
-using data.race;
 using ext.util;
 
 namespace game.race

@@ -1,0 +1,15 @@
+// Stands in for the framework's analytics (kairo.unity.analytics.AnalyticsTracker): nothing is sent;
+// each page view is recorded in PageViews as "id:path".
+using System.Collections.Generic;
+
+namespace kairo.unity.analytics {
+public static class AnalyticsTracker {
+    public static readonly List<string> PageViews = new List<string>();
+
+    public static void TrackPageView(bool packageName, string id, string[] paths) {
+        lock (PageViews) {
+            PageViews.Add(id + ":" + string.Join("/", paths));
+        }
+    }
+}
+}
