@@ -53,10 +53,16 @@ public partial class MyFormBase : FormBase {
 		return true;
 	}
 
-	/// <summary>一番上のときソフトラベルを下の左右に出し, タッチでソフトキーを押す.</summary>
+	/// <summary>一番上のとき, フォームを描いた後でソフトラベルを出す (DrawSoftLabel).</summary>
 	public override void Draw(Graphics g) {
 		g.SetOrigin(0, 0);
-		if (!apdat_.IsTopForm(this)) return;
+		if (apdat_.IsTopForm(this)) {
+			view_.AddDelayPaintBuffer(g, DrawSoftLabel, 0, 0);
+		}
+	}
+
+	/// <summary>ソフトラベルを下の左右に出し, タッチでソフトキーを押す (フォームのタッチ領域より上).</summary>
+	void DrawSoftLabel(Graphics g, float x, float y) {
 		int w = view_.GetGameWidth();
 		int h = view_.GetGameHeight();
 		g.PushFont(10);

@@ -149,15 +149,16 @@ public partial class SubForm : MyFormBase, JRunnable {
 		new int[] { Graphics.GetColorOfRGB(160, 160, 160), Graphics.GetColorOfRGB(220, 220, 220) },
 	};
 	static string[] CUSTOMER_PAGE_LIST = new string[] { LT("パラメータ"), LT("スキル"), LT("レベル") };
+	/** お客情報で選んだ項目の説明: 技術, センス, 所持金, 体力, 空腹, 水分, ｽｷｰ興味, 満足, 顔(お客の説明). */
 	static string[] CUSTOMER_PARAM_EXP_LIST = new string[] {
-		LT("スキーの能力です"),
-		LT("スノーボードの能力です"),
-		LT("所持金です"),
-		LT("体力です"),
-		LT("空腹度です"),
-		LT("のどの渇きです"),
-		LT("スキー興味です"),
-		LT("満足度です"),
+		LT("滑りのうまさです"),
+		LT("技の見栄えのよさです"),
+		LT("持っているお金です"),
+		LT("なくなると休みたくなります"),
+		LT("お腹のすき具合です"),
+		LT("のどの渇き具合です"),
+		LT("ｽｷｰ興味が最大でスキルが使用できます"),
+		LT("ゲレンデへの満足度です"),
 		string.Empty,
 	};
 	/** 防寒対策(ガード / 寒さ)の20%ごとの評価. */
@@ -508,8 +509,8 @@ public partial class SubForm : MyFormBase, JRunnable {
 	}
 
 	/**
-	 * タッチの値: 0x20000 select_, 0xE0000 value1_, 0x180000 focus_, 0x1A0000 tab_.
-	 * 選んである select_, value1_, focus_ をもう一度押すと決定キー.
+	 * タッチの値: 0x20000 select_, 0xE0000 value1_, 0x180000 focus_, 0x1A0000 tab_,
+	 * 0x1E0000 建設パレットのマス(scrollList_ の選択). タブの他は選んであるものをもう一度押すと決定キー.
 	 */
 	public override int GetTouchValue(int type, int index) {
 		switch(type & unchecked((int)0xFFFF0000)) {
@@ -517,6 +518,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		case 0xE0000:	return value1_;
 		case 0x180000:	return focus_;
 		case 0x1A0000:	return tab_;
+		case 0x1E0000:	return scrollList_.select_;
 		}
 		return base.GetTouchValue(type, index);
 	}
@@ -531,6 +533,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		case 0xE0000:	value1_ = value;	break;
 		case 0x180000:	focus_ = value;		break;
 		case 0x1A0000:	tab_ = value;		break;
+		case 0x1E0000:	scrollList_.select_ = value;	break;
 		default:		base.SetTouchValue(type, value);	break;
 		}
 	}

@@ -316,6 +316,9 @@ public class Racer : HumanBase
 	{
 		if (goal_) {
 			speed_ *= 0.9f;
+			if (0 < h_) {
+				Fly();
+			}
 			Run();
 			return;
 		}
