@@ -10,5 +10,14 @@ public class FormManager : FormManagerBase {
 	public static FormManager GetInstance() {
 		return instance_;
 	}
+
+	/// <summary>
+	/// 一番上の画面を進め, ゲーム中ならその上にどの画面があってもプレイヤーのデータを毎フレーム整える.
+	/// </summary>
+	public override void Execute() {
+		base.Execute();
+		main.AppData apdat = main.AppData.GetInstance();
+		if (apdat.player_ != null) apdat.player_.UpdateDatas();
+	}
 }
 }

@@ -196,6 +196,7 @@ public partial class GameForm : MapFormBase {
 
 	public override bool Init() {
 		base.Init();
+		apdat_.player_.updateDatasFlag_ = true;
 		SetView();
 		CreateOffScreen();
 		snows_ = new Snow(GetScale,

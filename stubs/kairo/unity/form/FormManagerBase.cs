@@ -59,7 +59,7 @@ public class FormManagerBase {
         return forms_.Count == 0 ? null : forms_[forms_.Count - 1];
     }
 
-    public void Execute() {
+    public virtual void Execute() {
         FormBase top = GetTopForm();
         if (top != null) top.Update();
     }
