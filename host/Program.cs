@@ -23,6 +23,7 @@ while (!driver.IsEnded() && (line = input.ReadLine()) != null) {
         case "key": driver.Frames(p.Length > 2 ? int.Parse(p[2]) : 1, int.Parse(p[1])); break;
         case "tap": driver.Tap(int.Parse(p[1]), int.Parse(p[2])); break;
         case "drag": driver.Drag(int.Parse(p[1]), int.Parse(p[2]), int.Parse(p[3]), int.Parse(p[4])); break;
+        case "pinch": driver.Pinch(int.Parse(p[1]), int.Parse(p[2]), int.Parse(p[3])); break;
         case "answer": driver.Answer(int.Parse(p[1])); break;
         case "text": driver.Text(line.Trim().Substring(4).Trim()); break;
         case "screen": Console.Write(driver.Screen()); break;

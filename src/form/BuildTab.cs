@@ -30,7 +30,7 @@ public class BuildTab {
 			if(model == null || model.find_ != 0) {
 				continue;
 			}
-			if(tab == 0 ? model.type_ == 6 || model.type_ == 7 : model.type_ == 8) {
+			if(tab == 0 ? model.type_ == 1 || model.type_ == 6 || model.type_ == 7 : model.type_ == 8) {
 				content_.Add(model);
 			}
 		}

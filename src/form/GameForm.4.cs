@@ -560,7 +560,7 @@ public partial class GameForm : MapFormBase
             {
                 // Riders are sent home before the nodes are destroyed, so no one is left on a
                 // removed lift.
-                for (int ii = 0; ii < set.lift_[i].humans_.Count; ii++)
+                for (int ii = set.lift_[i].humans_.Count - 1; 0 <= ii; ii--)
                 {
                     set.lift_[i].humans_[ii].ForceGoHome(0);
                 }
@@ -634,14 +634,13 @@ public partial class GameForm : MapFormBase
                             slopeEntCount++;
                         }
                     }
-                    // This check is stricter than the one in DestructChip: it refuses when one or
-                    // fewer other entrances of a kind remain.
-                    if (hotelEntCount <= 1)
+                    // Refused when no other entrance of a kind would remain.
+                    if (hotelEntCount < 1)
                     {
                         Push(SubForm.MakeDialog(LT("ホテルに入れなくなります")));
                         return false;
                     }
-                    if (slopeEntCount <= 1)
+                    if (slopeEntCount < 1)
                     {
                         Push(SubForm.MakeDialog(LT("ゲレンデに出れなくなります")));
                         return false;

@@ -211,7 +211,7 @@ public partial class GameForm : MapFormBase {
 
 	/// <summary>
 	/// 台本が残っていればそれを進めるサブフォームを出す. メインではメニューのソフトラベルでメインメニューを開く.
-	/// _update を回し, 日が変わっていればセーブする.
+	/// _update を回し, 日が変わっていればセーブする (最高資金などのシステムデータも: 続きとタイトルの記録が揃う).
 	/// </summary>
 	public override bool Update() {
 		base.Update();
@@ -242,7 +242,7 @@ public partial class GameForm : MapFormBase {
 		}
 		if (reserveSave_) {
 			reserveSave_ = false;
-			apdat_.SaveGame(false);
+			apdat_.SaveGame(true);
 		}
 		return true;
 	}
@@ -379,6 +379,10 @@ public partial class GameForm : MapFormBase {
 		if (state_ == STATE_DEVELOP || state_ == STATE_DEVELOP_RESERVE) {
 			ProcessDevelop(chip, decide);
 			return;
+		}
+		// 移動のコマンドから来ると, 押したコマンドと一緒に閉じられているので出し直す.
+		if (buildCommand_ == null && state_ == STATE_REPLACE && replaceModel_ != null) {
+			OpenBuildCommand(state_);
 		}
 		if (buildCommand_ != null) {
 			buildCommand_.Update(state_);

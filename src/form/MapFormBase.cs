@@ -26,7 +26,6 @@ public abstract class MapFormBase : MyFormBase {
 	public Offscreen offScreen_;
 	/// <summary>動かないマップの層を描き直す.</summary>
 	public bool resetOffscreen_ = true;
-	int[] cursor_ = new int[2];
 
 	public MapFormBase(int id) : base(id) {
 	}
@@ -66,8 +65,10 @@ public abstract class MapFormBase : MyFormBase {
 		ClampCamera();
 	}
 
+	/// <summary>カーソルは今のマップのもの (MapBase.curX_, curY_; マップと一緒にセーブされる).</summary>
 	public int[] GetCursor() {
-		return new int[] { cursor_[0], cursor_[1] };
+		MapBase map = GetCurrentMap();
+		return new int[] { map.curX_, map.curY_ };
 	}
 
 	/// <summary>
@@ -76,14 +77,14 @@ public abstract class MapFormBase : MyFormBase {
 	/// </summary>
 	public void SetCursor(int x, int y, bool center = false) {
 		MapBase map = GetCurrentMap();
-		cursor_[0] = main.AppData.Clamp(x, map.bboxX_, map.bboxX_ + map.bboxW_);
-		cursor_[1] = main.AppData.Clamp(y, map.bboxY_, map.bboxY_ + map.bboxH_);
+		map.curX_ = main.AppData.Clamp(x, map.bboxX_, map.bboxX_ + map.bboxW_);
+		map.curY_ = main.AppData.Clamp(y, map.bboxY_, map.bboxY_ + map.bboxH_);
 		if (center) {
-			camX_ = cursor_[0] - GetGameWidth() / 2;
-			camY_ = cursor_[1] - GetGameHeight() / 2;
+			camX_ = map.curX_ - GetGameWidth() / 2;
+			camY_ = map.curY_ - GetGameHeight() / 2;
 		} else {
-			camX_ = main.AppData.Clamp(camX_, cursor_[0] - GetGameWidth(), cursor_[0]);
-			camY_ = main.AppData.Clamp(camY_, cursor_[1] - GetGameHeight(), cursor_[1]);
+			camX_ = main.AppData.Clamp(camX_, map.curX_ - GetGameWidth(), map.curX_);
+			camY_ = main.AppData.Clamp(camY_, map.curY_ - GetGameHeight(), map.curY_);
 		}
 		ClampCamera();
 	}

@@ -79,8 +79,9 @@ public partial class MyFormBase : FormBase {
 		return formMan_.Push(form);
 	}
 
+	/// <summary>この画面を閉じる. 次の画面を積んだ後 (Push してから Pop) でも閉じるのはこの画面.</summary>
 	public bool Pop() {
-		return formMan_.Pop();
+		return formMan_.Remove(this);
 	}
 
 	/// <summary>ソフトラベルを番号 (AppData.softLabels_ の並び) で出す.</summary>

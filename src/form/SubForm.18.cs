@@ -986,25 +986,6 @@ public partial class SubForm : MyFormBase, JRunnable {
 		return new int[] { g.GetOriginX(), g.GetOriginY(), w, h };
 	}
 
-	/** ダイアログのボタン. anchor は文字の位置, x はボタンの中心. */
-	void DrawSelectBox(Graphics g, string text, int x, int y, int w, int anchor, bool active, bool select, TouchArea touch) {
-		int h = 20;
-		int bx = x - w / 2;
-		if(select) {
-			DrawSelectBox(g, bx, y, w, h);
-		} else {
-			g.SetColor(91, 138, 204);
-			g.FillRect(bx, y, w, h);
-			g.SetColor(255, 255, 255);
-			g.FillRect(bx + 1, y + 1, w - 2, h - 2);
-		}
-		g.SetColor(active ? AppData.COLOR_FONT_BLACK : AppData.COLOR_FONT_GRAY);
-		g.DrawString(text, x, y + h / 2, anchor | 32);
-		if(touch != null) {
-			AddTouch(g, bx, y, w, h, touch);
-		}
-	}
-
 	/** 他のタッチの裏の全画面: 戻る. */
 	void AddTouchFullBack() {
 		GameView.AddTouch(KEY_SOFT2);

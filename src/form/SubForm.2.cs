@@ -450,6 +450,13 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				// extension in place of the normal result screen.
 				switch(inv_.get_[0][0]) {
 				case 7:
+					// 閉じている隠し区画を一つ開ける
+					for(int a=0; a<apdat_.hideArea_.Length; a++) {
+						if(apdat_.hideArea_[a].open_ == -1) {
+							apdat_.hideArea_[a].open_ = 1;
+							break;
+						}
+					}
 					Push(new SubForm(TYPE_HOTEL_EXTENSION));
 					break;
 

@@ -85,6 +85,10 @@ namespace form
                 if (invention.IsExe())
                 {
                     invention.exeTime_ += add;
+                    if (invention.time_ <= invention.exeTime_)
+                    {
+                        Push(SubForm.CreateInventionEnd(invention));
+                    }
                 }
             }
             // The sync countdown is kept at zero or above; it only decreases here.

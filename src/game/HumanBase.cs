@@ -76,6 +76,7 @@ public abstract class HumanBase : ScriptObjectBase
 
 	public java.util.Vector<int[]> script_ = new java.util.Vector<int[]>();
 	int[] curScript_;
+	int[] lastAdded_;
 
 	int[] drawPosTmp_ = new int[2];
 	int[] heightTmp_ = new int[1];
@@ -400,9 +401,19 @@ public abstract class HumanBase : ScriptObjectBase
 		}
 	}
 
+	/// <summary>
+	/// At the end; while a command runs (StartScript to EndScript), right after it and the ones it
+	/// added before, so a command that adds its follow-ups and then removes itself is replaced by
+	/// them in place.
+	/// </summary>
 	internal void AddCommand(int[] scr)
 	{
-		script_.AddElement(scr);
+		if (curScript_ == null) {
+			script_.AddElement(scr);
+			return;
+		}
+		script_.InsertElementAt(scr, script_.IndexOf(lastAdded_) + 1);
+		lastAdded_ = scr;
 	}
 
 	/// <summary>
@@ -485,7 +496,7 @@ public abstract class HumanBase : ScriptObjectBase
 	/// </summary>
 	internal int[] StartScript()
 	{
-		curScript_ = script_.ElementAt(0);
+		curScript_ = lastAdded_ = script_.ElementAt(0);
 		return curScript_;
 	}
 

@@ -616,13 +616,14 @@ public partial class AppData {
 	}
 
 	/// <summary>
-	/// フォーム formId が一番上のとき, 条件の揃った自動イベントを積み, 積んだ先頭のイベントを進める.
-	/// 画面を出したら true (そのフレームの処理を止める).
+	/// フォーム formId が一番上のとき, 条件の数を数え直し (EventData.AlreadyTermCount), 条件の揃った
+	/// 自動イベントを積み, 積んだ先頭のイベントを進める. 画面を出したら true (そのフレームの処理を止める).
 	/// </summary>
 	public bool ExeEvent(int formId) {
 		FormBase top = FormManager.GetInstance().GetTopForm();
 		if (!(top is MyFormBase) || ((MyFormBase)top).GetId() != formId) return false;
 		Vector<DelayEvent> stock = player_.delayEventStock_;
+		EventData.AlreadyTermCount();
 		for (int i = 0; i < eventList_.Length; i++) {
 			if (eventList_[i] == null) continue;
 			DelayEvent d = eventList_[i].ExeAutoEvent(true);

@@ -7,7 +7,8 @@
 // AddTouch(id) covers the whole screen with value 20. The host's touches (AppDriver.Tap/Drag) are
 // dispatched at the start of the next frame, to the top form, against the areas of the last
 // frame drawn: press (0) on the area under the point, drag (8) to an area with TouchOption.Drag,
-// click (5) when released on the area pressed, then release (1). The form's OnTouchEvent gets
+// click (5) when released on the area pressed, then release (1); a pinch (12) goes to the area under
+// its point with the change of the pinch. The form's OnTouchEvent gets
 // each; when it returns true for the click, the framework acts on the area's value: a value with
 // bits in the upper 16 is a touch type, given to the form as SetTouchValue(value, value & 0xFFFF);
 // any other value n clicks key 1 << n (Canvas.KeyClick).
@@ -27,6 +28,7 @@ public class GameView {
     const int RELEASE = 1;
     const int CLICK = 5;
     const int DRAG = 8;
+    const int PINCH = 12;
     const int FULL_SCREEN_KEY = 20;
     static readonly GameView instance_ = new GameView();
 
@@ -125,6 +127,10 @@ public class GameView {
         events_.Enqueue(new int[] { RELEASE, x, y });
     }
 
+    internal void Pinch(int x, int y, int amount) {
+        events_.Enqueue(new int[] { PINCH, x, y, amount });
+    }
+
     /// <summary>Hands the touches queued since the last frame to the top form.</summary>
     internal void Dispatch(FormBase top) {
         while (events_.Count > 0) {
@@ -136,6 +142,10 @@ public class GameView {
             if (ev[0] == PRESS) {
                 pressed_ = Hit(x, y);
                 Send(top, PRESS, x, y, 0, 0);
+            } else if (ev[0] == PINCH) {
+                pressed_ = Hit(x, y);
+                Send(top, PINCH, x, y, 0, 0, ev[3]);
+                pressed_ = null;
             } else if (ev[0] == DRAG) {
                 TouchOption drag = pressed_ == null ? null : pressed_.option_;
                 if (drag != null) Send(top, DRAG, x, y, dx * drag.dragX_, dy * drag.dragY_);
@@ -156,8 +166,8 @@ public class GameView {
         return hit;
     }
 
-    bool Send(FormBase top, int type, int x, int y, int dx, int dy) {
-        return pressed_ == null || top == null || top.OnTouchEvent(new TouchEvent(type, x, y, dx, dy, pressed_));
+    bool Send(FormBase top, int type, int x, int y, int dx, int dy, int pinch = 0) {
+        return pressed_ == null || top == null || top.OnTouchEvent(new TouchEvent(type, x, y, dx, dy, pressed_, pinch));
     }
 
     static void Act(FormBase top, TouchComponent area) {

@@ -1227,6 +1227,8 @@ namespace game.map
 				StreamUtil.WriteInt(os, developData_[i].ay_);
 			}
 			StreamUtil.WriteInt(os, liftRunningCost_);
+			StreamUtil.WriteInt(os, curX_);
+			StreamUtil.WriteInt(os, curY_);
 			List<Building> builds = new List<Building>();
 			foreach (MapChip[] chips in mapchips_) {
 				foreach (MapChip chip in chips) {
@@ -1282,6 +1284,8 @@ namespace game.map
 				developData_.Add(new DevelopData(ax, StreamUtil.ReadInt(ism)));
 			}
 			liftRunningCost_ = StreamUtil.ReadInt(ism);
+			curX_ = StreamUtil.ReadInt(ism);
+			curY_ = StreamUtil.ReadInt(ism);
 			foreach (MapChip[] chips in mapchips_) {
 				foreach (MapChip chip in chips) {
 					chip.Load(ism);

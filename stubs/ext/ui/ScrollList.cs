@@ -5,8 +5,9 @@
 // the list is made. DrawList calls the form's DrawItem for each item shown, which draws it and
 // returns its size {w, h} (the last two numbers of what it returns). Each item shown is a touch
 // area that clicks the list's touch key; the next Update reads where the touch was: on an item it
-// selects it, on the selected item it presses the decide key. Drags are not passed to lists here,
-// so AddTouchSlipScroll adds nothing.
+// selects it, on the selected item it presses the decide key. A drag that starts on an item
+// scrolls the list by whole rows and takes the selection along into the rows shown; the areas
+// DrawList adds are all the drag area there is, so AddTouchSlipScroll adds nothing.
 using System.Collections;
 using kairo.unity.ui;
 using surface;
@@ -21,7 +22,7 @@ public class ScrollList {
     const int KEY_LEFT = 1 << 16;
     const int KEY_RIGHT = 1 << 18;
     const int KEY_FIRE = 1 << 20;
-    const int TOUCH_KEY = 22;
+    const int TOUCH_KEY = 23; // a key bit nothing else uses (21 and 22 are the soft keys)
 
     public IList list_;
     public int select_;
@@ -35,6 +36,8 @@ public class ScrollList {
     readonly int itemWidth_;
     /// <summary>The items drawn last: {index, x, y, w, h} on the screen.</summary>
     readonly System.Collections.Generic.List<int[]> drawn_ = new System.Collections.Generic.List<int[]>();
+    /// <summary>The touch y a drag on this list has been followed to, or -1.</summary>
+    int dragY_ = -1;
 
     public ScrollList(IList list, int showMax, int itemHeight, int div = 1, int itemWidth = 0) {
         list_ = list;
@@ -75,17 +78,38 @@ public class ScrollList {
         if (keys[2] && select % div_ != 0) select--;
         if (keys[3] && select % div_ != div_ - 1) select++;
         if (0 <= select && select < list_.Count) select_ = select;
+        Drag();
         ResetCamera();
     }
 
-    void Touch(Canvas canvas) {
+    /// <summary>Follows a touch held since it was pressed on one of this list's items.</summary>
+    void Drag() {
         GameView view = GameView.GetInstance();
-        foreach (int[] r in drawn_) {
-            if (r[1] <= view.lastTouchX && view.lastTouchX < r[1] + r[3] && r[2] <= view.lastTouchY && view.lastTouchY < r[2] + r[4]) {
-                if (r[0] == select_) canvas.KeyClick(KEY_FIRE);
-                select_ = r[0];
-            }
+        if (!view.CheckFirstTouch(TOUCH_KEY) || dragY_ < 0 && Hit(view) < 0) {
+            dragY_ = -1;
+            return;
         }
+        if (dragY_ < 0) dragY_ = view.lastTouchY;
+        int rows = (dragY_ - view.lastTouchY) / itemHeight_;
+        if (rows == 0) return;
+        dragY_ -= rows * itemHeight_;
+        ScrollTo(scrollValue_ / div_ + rows);
+        select_ = System.Math.Max(scrollValue_ + select_ % div_, System.Math.Min(select_, scrollValue_ + (Rows() - 1) * div_ + select_ % div_));
+    }
+
+    /// <summary>The item drawn under the last touch, or -1.</summary>
+    int Hit(GameView view) {
+        foreach (int[] r in drawn_) {
+            if (r[1] <= view.lastTouchX && view.lastTouchX < r[1] + r[3] && r[2] <= view.lastTouchY && view.lastTouchY < r[2] + r[4]) return r[0];
+        }
+        return -1;
+    }
+
+    void Touch(Canvas canvas) {
+        int hit = Hit(GameView.GetInstance());
+        if (hit < 0) return;
+        if (hit == select_) canvas.KeyClick(KEY_FIRE);
+        select_ = hit;
     }
 
     /// <summary>Puts the selection in range and scrolls so that its row is shown.</summary>
@@ -122,7 +146,7 @@ public class ScrollList {
             int[] size = draw(g, ix, iy, list_[i], i == select_, i, -1, -1);
             int w = size[size.Length - 2], h = size[size.Length - 1];
             if (!touch) continue;
-            GameView.AddTouch(g, 0, ix, iy, w, h, TOUCH_KEY);
+            GameView.AddTouch(g, TOUCH_KEY, ix, iy, w, h, TOUCH_KEY);
             drawn_.Add(new int[] { i, g.GetOriginX() + ix, g.GetOriginY() + iy, w, h });
         }
         g.PopClip();
@@ -137,7 +161,7 @@ public class ScrollList {
         g.FillRect(x, y + h * (scrollValue_ / div_) / rows, 4, h * Rows() / rows);
     }
 
-    /// <summary>An area whose drags would scroll the list: drags are not passed to lists here.</summary>
+    /// <summary>An area whose drags scroll the list: the items DrawList adds are that area here.</summary>
     public void AddTouchSlipScroll(Graphics g, int x, int y, int w, int h, int itemHeight, int count, int shown, int div) {
     }
 

@@ -57,13 +57,13 @@ public static partial class Lib {
 
     // ---- ratios and maths ----
 
-    /// <summary>value as a percentage of max (0 when max is 0).</summary>
+    /// <summary>value as a percentage of max, at most 100 (0 when max is 0): callers index tables and size bars by it.</summary>
     public static int GetRatio(long value, long max) {
-        return max == 0 ? 0 : (int)(value * 100 / max);
+        return max == 0 ? 0 : (int)Math.Min(100, value * 100 / max);
     }
 
     public static int GetRatio(float value, float max) {
-        return max == 0 ? 0 : (int)(value * 100 / max);
+        return max == 0 ? 0 : (int)Math.Min(100, value * 100 / max);
     }
 
     /// <summary>The pages that count items fill at perPage a page (at least 1).</summary>

@@ -1,6 +1,6 @@
 // Does Unity's part for the program (the frame loop of the framework's player): makes the
 // application start (OnCreate), runs frames (touches, keys, OnUpdate, OnDraw), ends it (OnDestroy),
-// and takes the host's commands: held keys, taps and drags, dialog answers, panel texts, and the
+// and takes the host's commands: held keys, taps, drags and pinches, dialog answers, panel texts, and the
 // last frame's picture for `screen`.
 using System.Text;
 using kairo.unity.ui;
@@ -67,6 +67,12 @@ public class AppDriver {
             Frame();
         }
         view_.Release(x2, y2);
+        Frame();
+    }
+
+    /// <summary>A two-finger pinch at x,y that changes the pinch by amount (scale percent; negative to zoom out).</summary>
+    public void Pinch(int x, int y, int amount) {
+        view_.Pinch(x, y, amount);
         Frame();
     }
 

@@ -2,14 +2,15 @@
 // The game's cfg.MyConfig derives from it and repeats the settings with this game's values. Code
 // reads them through Config, so the first use of Config copies every setting from the class that
 // derives from it (same name and type): Config.X then holds MyConfig's value. MyConfig needs no
-// code for this. PAD_B is the framework's own key bit for the pad's B button.
+// code for this. PAD_B is the framework's own key bit for the pad's B button: key 0, the key that
+// the capture screen's shutter button clicks (GameForm: Click(0, 0, 1); ProCapture reads PAD_B).
 using System;
 using System.Linq;
 using System.Reflection;
 
 namespace kairo.common.cfg {
 public class Config {
-    public const int PAD_B = 1 << 21;
+    public const int PAD_B = 1 << 0;
 
     public static bool DEBUG;
     public static bool PRINT;

@@ -1,9 +1,10 @@
 // Stands in for the framework's screen stack (kairo.unity.form.FormManagerBase): the forms on
 // screen, bottom first. Push puts a form on top and calls its Init; Pop takes the top form off
-// (Finish) and resumes the one below; ChangeCurrentForm makes a form the only one, or, when it is
-// already on the stack, takes off the forms above it and resumes it. Execute updates the top
-// form; OnDraw draws every form, bottom first, into a new frame record, with the touch areas of
-// the top form.
+// (Finish) and resumes the one below; Remove takes a given form off, wherever it stands (a form
+// that closes itself after pushing the next one); ChangeCurrentForm makes a form the only one,
+// or, when it is already on the stack, takes off the forms above it and resumes it. Execute
+// updates the top form; OnDraw draws every form, bottom first, into a new frame record, with the
+// touch areas of the top form.
 using System.Collections.Generic;
 using kairo.unity.ui;
 
@@ -22,6 +23,12 @@ public class FormManagerBase {
         if (forms_.Count == 0) return false;
         RemoveTop();
         if (forms_.Count > 0) GetTopForm().Resume();
+        return true;
+    }
+
+    public bool Remove(FormBase form) {
+        if (form == GetTopForm()) return Pop();
+        if (forms_.Remove(form)) form.Finish();
         return true;
     }
 

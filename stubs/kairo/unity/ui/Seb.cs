@@ -1,21 +1,26 @@
 // Stands in for the framework's sprite sequence (kairo.unity.ui.Seb): frames of layered sprites.
 // A sprite is int[12]: [1] image index, [2] u, [3] v, [4] width, [5] height, [6] x offset,
 // [7] y offset, [8] flip x, [9] flip y, [10] flash flag, [11] flash colour. The package holds no
-// art, so every sequence is blank: one frame of LAYERS blank 16x16 sprites (as many layers as any
-// caller reads), which is also the answer for any frame asked. Drawing records the sprite as
-// resource/seb/frame and its position.
+// art, so a sequence is blank: one frame of LAYERS blank 16x16 sprites (as many layers as any
+// caller reads), which is also the answer for any frame asked; or it holds the frames that its
+// set's sprite table gives (see ResourceManager), a frame past the last read as frame % count.
+// Drawing records the sprite as resource/seb/frame and its position.
 namespace kairo.unity.ui {
 public class Seb {
     internal const int SIZE = 16;
     const int LAYERS = 9;
     readonly ResourceManager manager_;
     readonly int index_;
-    readonly int[][] layers_ = new int[LAYERS][];
+    readonly int[][][] frames_;
 
-    internal Seb(ResourceManager manager, int index) {
+    internal Seb(ResourceManager manager, int index, int[][][] frames = null) {
         manager_ = manager;
         index_ = index;
-        for (int i = 0; i < LAYERS; i++) layers_[i] = new int[] { 0, 0, 0, 0, SIZE, SIZE, 0, 0, 0, 0, 0, 0 };
+        if (frames == null) {
+            frames = new int[][][] { new int[LAYERS][] };
+            for (int i = 0; i < LAYERS; i++) frames[0][i] = new int[] { 0, 0, 0, 0, SIZE, SIZE, 0, 0, 0, 0, 0, 0 };
+        }
+        frames_ = frames;
     }
 
     public ResourceManager GetManager() {
@@ -23,7 +28,7 @@ public class Seb {
     }
 
     public int GetMaxFrame() {
-        return 1;
+        return frames_.Length;
     }
 
     public int GetCurFrame() {
@@ -35,15 +40,15 @@ public class Seb {
     }
 
     public int GetLayersNum() {
-        return layers_.Length;
+        return frames_[0].Length;
     }
 
     public int[][] GetSprites(int frame) {
-        return layers_;
+        return frames_[frame % frames_.Length];
     }
 
     public int[] GetSprite(int frame, int layer = 0) {
-        return layers_[layer];
+        return GetSprites(frame)[layer];
     }
 
     public int[] GetBoundingRect() {
