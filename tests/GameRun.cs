@@ -59,6 +59,15 @@ public static class GameRun {
 
 	public static string Screen() => Driver.Screen();
 
+	/// <summary>Runs frames until done, answering every talk or form that opens (Settle); fails after max frames.</summary>
+	public static void RunUntil(Func<bool> done, int max) {
+		for (int i = 0; i < max && !done(); i++) {
+			Driver.Frames(1);
+			if (!(Top is GameForm)) Settle();
+		}
+		Assert.True(done(), "not reached in " + max + " frames");
+	}
+
 	/// <summary>Taps the touch area under the drawn string that holds text.</summary>
 	public static void TapText(string text) {
 		string screen = Screen();
