@@ -1,0 +1,493 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using data;
+using form;
+using game;
+using game.map;
+using kairo.unity.form;
+using main;
+using Xunit;
+
+namespace tests {
+/// <summary>
+/// The main menu and the screens it and the resort open: jobs 6 (facility screens), 7 (research),
+/// 8 (adverts and fans), 10 (sponsors), 11 (guests), 12 (information), and the rules they rest on.
+/// </summary>
+public class MenuTests {
+	const int LEFT = 1 << 16, RIGHT = 1 << 18, SOFT2 = 1 << MyFormBase.KEY_SOFT2;
+
+	static AppData Apdat => GameRun.Apdat;
+	static Player Player => GameRun.Apdat.player_;
+	static Map CurrentMap => (Map)Player.GetCurrentMap();
+
+	static void Key(int key, int after = 5) {
+		GameRun.Driver.Frames(1, key);
+		GameRun.Driver.Frames(after);
+	}
+
+	/// <summary>The touch area (its screen line) level with the drawn string text (the last drawn, so the top form's), nearest to it.</summary>
+	static string RowArea(string text) {
+		string screen = GameRun.Screen();
+		Match s = Regex.Matches(screen, @"^string (-?\d+),(-?\d+) \d+ ""(.*)""$", RegexOptions.Multiline).LastOrDefault(m => m.Groups[3].Value == text);
+		Assert.True(s != null, "no string \"" + text + "\" on screen:\n" + screen);
+		int x = int.Parse(s.Groups[1].Value), y = int.Parse(s.Groups[2].Value) + 4;
+		Match area = Regex.Matches(screen, @"^touch \S+ \S+ (-?\d+),(-?\d+),(\d+),(\d+)$", RegexOptions.Multiline)
+			.Where(m => Rect(m)[1] <= y && y < Rect(m)[1] + Rect(m)[3] && Rect(m)[2] < 240)
+			.OrderBy(m => Math.Abs(Rect(m)[0] + Rect(m)[2] / 2 - x)).FirstOrDefault();
+		Assert.True(area != null, "no touch area by \"" + text + "\":\n" + screen);
+		return area.Value;
+	}
+
+	static int[] Rect(Match touch) => touch.Groups.Values.Skip(1).Select(g => int.Parse(g.Value)).ToArray();
+
+	static void Tap(string area) {
+		int[] r = Rect(Regex.Match(area, @"(-?\d+),(-?\d+),(\d+),(\d+)$"));
+		GameRun.Driver.Tap(r[0] + r[2] / 2, r[1] + r[3] / 2);
+		GameRun.Driver.Frames(5);
+	}
+
+	/// <summary>Drags the list up a few rows at a time until the string text is shown.</summary>
+	static void ScrollTo(string text) {
+		for (int i = 0; i < 5 && !GameRun.Screen().Contains("\"" + text + "\""); i++) GameRun.Driver.Drag(120, 150, 120, 70);
+	}
+
+	/// <summary>
+	/// Taps a row to select it, and again to decide if the first tap only selected it (the same
+	/// form still shows the same touch area).
+	/// </summary>
+	static void Choose(string text) {
+		string area = RowArea(text);
+		FormBase top = GameRun.Top;
+		Tap(area);
+		if (GameRun.Top == top && GameRun.Screen().Split('\n').Contains(area)) Tap(area);
+	}
+
+	/// <summary>The main menu from the main screen, then a category and an item of it.</summary>
+	static void Menu(string category, string item) {
+		GameRun.Settle();
+		GameRun.TapText("Menu");
+		GameRun.Driver.Frames(15);
+		Choose(category);
+		Choose(item);
+	}
+
+	/// <summary>Back (right soft key) until the main screen is on top.</summary>
+	static void Close() {
+		for (int i = 0; i < 10 && !(GameRun.Top is GameForm); i++) Key(SOFT2);
+	}
+
+	/// <summary>Runs the resort, passing what opens on the way (OK), until done.</summary>
+	static void RunUntil(Func<bool> done, int max = 20000) {
+		for (int i = 0; i < max && !done(); i++) Key(GameRun.Top is GameForm ? 0 : GameRun.KEY_OK, 1);
+		Assert.True(done(), "top " + GameRun.Top + ":\n" + GameRun.Screen());
+	}
+
+	/// <summary>Runs the resort until the top form is a SubForm of kind type.</summary>
+	static SubForm RunUntil(int type) {
+		RunUntil(() => GameRun.Top is SubForm f && f.type_ == type);
+		return (SubForm)GameRun.Top;
+	}
+
+	/// <summary>Cursor onto the building and OK twice: its commands, then its info.</summary>
+	static void OpenInfo(Building build) {
+		GameRun.Settle();
+		int[] c = build.parent_.GetCellCenter();
+		Apdat.frmGame_.SetCursor(c[0], c[1], true);
+		Key(GameRun.KEY_OK);
+		Key(GameRun.KEY_OK);
+	}
+
+	/// <summary>Issue 6: the menu opens each category; 建築 opens the build palette.</summary>
+	[Fact]
+	public void MainMenuOpensEachCategory() {
+		GameRun.NewGame();
+		GameRun.TapText("Menu");
+		GameRun.Driver.Frames(15);
+		SubForm menu = Assert.IsType<SubForm>(GameRun.Top);
+		foreach (string[] c in new[] { new[] { "開発", "研究" }, new[] { "運営", "広告" }, new[] { "情報", "収支表" }, new[] { "ｼｽﾃﾑ", "遊び方" } }) {
+			Choose(c[0]);
+			Assert.Contains("\"" + c[1] + "\"", GameRun.Screen());
+			Key(SOFT2);
+			Assert.DoesNotContain("\"" + c[1] + "\"", GameRun.Screen());
+		}
+		Choose("建築");
+		Assert.Equal(SubForm.TYPE_BUILD_2, Assert.IsType<SubForm>(GameRun.Top).type_);
+		GameRun.Settle();
+	}
+
+	/// <summary>Job 7: a research started from the menu runs with the clock, ends, and gives its result.</summary>
+	[Fact]
+	public void AResearchStartsRunsAndEndsWithItsResult() {
+		GameRun.NewGame();
+		Invention wood = Apdat.inventionList_[0];
+		Harvest reward = Apdat.harvestList_[wood.get_[0][1]];
+		int points = Player.GetResearchPoint(), had = reward.GetNum();
+		Menu("開発", "研究");
+		Choose(wood.name_);
+		Assert.Equal(points - wood.cost_, Player.GetResearchPoint());
+		Assert.True(wood.IsExe());
+		Close();
+		RunUntil(SubForm.TYPE_INVENTION_END);
+		Assert.Contains("完了しました", GameRun.Screen());
+		Assert.InRange(wood.exeTime_, -1, -1);
+		GameRun.Settle();
+		Assert.Equal(had + wood.get_[0][2], reward.GetNum());
+		Assert.Equal(1, wood.exeNum_);
+	}
+
+	/// <summary>Job 6: a facility's info pages, and an upgrade with a resource: paid, used up, animated, and its level raised.</summary>
+	[Fact]
+	public void FacilityInfoPagesAndAnUpgradeWithAResource() {
+		GameRun.NewGame();
+		Building shop = CurrentMap.buildAll_.First(b => b.GetModel().IsInterestChip(false));
+		ChipModel model = shop.GetModel();
+		OpenInfo(shop);
+		Assert.Equal(SubForm.TYPE_CHIP_INFO, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Assert.Contains("\"1/3\"", GameRun.Screen());
+		Key(RIGHT);
+		Assert.Contains("\"2/3\"", GameRun.Screen());
+		Key(LEFT);
+		Harvest wood = Apdat.harvestList_[0];
+		int had = wood.GetNum(), next = model.bonusFeeLv_.GetNextExp();
+		long money = Player.GetMoney();
+		Key(GameRun.KEY_OK);
+		Assert.Equal(SubForm.TYPE_CHIP_ADD_RESOURCE, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Key(1 << 3);	// 投入個数 +1
+		Key(GameRun.KEY_OK);
+		Assert.Equal(SubForm.TYPE_CHIP_UPDATE_EVENT_2, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Assert.Equal(had - 1, wood.GetNum());
+		Assert.Equal(money - wood.GetCost(shop.parent_), Player.GetMoney());
+		GameRun.Driver.Frames(120);
+		Assert.Equal(next - wood.buildFee_, model.bonusFeeLv_.GetNextExp());
+		Close();
+	}
+
+	/// <summary>Job 8: an advert run from the menu is paid and counted, its effect adds fans, and the fan chart shows them.</summary>
+	[Fact]
+	public void AnAdvertAddsFansShownInTheFanChart() {
+		GameRun.NewGame();
+		Advert advert = Apdat.advertList_[0];
+		long money = Player.GetMoney();
+		int fans = Player.GetFanNum();
+		Menu("運営", "広告");
+		Choose(advert.name_);
+		Assert.Equal(money - advert.cost_, Player.GetMoney());
+		Assert.Equal(1, advert.exeNum_);
+		Assert.Equal(31, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Key(GameRun.KEY_OK);
+		Key(GameRun.KEY_OK);
+		Assert.True(fans < Player.GetFanNum());
+		GameRun.Settle();
+		Close();
+		Menu("情報", "ファン層");
+		Assert.Contains("合計 " + Player.GetFanNum(), GameRun.Screen());
+		Close();
+	}
+
+	/// <summary>Job 10: a sponsor contracted from its list, its contract event, and at its end the rewards and the list again.</summary>
+	[Fact]
+	public void ASponsorContractRunsToItsEndWithRewards() {
+		GameRun.NewGame();
+		Sponsor sponsor = Apdat.sponsorList_[0];
+		Menu("運営", "ｽﾎﾟﾝｻｰ");
+		Choose(sponsor.name_);
+		Tap(RowArea("契約を結ぶ"));
+		Assert.True(sponsor.IsContract());
+		Assert.Contains(sponsor, Player.contractSponsor_);
+		Assert.Contains(SubForm.TYPE_CONTRACT_EVENT, Enumerable.Range(0, FormManager.GetInstance().GetFormsNum()).Select(i => (FormManager.GetInstance().GetForm(i) as SubForm)?.type_));
+		GameRun.Settle();
+		Close();
+		int[] reward = sponsor.harvest_[0];
+		Harvest harvest = Apdat.harvestList_[reward[1]];
+		int had = harvest.GetNum();
+		RunUntil(SubForm.TYPE_CONTRACT_END);
+		Assert.False(sponsor.IsContract());
+		RunUntil(SubForm.TYPE_SPONSOR);
+		Assert.True(had < harvest.GetNum());
+		Close();
+	}
+
+	/// <summary>
+	/// Job 11: guests found (a kind not yet come is named and listed from then on); a guest tapped
+	/// on the map (focus, then again) shows its detail; the guest list shows each kind's.
+	/// </summary>
+	[Fact]
+	public void GuestsFoundAndTheirDetailFromTheMapAndTheList() {
+		GameRun.NewGame();
+		Customer[] unseen = Apdat.customerList_.Where(c => c.noUse_ != 0 && c.find_ == 1).ToArray();
+		RunUntil(() => unseen.Any(c => c.find_ == 0));
+		Customer found = Assert.Single(unseen, c => c.find_ == 0);
+		Assert.Equal(SubForm.TYPE_FIND_CUSTOMER, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Assert.Contains(found.name_, GameRun.Screen());
+		GameForm game = Apdat.frmGame_;
+		HumanCustomer guest = null;
+		for (int i = 0; i < 3000 && guest == null; i++) {
+			Key(0, 1);
+			GameRun.Settle();
+			guest = Enumerable.Range(0, Apdat.humans_[0].Size()).Select(j => Apdat.humans_[0].ElementAt(j) as HumanCustomer).FirstOrDefault(h => h != null && h.Visible() && h.school_ == null);
+		}
+		Assert.NotNull(guest);
+		game.SetCursor(guest.drawX_, guest.drawY_, true);
+		for (int i = 0; i < 2; i++) {
+			int scale = game.GetScale();
+			GameRun.Driver.Tap((guest.drawX_ - game.camX_) * scale / 100, (guest.drawY_ - 15 - guest.drawH_ / 4096 - game.camY_) * scale / 100 + MapFormBase.VIEW_Y);
+			GameRun.Driver.Frames(3);
+		}
+		Assert.Equal(SubForm.TYPE_CUSTOMER_DETAIL, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Assert.Contains("\"" + guest.GetModel().name_ + "\"", GameRun.Screen());
+		Close();
+		Menu("情報", "お客一覧");
+		ScrollTo(found.name_);
+		Choose(found.name_);
+		Assert.Contains("お客情報", GameRun.Screen());
+		Assert.Contains("\"" + found.name_ + "\"", GameRun.Screen());
+		Close();
+	}
+
+	/// <summary>Job 12: all info pages through, the ranking from it, and the achievements with the one cleared at the start.</summary>
+	[Fact]
+	public void AllInfoPagesRankingAndAchievements() {
+		GameRun.NewGame();
+		Menu("情報", "情報");
+		foreach (string title in new[] { "実績一覧", "ファン層", "収支表", "レースレコード", Player.saveName_ + "の情報" }) {
+			Key(RIGHT);
+			Assert.Contains("\"" + title + "\"", GameRun.Screen());
+		}
+		Tap(RowArea("Ranking"));
+		Assert.Equal(SubForm.TYPE_RANKING, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Assert.Contains(Player.rankName_, GameRun.Screen());
+		Close();
+		Menu("情報", "実績一覧");
+		Assert.Matches("\"" + Apdat.achieveList_.Count(a => a.clear_ == 0) + "/\\d+達成\"", GameRun.Screen());
+		Assert.Contains("\"達成済\"", GameRun.Screen());
+		Close();
+	}
+
+	/// <summary>Job 6: the facility lists (by kind, then its page of buildings; and the one by building) take the camera to the one chosen.</summary>
+	[Theory]
+	[InlineData("施設一覧", 2)]
+	[InlineData("施設の人気", 1)]
+	public void AFacilityListTakesTheCameraToTheChosenFacility(string list, int taps) {
+		GameRun.NewGame();
+		Building shop = CurrentMap.buildAll_.First(b => b.GetModel().IsInterestChip(false));
+		Menu("情報", list);
+		for (int i = 0; i < taps; i++) {
+			ScrollTo(shop.GetModel().name_);
+			Choose(shop.GetModel().name_);
+		}
+		GameRun.Driver.Frames(30);
+		Assert.IsType<GameForm>(GameRun.Top);
+		Assert.Equal(CurrentMap.GetCellCenter(shop.ax_, shop.ay_), Apdat.frmGame_.GetCursor());
+	}
+
+	//== The rules the jobs rest on
+
+	/// <summary>A research ends on the frame its time is reached, not the one before: the clock adds to every running research.</summary>
+	[Fact]
+	public void AResearchEndsWhenItsTimeIsReached() {
+		GameRun.NewGame();
+		Invention wood = Apdat.inventionList_[0];
+		Menu("開発", "研究");
+		Choose(wood.name_);
+		Close();
+		int before = Apdat.save_.ints[3];
+		Key(0, 0);
+		int add = Apdat.save_.ints[3] - before;
+		wood.exeTime_ = wood.time_ - add - 1;
+		Key(0, 0);
+		Assert.IsType<GameForm>(GameRun.Top);
+		Assert.Equal(wood.time_ - 1, wood.exeTime_);
+		Key(0, 0);
+		Assert.Equal(SubForm.TYPE_INVENTION_END, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Assert.False(wood.IsExe());
+		GameRun.Settle();
+	}
+
+	/// <summary>A research is refused, with nothing paid, without enough points or with every research slot busy.</summary>
+	[Fact]
+	public void AResearchIsRefusedWithoutPointsOrAFreeSlot() {
+		GameRun.NewGame();
+		Invention[] inv = Apdat.inventionList_;
+		foreach (Invention i in inv) i.find_ = 0;
+		Player.AddResearchPoint(inv[0].cost_ - Player.GetResearchPoint() + inv[1].cost_ - 1);
+		Menu("開発", "研究");
+		Choose(inv[0].name_);
+		Choose(inv[1].name_);
+		Assert.Contains("研究ポイントが足りません", GameRun.Screen());
+		Key(GameRun.KEY_OK);
+		Assert.False(inv[1].IsExe());
+		Player.AddResearchPoint(100);
+		Choose(inv[1].name_);
+		int points = Player.GetResearchPoint();
+		Choose(inv[2].name_);
+		Assert.Contains("これ以上研究できません", GameRun.Screen());
+		Key(GameRun.KEY_OK);
+		Assert.False(inv[2].IsExe());
+		Assert.Equal(points, Player.GetResearchPoint());
+		Close();
+	}
+
+	/// <summary>
+	/// Inventions are found by events once the one before is researched, one alone or two at once;
+	/// a hotel-extension reward opens the closed hidden area, whose chips the extension screen uncovers.
+	/// </summary>
+	[Fact]
+	public void InventionsFoundAndAHotelExtensionOpensTheHiddenArea() {
+		GameRun.NewGame();
+		Invention[] inv = Apdat.inventionList_;
+		Assert.Equal(new[] { 0, 1, 1, 1 }, inv.Select(v => (int)v.find_));
+		inv[0].exeNum_ = 1;
+		RunUntil(() => inv[1].find_ == 0);
+		Assert.Equal(1, inv[2].find_);
+		inv[1].exeNum_ = 1;
+		RunUntil(() => inv[2].find_ == 0);
+		Assert.Equal(0, inv[3].find_);
+		GameRun.Settle();
+		Invention hotel = inv.First(v => v.get_[0][0] == 7);
+		HideArea area = Apdat.hideArea_[0];
+		Func<int> hidden = () => CurrentMap.mapchips_.Sum(row => row.Count(c => c.hideID_ == area.id_));
+		Assert.True(0 < hidden());
+		hotel.exeTime_ = hotel.time_;
+		RunUntil(SubForm.TYPE_HOTEL_EXTENSION);
+		Assert.Equal(1, area.open_);
+		RunUntil(() => area.open_ == 0);
+		Assert.Equal(0, hidden());
+		GameRun.Settle();
+	}
+
+	/// <summary>
+	/// An advert is refused, unpaid and uncounted, without the money for it; one run where every fan
+	/// group is past 120% of its effect limit adds no fans and says so.
+	/// </summary>
+	[Fact]
+	public void AnAdvertIsRefusedWithoutMoneyAndAddsNoFansPastItsLimit() {
+		GameRun.NewGame();
+		Advert advert = Apdat.advertList_[0];
+		long money = Player.GetMoney();
+		Player.AddMoney(Player.MONEY_TYPE_OTHER, advert.cost_ - 1 - money);
+		Menu("運営", "広告");
+		Choose(advert.name_);
+		Assert.Contains("足りません", GameRun.Screen());
+		Assert.Equal(advert.cost_ - 1, Player.GetMoney());
+		Assert.Equal(0, advert.exeNum_);
+		Key(GameRun.KEY_OK);
+		Player.AddMoney(Player.MONEY_TYPE_OTHER, money);
+		foreach (int[] group in Player.fan_) Array.Fill(group, advert.effectMax_ * 120 / 100);
+		int fans = Player.GetFanNum();
+		Choose(advert.name_);
+		Key(GameRun.KEY_OK);
+		Key(GameRun.KEY_OK);
+		Assert.Contains("この広告では効果が無いようです", GameRun.Screen());
+		Assert.Equal(fans, Player.GetFanNum());
+		Assert.Equal(1, advert.exeNum_);
+		GameRun.Settle();
+		Close();
+	}
+
+	/// <summary>Rank up is refused while a term is unmet, or without the request cost; once both hold it is paid and the rank rises.</summary>
+	[Fact]
+	public void RankUpNeedsItsTermsAndItsCost() {
+		GameRun.NewGame();
+		Player.EventFlagOn(Player.FLAG_OPEN_RANK);
+		Rank rank = Player.rank_;
+		int num = Player.rankNum_;
+		Menu("運営", "ﾗﾝｸｱｯﾌﾟ");
+		Assert.False(Enumerable.Range(0, rank.GetTermNum()).All(rank.CheckTerm));
+		Key(GameRun.KEY_OK);
+		Assert.Contains("条件を満たしていません", GameRun.Screen());
+		Key(GameRun.KEY_OK);
+		foreach (int[] group in Player.fan_) Array.Fill(group, 1000);
+		Player.AddMoney(Player.MONEY_TYPE_OTHER, rank.requestCost_ - 1 - Player.GetMoney());
+		Key(GameRun.KEY_OK);
+		Assert.Contains("足りません", GameRun.Screen());
+		Key(GameRun.KEY_OK);
+		Player.AddMoney(Player.MONEY_TYPE_OTHER, 1);
+		Key(GameRun.KEY_OK);
+		GameRun.Driver.Frames(2);
+		Assert.Equal(0, Player.GetMoney());
+		Assert.Equal(num + 1, Player.rankNum_);
+		Assert.All(rank.openAchieve_, a => Assert.Equal(0, Apdat.achieveList_[a].find_));
+		GameRun.Settle();
+	}
+
+	/// <summary>
+	/// A building that yields a resource gathers it hour by hour; OK on it collects what is ready,
+	/// OK again shows its harvest balloon, and its info has the harvest page.
+	/// </summary>
+	[Fact]
+	public void AHarvestBuildingGathersItsResourceAndShowsItsHarvest() {
+		GameRun.NewGame();
+		Harvest crystal = Apdat.harvestList_.First(h => 0 <= h.harvestChipID_);
+		MapChip chip = CurrentMap.mapchips_[12][20];
+		chip.Build(crystal.harvestChipID_, 1, 0, 0, -1);
+		CurrentMap.UpdataMapInfo();
+		Building build = (Building)chip.building_;
+		RunUntil(() => 0 < build.harvestTime_[0][2]);
+		int ready = build.harvestTime_[0][2], had = crystal.GetNum();
+		GameRun.Settle();
+		int[] c = chip.GetCellCenter();
+		Apdat.frmGame_.SetCursor(c[0], c[1], true);
+		Key(GameRun.KEY_OK);
+		Assert.Equal(had + ready, crystal.GetNum());
+		Assert.Equal(0, build.harvestTime_[0][2]);
+		Key(GameRun.KEY_OK);
+		Assert.Contains("獲得数", GameRun.Screen());
+		Assert.Contains("\"" + crystal.name_ + "\"", GameRun.Screen());
+		GameRun.Settle();
+		Key(1 << 11);	// 情報, the command's first button
+		Key(RIGHT);
+		Assert.Contains("獲得できる資源", GameRun.Screen());
+		Assert.Contains("\"" + crystal.name_ + "\"", GameRun.Screen());
+		Close();
+	}
+
+	/// <summary>Job 12: the pumpkin shop, come at 15:00, sells its goods for money.</summary>
+	[Fact]
+	public void ThePumpkinShopSellsItsGoods() {
+		GameRun.NewGame();
+		RunUntil(SubForm.TYPE_PUMPKIN);
+		GameRun.Driver.Frames(30);
+		int[] item = Apdat.pumpkinList_[0].items_[0];
+		Harvest goods = Apdat.harvestList_[item[2]];
+		long money = Player.GetMoney();
+		int had = goods.GetNum();
+		Tap(RowArea("購入する"));
+		Assert.Equal(money - item[1], Player.GetMoney());
+		Assert.Equal(had + item[3], goods.GetNum());
+		Close();
+	}
+
+	/// <summary>Job 12: the ending's clear points count up, their total becomes the high score, which the system menu shows.</summary>
+	[Fact]
+	public void ClearPointsMakeTheHighScore() {
+		GameRun.NewGame();
+		Apdat.StartEvent(11);	// EventData row 11: the ending, due in the third year
+		RunUntil(SubForm.TYPE_CLEAR_POINT);
+		GameRun.Driver.Frames(200);
+		Tap(RowArea("次へ"));
+		long score = Apdat.sysSave_.lngs[0];
+		Assert.True(0 < score);
+		GameRun.Settle();
+		Menu("ｼｽﾃﾑ", "ハイスコア");
+		Assert.Contains("\"" + AppData.CommaSeparate(score) + "P\"", GameRun.Screen());
+		Close();
+	}
+
+	/// <summary>Job 12: summer's first day ends the season with the season's ranking, each of whose kinds opens its full list.</summary>
+	[Fact]
+	public void TheSeasonEndsWithItsRanking() {
+		GameRun.NewGame();
+		GameRun.Driver.Frames(1);
+		int summer = Enumerable.Range(1, 12).First(m => Apdat.GetSeason(m) == AppData.SEASON_SUMMER);
+		Apdat.save_.ints[2] = summer - 1;
+		Apdat.save_.ints[3] = 86399;
+		RunUntil(SubForm.FORM_SEASON);
+		GameRun.Driver.Frames(150);
+		Assert.Contains("シーズンリザルトランキング", GameRun.Screen());
+		Key(1 << 6);
+		Assert.Equal(SubForm.TYPE_RANKING, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Close();
+	}
+}
+}

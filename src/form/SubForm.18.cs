@@ -115,6 +115,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 			new object[] { LT("情報"), TYPE_ALL_INFO },
 			new object[] { LT("収支表"), TYPE_BALANCE_TABLE },
 			new object[] { LT("施設一覧"), TYPE_BUILD_LIST_2 },
+			new object[] { LT("施設の人気"), TYPE_BUILD_LIST },
 			new object[] { LT("お客一覧"), 64 },
 			new object[] { LT("資源"), TYPE_HARVEST_LIST },
 			new object[] { LT("ファン層"), -4 },
@@ -123,6 +124,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 		// ｼｽﾃﾑ
 		new object[][] {
 			new object[] { LT("遊び方"), TYPE_HELP_2 },
+			new object[] { LT("ハイスコア"), TYPE_HI_SCORE },
 			new object[] { LT("ショップ"), -5 },
 			new object[] { LT("タイトルへ"), -3 },
 			new object[] { LT("ゲーム終了"), -2 },

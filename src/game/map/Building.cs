@@ -590,7 +590,7 @@ namespace game.map
 
 		#region 商品
 		/// <summary>
-		/// Records a sale: food itemId, or the visit (-1) for price (the visit fee when 0).
+		/// Records a sale: food itemId (counted as bought), or the visit (-1) for price (the visit fee when 0).
 		/// </summary>
 		public void SetSaleInfo(int itemId, int price)
 		{
@@ -600,6 +600,7 @@ namespace game.map
 			}
 			int fee = GetVisitFee(itemId);
 			int cost = fee / 2;
+			apdat_.foodList_[itemId].buyCount_++;
 			foodStock_[itemId] = System.Math.Max(0, foodStock_[itemId] - 1);
 			foodProfit_[itemId] += fee;
 			foodCost_[itemId] += cost;

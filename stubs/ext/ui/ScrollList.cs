@@ -3,7 +3,8 @@
 // move by a row and the left and right keys by a column. The first item shown (scrollValue_, a row
 // start) follows the selection; camY_ is that scroll in pixels. SetList fills the list once, when
 // the list is made. DrawList calls the form's DrawItem for each item shown, which draws it and
-// returns its size {w, h} (the last two numbers of what it returns). Each item shown is a touch
+// returns its size {w, h} (the last two numbers of what it returns; null: the area's width and the
+// list's item height). Each item shown is a touch
 // area that clicks the list's touch key; the next Update reads where the touch was: on an item it
 // selects it, on the selected item it presses the decide key. A drag that starts on an item
 // scrolls the list by whole rows and takes the selection along into the rows shown; the areas
@@ -144,7 +145,7 @@ public class ScrollList {
             int ix = x + (i - scrollValue_) % div_ * itemWidth_;
             int iy = y + (i - scrollValue_) / div_ * itemHeight_;
             int[] size = draw(g, ix, iy, list_[i], i == select_, i, -1, -1);
-            int w = size[size.Length - 2], h = size[size.Length - 1];
+            int w = size != null ? size[size.Length - 2] : areaW, h = size != null ? size[size.Length - 1] : itemHeight_;
             if (!touch) continue;
             GameView.AddTouch(g, TOUCH_KEY, ix, iy, w, h, TOUCH_KEY);
             drawn_.Add(new int[] { i, g.GetOriginX() + ix, g.GetOriginY() + iy, w, h });
