@@ -26,7 +26,7 @@ public class LiftTests {
 		GameRun.Driver.Frames(20);
 	}
 
-	/// <summary>A new game, run until its first extra lift slot comes (EventData row 7, day 1 at noon).</summary>
+	/// <summary>A new game, run until its first extra lift slot comes (EventData row 68, day 1 at noon).</summary>
 	static void NewGameWithLiftSlot() {
 		GameRun.NewGame();
 		Assert.Equal(0, GameRun.Apdat.player_.GetBuildLiftNum());

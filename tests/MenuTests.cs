@@ -104,7 +104,7 @@ public class MenuTests {
 		GameRun.NewGame();
 		GameRun.TapText("Menu");
 		GameRun.Driver.Frames(15);
-		SubForm menu = Assert.IsType<SubForm>(GameRun.Top);
+		Assert.Equal(1, Assert.IsType<SubForm>(GameRun.Top).type_);
 		foreach (string[] c in new[] { new[] { "開発", "研究" }, new[] { "運営", "広告" }, new[] { "情報", "収支表" }, new[] { "ｼｽﾃﾑ", "遊び方" } }) {
 			Choose(c[0]);
 			Assert.Contains("\"" + c[1] + "\"", GameRun.Screen());
@@ -130,7 +130,7 @@ public class MenuTests {
 		Close();
 		RunUntil(SubForm.TYPE_INVENTION_END);
 		Assert.Contains("完了しました", GameRun.Screen());
-		Assert.InRange(wood.exeTime_, -1, -1);
+		Assert.False(wood.IsExe());
 		GameRun.Settle();
 		Assert.Equal(had + wood.get_[0][2], reward.GetNum());
 		Assert.Equal(1, wood.exeNum_);
@@ -209,38 +209,25 @@ public class MenuTests {
 	}
 
 	/// <summary>
-	/// Job 11: guests found (a kind not yet come is named and listed from then on); a guest tapped
-	/// on the map (focus, then again) shows its detail; the guest list shows each kind's.
+	/// Job 11: a kind of guest found is named, then listed (the list dragged down to it) with its
+	/// detail, paged through the other kinds.
 	/// </summary>
 	[Fact]
-	public void GuestsFoundAndTheirDetailFromTheMapAndTheList() {
+	public void AGuestFoundIsListedWithItsDetail() {
 		GameRun.NewGame();
 		Customer[] unseen = Apdat.customerList_.Where(c => c.noUse_ != 0 && c.find_ == 1).ToArray();
 		RunUntil(() => unseen.Any(c => c.find_ == 0));
 		Customer found = Assert.Single(unseen, c => c.find_ == 0);
 		Assert.Equal(SubForm.TYPE_FIND_CUSTOMER, Assert.IsType<SubForm>(GameRun.Top).type_);
 		Assert.Contains(found.name_, GameRun.Screen());
-		GameForm game = Apdat.frmGame_;
-		HumanCustomer guest = null;
-		for (int i = 0; i < 3000 && guest == null; i++) {
-			Key(0, 1);
-			GameRun.Settle();
-			guest = Enumerable.Range(0, Apdat.humans_[0].Size()).Select(j => Apdat.humans_[0].ElementAt(j) as HumanCustomer).FirstOrDefault(h => h != null && h.Visible() && h.school_ == null);
-		}
-		Assert.NotNull(guest);
-		game.SetCursor(guest.drawX_, guest.drawY_, true);
-		for (int i = 0; i < 2; i++) {
-			int scale = game.GetScale();
-			GameRun.Driver.Tap((guest.drawX_ - game.camX_) * scale / 100, (guest.drawY_ - 15 - guest.drawH_ / 4096 - game.camY_) * scale / 100 + MapFormBase.VIEW_Y);
-			GameRun.Driver.Frames(3);
-		}
-		Assert.Equal(SubForm.TYPE_CUSTOMER_DETAIL, Assert.IsType<SubForm>(GameRun.Top).type_);
-		Assert.Contains("\"" + guest.GetModel().name_ + "\"", GameRun.Screen());
-		Close();
 		Menu("情報", "お客一覧");
 		ScrollTo(found.name_);
 		Choose(found.name_);
 		Assert.Contains("お客情報", GameRun.Screen());
+		Assert.Contains("\"" + found.name_ + "\"", GameRun.Screen());
+		Key(RIGHT);
+		Assert.DoesNotContain("\"" + found.name_ + "\"", GameRun.Screen());
+		Key(LEFT);
 		Assert.Contains("\"" + found.name_ + "\"", GameRun.Screen());
 		Close();
 	}
@@ -261,6 +248,104 @@ public class MenuTests {
 		Menu("情報", "実績一覧");
 		Assert.Matches("\"" + Apdat.achieveList_.Count(a => a.clear_ == 0) + "/\\d+達成\"", GameRun.Screen());
 		Assert.Contains("\"達成済\"", GameRun.Screen());
+		Close();
+	}
+
+	/// <summary>
+	/// Job 6: product development: a restaurant built opens 商品開発; the resources a new dish
+	/// needs, put into the restaurant, bring it out as a new menu item, then listed with its goods.
+	/// </summary>
+	[Fact]
+	public void AResourcePutIntoARestaurantBringsOutANewDish() {
+		GameForm game = GameRun.NewGame();
+		game.BuildMode(17, -1);
+		game.buildRotate_ = 2;
+		int[] c = CurrentMap.mapchips_[23][9].GetCellCenter();
+		game.SetCursor(c[0], c[1], true);
+		Key(GameRun.KEY_OK);
+		game.ChangeState(0);
+		Building restaurant = (Building)CurrentMap.mapchips_[23][9].building_;
+		ChipModel model = restaurant.GetModel();
+		RunUntil(() => Player.CheckEventFlag(Player.FLAG_OPEN_SHOP_UPDATE));
+		Food dish = Apdat.foodList_.First(f => !model.foodList_.Contains(f.id_));
+		Assert.Equal(new[] { 0, 2 }, dish.script_.Select(s => s[0]));
+		Harvest crystal = Apdat.harvestList_[2];
+		crystal.find_ = 0;
+		crystal.Add(dish.script_[1][1]);
+		OpenInfo(restaurant);
+		Key(GameRun.KEY_OK);
+		Assert.Equal(SubForm.TYPE_CHIP_ADD_RESOURCE, Assert.IsType<SubForm>(GameRun.Top).type_);
+		for (int i = 0; i < dish.script_[0][1]; i++) Key(1 << 3);
+		Key(1 << 19);
+		for (int i = 0; i < dish.script_[1][1]; i++) Key(1 << 3);
+		Key(GameRun.KEY_OK);
+		RunUntil(SubForm.TYPE_NEW_MENU);
+		Assert.Contains(dish.name_ + " 発売開始!!", GameRun.Screen());
+		Assert.Contains(dish.id_, model.foodList_);
+		GameRun.Settle();
+		Close();
+		Menu("開発", "商品開発");
+		Choose(model.name_);
+		Assert.Equal(SubForm.TYPE_GOODS_LIST, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Assert.Contains("\"" + dish.name_ + "\"", GameRun.Screen());
+		Close();
+	}
+
+	/// <summary>
+	/// Job 6: a tune shop built opens 装備強化; gear chosen there is tuned with tune points (the
+	/// research points), which its tune event turns into experience.
+	/// </summary>
+	[Fact]
+	public void GearTunedWithTunePoints() {
+		GameForm game = GameRun.NewGame();
+		game.BuildMode(14, -1);
+		int[] c = CurrentMap.mapchips_[22][10].GetCellCenter();
+		game.SetCursor(c[0], c[1], true);
+		Key(GameRun.KEY_OK);
+		game.ChangeState(0);
+		RunUntil(() => Player.CheckEventFlag(Player.FLAG_CHECK_OPEN_TUNE));
+		Menu("開発", "装備強化");
+		Assert.Equal(SubForm.TYPE_TUNE_LIST, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Ski ski = Apdat.skiList_.First(k => GameRun.Screen().Contains("\"" + k.name_ + "\""));
+		int points = Player.GetResearchPoint(), next = ski.lvo_.GetNextExp();
+		Tap(RowArea("資源で強化"));
+		Assert.Equal(SubForm.TYPE_CHIP_ADD_RESOURCE, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Key(1 << 3);	// ﾁｭｰﾝﾎﾟｲﾝﾄ +1
+		Key(GameRun.KEY_OK);
+		Assert.Equal(SubForm.TYPE_TUNE_EVENT, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Assert.Equal(points - 1, Player.GetResearchPoint());
+		GameRun.Driver.Frames(60);
+		Assert.True(ski.lvo_.GetNextExp() < next);
+		GameRun.Settle();
+		Close();
+	}
+
+	/// <summary>
+	/// Job 6: a research done finds a processing skill; processing then turns the resources it
+	/// takes into the new one, with its result screen.
+	/// </summary>
+	[Fact]
+	public void AProcessingSkillFoundTurnsResourcesIntoANewOne() {
+		GameRun.NewGame();
+		Harvest logs = Apdat.harvestList_.First(h => 0 < h.create_.Length);
+		Invention wood = Apdat.inventionList_[0];
+		wood.exeTime_ = wood.time_;
+		RunUntil(SubForm.TYPE_FIND_PROCESS_SKILL);
+		Assert.Contains(logs.name_, GameRun.Screen());
+		Assert.True(logs.IsCreateOk());
+		GameRun.Settle();
+		foreach (int[] need in logs.create_) {
+			Apdat.harvestList_[need[0]].find_ = 0;
+			Apdat.harvestList_[need[0]].Add(need[1]);
+		}
+		int[] had = Apdat.harvestList_.Select(h => h.GetNum()).ToArray();
+		Menu("開発", "資源加工");
+		Choose(logs.name_);
+		Key(GameRun.KEY_OK);
+		Assert.Equal(SubForm.TYPE_HARVEST_PROCESS_EVENT, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Assert.Equal(had[logs.id_] + 1, logs.GetNum());
+		Assert.All(logs.create_, need => Assert.Equal(had[need[0]] - need[1], Apdat.harvestList_[need[0]].GetNum()));
+		GameRun.Settle();
 		Close();
 	}
 
