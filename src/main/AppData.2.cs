@@ -456,9 +456,7 @@ public partial class AppData {
 	public static string[] SEASON_LIST = { "春", "夏", "秋", "冬" };
 	/// <summary>季節のビット (Harvest.harvestSeason_ など).</summary>
 	public static int[] SEASON_FLAG = { 1, 2, 4, 8 };
-	public const int SEASON_SPRING = 0;
 	public const int SEASON_SUMMER = 1;
-	public const int SEASON_AUTUMN = 2;
 	public const int SEASON_WINTER = 3;
 	/// <summary>新しいゲームの月と時刻 (12月 朝7時).</summary>
 	const int START_MONTH = 12;

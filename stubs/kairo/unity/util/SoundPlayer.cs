@@ -12,9 +12,5 @@ public class SoundPlayer {
     public void SetVolume(int channel, int volume) {
         volume_[channel] = volume;
     }
-
-    public int GetVolume(int channel) {
-        return volume_[channel];
-    }
 }
 }
