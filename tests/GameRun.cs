@@ -34,9 +34,13 @@ public static class GameRun {
 	public static AppData Apdat => AppData.GetInstance();
 	public static FormBase Top => FormManager.GetInstance().GetTopForm();
 
-	/// <summary>From the title (reached as SubForm.CreateGoTitle reaches it): a new game, past the opening talks.</summary>
+	/// <summary>
+	/// From the title (reached as SubForm.CreateGoTitle reaches it): a new game, past the opening talks.
+	/// The random numbers are seeded first, so a new game always plays out the same.
+	/// </summary>
 	public static GameForm NewGame() {
 		ToTitle();
+		ext.util.Lib.SetRandomSeed(1);
 		Driver.Text("テスト");
 		TapText("New game");
 		Settle();

@@ -672,9 +672,7 @@ namespace data
 			harvest_ = ReadHarvest(ism);
 			foodList_ = Lib.ReadIntList(ism);
 			bonusFeeLv_.Load(ism);
-			bonusFeeLv_.lv_ = bonusFeeLv_.GetExpLv();
 			bonusPopularLv_.Load(ism);
-			bonusPopularLv_.lv_ = bonusPopularLv_.GetExpLv();
 			buildEventTime_ = StreamUtil.ReadInt(ism);
 			buildTotalTime_ = StreamUtil.ReadInt(ism);
 			buildOk_ = StreamUtil.ReadBoolean(ism);

@@ -139,27 +139,19 @@ namespace data
 			return ret;
 		}
 
-		/// <summary>
-		/// Values grow by a tenth of the base for each level above 1.
-		/// </summary>
-		private int LvUp(int value)
-		{
-			return value + value * (lv_ - 1) / 10;
-		}
-
 		public int GetPrice()
 		{
-			return LvUp(price_);
+			return ChipModel.LvUp(price_, lvo_);
 		}
 
 		public int GetStock()
 		{
-			return LvUp(stock_);
+			return ChipModel.LvUp(stock_, lvo_);
 		}
 
 		public int GetParam(int i)
 		{
-			return LvUp(param_[i]);
+			return ChipModel.LvUp(param_[i], lvo_);
 		}
 
 		public void DrawIcon(Graphics g, float x, float y)

@@ -1,6 +1,4 @@
 using ext.util;
-using java.io;
-using kairo.unity.util;
 
 namespace data
 {
@@ -12,10 +10,6 @@ namespace data
 		public string headLine_;
 		public string text_;
 		public int effect_;
-		/// <summary>
-		/// What the last showing filled in.
-		/// </summary>
-		public string log_ = string.Empty;
 
 		public override void DataLoad(StringArrayStream sa)
 		{
@@ -26,24 +20,11 @@ namespace data
 		}
 
 		/// <summary>
-		/// Marks the news as shown, with what it was shown with.
+		/// Marks the news as shown; what it was shown with is not kept.
 		/// </summary>
 		public void SaveLog(string rep)
 		{
 			find_ = 0;
-			log_ = rep;
-		}
-
-		public override void Save(OutputStream os)
-		{
-			base.Save(os);
-			StreamUtil.WriteString(os, log_);
-		}
-
-		public override void Load(InputStream ism)
-		{
-			base.Load(ism);
-			log_ = StreamUtil.ReadString(ism);
 		}
 	}
 }

@@ -31,7 +31,6 @@ namespace data
 		/// </summary>
 		public int[] growth_;
 		public long[] value_;
-		public long uid_;
 
 		public override void DataLoad(StringArrayStream sa)
 		{
@@ -77,17 +76,19 @@ namespace data
 		{
 			List<Ranking> ret = new List<Ranking>();
 			for (int i = 0; i < list.Length; i++) {
-				ret.Add(CreateRankData(list[i].name_, list[i].value_, list[i].uid_));
+				ret.Add(CreateRankData(list[i].name_, list[i].value_, -1));
 			}
 			return ret;
 		}
 
+		/// <summary>
+		/// An entry with a copy of data. The list tells entries apart by name, so uid is not kept.
+		/// </summary>
 		public static Ranking CreateRankData(string name, long[] data, long uid)
 		{
 			Ranking r = new Ranking();
 			r.name_ = name;
 			r.value_ = (long[])data.Clone();
-			r.uid_ = uid;
 			return r;
 		}
 

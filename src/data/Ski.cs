@@ -126,10 +126,8 @@ namespace data
 		public int GetParam(int i)
 		{
 			if (0 <= paramCache_[i]) return paramCache_[i];
-			int ret = ChipModel.LvUp(param_[i], lvo_) + bonus_[2 + i];
-			// A negative value is not cached.
-			if (0 <= ret) paramCache_[i] = ret;
-			return ret;
+			paramCache_[i] = ChipModel.LvUp(param_[i], lvo_) + bonus_[2 + i];
+			return paramCache_[i];
 		}
 
 		public int GetBoostPoint()
@@ -238,7 +236,6 @@ namespace data
 		{
 			base.Load(ism);
 			lvo_.Load(ism);
-			lvo_.lv_ = lvo_.GetExpLv();
 			bonus_ = Lib.ReadIntArray(ism);
 			harvest_ = ChipModel.ReadHarvest(ism);
 			rentCount_ = StreamUtil.ReadInt(ism);

@@ -237,7 +237,7 @@ namespace data
 		/// </summary>
 		public void DrawIconChar(Graphics g, float x, float y)
 		{
-			GetCustomer().DrawBody(g, x, y, 11, 0, apdat_.IsWinter());
+			Draw(g, x, y, apdat_.IsWinter());
 		}
 
 		/// <summary>

@@ -446,7 +446,8 @@ public partial class GameForm : MapFormBase
         //お金を払って
         if (payMoney)
         {
-            // The cost is booked as a negative build expense, and only when payMoney is set.
+            // The cost is added as a negative amount to this month's money, and only when payMoney
+            // is set.
             apdat_.player_.AddMoney(Player.MONEY_TYPE_BUILD, - model.buildCost_);
             if (model.buildCostHarvest_ != null)
             {

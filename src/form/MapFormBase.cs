@@ -92,21 +92,19 @@ public abstract class MapFormBase : MyFormBase {
 	/// <summary>カメラをマップの見える範囲に収める.</summary>
 	void ClampCamera() {
 		MapBase map = GetCurrentMap();
-		if (map == null) return;
 		camX_ = main.AppData.ClampMin(main.AppData.ClampMax(camX_, map.viewX_ + map.viewW_ - GetGameWidth()), map.viewX_);
 		camY_ = main.AppData.ClampMin(main.AppData.ClampMax(camY_, map.viewY_ + map.viewH_ - GetGameHeight()), map.viewY_);
 	}
 
 	/// <summary>マップを描くオフスクリーンを作る (描き直しは RenderScreen, 動かない層は StaticRender).</summary>
 	public void CreateOffScreen() {
-		if (offScreen_ != null) offScreen_.Dispose();
 		offScreen_ = Offscreen.CreateOffscreen(RenderScreen, StaticRender, ScreenLayout, 0);
 		resetOffscreen_ = true;
 	}
 
 	public override bool Finish() {
 		base.Finish();
-		if (offScreen_ != null) offScreen_.Dispose();
+		offScreen_.Dispose();
 		offScreen_ = null;
 		return true;
 	}

@@ -203,7 +203,7 @@ public partial class MyFormBase : FormBase {
 		}
 
 		public void PushAction() {
-			if (action_ != null) action_(object_);
+			action_(object_);
 		}
 
 		/// <summary>obj を描いて, 押せるなら当たり領域に touch を出す. 暗いときは半透明.</summary>
@@ -214,7 +214,7 @@ public partial class MyFormBase : FormBase {
 			if (!light) ext.util.Lib.SetAlpha(g, 128);
 			render_(g, x, y, obj);
 			if (!light) ext.util.Lib.ClearAlpha(g);
-			if (active && touch != null && area_ != null) {
+			if (active) {
 				int[] r = area_(obj);
 				form_.AddTouch(g, x + r[0], y + r[1], r[2], r[3], touch);
 			}

@@ -945,6 +945,19 @@ public partial class SubForm : MyFormBase, JRunnable {
 		AddTouch(g, x + w - 12, y - 12, 24, 24, Click(rightKey, 1, 1));
 	}
 
+	/**
+	 * 幅 w の文字の枠 (中央 x, 上端 y); anchor は文字の揃え. select なら明るい枠.
+	 * active なら touch を出す (null なら出さない).
+	 */
+	void DrawSelectBox(Graphics g, string text, int x, int y, int w, int anchor, bool active, bool select, TouchArea touch) {
+		apdat_.DrawBox(g, x - w / 2, y, w, 20, !select);
+		g.SetColor(active ? AppData.COLOR_FONT_BLACK : AppData.COLOR_FONT_GRAY);
+		g.DrawString(text, x, y + 3, anchor);
+		if(active && touch != null) {
+			AddTouch(g, x - w / 2, y, w, 20, touch);
+		}
+	}
+
 	void DrawMenuFont(Graphics g, string text, int x, int y, bool focus, int anchor) {
 		g.SetColor(focus ? AppData.COLOR_FONT_BLACK : Graphics.GetColorOfRGB(255, 255, 255));
 		g.DrawString(text, x, y, anchor);

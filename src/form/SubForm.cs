@@ -82,7 +82,7 @@ namespace form
                     // Buttons are centered on the dialog, spaced by buttonWidth. For example, two
                     // 84-wide buttons at x 230 sit at 73 and 157.
                     int xx = x / 2 - ((selectButtons_.Length - 1) * buttonWidth / 2) + i * buttonWidth;
-                    DrawDecideButton(g, selectButtons_[i], xx, y - TYPE_EQUIP_LIST, true, i == select_, true, selectButtons_.Length == 1 ? null : Drug(131072 | i, 1, 0));
+                    DrawSelectBox(g, selectButtons_[i], xx, y - TYPE_EQUIP_LIST, maxButtonWidth + TYPE_START_GAME + TYPE_START_GAME, 2, true, i == select_, selectButtons_.Length == 1 ? null : Drug(131072 | i, 1, 0));
                 }
             }
 

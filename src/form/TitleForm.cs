@@ -1,4 +1,3 @@
-using kairo.common.cfg;
 using kairo.unity.ui;
 using main;
 
@@ -13,7 +12,6 @@ public class TitleForm : MyFormBase {
 	const int TOUCH_MENU = 0x10000;
 	string[] menu_;
 	int select_;
-	bool decide_;
 
 	public TitleForm() : base(1) {
 	}
@@ -22,7 +20,6 @@ public class TitleForm : MyFormBase {
 		base.Init();
 		menu_ = apdat_.IsGameSave() ? new string[] { LT("つづきから"), LT("はじめから") } : new string[] { LT("はじめから") };
 		select_ = 0;
-		decide_ = false;
 		SetSoftLabel(0, 0);
 		apdat_.PlayBgm(0);
 		analytics.AnalyticsTracker.TrackPageView(true, "title");
@@ -37,10 +34,9 @@ public class TitleForm : MyFormBase {
 		if (canvas_.CheckKeyRepeat(524288)) {
 			select_ = (select_ + 1) % menu_.Length;
 		}
-		if (!decide_ && !canvas_.CheckKeyPulse(1048576)) {
+		if (!canvas_.CheckKeyPulse(1048576)) {
 			return true;
 		}
-		decide_ = false;
 		if (menu_.Length == 2 && select_ == 0) {
 			apdat_.LoadGame();
 		} else {
@@ -60,7 +56,7 @@ public class TitleForm : MyFormBase {
 		int h = view_.GetGameHeight();
 		g.SetColor(AppData.COLOR_FONT_BLACK);
 		g.PushFont(16);
-		g.DrawString(cfg.MyConfig.APPLICATION_NAME + (Config.TRIAL_VERSION ? LT(" 体験版") : string.Empty), w / 2, h / 4, Graphics.HCENTER);
+		g.DrawString(cfg.MyConfig.APPLICATION_NAME, w / 2, h / 4, Graphics.HCENTER);
 		g.PopFont();
 		for (int i = 0; i < menu_.Length; i++) {
 			int y = h / 2 + i * 40;
@@ -81,7 +77,7 @@ public class TitleForm : MyFormBase {
 	public override void SetTouchValue(int type, int value) {
 		if ((type & TOUCH_MENU) != 0) {
 			select_ = value;
-			decide_ = true;
+			canvas_.KeyClick(1048576);
 		}
 	}
 }

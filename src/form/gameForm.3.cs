@@ -253,7 +253,7 @@ namespace form
                 apdat_.player_.count_[DATA_PLY_SALE_MONTH] = 0;
                 apdat_.player_.count_[DATA_PLY_HOTEL_MON_NEW] = 0;	//月内での新規顧客数初期化
                 apdat_.player_.InitMoneyTable(true);
-                // Rollover state is only flagged for saving here; Update saves it after the frame.
+                // Rollover state is only flagged for saving here, not written immediately.
                 reserveSave_ = true;
 
                 //支出 設備費

@@ -10,7 +10,7 @@ namespace game
 	public class DelayEvent
 	{
 		public int eventID_;
-		public int charType_ = -99;
+		public int charType_ = data.Talk.CHAR_NONE;
 		public int charIndex_;
 		public string repParam_ = string.Empty;
 		public int delayFrame_;

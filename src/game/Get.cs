@@ -166,17 +166,13 @@ public static class Get {
 	}
 
 	/// <summary>
-	/// 絵 (お金は額) を (x, y) に描く. anchor は Graphics の左右. large: お金を大きく, shadow: お金に影,
-	/// num: 個数も描く. scale は呼ぶ側が拡大して描いている倍率 (絵はそのまま描く).
+	/// 絵 (お金は額) を (x, y) に描く. anchor は Graphics の左右. large: お金を大きく, num: 個数も描く.
+	/// shadow は呼ぶ側がいつも false. scale は呼ぶ側が拡大して描いている倍率 (絵はそのまま描く).
 	/// </summary>
 	public static void Draw(Graphics g, float x, float y, int anchor, int[] get, bool large, bool shadow, bool num, float scale) {
 		if (get[0] == MONEY) {
 			string text = DrawIcon(g, x, y, get, false);
 			g.PushFont(large ? 16 : 12);
-			if (shadow) {
-				g.SetColor(0, 0, 0);
-				g.DrawString(text, x + 1, y + 1, anchor);
-			}
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			g.DrawString(text, x, y, anchor);
 			g.PopFont();

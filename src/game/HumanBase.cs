@@ -136,22 +136,19 @@ public abstract class HumanBase : ScriptObjectBase
 		return moveState_;
 	}
 
+	/// <summary>
+	/// What is saved overrides these: the guests (AppData.SaveGame) and the lift cabins (LiftSet.Save).
+	/// </summary>
 	public virtual void Save(OutputStream os)
 	{
-		SaveBase(os);
 	}
 
 	public virtual void Load(InputStream ism)
 	{
-		LoadBase(ism);
 	}
 
-	/// <summary>
-	/// The map is not saved; it is attached again after loading.
-	/// </summary>
 	public virtual void DeserializeFinal()
 	{
-		map_ = apdat_.player_.map_;
 	}
 
 	/// <summary>
@@ -537,13 +534,11 @@ public abstract class HumanBase : ScriptObjectBase
 	}
 
 	/// <summary>
-	/// Draws the balloon over the head at (x, y); text, when given, replaces the balloon's own.
+	/// Draws the balloon over the head at (x, y). The one caller passes no text.
 	/// </summary>
 	public void DrawFukidashi(Graphics g, string text, float x, float y)
 	{
-		if (text != null) {
-			BalloonData.DrawFukidashi(g, text, x, y - 28, false);
-		} else if (fukidashiID_ != -1) {
+		if (fukidashiID_ != -1) {
 			BalloonData.DrawFukidashi(g, fukidashiID_, x, y - 28, false);
 		}
 	}

@@ -645,26 +645,20 @@ public partial class AppData {
 
 	SoundBase bgm_;
 
-	SoundBase GetSound(int id) {
-		return resSound_ != null && id < resSound_.sound.Length ? resSound_.sound[id] : null;
-	}
-
 	public void PlaySe(int id) {
-		SoundBase s = GetSound(id);
-		if (s != null) s.Play();
+		resSound_.sound[id].Play();
 	}
 
 	/// <summary>BGM 番号 (BGM の並び) の曲に替える.</summary>
 	public void PlayBgm(int no) {
 		if (bgm_ != null) bgm_.Stop();
-		bgm_ = GetSound(BGM[no]);
-		if (bgm_ != null) bgm_.Play();
+		bgm_ = resSound_.sound[BGM[no]];
+		bgm_.Play();
 	}
 
 	/// <summary>ジングル: 鳴り終わるまで BGM を消す (Main.SetJingle).</summary>
 	public void PlayJingle(int id) {
-		SoundBase s = GetSound(id);
-		if (s == null) return;
+		SoundBase s = resSound_.sound[id];
 		s.Play();
 		Main.SetJingle(s);
 	}
@@ -790,7 +784,7 @@ public partial class AppData {
 
 	/// <summary>施設に要る資源 {id, 数} の帯 (画面の幅 width, 上端 y).</summary>
 	public void DrawHarvestCostBar(Graphics g, int width, int y, int[][] cost, int frame) {
-		if (cost == null || cost.Length == 0) return;
+		if (cost.Length == 0) return;
 		g.SetColor(0, 0, 0, 128);
 		g.FillRect(0, y, width, 20);
 		g.PushFont(10);

@@ -167,7 +167,7 @@ public class GameView {
     }
 
     bool Send(FormBase top, int type, int x, int y, int dx, int dy, int pinch = 0) {
-        return pressed_ == null || top == null || top.OnTouchEvent(new TouchEvent(type, x, y, dx, dy, pressed_, pinch));
+        return pressed_ == null || top.OnTouchEvent(new TouchEvent(type, x, y, dx, dy, pressed_, pinch));
     }
 
     static void Act(FormBase top, TouchComponent area) {

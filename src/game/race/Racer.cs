@@ -278,7 +278,7 @@ public class Racer : HumanBase
 
 	public float ProgressRatio()
 	{
-		return Math.Max(0f, Math.Min(1f, ProgressRatio2()));
+		return main.AppData.Clamp(ProgressRatio2(), 0f, 1f);
 	}
 
 	/// <summary>
@@ -401,7 +401,7 @@ public class Racer : HumanBase
 			int max = apdat_.resRace_.seb[tricks_[trick_].seb_].GetMaxFrame();
 			if (max <= ++trickFrame_) {
 				trickPoint_ += tricks_[trick_].point_ * (bigJump_ ? 2 : 1) * (100 + param_[2] / 5) / 100;
-				tension_ = Math.Min(100, tension_ + 5);
+				HealTension(5);
 				aerial_--;
 				NextTrick();
 			}

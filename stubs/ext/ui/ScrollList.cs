@@ -20,9 +20,6 @@ public class ScrollList {
 
     const int KEY_UP = 1 << 17;
     const int KEY_DOWN = 1 << 19;
-    const int KEY_LEFT = 1 << 16;
-    const int KEY_RIGHT = 1 << 18;
-    const int KEY_FIRE = 1 << 20;
     const int TOUCH_KEY = 23; // a key bit nothing else uses (21 and 22 are the soft keys)
 
     public IList list_;
@@ -71,8 +68,8 @@ public class ScrollList {
         bool[] keys = slipScrollControlKeyState_;
         keys[0] = canvas.CheckKeyRepeat(KEY_UP);
         keys[1] = canvas.CheckKeyRepeat(KEY_DOWN);
-        keys[2] = canvas.CheckKeyRepeat(KEY_LEFT);
-        keys[3] = canvas.CheckKeyRepeat(KEY_RIGHT);
+        keys[2] = canvas.CheckKeyRepeat(AppCanvas.KEY_LEFT);
+        keys[3] = canvas.CheckKeyRepeat(AppCanvas.KEY_RIGHT);
         int select = select_;
         if (keys[0]) select -= div_;
         if (keys[1]) select += div_;
@@ -109,7 +106,7 @@ public class ScrollList {
     void Touch(Canvas canvas) {
         int hit = Hit(GameView.GetInstance());
         if (hit < 0) return;
-        if (hit == select_) canvas.KeyClick(KEY_FIRE);
+        if (hit == select_) canvas.KeyClick(AppCanvas.KEY_FIRE);
         select_ = hit;
     }
 

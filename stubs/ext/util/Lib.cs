@@ -25,9 +25,16 @@ public static partial class Lib {
 
     // ---- random ----
 
+    static System.Random random_ = new System.Random();
+
+    /// <summary>Test hook: the numbers that follow are the same on every run with this seed.</summary>
+    public static void SetRandomSeed(int seed) {
+        random_ = new System.Random(seed);
+    }
+
     /// <summary>0 to n - 1.</summary>
     public static int Random(int n) {
-        return System.Random.Shared.Next(n);
+        return random_.Next(n);
     }
 
     public static T Random<T>(T[] items) {
@@ -46,7 +53,7 @@ public static partial class Lib {
     /// <summary>0 to n - 1 in random order.</summary>
     public static int[] GetRandTable(int n) {
         int[] table = Enumerable.Range(0, n).ToArray();
-        System.Random.Shared.Shuffle(table);
+        random_.Shuffle(table);
         return table;
     }
 

@@ -1,25 +1,22 @@
 // Stands in for java.io.OutputStream and the byte-array and data streams built on it: bytes
-// written in order; ByteArrayOutputStream keeps them in memory, DataOutputStream passes them on.
+// written in order; ByteArrayOutputStream keeps them in memory; DataOutputStream passes a flush on
+// (the record store hands one to its listener to retry a write).
 using System.IO;
 
 namespace java.io {
 public class OutputStream {
     protected Stream stream_;
 
-    public virtual void Write(int b) {
+    public void Write(int b) {
         stream_.WriteByte((byte)b);
     }
 
-    public virtual void Write(byte[] b) {
+    public void Write(byte[] b) {
         stream_.Write(b, 0, b.Length);
     }
 
     public virtual void Flush() {
         stream_.Flush();
-    }
-
-    public virtual void Close() {
-        Flush();
     }
 }
 
@@ -38,14 +35,6 @@ public class DataOutputStream : OutputStream {
 
     public DataOutputStream(OutputStream os) {
         out_ = os;
-    }
-
-    public override void Write(int b) {
-        out_.Write(b);
-    }
-
-    public override void Write(byte[] b) {
-        out_.Write(b);
     }
 
     public override void Flush() {

@@ -47,8 +47,7 @@ public class AppDriver {
     public void Wait(int ms) {
         long end = System.Environment.TickCount64 + ms;
         while (System.Environment.TickCount64 < end && Frame()) {
-            float fps = app_.GetFormManager().GetTargetFps();
-            System.Threading.Thread.Sleep(fps > 0 ? (int)(1000 / fps) : 0);
+            System.Threading.Thread.Sleep((int)(1000 / app_.GetFormManager().GetTargetFps()));
         }
     }
 

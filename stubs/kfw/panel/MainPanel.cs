@@ -11,16 +11,15 @@ public class MainPanel {
     readonly string label_;
     readonly string defaultText_;
     readonly int maxLength_;
-    readonly OnFinishMethod onFinish_;
 
     public MainPanel() : this(string.Empty, string.Empty, 14, 2, null) {
     }
 
+    /// <summary>mode and onFinish (2 and null at every call) are not used.</summary>
     public MainPanel(string label, string defaultText, int maxLength, int mode, OnFinishMethod onFinish) {
         label_ = label;
-        defaultText_ = defaultText ?? string.Empty;
+        defaultText_ = defaultText;
         maxLength_ = maxLength;
-        onFinish_ = onFinish;
     }
 
     public virtual string Show(Canvas canvas) {
@@ -33,11 +32,9 @@ public class MainPanel {
         return text;
     }
 
-    /// <summary>Shows the panel and hands the text to onFinish (or to the one the panel was made with).</summary>
+    /// <summary>Shows the panel and hands the text to onFinish.</summary>
     public virtual void Show(Canvas canvas, OnFinishMethod onFinish) {
-        string text = Show(canvas);
-        OnFinishMethod done = onFinish ?? onFinish_;
-        if (done != null) done(text);
+        onFinish(Show(canvas));
     }
 }
 }

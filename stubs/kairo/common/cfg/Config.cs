@@ -1,7 +1,7 @@
 // Stands in for the framework's settings class kairo.common.cfg.Config.
 // The game's cfg.MyConfig derives from it and repeats the settings with this game's values. Code
 // reads them through Config, so the first use of Config copies every setting from the class that
-// derives from it (same name and type): Config.X then holds MyConfig's value. MyConfig needs no
+// derives from it: Config.X then holds MyConfig's value. MyConfig needs no
 // code for this. PAD_B is the framework's own key bit for the pad's B button: key 0, the key that
 // the capture screen's shutter button clicks (GameForm: Click(0, 0, 1); ProCapture reads PAD_B).
 using System;
@@ -33,12 +33,9 @@ public class Config {
         Type game = AppDomain.CurrentDomain.GetAssemblies()
             .Where(a => a.GetReferencedAssemblies().Any(n => n.Name == stubs))
             .SelectMany(a => a.GetTypes())
-            .FirstOrDefault(t => t.IsSubclassOf(typeof(Config)));
-        if (game == null) return;
+            .First(t => t.IsSubclassOf(typeof(Config)));
         foreach (FieldInfo f in typeof(Config).GetFields(BindingFlags.Public | BindingFlags.Static)) {
-            if (f.IsLiteral) continue;
-            FieldInfo own = game.GetField(f.Name, BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly);
-            if (own != null && own.FieldType == f.FieldType) f.SetValue(null, own.GetValue(null));
+            if (!f.IsLiteral) f.SetValue(null, game.GetField(f.Name).GetValue(null));
         }
     }
 }

@@ -20,7 +20,6 @@ public class FormManagerBase {
     }
 
     public bool Pop() {
-        if (forms_.Count == 0) return false;
         RemoveTop();
         if (forms_.Count > 0) GetTopForm().Resume();
         return true;
@@ -67,14 +66,12 @@ public class FormManagerBase {
     }
 
     public virtual void Execute() {
-        FormBase top = GetTopForm();
-        if (top != null) top.Update();
+        GetTopForm().Update();
     }
 
     public void OnDraw() {
         Graphics g = Graphics.BeginFrame();
         global::surface.GameView view = global::surface.GameView.GetInstance();
-        view.ClearTouches();
         FormBase[] forms = forms_.ToArray();
         for (int i = 0; i < forms.Length; i++) {
             if (i == forms.Length - 1) view.ClearTouches();

@@ -25,13 +25,9 @@ public static class Graph {
         return (long)Easing((double)start, end, length, time, curve);
     }
 
-    /// <summary>The point at t (0..4096) of the quadratic Bezier a-b-c, into result if given.</summary>
+    /// <summary>The point at t (0..4096) of the quadratic Bezier a-b-c. result is null at every call.</summary>
     public static int[] Bezier(int ax, int ay, int bx, int by, int cx, int cy, int t, int[] result = null) {
-        long u = 4096 - t;
-        if (result == null) result = new int[2];
-        result[0] = (int)((u * u * ax + 2 * u * t * bx + (long)t * t * cx) / (4096L * 4096));
-        result[1] = (int)((u * u * ay + 2 * u * t * by + (long)t * t * cy) / (4096L * 4096));
-        return result;
+        return new int[] { ext.util.Lib.Bezier(ax, bx, cx, t), ext.util.Lib.Bezier(ay, by, cy, t) };
     }
 }
 }

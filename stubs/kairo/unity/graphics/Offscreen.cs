@@ -31,14 +31,11 @@ public class Offscreen {
     }
 
     internal void Draw(Graphics g) {
-        if (lastFrame_ == g.items_ || drawing_ != null) return;
+        if (lastFrame_ == g.items_) return;
         lastFrame_ = g.items_;
         drawing_ = new Graphics(g.items_);
-        try {
-            render_(drawing_, this);
-        } finally {
-            drawing_ = null;
-        }
+        render_(drawing_, this);
+        drawing_ = null;
     }
 
     public void RenderStatics() {

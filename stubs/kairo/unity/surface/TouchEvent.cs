@@ -11,7 +11,7 @@ public class TouchEvent {
     public readonly int pinch;
     public readonly TouchComponent component;
 
-    internal TouchEvent(int type, int x, int y, int dx, int dy, TouchComponent component, int pinch = 0) {
+    internal TouchEvent(int type, int x, int y, int dx, int dy, TouchComponent component, int pinch) {
         this.type = type;
         this.pinch = pinch;
         this.x = x;

@@ -110,7 +110,7 @@ public class Graphics {
     }
 
     public void PopFont() {
-        font_ = fonts_.Count > 0 ? fonts_.Pop() : DEFAULT_FONT;
+        font_ = fonts_.Pop();
     }
 
     // ---- images ----
@@ -146,11 +146,9 @@ public class Graphics {
     }
 
     public void PopOrigin() {
-        if (origins_.Count > 0) {
-            int[] o = origins_.Pop();
-            originX_ = o[0];
-            originY_ = o[1];
-        }
+        int[] o = origins_.Pop();
+        originX_ = o[0];
+        originY_ = o[1];
     }
 
     // ---- state the stand-in keeps no picture of ----

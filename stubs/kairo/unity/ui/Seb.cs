@@ -13,7 +13,7 @@ public class Seb {
     readonly int index_;
     readonly int[][][] frames_;
 
-    internal Seb(ResourceManager manager, int index, int[][][] frames = null) {
+    internal Seb(ResourceManager manager, int index, int[][][] frames) {
         manager_ = manager;
         index_ = index;
         if (frames == null) {

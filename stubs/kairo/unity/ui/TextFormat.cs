@@ -7,7 +7,7 @@ public class TextFormat {
     internal readonly int dy_;
 
     public TextFormat(string format) {
-        string[] parts = (format ?? string.Empty).Split(',');
+        string[] parts = format.Split(',');
         size_ = Part(parts, 0);
         dx_ = Part(parts, 1);
         dy_ = Part(parts, 2);

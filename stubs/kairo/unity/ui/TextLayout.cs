@@ -24,7 +24,7 @@ public class TextLayout {
     }
 
     public void SetText(string text) {
-        text_ = (text ?? string.Empty).Replace("<br>", "\n");
+        text_ = text.Replace("<br>", "\n");
         shown_ = 0;
         Wrap();
     }

@@ -27,7 +27,7 @@ public static class Language {
     public static void SetTextTable(string[][] table) {
         Dictionary<string, string> text = new Dictionary<string, string>();
         foreach (string[] row in table) {
-            if (row.Length > 1) text[row[0]] = row[1];
+            text[row[0]] = row[1];
         }
         text_ = text;
     }

@@ -9,15 +9,13 @@ public class SoundBase {
 
     int state_ = STATE_STOP;
     int loop_;
-    int soundType_;
 
     public int GetState() {
         return state_;
     }
 
-    /// <summary>0: music, 1: effect.</summary>
+    /// <summary>0: music, 1: effect; silent either way.</summary>
     public void SetSoundType(int type) {
-        soundType_ = type;
     }
 
     /// <summary>-1: loop for ever; 0: play once.</summary>

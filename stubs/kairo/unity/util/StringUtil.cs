@@ -11,7 +11,7 @@ public static class StringUtil {
     public static string[] LoadStringArray(JarInflater jar, string name, bool skip = false) {
         byte[] data = jar.GetData(name);
         if (data == null) return null;
-        string text = System.Text.Encoding.UTF8.GetString(data).TrimStart('\uFEFF').Replace("\r\n", "\n");
+        string text = System.Text.Encoding.UTF8.GetString(data);
         if (text.EndsWith("\n")) text = text.Substring(0, text.Length - 1);
         List<string> lines = new List<string>();
         foreach (string line in text.Split('\n')) {
