@@ -6,9 +6,8 @@ using game.map;
 using Xunit;
 
 namespace tests {
-/// <summary>Job 4 (lifts) and the rules it rests on, driven with the pad as a player would.</summary>
+/// <summary>Job 4 (lifts) and the rules it rests on, driven with the keys as a player would.</summary>
 public class LiftTests {
-	const int UP = 131072, DOWN = 524288, LEFT = 65536, RIGHT = 262144;
 	/// <summary>The keys of a BuildCommand's first, second and third button (BuildCommand.Command).</summary>
 	const int COMMAND_1 = 2048, COMMAND_2 = 64, COMMAND_3 = 128;
 
@@ -18,60 +17,31 @@ public class LiftTests {
 	/// <summary>A key on the main screen (after closing what opened on it).</summary>
 	static void Press(int key) {
 		GameRun.Settle();
-		Key(key);
-	}
-
-	static void Key(int key) {
-		GameRun.Driver.Frames(1, key);
-		GameRun.Driver.Frames(20);
+		GameRun.Key(key, 20);
 	}
 
 	/// <summary>A new game, run until its first extra lift slot comes (EventData row 68, day 1 at noon).</summary>
 	static void NewGameWithLiftSlot() {
 		GameRun.NewGame();
 		Assert.Equal(0, GameRun.Apdat.player_.GetBuildLiftNum());
-		GameRun.RunUntil(() => 0 < GameRun.Apdat.player_.GetBuildLiftNum(), 3000);
-		GameRun.Settle();
+		GameRun.RunUntil(() => 0 < GameRun.Apdat.player_.GetBuildLiftNum());
 	}
 
-	/// <summary>Menu, 建築, the lift tab, the pair lift (each pressed twice: select, then decide).</summary>
+	/// <summary>The build palette's lift tab, and its first lift (the pair lift).</summary>
 	static void ChoosePairLift() {
-		GameRun.TapText("Menu");
-		GameRun.Driver.Frames(10);
-		foreach (int[] p in new[] { new[] { 8, 150 }, new[] { 142, 80 }, new[] { 66, 124 } }) {
-			GameRun.Driver.Tap(p[0], p[1]);
-			GameRun.Driver.Frames(5);
-			GameRun.Driver.Tap(p[0], p[1]);
-			GameRun.Driver.Frames(10);
-		}
-		GameRun.Settle();
-	}
-
-	/// <summary>Moves the cursor with the pad onto cell (ax, ay).</summary>
-	static void CursorTo(int ax, int ay) {
-		GameRun.Settle();
-		int[] to = CurrentMap.GetCellCenter(ax, ay);
-		for (int i = 0; i < 1000; i++) {
-			GameRun.Settle();
-			MapChip chip = (MapChip)Game.GetCursorChip();
-			if (chip != null && chip.ax_ == ax && chip.ay_ == ay) return;
-			int[] cur = Game.GetCursor();
-			GameRun.Driver.Frames(1, Math.Abs(to[1] - cur[1]) > 4 ? (to[1] < cur[1] ? UP : DOWN) : (to[0] < cur[0] ? LEFT : RIGHT));
-			GameRun.Driver.Frames(1);
-		}
-		Assert.Fail("cursor not on " + ax + "," + ay);
+		GameRun.OpenBuildPalette();
+		GameRun.TapTouch(1703938);
+		GameRun.TapTouch(1966080);
 	}
 
 	static void OkAt(int ax, int ay) {
-		CursorTo(ax, ay);
-		Press(GameRun.KEY_OK);
+		GameRun.Settle();
+		GameRun.ChooseCell(CurrentMap.mapchips_[ay][ax]);
 	}
 
-	/// <summary>OK on a lift's station: its command (情報, 編集, 撤去); again when a form that opened in that frame took the key.</summary>
+	/// <summary>OK on a lift's station: its command (情報, 編集, 撤去).</summary>
 	static void OpenCommand(int ax, int ay) {
-		for (int i = 0; i < 3 && !(Game.buildCommand_ != null && Game.buildCommand_.CheckObject(CurrentMap.mapchips_[ay][ax])); i++) {
-			OkAt(ax, ay);
-		}
+		OkAt(ax, ay);
 		Assert.True(Game.buildCommand_.CheckObject(CurrentMap.mapchips_[ay][ax]));
 	}
 
@@ -106,6 +76,7 @@ public class LiftTests {
 	[Fact]
 	public void BuildEditSpeedUpAndRemoveALift() {
 		NewGameWithLiftSlot();
+		GameRun.Quiet();
 		long spent = BuildSpending();
 		ChoosePairLift();
 		Assert.Equal(GameForm.STATE_SET_LIFT, Game.state_);
@@ -119,7 +90,7 @@ public class LiftTests {
 		OpenCommand(19, 16);
 		Press(COMMAND_1);	// 情報
 		Assert.Contains("ゆっくり", GameRun.Screen());
-		Key(RIGHT);
+		GameRun.Key(GameRun.KEY_RIGHT, 20);
 		Assert.Contains("普通", GameRun.Screen());
 		GameRun.TapText("Back");
 		GameRun.Settle();
@@ -148,10 +119,10 @@ public class LiftTests {
 		LiftSet lift = CurrentMap.liftSet_[0];
 		HumanCustomer guest = Guest(11, 17);
 		guest.GoLifts();
-		GameRun.RunUntil(() => guest.liftState_ == 3, 3000);
+		GameRun.RunUntil(() => guest.liftState_ == 3);
 		LiftSet.Lift cabin = lift.lift_.Single(c => c.humans_.Contains(guest));
 		int boarded = CurrentMap.GetElevation(guest.y_);
-		GameRun.RunUntil(() => guest.liftState_ == 0, 3000);
+		GameRun.RunUntil(() => guest.liftState_ == 0);
 		Assert.DoesNotContain(guest, cabin.humans_);
 		Assert.Same(lift.GetGetOffNode(), guest.GetUnderChip().building_);
 		Assert.True(boarded < CurrentMap.GetElevation(guest.y_));
@@ -168,7 +139,7 @@ public class LiftTests {
 		HumanCustomer guest = Guest(8, 23);
 		guest.lodging_ = true;
 		guest.AddCommandPlaySkiPreparation();
-		GameRun.RunUntil(() => guest.GetFirstScriptID() == HumanCustomer.SCR_LIFTS_QUEUE, 5000);
+		GameRun.RunUntil(() => guest.GetFirstScriptID() == HumanCustomer.SCR_LIFTS_QUEUE);
 		Assert.True(guest.ticket_);
 		Assert.Equal(1, guest.script_.Size());
 	}
@@ -180,6 +151,7 @@ public class LiftTests {
 	[Fact]
 	public void NodesGoStraightOnThreeToSixCells() {
 		NewGameWithLiftSlot();
+		GameRun.Quiet();
 		ChoosePairLift();
 		LiftSet edit = Game.editLift_;
 		OkAt(19, 16);
@@ -204,6 +176,7 @@ public class LiftTests {
 	[Fact]
 	public void NoLiftWithoutASlotAndTheLastOneStays() {
 		GameRun.NewGame();
+		GameRun.Quiet();
 		ChoosePairLift();
 		Assert.Equal(0, GameRun.Apdat.player_.GetBuildLiftNum());
 		Assert.Contains("二人乗りのリフトです", GameRun.Screen());	// still the palette
@@ -230,7 +203,7 @@ public class LiftTests {
 		for (int i = 0; i < 6 && (guests == null || !lift.lift_.Any(c => guests.All(c.humans_.Contains))); i++) {
 			guests = new[] { Guest(11, 17), Guest(11, 17) };	// until two get one chair
 			foreach (HumanCustomer guest in guests) guest.GoLifts();
-			GameRun.RunUntil(() => guests.All(h => h.liftState_ == 3), 3000);
+			GameRun.RunUntil(() => guests.All(h => h.liftState_ == 3));
 		}
 		Assert.Contains(lift.lift_, c => guests.All(c.humans_.Contains));
 		Assert.True(Game.DestructChip(lift.node_[0].parent_));
@@ -245,14 +218,15 @@ public class LiftTests {
 	[Fact]
 	public void ChangingTheModelCostsItsPricePerNode() {
 		NewGameWithLiftSlot();
+		GameRun.Quiet();
 		long spent = BuildSpending();
 		OpenCommand(12, 16);
 		Press(COMMAND_1);	// 情報
-		Key(GameRun.KEY_OK);	// 変更する
+		GameRun.Key(GameRun.KEY_OK, 20);	// 変更する
 		Assert.Contains("ゴンドラ", GameRun.Screen());
-		Key(GameRun.KEY_OK);	// the price
+		GameRun.Key(GameRun.KEY_OK, 20);	// the price
 		Assert.Contains("変更しますか", GameRun.Screen());
-		Key(GameRun.KEY_OK);	// はい
+		GameRun.Key(GameRun.KEY_OK, 20);	// はい
 		GameRun.Settle();
 		LiftSet lift = LiftAt(12, 16);
 		Assert.Equal(1, lift.modelID_);
@@ -267,11 +241,12 @@ public class LiftTests {
 	[Fact]
 	public void TheFastestLiftCostsMoreAndRunsTwiceAsFast() {
 		GameRun.NewGame();
+		GameRun.Quiet();
 		LiftSet lift = CurrentMap.liftSet_[0];
 		int slowCost = lift.GetRunningCost();
 		OpenCommand(12, 16);
 		Press(COMMAND_1);	// 情報
-		Key(LEFT);
+		GameRun.Key(GameRun.KEY_LEFT, 20);
 		Assert.Contains("とても速い", GameRun.Screen());
 		GameRun.TapText("Back");
 		GameRun.Settle();
@@ -281,14 +256,15 @@ public class LiftTests {
 		Assert.True(slowCost < lift.GetRunningCost());
 
 		int hour = GameRun.Apdat.save_.ints[3] / 3600;
-		GameRun.RunUntil(() => GameRun.Apdat.save_.ints[3] / 3600 != hour, 3000);
+		GameRun.RunUntil(() => GameRun.Apdat.save_.ints[3] / 3600 != hour);
 		int accrued = CurrentMap.liftRunningCost_;
 		hour = GameRun.Apdat.save_.ints[3] / 3600;
-		GameRun.RunUntil(() => GameRun.Apdat.save_.ints[3] / 3600 != hour, 3000);
+		GameRun.RunUntil(() => GameRun.Apdat.save_.ints[3] / 3600 != hour);
 		Assert.Equal((int)(lift.GetRunningCost() / 24f + 0.5f), CurrentMap.liftRunningCost_ - accrued);
 
 		float step = 0;
 		for (int i = 0; i < 3000 && step == 0; i++) {	// not while the chairs wait for riders to sit
+			GameRun.Settle();
 			float[][] at = lift.lift_.Select(c => new[] { c.x_, c.y_ }).ToArray();
 			GameRun.Driver.Frames(1);
 			step = lift.lift_.Select((c, k) => (float)Math.Sqrt((c.x_ - at[k][0]) * (c.x_ - at[k][0]) + (c.y_ - at[k][1]) * (c.y_ - at[k][1]))).Max();

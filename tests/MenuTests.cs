@@ -15,36 +15,22 @@ namespace tests {
 /// 8 (adverts and fans), 10 (sponsors), 11 (guests), 12 (information), and the rules they rest on.
 /// </summary>
 public class MenuTests {
-	const int LEFT = 1 << 16, RIGHT = 1 << 18, SOFT2 = 1 << MyFormBase.KEY_SOFT2;
-
 	static AppData Apdat => GameRun.Apdat;
 	static Player Player => GameRun.Apdat.player_;
 	static Map CurrentMap => (Map)Player.GetCurrentMap();
 
-	static void Key(int key, int after = 5) {
-		GameRun.Driver.Frames(1, key);
-		GameRun.Driver.Frames(after);
-	}
-
 	/// <summary>The touch area (its screen line) level with the drawn string text (the last drawn, so the top form's), nearest to it.</summary>
-	static string RowArea(string text) {
+	static Match RowArea(string text) {
 		string screen = GameRun.Screen();
 		Match s = Regex.Matches(screen, @"^string (-?\d+),(-?\d+) \d+ ""(.*)""$", RegexOptions.Multiline).LastOrDefault(m => m.Groups[3].Value == text);
 		Assert.True(s != null, "no string \"" + text + "\" on screen:\n" + screen);
 		int x = int.Parse(s.Groups[1].Value), y = int.Parse(s.Groups[2].Value) + 4;
 		Match area = Regex.Matches(screen, @"^touch \S+ \S+ (-?\d+),(-?\d+),(\d+),(\d+)$", RegexOptions.Multiline)
-			.Where(m => Rect(m)[1] <= y && y < Rect(m)[1] + Rect(m)[3] && Rect(m)[2] < 240)
-			.OrderBy(m => Math.Abs(Rect(m)[0] + Rect(m)[2] / 2 - x)).FirstOrDefault();
+			.Select(m => (m, r: GameRun.Rect(m)))
+			.Where(a => a.r[1] <= y && y < a.r[1] + a.r[3] && a.r[2] < 240)
+			.OrderBy(a => Math.Abs(a.r[0] + a.r[2] / 2 - x)).FirstOrDefault().m;
 		Assert.True(area != null, "no touch area by \"" + text + "\":\n" + screen);
-		return area.Value;
-	}
-
-	static int[] Rect(Match touch) => touch.Groups.Values.Skip(1).Select(g => int.Parse(g.Value)).ToArray();
-
-	static void Tap(string area) {
-		int[] r = Rect(Regex.Match(area, @"(-?\d+),(-?\d+),(\d+),(\d+)$"));
-		GameRun.Driver.Tap(r[0] + r[2] / 2, r[1] + r[3] / 2);
-		GameRun.Driver.Frames(5);
+		return area;
 	}
 
 	/// <summary>Drags the list up a few rows at a time until the string text is shown.</summary>
@@ -57,10 +43,10 @@ public class MenuTests {
 	/// form still shows the same touch area).
 	/// </summary>
 	static void Choose(string text) {
-		string area = RowArea(text);
+		Match area = RowArea(text);
 		FormBase top = GameRun.Top;
-		Tap(area);
-		if (GameRun.Top == top && GameRun.Screen().Split('\n').Contains(area)) Tap(area);
+		GameRun.TapArea(area);
+		if (GameRun.Top == top && GameRun.Screen().Split('\n').Contains(area.Value)) GameRun.TapArea(area);
 	}
 
 	/// <summary>The main menu from the main screen, then a category and an item of it.</summary>
@@ -74,49 +60,20 @@ public class MenuTests {
 
 	/// <summary>Back (right soft key) until the main screen is on top.</summary>
 	static void Close() {
-		for (int i = 0; i < 10 && !(GameRun.Top is GameForm); i++) Key(SOFT2);
-	}
-
-	/// <summary>Runs the resort, passing what opens on the way (OK), until done.</summary>
-	static void RunUntil(Func<bool> done, int max = 20000) {
-		for (int i = 0; i < max && !done(); i++) Key(GameRun.Top is GameForm ? 0 : GameRun.KEY_OK, 1);
-		Assert.True(done(), "top " + GameRun.Top + ":\n" + GameRun.Screen());
-	}
-
-	/// <summary>Runs the resort until the top form is a SubForm of kind type.</summary>
-	static SubForm RunUntil(int type) {
-		RunUntil(() => GameRun.Top is SubForm f && f.type_ == type);
-		return (SubForm)GameRun.Top;
+		for (int i = 0; i < 10 && !(GameRun.Top is GameForm); i++) GameRun.Key(GameRun.KEY_SOFT2);
 	}
 
 	/// <summary>Cursor onto the building and OK twice: its commands, then its info.</summary>
 	static void OpenInfo(Building build) {
 		GameRun.Settle();
-		int[] c = build.parent_.GetCellCenter();
-		Apdat.frmGame_.SetCursor(c[0], c[1], true);
-		Key(GameRun.KEY_OK);
-		Key(GameRun.KEY_OK);
+		GameRun.ChooseCell(build.parent_);
+		GameRun.Key(GameRun.KEY_OK);
 	}
 
-	/// <summary>Issue 6: the menu opens each category; 建築 opens the build palette.</summary>
-	[Fact]
-	public void MainMenuOpensEachCategory() {
-		GameRun.NewGame();
-		GameRun.TapText("Menu");
-		GameRun.Driver.Frames(15);
-		Assert.Equal(1, Assert.IsType<SubForm>(GameRun.Top).type_);
-		foreach (string[] c in new[] { new[] { "開発", "研究" }, new[] { "運営", "広告" }, new[] { "情報", "収支表" }, new[] { "ｼｽﾃﾑ", "遊び方" } }) {
-			Choose(c[0]);
-			Assert.Contains("\"" + c[1] + "\"", GameRun.Screen());
-			Key(SOFT2);
-			Assert.DoesNotContain("\"" + c[1] + "\"", GameRun.Screen());
-		}
-		Choose("建築");
-		Assert.Equal(SubForm.TYPE_BUILD_2, Assert.IsType<SubForm>(GameRun.Top).type_);
-		GameRun.Settle();
-	}
-
-	/// <summary>Job 7: a research started from the menu runs with the clock, ends, and gives its result.</summary>
+	/// <summary>
+	/// Job 7: a research started from the menu is paid, runs with the clock (which adds to every
+	/// running research), ends on the frame its time is reached, not the one before, and gives its result.
+	/// </summary>
 	[Fact]
 	public void AResearchStartsRunsAndEndsWithItsResult() {
 		GameRun.NewGame();
@@ -128,7 +85,15 @@ public class MenuTests {
 		Assert.Equal(points - wood.cost_, Player.GetResearchPoint());
 		Assert.True(wood.IsExe());
 		Close();
-		RunUntil(SubForm.TYPE_INVENTION_END);
+		int before = Apdat.save_.ints[3];
+		GameRun.Driver.Frames(1);
+		int add = Apdat.save_.ints[3] - before;
+		wood.exeTime_ = wood.time_ - add - 1;
+		GameRun.Driver.Frames(1);
+		Assert.IsType<GameForm>(GameRun.Top);
+		Assert.Equal(wood.time_ - 1, wood.exeTime_);
+		GameRun.Driver.Frames(1);
+		Assert.Equal(SubForm.TYPE_INVENTION_END, Assert.IsType<SubForm>(GameRun.Top).type_);
 		Assert.Contains("完了しました", GameRun.Screen());
 		Assert.False(wood.IsExe());
 		GameRun.Settle();
@@ -145,16 +110,16 @@ public class MenuTests {
 		OpenInfo(shop);
 		Assert.Equal(SubForm.TYPE_CHIP_INFO, Assert.IsType<SubForm>(GameRun.Top).type_);
 		Assert.Contains("\"1/3\"", GameRun.Screen());
-		Key(RIGHT);
+		GameRun.Key(GameRun.KEY_RIGHT);
 		Assert.Contains("\"2/3\"", GameRun.Screen());
-		Key(LEFT);
+		GameRun.Key(GameRun.KEY_LEFT);
 		Harvest wood = Apdat.harvestList_[0];
 		int had = wood.GetNum(), next = model.bonusFeeLv_.GetNextExp();
 		long money = Player.GetMoney();
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		Assert.Equal(SubForm.TYPE_CHIP_ADD_RESOURCE, Assert.IsType<SubForm>(GameRun.Top).type_);
-		Key(1 << 3);	// 投入個数 +1
-		Key(GameRun.KEY_OK);
+		GameRun.Key(1 << 3);	// 投入個数 +1
+		GameRun.Key(GameRun.KEY_OK);
 		Assert.Equal(SubForm.TYPE_CHIP_UPDATE_EVENT_2, Assert.IsType<SubForm>(GameRun.Top).type_);
 		Assert.Equal(had - 1, wood.GetNum());
 		Assert.Equal(money - wood.GetCost(shop.parent_), Player.GetMoney());
@@ -175,8 +140,8 @@ public class MenuTests {
 		Assert.Equal(money - advert.cost_, Player.GetMoney());
 		Assert.Equal(1, advert.exeNum_);
 		Assert.Equal(31, Assert.IsType<SubForm>(GameRun.Top).type_);
-		Key(GameRun.KEY_OK);
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		Assert.True(fans < Player.GetFanNum());
 		GameRun.Settle();
 		Close();
@@ -192,7 +157,7 @@ public class MenuTests {
 		Sponsor sponsor = Apdat.sponsorList_[0];
 		Menu("運営", "ｽﾎﾟﾝｻｰ");
 		Choose(sponsor.name_);
-		Tap(RowArea("契約を結ぶ"));
+		GameRun.TapArea(RowArea("契約を結ぶ"));
 		Assert.True(sponsor.IsContract());
 		Assert.Contains(sponsor, Player.contractSponsor_);
 		Assert.Contains(SubForm.TYPE_CONTRACT_EVENT, Enumerable.Range(0, FormManager.GetInstance().GetFormsNum()).Select(i => (FormManager.GetInstance().GetForm(i) as SubForm)?.type_));
@@ -201,9 +166,9 @@ public class MenuTests {
 		int[] reward = sponsor.harvest_[0];
 		Harvest harvest = Apdat.harvestList_[reward[1]];
 		int had = harvest.GetNum();
-		RunUntil(SubForm.TYPE_CONTRACT_END);
+		GameRun.RunUntil(SubForm.TYPE_CONTRACT_END);
 		Assert.False(sponsor.IsContract());
-		RunUntil(SubForm.TYPE_SPONSOR);
+		GameRun.RunUntil(SubForm.TYPE_SPONSOR);
 		Assert.True(had < harvest.GetNum());
 		Close();
 	}
@@ -216,7 +181,7 @@ public class MenuTests {
 	public void AGuestFoundIsListedWithItsDetail() {
 		GameRun.NewGame();
 		Customer[] unseen = Apdat.customerList_.Where(c => c.noUse_ != 0 && c.find_ == 1).ToArray();
-		RunUntil(() => unseen.Any(c => c.find_ == 0));
+		GameRun.RunUntil(() => unseen.Any(c => c.find_ == 0));
 		Customer found = Assert.Single(unseen, c => c.find_ == 0);
 		Assert.Equal(SubForm.TYPE_FIND_CUSTOMER, Assert.IsType<SubForm>(GameRun.Top).type_);
 		Assert.Contains(found.name_, GameRun.Screen());
@@ -225,9 +190,9 @@ public class MenuTests {
 		Choose(found.name_);
 		Assert.Contains("お客情報", GameRun.Screen());
 		Assert.Contains("\"" + found.name_ + "\"", GameRun.Screen());
-		Key(RIGHT);
+		GameRun.Key(GameRun.KEY_RIGHT);
 		Assert.DoesNotContain("\"" + found.name_ + "\"", GameRun.Screen());
-		Key(LEFT);
+		GameRun.Key(GameRun.KEY_LEFT);
 		Assert.Contains("\"" + found.name_ + "\"", GameRun.Screen());
 		Close();
 	}
@@ -238,10 +203,10 @@ public class MenuTests {
 		GameRun.NewGame();
 		Menu("情報", "情報");
 		foreach (string title in new[] { "実績一覧", "ファン層", "収支表", "レースレコード", Player.saveName_ + "の情報" }) {
-			Key(RIGHT);
+			GameRun.Key(GameRun.KEY_RIGHT);
 			Assert.Contains("\"" + title + "\"", GameRun.Screen());
 		}
-		Tap(RowArea("Ranking"));
+		GameRun.TapArea(RowArea("Ranking"));
 		Assert.Equal(SubForm.TYPE_RANKING, Assert.IsType<SubForm>(GameRun.Top).type_);
 		Assert.Contains(Player.rankName_, GameRun.Screen());
 		Close();
@@ -257,29 +222,24 @@ public class MenuTests {
 	/// </summary>
 	[Fact]
 	public void AResourcePutIntoARestaurantBringsOutANewDish() {
-		GameForm game = GameRun.NewGame();
-		game.BuildMode(17, -1);
-		game.buildRotate_ = 2;
-		int[] c = CurrentMap.mapchips_[23][9].GetCellCenter();
-		game.SetCursor(c[0], c[1], true);
-		Key(GameRun.KEY_OK);
-		game.ChangeState(0);
+		GameRun.NewGame();
+		GameRun.Build(17, CurrentMap.mapchips_[23][9], 2);
 		Building restaurant = (Building)CurrentMap.mapchips_[23][9].building_;
 		ChipModel model = restaurant.GetModel();
-		RunUntil(() => Player.CheckEventFlag(Player.FLAG_OPEN_SHOP_UPDATE));
+		GameRun.RunUntil(() => Player.CheckEventFlag(Player.FLAG_OPEN_SHOP_UPDATE));
 		Food dish = Apdat.foodList_.First(f => !model.foodList_.Contains(f.id_));
 		Assert.Equal(new[] { 0, 2 }, dish.script_.Select(s => s[0]));
 		Harvest crystal = Apdat.harvestList_[2];
 		crystal.find_ = 0;
 		crystal.Add(dish.script_[1][1]);
 		OpenInfo(restaurant);
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		Assert.Equal(SubForm.TYPE_CHIP_ADD_RESOURCE, Assert.IsType<SubForm>(GameRun.Top).type_);
-		for (int i = 0; i < dish.script_[0][1]; i++) Key(1 << 3);
-		Key(1 << 19);
-		for (int i = 0; i < dish.script_[1][1]; i++) Key(1 << 3);
-		Key(GameRun.KEY_OK);
-		RunUntil(SubForm.TYPE_NEW_MENU);
+		for (int i = 0; i < dish.script_[0][1]; i++) GameRun.Key(1 << 3);
+		GameRun.Key(1 << 19);
+		for (int i = 0; i < dish.script_[1][1]; i++) GameRun.Key(1 << 3);
+		GameRun.Key(GameRun.KEY_OK);
+		GameRun.RunUntil(SubForm.TYPE_NEW_MENU);
 		Assert.Contains(dish.name_ + " 発売開始!!", GameRun.Screen());
 		Assert.Contains(dish.id_, model.foodList_);
 		GameRun.Settle();
@@ -297,21 +257,17 @@ public class MenuTests {
 	/// </summary>
 	[Fact]
 	public void GearTunedWithTunePoints() {
-		GameForm game = GameRun.NewGame();
-		game.BuildMode(14, -1);
-		int[] c = CurrentMap.mapchips_[22][10].GetCellCenter();
-		game.SetCursor(c[0], c[1], true);
-		Key(GameRun.KEY_OK);
-		game.ChangeState(0);
-		RunUntil(() => Player.CheckEventFlag(Player.FLAG_CHECK_OPEN_TUNE));
+		GameRun.NewGame();
+		GameRun.Build(14, CurrentMap.mapchips_[22][10]);
+		GameRun.RunUntil(() => Player.CheckEventFlag(Player.FLAG_CHECK_OPEN_TUNE));
 		Menu("開発", "装備強化");
 		Assert.Equal(SubForm.TYPE_TUNE_LIST, Assert.IsType<SubForm>(GameRun.Top).type_);
 		Ski ski = Apdat.skiList_.First(k => GameRun.Screen().Contains("\"" + k.name_ + "\""));
 		int points = Player.GetResearchPoint(), next = ski.lvo_.GetNextExp();
-		Tap(RowArea("資源で強化"));
+		GameRun.TapArea(RowArea("資源で強化"));
 		Assert.Equal(SubForm.TYPE_CHIP_ADD_RESOURCE, Assert.IsType<SubForm>(GameRun.Top).type_);
-		Key(1 << 3);	// ﾁｭｰﾝﾎﾟｲﾝﾄ +1
-		Key(GameRun.KEY_OK);
+		GameRun.Key(1 << 3);	// ﾁｭｰﾝﾎﾟｲﾝﾄ +1
+		GameRun.Key(GameRun.KEY_OK);
 		Assert.Equal(SubForm.TYPE_TUNE_EVENT, Assert.IsType<SubForm>(GameRun.Top).type_);
 		Assert.Equal(points - 1, Player.GetResearchPoint());
 		GameRun.Driver.Frames(60);
@@ -330,7 +286,7 @@ public class MenuTests {
 		Harvest logs = Apdat.harvestList_.First(h => 0 < h.create_.Length);
 		Invention wood = Apdat.inventionList_[0];
 		wood.exeTime_ = wood.time_;
-		RunUntil(SubForm.TYPE_FIND_PROCESS_SKILL);
+		GameRun.RunUntil(SubForm.TYPE_FIND_PROCESS_SKILL);
 		Assert.Contains(logs.name_, GameRun.Screen());
 		Assert.True(logs.IsCreateOk());
 		GameRun.Settle();
@@ -341,7 +297,7 @@ public class MenuTests {
 		int[] had = Apdat.harvestList_.Select(h => h.GetNum()).ToArray();
 		Menu("開発", "資源加工");
 		Choose(logs.name_);
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		Assert.Equal(SubForm.TYPE_HARVEST_PROCESS_EVENT, Assert.IsType<SubForm>(GameRun.Top).type_);
 		Assert.Equal(had[logs.id_] + 1, logs.GetNum());
 		Assert.All(logs.create_, need => Assert.Equal(had[need[0]] - need[1], Apdat.harvestList_[need[0]].GetNum()));
@@ -368,27 +324,6 @@ public class MenuTests {
 
 	//== The rules the jobs rest on
 
-	/// <summary>A research ends on the frame its time is reached, not the one before: the clock adds to every running research.</summary>
-	[Fact]
-	public void AResearchEndsWhenItsTimeIsReached() {
-		GameRun.NewGame();
-		Invention wood = Apdat.inventionList_[0];
-		Menu("開発", "研究");
-		Choose(wood.name_);
-		Close();
-		int before = Apdat.save_.ints[3];
-		Key(0, 0);
-		int add = Apdat.save_.ints[3] - before;
-		wood.exeTime_ = wood.time_ - add - 1;
-		Key(0, 0);
-		Assert.IsType<GameForm>(GameRun.Top);
-		Assert.Equal(wood.time_ - 1, wood.exeTime_);
-		Key(0, 0);
-		Assert.Equal(SubForm.TYPE_INVENTION_END, Assert.IsType<SubForm>(GameRun.Top).type_);
-		Assert.False(wood.IsExe());
-		GameRun.Settle();
-	}
-
 	/// <summary>A research is refused, with nothing paid, without enough points or with every research slot busy.</summary>
 	[Fact]
 	public void AResearchIsRefusedWithoutPointsOrAFreeSlot() {
@@ -400,14 +335,14 @@ public class MenuTests {
 		Choose(inv[0].name_);
 		Choose(inv[1].name_);
 		Assert.Contains("研究ポイントが足りません", GameRun.Screen());
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		Assert.False(inv[1].IsExe());
 		Player.AddResearchPoint(100);
 		Choose(inv[1].name_);
 		int points = Player.GetResearchPoint();
 		Choose(inv[2].name_);
 		Assert.Contains("これ以上研究できません", GameRun.Screen());
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		Assert.False(inv[2].IsExe());
 		Assert.Equal(points, Player.GetResearchPoint());
 		Close();
@@ -423,10 +358,10 @@ public class MenuTests {
 		Invention[] inv = Apdat.inventionList_;
 		Assert.Equal(new[] { 0, 1, 1, 1 }, inv.Select(v => (int)v.find_));
 		inv[0].exeNum_ = 1;
-		RunUntil(() => inv[1].find_ == 0);
+		GameRun.RunUntil(() => inv[1].find_ == 0);
 		Assert.Equal(1, inv[2].find_);
 		inv[1].exeNum_ = 1;
-		RunUntil(() => inv[2].find_ == 0);
+		GameRun.RunUntil(() => inv[2].find_ == 0);
 		Assert.Equal(0, inv[3].find_);
 		GameRun.Settle();
 		Invention hotel = inv.First(v => v.get_[0][0] == 7);
@@ -434,9 +369,9 @@ public class MenuTests {
 		Func<int> hidden = () => CurrentMap.mapchips_.Sum(row => row.Count(c => c.hideID_ == area.id_));
 		Assert.True(0 < hidden());
 		hotel.exeTime_ = hotel.time_;
-		RunUntil(SubForm.TYPE_HOTEL_EXTENSION);
+		GameRun.RunUntil(SubForm.TYPE_HOTEL_EXTENSION);
 		Assert.Equal(1, area.open_);
-		RunUntil(() => area.open_ == 0);
+		GameRun.RunUntil(() => area.open_ == 0);
 		Assert.Equal(0, hidden());
 		GameRun.Settle();
 	}
@@ -456,13 +391,13 @@ public class MenuTests {
 		Assert.Contains("足りません", GameRun.Screen());
 		Assert.Equal(advert.cost_ - 1, Player.GetMoney());
 		Assert.Equal(0, advert.exeNum_);
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		Player.AddMoney(Player.MONEY_TYPE_OTHER, money);
 		foreach (int[] group in Player.fan_) Array.Fill(group, advert.effectMax_ * 120 / 100);
 		int fans = Player.GetFanNum();
 		Choose(advert.name_);
-		Key(GameRun.KEY_OK);
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		Assert.Contains("この広告では効果が無いようです", GameRun.Screen());
 		Assert.Equal(fans, Player.GetFanNum());
 		Assert.Equal(1, advert.exeNum_);
@@ -479,16 +414,16 @@ public class MenuTests {
 		int num = Player.rankNum_;
 		Menu("運営", "ﾗﾝｸｱｯﾌﾟ");
 		Assert.False(Enumerable.Range(0, rank.GetTermNum()).All(rank.CheckTerm));
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		Assert.Contains("条件を満たしていません", GameRun.Screen());
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		foreach (int[] group in Player.fan_) Array.Fill(group, 1000);
 		Player.AddMoney(Player.MONEY_TYPE_OTHER, rank.requestCost_ - 1 - Player.GetMoney());
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		Assert.Contains("足りません", GameRun.Screen());
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		Player.AddMoney(Player.MONEY_TYPE_OTHER, 1);
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		GameRun.Driver.Frames(2);
 		Assert.Equal(0, Player.GetMoney());
 		Assert.Equal(num + 1, Player.rankNum_);
@@ -508,20 +443,18 @@ public class MenuTests {
 		chip.Build(crystal.harvestChipID_, 1, 0, 0, -1);
 		CurrentMap.UpdataMapInfo();
 		Building build = (Building)chip.building_;
-		RunUntil(() => 0 < build.harvestTime_[0][2]);
+		GameRun.RunUntil(() => 0 < build.harvestTime_[0][2]);
 		int ready = build.harvestTime_[0][2], had = crystal.GetNum();
 		GameRun.Settle();
-		int[] c = chip.GetCellCenter();
-		Apdat.frmGame_.SetCursor(c[0], c[1], true);
-		Key(GameRun.KEY_OK);
+		GameRun.ChooseCell(chip);
 		Assert.Equal(had + ready, crystal.GetNum());
 		Assert.Equal(0, build.harvestTime_[0][2]);
-		Key(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK);
 		Assert.Contains("獲得数", GameRun.Screen());
 		Assert.Contains("\"" + crystal.name_ + "\"", GameRun.Screen());
 		GameRun.Settle();
-		Key(1 << 11);	// 情報, the command's first button
-		Key(RIGHT);
+		GameRun.Key(1 << 11);	// 情報, the command's first button
+		GameRun.Key(GameRun.KEY_RIGHT);
 		Assert.Contains("獲得できる資源", GameRun.Screen());
 		Assert.Contains("\"" + crystal.name_ + "\"", GameRun.Screen());
 		Close();
@@ -531,13 +464,13 @@ public class MenuTests {
 	[Fact]
 	public void ThePumpkinShopSellsItsGoods() {
 		GameRun.NewGame();
-		RunUntil(SubForm.TYPE_PUMPKIN);
+		GameRun.RunUntil(SubForm.TYPE_PUMPKIN);
 		GameRun.Driver.Frames(30);
 		int[] item = Apdat.pumpkinList_[0].items_[0];
 		Harvest goods = Apdat.harvestList_[item[2]];
 		long money = Player.GetMoney();
 		int had = goods.GetNum();
-		Tap(RowArea("購入する"));
+		GameRun.TapArea(RowArea("購入する"));
 		Assert.Equal(money - item[1], Player.GetMoney());
 		Assert.Equal(had + item[3], goods.GetNum());
 		Close();
@@ -548,9 +481,9 @@ public class MenuTests {
 	public void ClearPointsMakeTheHighScore() {
 		GameRun.NewGame();
 		Apdat.StartEvent(11);	// EventData row 11: the ending, due in the third year
-		RunUntil(SubForm.TYPE_CLEAR_POINT);
+		GameRun.RunUntil(SubForm.TYPE_CLEAR_POINT);
 		GameRun.Driver.Frames(200);
-		Tap(RowArea("次へ"));
+		GameRun.TapArea(RowArea("次へ"));
 		long score = Apdat.sysSave_.lngs[0];
 		Assert.True(0 < score);
 		GameRun.Settle();
@@ -567,10 +500,10 @@ public class MenuTests {
 		int summer = Enumerable.Range(1, 12).First(m => Apdat.GetSeason(m) == AppData.SEASON_SUMMER);
 		Apdat.save_.ints[2] = summer - 1;
 		Apdat.save_.ints[3] = 86399;
-		RunUntil(SubForm.FORM_SEASON);
+		GameRun.RunUntil(SubForm.FORM_SEASON);
 		GameRun.Driver.Frames(150);
 		Assert.Contains("シーズンリザルトランキング", GameRun.Screen());
-		Key(1 << 6);
+		GameRun.Key(1 << 6);
 		Assert.Equal(SubForm.TYPE_RANKING, Assert.IsType<SubForm>(GameRun.Top).type_);
 		Close();
 	}

@@ -1,18 +1,16 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using data;
 using form;
 using game;
 using game.map;
-using java.io;
 using kairo.unity.io;
 using kairo.unity.util;
 using main;
 using Xunit;
 
 namespace tests {
-/// <summary>The model the jobs rest on: the package and its links, a guest's script, routes, workers, the player's save.</summary>
+/// <summary>The model the jobs rest on: the package and its links, a guest's script, routes, workers.</summary>
 public class ModelTests {
 	static AppData Apdat => GameRun.Apdat;
 	static Map CurrentMap => (Map)Apdat.player_.GetCurrentMap();
@@ -67,7 +65,7 @@ public class ModelTests {
 		Apdat.humans_[0].Add(guest);
 		int money = guest.money_;
 		long income = Apdat.player_.moneyTable_[Player.MONEY_TYPE_GUEST][Player.MONEY_YEAR][0];
-		GameRun.RunUntil(() => guest.money_ < money, 3000);
+		GameRun.RunUntil(() => guest.money_ < money);
 		Assert.True(0 < shop.GetGuestNum());
 		Assert.True(income + money - guest.money_ <= Apdat.player_.moneyTable_[Player.MONEY_TYPE_GUEST][Player.MONEY_YEAR][0]);
 		Assert.True(money - guest.money_ <= shop.monthlyProfit_);
@@ -114,26 +112,6 @@ public class ModelTests {
 			Assert.Equal(1, Apdat.player_.count_[Player.COUNT_DEVELOP]);
 		}
 		Assert.True(frames[1] < frames[0], string.Join(",", frames));
-	}
-
-	/// <summary>Player.Save, then Load (and LoadFinal) into a new player, saves the same bytes: money, tables, map, lifts and workers come back.</summary>
-	[Fact]
-	public void PlayerSaveThenLoadGivesTheSameState() {
-		GameRun.NewGame();
-		Apdat.player_.AddWorker(CurrentMap.mapchips_[3][6]);
-		GameRun.RunUntil(() => 0 < Apdat.player_.moneyTable_[Player.MONEY_TYPE_GUEST][Player.MONEY_YEAR][0], 3000);
-		byte[] saved = Save(Apdat.player_);
-		Player loaded = new Player();
-		loaded.Load(new ByteArrayInputStream(saved));
-		loaded.LoadFinal();
-		Assert.Equal(Apdat.player_.GetMoney(), loaded.GetMoney());
-		Assert.Equal(saved, Save(loaded));
-	}
-
-	static byte[] Save(Player player) {
-		ByteArrayOutputStream os = new ByteArrayOutputStream();
-		player.Save(os);
-		return os.ToByteArray();
 	}
 }
 }

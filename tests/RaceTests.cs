@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
-using System.Text.RegularExpressions;
 using data;
 using form;
 using game.race;
 using Xunit;
 
 namespace tests {
+/// <summary>Job 9 (tournaments) and the race rules it rests on.</summary>
 public class RaceTests {
 	static RallyData Rally => GameRun.Apdat.rallyDataList_[0];
 
@@ -29,18 +29,10 @@ public class RaceTests {
 	static List<Racer> Racers(RaceForm race) =>
 		(List<Racer>)typeof(RaceForm).GetField("racer_", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(race);
 
-	/// <summary>Taps the middle of the touch area that hands on value.</summary>
-	static void TapArea(int value) {
-		string screen = GameRun.Screen();
-		Match m = Regex.Match(screen, @"^touch \d+ " + value + @" (-?\d+),(-?\d+),(\d+),(\d+)$", RegexOptions.Multiline);
-		Assert.True(m.Success, "no touch area " + value + ":\n" + screen);
-		int[] r = m.Groups.Values.Skip(1).Select(g => int.Parse(g.Value)).ToArray();
-		GameRun.Driver.Tap(r[0] + r[2] / 2, r[1] + r[3] / 2);
-	}
-
-	static void RunToGoal(RaceForm race) {
+	/// <summary>Runs the race until the player's racer is at the goal, pressing keys every other frame.</summary>
+	static void RunToGoal(RaceForm race, int keys = 0) {
 		for (int i = 0; i < 3000 && !race.GetPlayer().goal_; i++) {
-			GameRun.Driver.Frames(1);
+			GameRun.Driver.Frames(1, i % 2 == 0 ? keys : 0);
 		}
 		Assert.True(race.GetPlayer().goal_, "the player's racer never reached the goal");
 	}
@@ -51,13 +43,11 @@ public class RaceTests {
 		GameRun.NewGame();
 		GameRun.TapText("Menu");
 		GameRun.Driver.Frames(40);
-		TapArea(1);	// the menu's tournament shortcut (its "大会" label is drawn below the button)
-		GameRun.Driver.Frames(2);
+		GameRun.TapTouch(1);	// the menu's tournament shortcut (its "大会" label is drawn below the button)
 		GameRun.TapText("参加する");
 		GameRun.Driver.Frames(2);
 		Assert.Contains("防寒対策", GameRun.Screen());
-		TapArea(0xE0000);	// "選手変更", the button selected first: one tap presses it
-		GameRun.Driver.Frames(1);
+		GameRun.TapTouch(0xE0000);	// "選手変更", the button selected first: one tap presses it
 		Customer c = (Customer)Rally.GetEntrant(false)[1];
 		for (int i = 0; i < 2; i++) {	// the list: select, then open the athlete's page
 			GameRun.TapText(c.name_);
@@ -198,7 +188,7 @@ public class RaceTests {
 		}
 		c.interest_ = c.maxInterest_;
 		RaceForm race = StartRace(c);
-		RunToGoal(race);
+		RunToGoal(race, 4);	// dashing whenever one is left
 		Assert.Equal(0, race.GetPlayer().rank_);
 		bool ceremony = false;
 		for (int i = 0; i < 400 && !(GameRun.Top is GameForm); i++) {

@@ -16,36 +16,11 @@ public class ResortTests {
 	static Player Player => Apdat.player_;
 	static Map CurrentMap => (Map)Player.GetCurrentMap();
 
-	/// <summary>Taps the middle of the touch area with this value on the last frame.</summary>
-	static void TapTouch(int value, int frames = 5) {
-		Match m = Regex.Match(GameRun.Screen(), @"^touch \d+ " + value + @" (-?\d+),(-?\d+),(\d+),(\d+)$", RegexOptions.Multiline);
-		Assert.True(m.Success, "no touch area " + value + ":\n" + GameRun.Screen());
-		int[] r = m.Groups.Values.Skip(1).Select(g => int.Parse(g.Value)).ToArray();
-		GameRun.Driver.Tap(r[0] + r[2] / 2, r[1] + r[3] / 2);
-		GameRun.Driver.Frames(frames);
-	}
-
 	/// <summary>Taps the map where the cell's middle is drawn.</summary>
 	static void TapCell(GameForm game, MapChip chip) {
 		int[] p = chip.GetCellCenter();
 		GameRun.Driver.Tap((p[0] - game.camX_) * game.GetScale() / 100, (p[1] - game.camY_) * game.GetScale() / 100 + MapFormBase.VIEW_Y);
 		GameRun.Driver.Frames(5);
-	}
-
-	/// <summary>Puts the cursor on the cell, the camera over it, and presses OK (the keys' way of choosing a cell).</summary>
-	static void ChooseCell(GameForm game, MapChip chip) {
-		int[] p = chip.GetCellCenter();
-		game.SetCursor(p[0], p[1], true);
-		GameRun.Driver.Frames(2);
-		GameRun.Driver.Frames(1, GameRun.KEY_OK);
-		GameRun.Driver.Frames(3);
-	}
-
-	/// <summary>The build palette from the main menu: Menu, then 建築.</summary>
-	static void OpenBuildPalette() {
-		TapTouch(22, 20);
-		TapTouch(131072, 20);
-		Assert.Contains("\"施設\"", GameRun.Screen());
 	}
 
 	static IEnumerable<HumanCustomer> Guests() =>
@@ -62,7 +37,7 @@ public class ResortTests {
 		GameRun.RunUntil(() => {
 			weathers.Add(Player.weather_);
 			return Apdat.save_.ints[2] != month;
-		}, 6000);
+		});
 		Assert.True(1 < weathers.Count);
 		Assert.True(0 < Player.count_[Player.COUNT_TOTAL_GUEST]);
 		Assert.True(0 < YearMoney(Player.MONEY_TYPE_GUEST, 0));
@@ -82,13 +57,13 @@ public class ResortTests {
 		Player.AddCustomerReserve(model.id_, arrival.ax_, arrival.ay_, -1, 0, true);
 		HumanCustomer lodger = null;
 		GameRun.RunUntil(() => (lodger = Guests()
-			.FirstOrDefault(h => h.lodging_ && h.GetModel() == model)) != null, 300);
+			.FirstOrDefault(h => h.lodging_ && h.GetModel() == model)) != null);
 		int money = lodger.money_;
-		GameRun.RunUntil(() => lodger.IsSleep(), 4000);
+		GameRun.RunUntil(() => lodger.IsSleep());
 		Assert.True(Apdat.GetHour() < 7 || 19 <= Apdat.GetHour());
 		Assert.True(lodger.money_ < money);
 		Assert.Equal(ChipModel.HOTEL_ROOM, CurrentMap.mapchips_[lodger.roomAy_][lodger.roomAx_].building_.GetModel().buildHotelType_);
-		GameRun.RunUntil(() => Apdat.humans_[0].IndexOf(lodger) < 0, 4000);
+		GameRun.RunUntil(() => Apdat.humans_[0].IndexOf(lodger) < 0);
 		Assert.InRange(Apdat.GetHour(), 7, 23);
 	}
 
@@ -105,10 +80,10 @@ public class ResortTests {
 		Assert.True(scale < game.GetScale());
 		GameRun.Driver.Pinch(120, 200, -300);
 		Assert.Equal(game.GetScaleMin(), game.GetScale());
-		TapTouch(2);
+		GameRun.TapTouch(2);
 		Assert.Equal(9, game.state_);
 		Assert.Contains("全体来客数", GameRun.Screen());
-		TapTouch(2);
+		GameRun.TapTouch(2);
 		Assert.Equal(0, game.state_);
 		game.SetScale(100);
 
@@ -117,7 +92,7 @@ public class ResortTests {
 			(h.drawX_ - game.camX_) * game.GetScale() / 100,
 			(h.drawY_ - 15 - h.drawH_ / 4096 - game.camY_) * game.GetScale() / 100 + MapFormBase.VIEW_Y };
 		GameRun.RunUntil(() => (guest = Guests()
-			.FirstOrDefault(h => h.Visible() && screenOf(h)[0] is > 30 and < 210 && screenOf(h)[1] is > 60 and < 330)) != null, 3000);
+			.FirstOrDefault(h => h.Visible() && screenOf(h)[0] is > 30 and < 210 && screenOf(h)[1] is > 60 and < 330)) != null);
 		int[] s = screenOf(guest);
 		GameRun.Driver.Tap(s[0], s[1]);
 		GameRun.Driver.Frames(1);
@@ -158,16 +133,16 @@ public class ResortTests {
 	public void PaletteBuildsALockerRoom() {
 		GameForm game = GameRun.NewGame();
 		ChipModel locker = Apdat.chipModelList_[15];
-		OpenBuildPalette();
+		GameRun.OpenBuildPalette();
 		int slot = 0;
 		while (!GameRun.Screen().Contains("\"" + locker.name_ + "\"")) {
-			TapTouch(1966080 + ++slot);
+			GameRun.TapTouch(1966080 + ++slot);
 		}
-		TapTouch(1966080 + slot);
+		GameRun.TapTouch(1966080 + slot);
 		Assert.Equal(GameForm.STATE_BUILD, game.state_);
 		Assert.Equal(locker.id_, game.buildNo_);
-		TapTouch(11);
-		TapTouch(11);
+		GameRun.TapTouch(11);
+		GameRun.TapTouch(11);
 		Assert.Equal(2, game.buildRotate_);
 		MapChip target = CurrentMap.mapchips_[22][10];
 		int[] p = target.GetCellCenter();
@@ -191,20 +166,18 @@ public class ResortTests {
 				(map.mapchips_[16][12], "リフトの最後の一つは"),
 				(map.mapchips_[20][10], "ゲレンデに出れなくなります") }) {
 			BuildBase build = chip.building_;
-			ChooseCell(game, chip);
+			GameRun.ChooseCell(chip);
 			Assert.Contains(refusal, GameRun.Screen());
 			GameRun.Settle();
 			Assert.Same(build, chip.building_);
 		}
-		ChooseCell(game, map.mapchips_[26][14]);
+		GameRun.ChooseCell(map.mapchips_[26][14]);
 		Assert.Null(map.mapchips_[26][14].building_);
 
-		game.BuildMode(10, -1);
-		ChooseCell(game, map.mapchips_[20][12]);
-		game.ChangeState(0);
-		GameRun.RunUntil(() => map.entrance_.Count(e => e.dir_ != Map.DIR_TO_HOTEL) == 2, 1000);
+		GameRun.Build(10, map.mapchips_[20][12]);
+		GameRun.RunUntil(() => map.entrance_.Count(e => e.dir_ != Map.DIR_TO_HOTEL) == 2);
 		game.DestructMode(0);
-		ChooseCell(game, map.mapchips_[20][10]);
+		GameRun.ChooseCell(map.mapchips_[20][10]);
 		Assert.Null(map.mapchips_[20][10].building_);
 		game.ChangeState(0);
 	}
@@ -216,15 +189,15 @@ public class ResortTests {
 		Map map = CurrentMap;
 		MapChip shop = map.mapchips_[26][14];
 		ChipModel model = shop.building_.GetModel();
-		ChooseCell(game, shop);
+		GameRun.ChooseCell(shop);
 		GameRun.Settle();
 		GameRun.TapText("移動");
 		GameRun.Driver.Frames(5);
 		Assert.Equal(GameForm.STATE_REPLACE, game.state_);
 		Assert.Same(model, game.replaceModel_);
-		TapTouch(11);
-		TapTouch(11);
-		ChooseCell(game, map.mapchips_[22][10]);
+		GameRun.TapTouch(11);
+		GameRun.TapTouch(11);
+		GameRun.ChooseCell(map.mapchips_[22][10]);
 		Assert.Null(shop.building_);
 		Assert.Same(model, map.mapchips_[21][9].building_.GetModel());
 		Assert.Equal(0, YearMoney(Player.MONEY_TYPE_BUILD, 1));
@@ -232,8 +205,8 @@ public class ResortTests {
 		ChipModel road = Apdat.chipModelList_[7];
 		game.BuildMode(road.id_, -1);
 		Assert.Equal(GameForm.STATE_CANCEL, game.state_);
-		ChooseCell(game, map.mapchips_[25][9]);
-		ChooseCell(game, map.mapchips_[26][9]);
+		GameRun.ChooseCell(map.mapchips_[25][9]);
+		GameRun.ChooseCell(map.mapchips_[26][9]);
 		Assert.Equal(road.id_, map.mapchips_[25][9].groundID_);
 		Assert.Equal(road.id_, map.mapchips_[26][9].groundID_);
 		Assert.Equal(2 * road.buildCost_, YearMoney(Player.MONEY_TYPE_BUILD, 1));
@@ -245,19 +218,19 @@ public class ResortTests {
 	public void LampColourAndDoorAndWallStyles() {
 		GameForm game = GameRun.NewGame();
 		Map map = CurrentMap;
-		OpenBuildPalette();
-		TapTouch(1703937);
+		GameRun.OpenBuildPalette();
+		GameRun.TapTouch(1703937);
 		Assert.Contains("\"" + Apdat.chipModelList_[30].name_ + "\"", GameRun.Screen());
-		TapTouch(1966080);
+		GameRun.TapTouch(1966080);
 		Assert.Equal(30, game.buildNo_);
 		GameRun.TapText("切替");
 		Assert.Equal(1, game.buildLightColor_);
 		MapChip slope = map.mapchips_[12][20];
-		ChooseCell(game, slope);
+		GameRun.ChooseCell(slope);
 		Assert.Equal(1, ((Building)slope.building_).lampColor_);
 		game.ChangeState(0);
 
-		ChooseCell(game, map.mapchips_[24][16]);
+		GameRun.ChooseCell(map.mapchips_[24][16]);
 		GameRun.Settle();
 		GameRun.TapText("切替");
 		Assert.Equal(new[] { 1, 3, 5 }, new[] { (int)Player.state_[5], (int)Player.state_[2], (int)Player.state_[3] });
@@ -266,13 +239,10 @@ public class ResortTests {
 	/// <summary>Job 3: a restaurant built in the hotel serves guests: they come, eat (the food counts as bought) and pay.</summary>
 	[Fact]
 	public void ABuiltRestaurantServesGuests() {
-		GameForm game = GameRun.NewGame();
-		game.BuildMode(17, -1);
-		game.buildRotate_ = 2;
-		ChooseCell(game, CurrentMap.mapchips_[23][9]);
+		GameRun.NewGame();
+		GameRun.Build(17, CurrentMap.mapchips_[23][9], 2);
 		Building restaurant = (Building)CurrentMap.mapchips_[23][9].building_;
-		game.ChangeState(0);
-		GameRun.RunUntil(() => 0 < restaurant.monthlyProfit_, 4000);
+		GameRun.RunUntil(() => 0 < restaurant.monthlyProfit_);
 		Assert.True(0 < restaurant.GetGuestNum());
 		Assert.True(restaurant.foodStockAllNum_ < restaurant.foodStockAllMax_);
 		Assert.True(0 < restaurant.GetModel().foodList_.Sum(id => Apdat.foodList_[id].buyCount_));
@@ -287,19 +257,19 @@ public class ResortTests {
 	public void DevelopAnAreaWithAWorker() {
 		GameForm game = GameRun.NewGame();
 		MapChip area = CurrentMap.mapchips_[3][6];
-		GameRun.RunUntil(() => Player.CheckEventFlag(Player.FLAG_OPEN_DEVELOP), 3000);
-		OpenBuildPalette();
-		TapTouch(1966080);
+		GameRun.RunUntil(() => Player.CheckEventFlag(Player.FLAG_OPEN_DEVELOP));
+		GameRun.OpenBuildPalette();
+		GameRun.TapTouch(1966080);
 		Assert.Equal(GameForm.STATE_DEVELOP, game.state_);
 		GameRun.Settle();
 		int free = Player.GetWorkerNum();
 		int[] harvest = Apdat.harvestList_.Select(h => h.GetNum()).ToArray();
-		ChooseCell(game, area);
-		TapTouch(11);
+		GameRun.ChooseCell(area);
+		GameRun.TapTouch(11);
 		Assert.Equal(area.GetDevelopArea().GetCost(), YearMoney(Player.MONEY_TYPE_DEVELOP, 1));
 		Assert.Equal(free - 1, Player.GetWorkerNum());
 		Assert.False(Opened(area));
-		GameRun.RunUntil(() => Player.workers_.Count == 0, 4000);
+		GameRun.RunUntil(() => Player.workers_.Count == 0);
 		Assert.True(Opened(area));
 		Assert.Equal(1, Player.count_[Player.COUNT_DEVELOP]);
 		Assert.Equal(free, Player.GetWorkerNum());
@@ -312,18 +282,18 @@ public class ResortTests {
 		GameForm game = GameRun.NewGame();
 		Map map = CurrentMap;
 		MapChip first = map.mapchips_[3][6], next = map.mapchips_[6][6];
-		GameRun.RunUntil(() => Player.CheckEventFlag(Player.FLAG_OPEN_DEVELOP), 3000);
+		GameRun.RunUntil(() => Player.CheckEventFlag(Player.FLAG_OPEN_DEVELOP));
 		game.DevelopMode();
 		GameRun.Settle();
-		ChooseCell(game, first);
-		TapTouch(6);
+		GameRun.ChooseCell(first);
+		GameRun.TapTouch(6);
 		Assert.Equal(GameForm.STATE_DEVELOP_RESERVE, game.state_);
-		ChooseCell(game, next);
-		TapTouch(11);
+		GameRun.ChooseCell(next);
+		GameRun.TapTouch(11);
 		Assert.Equal(first.GetDevelopArea().GetCost() + next.GetDevelopArea().GetCost(), YearMoney(Player.MONEY_TYPE_DEVELOP, 1));
-		GameRun.RunUntil(() => Opened(first), 4000);
+		GameRun.RunUntil(() => Opened(first));
 		Assert.False(Opened(next));
-		GameRun.RunUntil(() => Opened(next), 4000);
+		GameRun.RunUntil(() => Opened(next));
 		Assert.Empty(Player.workers_);
 	}
 }

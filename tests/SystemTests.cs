@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Text.RegularExpressions;
 using data;
 using form;
 using game;
@@ -14,36 +13,16 @@ using Xunit;
 namespace tests {
 /// <summary>Jobs 13-19: events, save and load, photo, system menu, errors, text entry, native calls.</summary>
 public class SystemTests {
-	const int KEY_UP = 131072;
-	const int SOFT1 = 1 << MyFormBase.KEY_SOFT1;
-	const int SOFT2 = 1 << MyFormBase.KEY_SOFT2;
-
 	static AppData Apdat => GameRun.Apdat;
 
-	/// <summary>Presses keys for one frame, then lets them go for one.</summary>
-	static void Press(int keys) {
-		GameRun.Driver.Frames(1, keys);
-		GameRun.Driver.Frames(1);
-	}
-
-	/// <summary>Taps the middle of the touch area whose value is value.</summary>
-	static void TapValue(int value) {
-		Match m = Regex.Match(GameRun.Screen(), @"^touch \S+ " + value + @" (-?\d+),(-?\d+),(\d+),(\d+)$", RegexOptions.Multiline);
-		Assert.True(m.Success, "no touch area " + value + ":\n" + GameRun.Screen());
-		int[] r = m.Groups.Values.Skip(1).Select(g => int.Parse(g.Value)).ToArray();
-		GameRun.Driver.Tap(r[0] + r[2] / 2, r[1] + r[3] / 2);
-	}
-
 	/// <summary>The main menu (right soft key on the main screen) with its system category open.</summary>
-	static SubForm OpenSystemMenu() {
-		Press(SOFT2);
-		SubForm menu = Assert.IsType<SubForm>(GameRun.Top);
-		Assert.Equal(1, menu.type_);
+	static void OpenSystemMenu() {
+		GameRun.Key(GameRun.KEY_SOFT2, 1);
+		Assert.Equal(1, Assert.IsType<SubForm>(GameRun.Top).type_);
 		GameRun.Driver.Frames(12);
-		Press(KEY_UP);
-		Press(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_UP, 1);
+		GameRun.Key(GameRun.KEY_OK, 1);
 		Assert.Contains("ゲーム終了", GameRun.Screen());
-		return menu;
 	}
 
 	/// <summary>Runs frames until the top form is a SubForm of kind type.</summary>
@@ -57,12 +36,6 @@ public class SystemTests {
 	/// <summary>Sets the clock frames game frames before hour:00 (19 game seconds pass a frame).</summary>
 	static void SetClockBefore(int hour, int frames) {
 		Apdat.save_.ints[3] = hour * 3600 - 19 * frames;
-	}
-
-	/// <summary>Runs frames until done, pressing OK on whatever opens over the main screen.</summary>
-	static void RunUntil(Func<bool> done, int max = 600) {
-		for (int i = 0; i < max && !done(); i++) GameRun.Driver.Frames(1, !(GameRun.Top is GameForm) && i % 2 == 0 ? GameRun.KEY_OK : 0);
-		Assert.True(done(), "not reached at " + Apdat.save_.ints[3]);
 	}
 
 	static int Hour => Apdat.save_.ints[3] / 3600;
@@ -83,13 +56,13 @@ public class SystemTests {
 		GameRun.Driver.Frames(15);
 		Assert.IsType<GameForm>(GameRun.Top);
 		WaitFor(SubForm.TYPE_NEW_TALK, 20);
-		for (int i = 0; i < 40 && GameRun.Top is SubForm; i++) Press(GameRun.KEY_OK);
+		for (int i = 0; i < 40 && GameRun.Top is SubForm; i++) GameRun.Key(GameRun.KEY_OK, 1);
 		Assert.IsType<GameForm>(GameRun.Top);
 		GameRun.Driver.Frames(20);
 		Assert.IsType<GameForm>(GameRun.Top);
 		WaitFor(7, 40);
 		Assert.Contains("ゲレンデ情報", GameRun.Screen());
-		Press(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK, 1);
 		WaitFor(SubForm.TYPE_FIND_CUSTOMER, 5);
 		Assert.Contains("新しいお客様が見つかりました", GameRun.Screen());
 		GameRun.Settle();
@@ -102,18 +75,18 @@ public class SystemTests {
 		GameRun.NewGame();
 		EventData once = Apdat.eventList_[6];
 		SetClockBefore(10, 2);
-		RunUntil(() => 0 < once.exeNum_ && Apdat.player_.delayEventStock_.Size() == 0 && GameRun.Top is GameForm);
+		GameRun.RunUntil(() => 0 < once.exeNum_ && Apdat.player_.delayEventStock_.Size() == 0 && GameRun.Top is GameForm);
 		SetClockBefore(10, 2);
-		RunUntil(() => 10 * 3600 + 600 < Apdat.save_.ints[3]);
+		GameRun.RunUntil(() => 10 * 3600 + 600 < Apdat.save_.ints[3]);
 		Assert.Equal(1, once.exeNum_);
 		EventData moment = Apdat.eventList_[8];
 		SetClockBefore(15, 60);
-		RunUntil(() => Hour == 14 && GameRun.Top is GameForm);
+		GameRun.RunUntil(() => Hour == 14 && GameRun.Top is GameForm);
 		Assert.Equal(0, moment.exeNum_);
-		RunUntil(() => Hour == 15 && 30 < Apdat.save_.ints[3] % 3600 / 60);
+		GameRun.RunUntil(() => Hour == 15 && 30 < Apdat.save_.ints[3] % 3600 / 60);
 		Assert.Equal(1, moment.exeNum_);
 		SetClockBefore(15, 3);
-		RunUntil(() => Hour == 15 && 5 < Apdat.save_.ints[3] % 3600 / 60);
+		GameRun.RunUntil(() => Hour == 15 && 5 < Apdat.save_.ints[3] % 3600 / 60);
 		Assert.Equal(2, moment.exeNum_);
 	}
 
@@ -121,11 +94,11 @@ public class SystemTests {
 	[Fact]
 	public void StartedEventWaitsForTheMainScreen() {
 		GameRun.NewGame();
-		Press(SOFT2);
+		GameRun.Key(GameRun.KEY_SOFT2, 1);
 		Apdat.StartEvent(2, "ミナト");
 		GameRun.Driver.Frames(12);
 		Assert.Equal(1, Assert.IsType<SubForm>(GameRun.Top).type_);
-		Press(SOFT2);
+		GameRun.Key(GameRun.KEY_SOFT2, 1);
 		WaitFor(SubForm.TYPE_NEW_TALK, 5);
 		GameRun.Driver.Frames(30);
 		Assert.Contains("ミナトです。", GameRun.Screen());
@@ -148,9 +121,9 @@ public class SystemTests {
 		inv.exeTime_ = 0;
 		player.AddMoney(Player.MONEY_TYPE_OTHER, -1234);
 		game.SetCursor(100, 200);
-		Press(SOFT2);
+		GameRun.Key(GameRun.KEY_SOFT2, 1);
 		GameRun.Driver.Frames(12);
-		Press(SOFT1);
+		GameRun.Key(GameRun.KEY_SOFT1, 1);
 		WaitFor(6, 5);
 		for (int i = 0; i < 100 && !GameRun.Screen().Contains("セーブしました"); i++) GameRun.Driver.Wait(10);
 		object[] saved = {
@@ -158,7 +131,7 @@ public class SystemTests {
 			map.liftSet_.Count, Apdat.humans_[0].Size(), sponsor.startMonth_, inv.exeTime_, game.GetCursor()[0], game.GetCursor()[1],
 		};
 		Assert.True(0 < (int)saved[6], "no guests yet");
-		Press(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK, 1);
 		Assert.IsType<GameForm>(GameRun.Top);
 		player.AddMoney(Player.MONEY_TYPE_OTHER, -1);
 		sponsor.startMonth_ = -1;
@@ -176,10 +149,11 @@ public class SystemTests {
 		Assert.True(sponsor.IsContract() && inv.IsExe());
 	}
 
-	/// <summary>A game save read back and written again is the same, byte for byte (guests, lifts, map, data tables).</summary>
+	/// <summary>A game save read back and written again is the same, byte for byte (guests, workers, lifts, map, data tables).</summary>
 	[Fact]
 	public void SaveReadBackGivesTheSameResort() {
 		GameRun.NewGame();
+		Apdat.player_.AddWorker(((game.map.Map)Apdat.player_.GetCurrentMap()).mapchips_[3][6]);
 		GameRun.Driver.Frames(900);
 		GameRun.Settle();
 		Assert.True(0 < Apdat.humans_[0].Size());
@@ -199,7 +173,7 @@ public class SystemTests {
 		Apdat.player_.AddMoney(Player.MONEY_TYPE_OTHER, 10000000);
 		long highScore = Apdat.GetMoneyHighScore();
 		SetClockBefore(24, 20);
-		RunUntil(() => day != Apdat.save_.ints[2]);
+		GameRun.RunUntil(() => day != Apdat.save_.ints[2]);
 		Assert.Equal(Apdat.save_.ints[2], ReadRecord(1).ints[2]);
 		Assert.True(highScore <= ReadRecord(0).lngs[2]);
 		GameRun.Settle();
@@ -216,7 +190,7 @@ public class SystemTests {
 		Assert.True(1 < level);
 		Apdat.save_.ints[1] = 3;
 		WaitFor(SubForm.TYPE_CLEAR_POINT, 10);
-		for (int i = 0; i < 200 && GameRun.Top is SubForm f && f.type_ == SubForm.TYPE_CLEAR_POINT; i++) Press(2);
+		for (int i = 0; i < 200 && GameRun.Top is SubForm f && f.type_ == SubForm.TYPE_CLEAR_POINT; i++) GameRun.Key(2, 1);
 		Assert.True(0 < RecordStore.ReadRecord(0, 2).Length);
 		GameRun.Settle();
 		GameRun.NewGame();
@@ -269,14 +243,14 @@ public class SystemTests {
 		GameForm game = NewGameAtQuality();
 		int shared = SharedNum;
 		OpenSystemMenu();
-		Press(1 << 9);
+		GameRun.Key(1 << 9, 1);
 		Assert.Same(game, GameRun.Top);
 		Assert.Equal(GameForm.STATE_CAPTURE, game.state_);
 		Assert.Equal(0, Quality);
 		GameRun.Driver.Frames(1);
 		GameRun.TapText("撮影");
 		Assert.Equal(shared + 1, SharedNum);
-		Assert.Contains("#callelin", kairo.unity.util.SNSShareUtil.Shared.Last()[0]);
+		Assert.Equal(cfg.MyConfig.SHARE_URL, kairo.unity.util.SNSShareUtil.Shared.Last()[1]);
 		Assert.Equal(new[] { GameForm.FORM_STATE, 1 }, new[] { game.state_, Quality });
 		GameRun.Settle();
 	}
@@ -287,7 +261,7 @@ public class SystemTests {
 		GameForm game = NewGameAtQuality();
 		int shared = SharedNum;
 		game.CaptureMode();
-		Press(SOFT2);
+		GameRun.Key(GameRun.KEY_SOFT2, 1);
 		Assert.Equal(new[] { GameForm.FORM_STATE, 1, shared }, new[] { game.state_, Quality, SharedNum });
 	}
 
@@ -299,21 +273,21 @@ public class SystemTests {
 		GameRun.NewGame();
 		int calls = AndroidJavaClass.Calls.Count;
 		OpenSystemMenu();
-		Press(SOFT1);
-		Press(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_SOFT1, 1);
+		GameRun.Key(GameRun.KEY_OK, 1);
 		Assert.Equal(SubForm.TYPE_WEB, Assert.IsType<SubForm>(GameRun.Top).type_);
-		Press(SOFT2);
+		GameRun.Key(GameRun.KEY_SOFT2, 1);
 		Assert.Equal(new[] {
 			"plugin.WebBox.create()", "plugin.WebBox.setViewRect(0, 0, 240, 400)", "plugin.WebBox.loadUrl(" + kairo.common.cfg.Config.URL_SITE + ")",
 			"plugin.WebBox.setVisible(True)", "plugin.WebBox.dispose()",
 		}, AndroidJavaClass.Calls.Skip(calls));
 		long money = Apdat.player_.GetMoney() - 777;
 		Apdat.player_.AddMoney(Player.MONEY_TYPE_OTHER, -777);
-		Press(KEY_UP);
-		Press(KEY_UP);
-		Press(GameRun.KEY_OK);
-		Press(65536);
-		Press(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_UP, 1);
+		GameRun.Key(GameRun.KEY_UP, 1);
+		GameRun.Key(GameRun.KEY_OK, 1);
+		GameRun.Key(GameRun.KEY_LEFT, 1);
+		GameRun.Key(GameRun.KEY_OK, 1);
 		GameRun.Driver.Frames(1);
 		Assert.IsType<TitleForm>(GameRun.Top);
 		GameRun.TapText("Continue");
@@ -326,14 +300,14 @@ public class SystemTests {
 		GameRun.NewGame();
 		long money = Apdat.player_.GetMoney();
 		OpenSystemMenu();
-		Press(1 << 6);
+		GameRun.Key(1 << 6, 1);
 		Assert.IsType<GameForm>(GameRun.Top);
 		Assert.Equal(money, Apdat.player_.GetMoney());
 		OpenSystemMenu();
-		Press(1 << 7);
+		GameRun.Key(1 << 7, 1);
 		Assert.Equal(SubForm.TYPE_HISYO_SELECT, Assert.IsType<SubForm>(GameRun.Top).type_);
-		Press(262144);
-		Press(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_RIGHT, 1);
+		GameRun.Key(GameRun.KEY_OK, 1);
 		Assert.IsType<GameForm>(GameRun.Top);
 		Assert.Equal(new[] { 1, 0 }, Apdat.hisyoList_.Select(h => (int)h.use_));
 	}
@@ -343,11 +317,11 @@ public class SystemTests {
 	public void QuitEndsTheProgram() {
 		GameRun.NewGame();
 		OpenSystemMenu();
-		Press(KEY_UP);
-		Press(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_UP, 1);
+		GameRun.Key(GameRun.KEY_OK, 1);
 		Assert.Contains("ゲームを終了します", GameRun.Screen());
-		Press(65536);
-		Press(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_LEFT, 1);
+		GameRun.Key(GameRun.KEY_OK, 1);
 		GameRun.Driver.Frames(1);
 		Assert.True(GameRun.Driver.IsEnded());
 		GameRun.ToTitle();
@@ -378,7 +352,7 @@ public class SystemTests {
 		Assert.True(log.Length <= 1024, "log of " + log.Length);
 		GameRun.Driver.Frames(1);
 		Assert.Contains("Error report", GameRun.Screen());
-		Press(GameRun.KEY_OK);
+		GameRun.Key(GameRun.KEY_OK, 1);
 		string mail = AndroidJavaClass.Calls.Skip(calls).Single();
 		Assert.StartsWith("plugin.Utility.launchMailer(", mail);
 		Assert.Contains("frame failed", mail);
@@ -395,7 +369,7 @@ public class SystemTests {
 		GameRun.Driver.Answer(4);
 		FormManager.GetInstance().Push(new FailingForm());
 		GameRun.Driver.Frames(1);
-		Press(SOFT1);
+		GameRun.Key(GameRun.KEY_SOFT1, 1);
 		Assert.True(GameRun.Driver.IsEnded());
 		Assert.Equal(calls, AndroidJavaClass.Calls.Count);
 		Assert.Contains("frame failed", ReadRecord(0).strs[10]);
@@ -405,19 +379,13 @@ public class SystemTests {
 
 	//== Job 18: text entry
 
-	/// <summary>A new game asks the resort's name on the text-entry panel and keeps what was entered.</summary>
+	/// <summary>A new game asks the resort's name on the text-entry panel and keeps what was entered; an empty entry keeps the default name.</summary>
 	[Fact]
 	public void NewGameTakesTheNameFromTheTextPanel() {
 		GameRun.ToTitle();
 		GameRun.Driver.Text("しろがね高原");
 		GameRun.TapText("New game");
 		Assert.Equal("しろがね高原", Apdat.player_.saveName_);
-		GameRun.Settle();
-	}
-
-	/// <summary>An empty entry keeps the default name with its mark.</summary>
-	[Fact]
-	public void EmptyNameKeepsTheDefault() {
 		GameRun.ToTitle();
 		GameRun.Driver.Text(string.Empty);
 		GameRun.TapText("New game");
@@ -427,12 +395,16 @@ public class SystemTests {
 
 	//== Job 19: native calls
 
-	/// <summary>The Android plugin calls reach the plugin stand-in; page views reach the analytics stand-in.</summary>
+	/// <summary>The Android plugin calls reach the plugin stand-in; page views, their parts joined with "/", reach the analytics stand-in.</summary>
 	[Fact]
 	public void NativeCallsReachThePlugins() {
 		GameRun.ToTitle();
 		Assert.Contains(AndroidJavaClass.Calls, c => c.StartsWith("plugin.Config.init(1, "));
 		Assert.Contains(kairo.unity.analytics.AnalyticsTracker.PageViews, v => v == "UA-XXXXXXXX-X:title");
+		int views = kairo.unity.analytics.AnalyticsTracker.PageViews.Count;
+		analytics.AnalyticsTracker.TrackPageView(true, "menu", "shop");
+		analytics.AnalyticsTracker.TrackPageView(true);
+		Assert.Equal(new[] { "UA-XXXXXXXX-X:menu/shop", "UA-XXXXXXXX-X:" }, kairo.unity.analytics.AnalyticsTracker.PageViews.Skip(views));
 		int calls = AndroidJavaClass.Calls.Count;
 		Assert.Equal(0, native.AppPlugin.ShowPurchaseLog("購入履歴", 3, "text", false));
 		Assert.Null(native.AppPlugin.LaunchBonusFlow("data", 7));
@@ -442,15 +414,6 @@ public class SystemTests {
 			"plugin.Utility.showPurchaseLog(購入履歴, 3, text, False)", "plugin.Utility.launchBonusFlowAsync(data, 7)",
 			"plugin.Utility.launchMailer(subject, body)", "plugin.Config.finish()",
 		}, AndroidJavaClass.Calls.Skip(calls));
-	}
-
-	/// <summary>analytics.AnalyticsTracker joins the page parts with "/".</summary>
-	[Fact]
-	public void PageViewJoinsItsParts() {
-		int views = kairo.unity.analytics.AnalyticsTracker.PageViews.Count;
-		analytics.AnalyticsTracker.TrackPageView(true, "menu", "shop");
-		analytics.AnalyticsTracker.TrackPageView(true);
-		Assert.Equal(new[] { "UA-XXXXXXXX-X:menu/shop", "UA-XXXXXXXX-X:" }, kairo.unity.analytics.AnalyticsTracker.PageViews.Skip(views));
 	}
 }
 }
