@@ -265,6 +265,11 @@ public class ResortTests {
 		int free = Player.GetWorkerNum();
 		int[] harvest = Apdat.harvestList_.Select(h => h.GetNum()).ToArray();
 		GameRun.ChooseCell(area);
+		GameRun.TapTouch(7);
+		Assert.Equal(SubForm.TYPE_HARVEST_INFO, ((SubForm)GameRun.Top).type_);
+		Assert.Contains(Apdat.harvestList_[area.GetDevelopArea().GetHarvestAllSeason()[0][0]].name_, GameRun.Screen());
+		GameRun.TapText("Back");
+		GameRun.ChooseCell(area);
 		GameRun.TapTouch(11);
 		Assert.Equal(area.GetDevelopArea().GetCost(), YearMoney(Player.MONEY_TYPE_DEVELOP, 1));
 		Assert.Equal(free - 1, Player.GetWorkerNum());

@@ -378,6 +378,9 @@ namespace game {
 						AddCommand(sec, new Command.Func(() => {
 						}));
 					}
+					AddCommand(TYPE_INFO, new Command.Func(() => {
+						parent_.Push(SubForm.CreateHarvestInfo(((game.map.MapChip)obj_).GetDevelopArea()));
+					}));
 				}
 			}
 			return (0 < command_.Count);
