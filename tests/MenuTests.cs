@@ -150,11 +150,14 @@ public class MenuTests {
 		Close();
 	}
 
-	/// <summary>Job 10: a sponsor contracted from its list, its contract event, and at its end the rewards and the list again.</summary>
+	/// <summary>
+	/// Job 10: a sponsor contracted from its list, its contract event, which opens a second slot for
+	/// another; two contracts ending in the same hour end in turn, with the rewards and the list again.
+	/// </summary>
 	[Fact]
-	public void ASponsorContractRunsToItsEndWithRewards() {
+	public void SponsorContractsRunToTheirEndWithRewards() {
 		GameRun.NewGame();
-		Sponsor sponsor = Apdat.sponsorList_[0];
+		Sponsor sponsor = Apdat.sponsorList_[0], second = Apdat.sponsorList_[1];
 		Menu("運営", "ｽﾎﾟﾝｻｰ");
 		Choose(sponsor.name_);
 		GameRun.TapArea(RowArea("契約を結ぶ"));
@@ -163,12 +166,24 @@ public class MenuTests {
 		Assert.Contains(SubForm.TYPE_CONTRACT_EVENT, Enumerable.Range(0, FormManager.GetInstance().GetFormsNum()).Select(i => (FormManager.GetInstance().GetForm(i) as SubForm)?.type_));
 		GameRun.Settle();
 		Close();
+		GameRun.RunUntil(() => Player.GetPossibleContractNum() == 1);
+		Menu("運営", "ｽﾎﾟﾝｻｰ");
+		Choose(second.name_);
+		GameRun.TapArea(RowArea("契約を結ぶ"));
+		GameRun.Settle();
+		Close();
+		second.startMonth_ = sponsor.startMonth_;
 		int[] reward = sponsor.harvest_[0];
 		Harvest harvest = Apdat.harvestList_[reward[1]];
 		int had = harvest.GetNum();
 		GameRun.RunUntil(SubForm.TYPE_CONTRACT_END);
-		Assert.False(sponsor.IsContract());
+		Assert.Equal(new[] { -1, 0 }, new[] { sponsor.startMonth_, second.startMonth_ });
 		GameRun.RunUntil(SubForm.TYPE_SPONSOR);
+		GameRun.Key(GameRun.KEY_SOFT2);
+		GameRun.RunUntil(SubForm.TYPE_CONTRACT_END);
+		Assert.Equal(-1, second.startMonth_);
+		GameRun.RunUntil(SubForm.TYPE_SPONSOR);
+		Assert.Empty(Player.contractSponsor_);
 		Assert.True(had < harvest.GetNum());
 		Close();
 	}
