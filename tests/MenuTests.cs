@@ -267,6 +267,28 @@ public class MenuTests {
 	}
 
 	/// <summary>
+	/// Job 6: at the day's end each facility model that sold items gets the food-exp screen: its
+	/// foods gain the items sold as exp (the shop sells the restaurant's foods too), and rise in level.
+	/// </summary>
+	[Fact]
+	public void SalesRaiseTheFoodsAtTheDaysEnd() {
+		GameRun.NewGame();
+		GameRun.Build(17, CurrentMap.mapchips_[23][9], 2);
+		ChipModel model = ((Building)CurrentMap.mapchips_[23][9].building_).GetModel();
+		Food[] foods = model.foodList_.Select(id => Apdat.foodList_[id]).ToArray();
+		int gained = 0;
+		while (!foods.All(f => 1 < f.lv_)) {
+			GameRun.RunUntil(SubForm.TYPE_FOOD_ADD_EXP);
+			GameRun.Driver.Frames(2);
+			int shown = Regex.Matches(GameRun.Screen(), "経験値(\\d+)ゲット!").Sum(m => int.Parse(m.Groups[1].Value));
+			if (gained == 0) Assert.Equal(foods.Sum(f => f.buyCount_), shown);
+			gained += shown;
+			GameRun.Settle();
+		}
+		Assert.All(foods, f => Assert.Equal(gained, f.lv_ * (f.lv_ + 1) * 5 - f.lvo_.GetNextExp()));
+	}
+
+	/// <summary>
 	/// Job 6: a tune shop built opens 装備強化; gear chosen there is tuned with tune points (the
 	/// research points), which its tune event turns into experience.
 	/// </summary>
@@ -507,7 +529,7 @@ public class MenuTests {
 		Close();
 	}
 
-	/// <summary>Job 12: summer's first day ends the season with the season's ranking, each of whose kinds opens its full list.</summary>
+	/// <summary>Job 12: summer's first day ends the season with the season's ranking and its hint on screen, each of whose kinds opens its full list.</summary>
 	[Fact]
 	public void TheSeasonEndsWithItsRanking() {
 		GameRun.NewGame();
@@ -518,6 +540,7 @@ public class MenuTests {
 		GameRun.RunUntil(SubForm.FORM_SEASON);
 		GameRun.Driver.Frames(150);
 		Assert.Contains("シーズンリザルトランキング", GameRun.Screen());
+		Assert.Matches("string \\d+,([1-3]?\\d?\\d) \\d \"順位タップでランキング確認\"", GameRun.Screen());
 		GameRun.Key(1 << 6);
 		Assert.Equal(SubForm.TYPE_RANKING, Assert.IsType<SubForm>(GameRun.Top).type_);
 		Close();

@@ -107,6 +107,17 @@ public class ResortTests {
 		GameRun.Settle();
 	}
 
+	/// <summary>Job 2: a guest at a built arcade plays the arcade's guest sprite (its row's visitSeb) through all its frames.</summary>
+	[Fact]
+	public void AnArcadeGuestPlaysTheArcadesSprite() {
+		GameRun.NewGame();
+		GameRun.Build(20, CurrentMap.mapchips_[23][9], 2);
+		int seb = Apdat.chipModelList_[20].visitSeb_[0];
+		int last = Apdat.resWear_.seb[seb].GetMaxFrame() - 1;
+		Assert.True(0 < last);
+		GameRun.RunUntil(() => Guests().Any(h => h.overwriteSeb_ == seb && h.frame_ == last));
+	}
+
 	/// <summary>Job 2: month 5 turns into summer (season end), and month 11 into winter (a new year and season record).</summary>
 	[Fact]
 	public void SeasonsTurnWithTheMonths() {

@@ -48,7 +48,7 @@ public class SystemTests {
 
 	//== Job 13: events
 
-	/// <summary>Event 6 waits for 10:00, then shows its talk, and after its delay step its news and event message.</summary>
+	/// <summary>Event 6 waits for 10:00, then shows its talk, and after its delay step its news (its whole text) and event message.</summary>
 	[Fact]
 	public void EventFiresByItsTermShowsTalkThenNewsAfterItsDelay() {
 		GameRun.NewGame();
@@ -62,6 +62,7 @@ public class SystemTests {
 		Assert.IsType<GameForm>(GameRun.Top);
 		WaitFor(7, 40);
 		Assert.Contains("ゲレンデ情報", GameRun.Screen());
+		Assert.Contains("\"ゲレンデにたくさんのお客様が来てい\"", GameRun.Screen());
 		GameRun.Key(GameRun.KEY_OK, 1);
 		WaitFor(SubForm.TYPE_FIND_CUSTOMER, 5);
 		Assert.Contains("新しいお客様が見つかりました", GameRun.Screen());

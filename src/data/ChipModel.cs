@@ -121,6 +121,10 @@ namespace data
 		public int environment_;
 		public int[] moveBalloon_;
 		public int moveNum_;
+		/// <summary>
+		/// Guest sprite set (resWear_) played at each slot; a slot past its end has none.
+		/// </summary>
+		public int[] visitSeb_;
 		public int shopClerk_;
 		/// <summary>
 		/// Heal on leaving: stamina, hunger, thirst (percent), excitement.
@@ -184,6 +188,7 @@ namespace data
 			environment_ = sa.GetInt();
 			moveBalloon_ = sa.GetIntArray();
 			moveNum_ = sa.GetInt();
+			visitSeb_ = sa.GetIntArray();
 			shopClerk_ = sa.GetInt();
 			shopParam_ = sa.GetIntArray();
 			jumpInfo_ = sa.GetIntTripleArray();

@@ -233,6 +233,20 @@ namespace form
                         }
                     }
                 }
+                // Each facility model's foods gain the items its buildings sold in the period.
+                Dictionary<ChipModel, int> sold = new Dictionary<ChipModel, int>();
+                for (int i = 0; i < map.hotelBuild_.Count; i++)
+                {
+                    Building build = map.hotelBuild_[i];
+                    if (build.saleNum_ <= 0) continue;
+                    int n;
+                    sold.TryGetValue(build.GetModel(), out n);
+                    sold[build.GetModel()] = n + build.saleNum_;
+                }
+                foreach (KeyValuePair<ChipModel, int> e in sold)
+                {
+                    Push(SubForm.CreateFoodAddExp(e.Key, e.Value));
+                }
                 for (int i = 0; i < map.hotelBuild_.Count; i++)
                 {
                     map.hotelBuild_[i].ResetShopInfo();

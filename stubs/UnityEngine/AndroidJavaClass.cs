@@ -1,5 +1,6 @@
 // Stands in for Unity's AndroidJavaClass (the Android plugins): no Java runs; each static call is
-// recorded in Calls as "class.method(arg, …)" and answers with the type's default value.
+// recorded in Calls as "class.method(arg, …)", printed as "android …", and answers with the type's
+// default value.
 using System.Collections.Generic;
 
 namespace UnityEngine {
@@ -12,9 +13,11 @@ public class AndroidJavaClass {
     }
 
     public void CallStatic(string method, params object[] args) {
+        string call = className_ + "." + method + "(" + string.Join(", ", args) + ")";
         lock (Calls) {
-            Calls.Add(className_ + "." + method + "(" + string.Join(", ", args) + ")");
+            Calls.Add(call);
         }
+        System.Console.WriteLine("android " + call);
     }
 
     public T CallStatic<T>(string method, params object[] args) {

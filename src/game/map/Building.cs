@@ -81,6 +81,10 @@ namespace game.map
 		public int[] foodCost_;
 		public int foodStockAllNum_;
 		public int foodStockAllMax_;
+		/// <summary>
+		/// Items sold since the last reset; the model's foods gain them as exp at the period's end.
+		/// </summary>
+		public int saleNum_;
 
 		/// <summary>
 		/// One row per resource the building yields: {harvest id, hours grown, amount ready}.
@@ -302,17 +306,18 @@ namespace game.map
 		}
 
 		/// <summary>
-		/// The guest sprite set played at a slot, and its frames; no facility has one (-1, one
-		/// frame).
+		/// The guest sprite set played at a slot (-1 where the model gives none), and its frames.
 		/// </summary>
 		public int GetVisitSeb(int i)
 		{
-			return -1;
+			int[] seb = GetModel().visitSeb_;
+			return Lib.CheckLength(seb, i) ? seb[i] : -1;
 		}
 
 		public int GetVisitSebMaxFrame(int i)
 		{
-			return 1;
+			int seb = GetVisitSeb(i);
+			return seb < 0 ? 1 : apdat_.resWear_.seb[seb].GetMaxFrame();
 		}
 
 		/// <summary>
@@ -601,6 +606,7 @@ namespace game.map
 			int fee = GetVisitFee(itemId);
 			int cost = fee / 2;
 			apdat_.foodList_[itemId].buyCount_++;
+			saleNum_++;
 			foodStock_[itemId] = System.Math.Max(0, foodStock_[itemId] - 1);
 			foodProfit_[itemId] += fee;
 			foodCost_[itemId] += cost;
@@ -653,6 +659,7 @@ namespace game.map
 		{
 			monthlyProfit_ = 0;
 			monthlyCost_ = 0;
+			saleNum_ = 0;
 			if (foodStock_ == null) {
 				return;
 			}
@@ -727,6 +734,7 @@ namespace game.map
 			Lib.WriteIntArray(os, foodStock_);
 			Lib.WriteIntArray(os, foodProfit_);
 			Lib.WriteIntArray(os, foodCost_);
+			StreamUtil.WriteInt(os, saleNum_);
 			Lib.WriteIntDoubleArray(os, harvestTime_);
 			Lib.WriteIntArray(os, bedRoomBag_);
 			Lib.WriteIntDoubleArray(os, locker_.ToArray());
@@ -744,6 +752,7 @@ namespace game.map
 			foodStock_ = Lib.ReadIntArray(ism);
 			foodProfit_ = Lib.ReadIntArray(ism);
 			foodCost_ = Lib.ReadIntArray(ism);
+			saleNum_ = StreamUtil.ReadInt(ism);
 			harvestTime_ = Lib.ReadIntDoubleArray(ism);
 			bedRoomBag_ = Lib.ReadIntArray(ism);
 			locker_ = new List<int[]>(Lib.ReadIntDoubleArray(ism));

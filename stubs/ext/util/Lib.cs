@@ -119,8 +119,9 @@ public static partial class Lib {
         return (float)Math.Sqrt((double)(bx - ax) * (bx - ax) + (double)(by - ay) * (by - ay));
     }
 
-    /// <summary>The quadratic Bezier curve through p0, p1, p2 at t (0 to 4096).</summary>
+    /// <summary>The quadratic Bezier curve through p0, p1, p2 at t (0 to 4096); it repeats every 4096.</summary>
     public static long Bezier(long p0, long p1, long p2, long t) {
+        t = (t % 4096 + 4096) % 4096;
         long u = 4096 - t;
         return (u * u * p0 + 2 * u * t * p1 + t * t * p2) / (4096 * 4096);
     }

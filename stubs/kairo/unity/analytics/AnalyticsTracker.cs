@@ -1,5 +1,5 @@
 // Stands in for the framework's analytics (kairo.unity.analytics.AnalyticsTracker): nothing is sent;
-// each page view is recorded in PageViews as "id:path".
+// each page view is recorded in PageViews as "id:path" and printed as "analytics id:path".
 using System.Collections.Generic;
 
 namespace kairo.unity.analytics {
@@ -7,9 +7,11 @@ public static class AnalyticsTracker {
     public static readonly List<string> PageViews = new List<string>();
 
     public static void TrackPageView(bool packageName, string id, string[] paths) {
+        string view = id + ":" + string.Join("/", paths);
         lock (PageViews) {
-            PageViews.Add(id + ":" + string.Join("/", paths));
+            PageViews.Add(view);
         }
+        System.Console.WriteLine("analytics " + view);
     }
 }
 }

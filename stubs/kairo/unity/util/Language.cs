@@ -1,8 +1,9 @@
 // Stands in for the framework's language support (kairo.unity.util.Language). The language is the
 // game's setting Config.LANGUAGE (0 Japanese, 1 English). The text table (text.txt) holds rows of
 // key and text split on tabs: LT(fmt, args) first puts a fmt that is a key of the table into its
-// text, then replaces "<0>", "<1>" … by the args, which are joined by tabs. The soft-key labels
-// come from the game's own list (AppData.softLabels_), so the soft-label table is not kept.
+// text, then replaces "<0>", "<1>" … by the args, which are joined by tabs; an empty fmt gives the
+// args as they are. The soft-key labels come from the game's own list (AppData.softLabels_), so
+// the soft-label table is not kept.
 using System.Collections.Generic;
 using kairo.common.cfg;
 
@@ -45,7 +46,7 @@ public static class Language {
     }
 
     public static string LT(string fmt, string args) {
-        return StringUtil.Replace(LT(fmt), args);
+        return fmt.Length == 0 ? args : StringUtil.Replace(LT(fmt), args);
     }
 }
 }
