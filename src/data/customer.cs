@@ -723,6 +723,7 @@ public class Customer : BaseData{
 		if(DrawRallyEquipTmp_ == null){
 			DrawRallyEquipTmp_ = new int[Ski.TYPE_LIST.Length];
 		}
+		for(int j = 0; j < DrawRallyEquipTmp_.Length; j++) DrawRallyEquipTmp_[j] = -1;
 		for(int j = 0; j < EQUIP_LIST.Length; j++){
 			int index = GetEquipType(j);
 			Ski ski = GetEquip(index);
