@@ -224,6 +224,7 @@ public class MenuTests {
 		GameRun.TapArea(RowArea("Ranking"));
 		Assert.Equal(SubForm.TYPE_RANKING, Assert.IsType<SubForm>(GameRun.Top).type_);
 		Assert.Contains(Player.rankName_, GameRun.Screen());
+		Assert.DoesNotContain("\"--\"", GameRun.Screen());
 		Close();
 		Menu("情報", "実績一覧");
 		Assert.Matches("\"" + Apdat.achieveList_.Count(a => a.clear_ == 0) + "/\\d+達成\"", GameRun.Screen());

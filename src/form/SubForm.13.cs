@@ -403,9 +403,10 @@ namespace form {
 			}, 7, TYPE_INVENTION_COMPLETE, 1, 0);
 			int size = scrollList_.list_.Count;
 			for (int i = 0; i < size; i++) {
-				// Rows of type long[] mark the player's own row; the loop leaves select_ on the
-				// last such row.
-				if (scrollList_.list_[i] is long[]) {
+				// The row whose name matches the player's rank name is the player's own row; the
+				// loop leaves select_ on the last such row.
+				data.Ranking row = scrollList_.list_[i] as data.Ranking;
+				if (row != null && row.name_ == MyFormBase.apdat_.player_.rankName_) {
 					scrollList_.select_ = i;
 					scrollList_.ResetCamera();
 				}
@@ -464,7 +465,8 @@ namespace form {
 			// 自分
 			int myIndex = -1;
 			for (int n = 0; n < scrollList_.list_.Count; n++) {
-				if (scrollList_.list_[n] is long[]) {
+				data.Ranking row = scrollList_.list_[n] as data.Ranking;
+				if (row != null && row.name_ == MyFormBase.apdat_.player_.rankName_) {
 					myIndex = n;
 					break;
 				}
@@ -500,8 +502,12 @@ namespace form {
 				data.Ranking ri = (data.Ranking)obj;
 				name = ri.name_;
 				value = main.AppData.CommaSeparate(ri.GetValue(value1_));
-			} else if (obj is long[]) {// 自分の行
+			}
+			bool mine = obj is long[] || name == MyFormBase.apdat_.player_.rankName_;
+			if (obj is long[]) {
 				value = main.AppData.CommaSeparate(((long[])obj) [0]);
+			}
+			if (mine) {// 自分の行
 				// 背景
 				g.SetColor(main.AppData.COLOR_COMMAND_BG);
 				g.FillRect(x, y, 199, 13);
@@ -510,7 +516,7 @@ namespace form {
 				value += "G";
 			}
 			g.PushFont(TYPE_AUTO_SAVE);
-			var col = obj is long[] ? kairo.unity.ui.Graphics.GetColorOfRGB(130, TYPE_NEW_MENU, 0) : main.AppData.COLOR_FONT_BLACK;
+			var col = mine ? kairo.unity.ui.Graphics.GetColorOfRGB(130, TYPE_NEW_MENU, 0) : main.AppData.COLOR_FONT_BLACK;
 			g.SetColor(col);
 			if (MyFormBase.Jp()) {
 				g.DrawString(MyFormBase.LT("<0>位", (long)(index + 1)), x + TYPE_RALLY_ITEM_SELECT, y + 1, 4);
