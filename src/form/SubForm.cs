@@ -639,7 +639,7 @@ namespace form
 
                 // Side panels for developments and sponsors are drawn only after the open
                 // animation, with the clip reset to the whole screen.
-                if (processStep_ == 0 && 3 < value1_)
+                if (processStep_ == 0 && 3 <= value1_)
                 {
                     g.PushClip(0f, 0f, view_.GetGameWidth(), view_.GetGameHeight());
 
