@@ -50,6 +50,7 @@ namespace form
             // and IDX_MIN ends below 86400.
             while (86400 <= apdat_.save_.ints[IDX_MIN])
             {
+                int daySeason = apdat_.GetSeason();
                 apdat_.save_.ints[IDX_DAY]++;
                 apdat_.save_.ints[IDX_MIN] -= 86400;
 
@@ -59,10 +60,10 @@ namespace form
                 {
                     apdat_.save_.ints[IDX_DAY] = 1;
                 }
-                // The year advances on entering winter, compared with the season at the start of
-                // the call; if several days roll in one call while still in winter, befSeason is
-                // already winter for each and no extra year is added.
-                if (befSeason != AppData.SEASON_WINTER && apdat_.GetSeason() == AppData.SEASON_WINTER)
+                // The year advances on entering winter, compared with the season of the day before
+                // each rollover; if several days roll in one call while still in winter, daySeason
+                // is already winter for each and no extra year is added.
+                if (daySeason != AppData.SEASON_WINTER && apdat_.GetSeason() == AppData.SEASON_WINTER)
                 {
                     apdat_.save_.ints[IDX_YEAR]++;
                 }
