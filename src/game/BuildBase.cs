@@ -163,8 +163,8 @@ namespace game
 							{
 								continue;
 							}
-							// Edges whose neighbour tile lies inside the given box are skipped.
-							if ((boxX <= nax && nax <= boxX + boxW) && (boxY <= nay && nay <= boxY + boxH))
+							// Edges whose neighbour tile lies outside the given box are skipped.
+							if (!((boxX <= nax && nax <= boxX + boxW) && (boxY <= nay && nay <= boxY + boxH)))
 							{
 								continue;
 							}
