@@ -594,7 +594,7 @@ namespace game
 			{
 				MapChip cr = GetUnderChip();
 				//空いているときのみ.
-				if (cr.baseType_ == 2 && cr.hideID_ == -1)
+				if (cr != null && cr.baseType_ == 2 && cr.hideID_ == -1)
 				{
 					ClearScript();
 					AddCommandGetCustomerHarvest();
