@@ -2000,9 +2000,9 @@ internal override bool Script( int thisIndex )
 								var hikingPos = this.HikingPos();
 								// The whole group shares one hiking target, picked once by this
 								// guest.
-								MapChip hikingChip = ext.util.Lib.Random( hikingPos );
+								MapChip hikingChip = ( 0 < hikingPos.Count ) ? ext.util.Lib.Random( hikingPos ) : null;
 								int[] toPos = map_.GetNearEntrance( this.x_, this.y_, true );//入口に行く
-								for( int i = 0; i < humans.Count; i++ ) {
+								for( int i = 0; hikingChip != null && i < humans.Count; i++ ) {
 									HumanCustomer hu = humans[ i ];
 
 									hu.hikingAx_ = hikingChip.ax_;
