@@ -112,7 +112,7 @@ namespace game
 							this.jumpHeight_ = 0f;
 							this.step_ = 0x1;
 							h.overwriteSeb_ = this.landingSeb_;
-							h.frame_ = 0x0;
+							h.frame_ = this.frame_ = 0x0;
 						}
 					}
 				}
@@ -129,6 +129,7 @@ namespace game
 						h.frame_ = this.frame_;
 						return true;
 					}
+					h.frame_ = this.frame_;
 				}
 				return false;
 			}
