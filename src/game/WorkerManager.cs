@@ -60,13 +60,13 @@ namespace game
 		}
 
 		/// <summary>
-		/// This overload builds a local list and drops it without calling Init, so apdat_, reserve_
-		/// and the workers stay as they were.
+		/// This overload wraps the single chip in a list and passes it to Init.
 		/// </summary>
 		public WorkerManager(MapChip chip)
 		{
 			List<MapChip> list = new List<MapChip>();
 			list.Add(chip);
+			Init(list);
 		}
 
 		public WorkerManager(List<MapChip> list)
@@ -650,7 +650,7 @@ namespace game
 						int cx = chip.x_ + ofsX;
 						int cy = chip.y_ + ofsY;
 						int frame = 0;
-						if (1 <= seb.GetMaxFrame())
+						if (1 < seb.GetMaxFrame())
 						{
 							frame = 1;
 						}
