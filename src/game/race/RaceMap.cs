@@ -405,7 +405,7 @@ namespace game.race
 							RaceChip cur = GetMapChip (i, j + (d == 0 ? 1 : - 1));
 							if (cur != null) {
 								if (cur.baseType_ == 4) {
-									cur.groundID_ = 1;
+									chip.groundID_ = 1;
 								}
 							}
 						}
