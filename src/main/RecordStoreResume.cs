@@ -28,11 +28,10 @@ public class RecordStoreResume : RecordStoreListener {
 				if (Config.PRINT) Log.Info("書き込み失敗:step-" + i, null);
 				ResourceManager resSet = (ResourceManager)resources[i][1];
 				int[] res = (int[])resources[i][0];
-				if (resSet == null) {
-					continue;
+				if (resSet != null) {
+					resSet.Dispose();
+					AppData.Gc();
 				}
-				resSet.Dispose();
-				AppData.Gc();
 				try {
 					dos.Flush();
 				} catch (System.Exception) {
