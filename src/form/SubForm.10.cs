@@ -23,14 +23,14 @@ namespace form {
 				harvest.DrawIcon (g, x + 4, y + 2, 1, false);
 
 				g.SetColor (0 < harvest.GetNum () ? main.AppData.COLOR_FONT_BLACK : Graphics.GetColorOfRGB (128, 128, 128));
-				g.DrawString (harvest.name_, x + 4 + (TYPE_INVENTION_COMPLETE) + 4, y + 2 + (2));
-				g.DrawString (string.Format ("{0}/{1}", num [0], harvest.GetNum ()), x + 199 - (20) - (TYPE_WEB) - (TYPE_FIND_INVENTION), y + 4 + (1), 2);
+				g.DrawString (harvest.name_, x + 4 + (16) + 4, y + 2 + (2));
+				g.DrawString (string.Format ("{0}/{1}", num [0], harvest.GetNum ()), x + 199 - (20) - (12) - (30), y + 4 + (1), 2);
 
 				if (select) {
-					int selectX = x + 199 - (20) - (TYPE_BUILD_LIST_2) - (TYPE_WEB) + 6;
-					int selectY = y + 4 + 5 - (TYPE_MOVE_CAMERA) + 4;
-					int selectWidth = TYPE_PUMPKIN;
-					DrawLRPanel (g, selectX + (TYPE_START_GAME), selectY + 3, selectWidth, 2, 3, 0);
+					int selectX = x + 199 - (20) - (72) - (12) + 6;
+					int selectY = y + 4 + 5 - (14) + 4;
+					int selectWidth = 49;
+					DrawLRPanel (g, selectX + (10), selectY + 3, selectWidth, 2, 3, 0);
 				}
 
 				// The mark shows the compatibility of this material with the building or gear
@@ -56,19 +56,19 @@ namespace form {
 				player.DrawResearchIcon (g, x + 4, y + 2);
 
 				g.SetColor (0 < player.GetResearchPoint () ? main.AppData.COLOR_FONT_BLACK : Graphics.GetColorOfRGB (128, 128, 128));
-				g.DrawString (game.Player.GetPointName (0), x + 4 + (TYPE_INVENTION_COMPLETE) + 4, y + 2 + (2));
+				g.DrawString (game.Player.GetPointName (0), x + 4 + (16) + 4, y + 2 + (2));
 
-				g.DrawString (string.Format ("{0}/{1}", num [0], player.GetResearchPoint ()), x + 199 - (20) - (TYPE_WEB) - (TYPE_FIND_INVENTION), y + 4 + (1), 2);
+				g.DrawString (string.Format ("{0}/{1}", num [0], player.GetResearchPoint ()), x + 199 - (20) - (12) - (30), y + 4 + (1), 2);
 
 				if (select) {
-					int selectX = x + 199 - (20) - (TYPE_BUILD_LIST_2) - (TYPE_WEB) + 6;
-					int selectY = y + 4 + 5 - (TYPE_MOVE_CAMERA) + 4;
-					int selectWidth = TYPE_PUMPKIN;
-					DrawLRPanel (g, selectX + (TYPE_START_GAME), selectY + 3, selectWidth, 2, 3, 0);
+					int selectX = x + 199 - (20) - (72) - (12) + 6;
+					int selectY = y + 4 + 5 - (14) + 4;
+					int selectWidth = 49;
+					DrawLRPanel (g, selectX + (10), selectY + 3, selectWidth, 2, 3, 0);
 				}
 			}
 
-			g.SetColor (TYPE_HARVEST_PROCESS_EVENT, TYPE_CHIP_UPDATE_EVENT_2, TYPE_RECEIVE_BILLING);
+			g.SetColor (62, 67, 75);
 			g.FillRect (x, y + 20, 199, 1);
 
 			return new int[]{ 199, 20 };
@@ -90,7 +90,7 @@ namespace form {
 		private bool ProNewMenu(){
 
 			if (frame_ == 0) {
-				apdat_.PlaySe (TYPE_MOVE_CAMERA);
+				apdat_.PlaySe (14);
 			}
 			frame_++;
 
@@ -131,12 +131,12 @@ namespace form {
 
 			int[] sebPosi;
 
-			int[] rect = apdat_.DrawBox (g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 131, false);
+			int[] rect = apdat_.DrawBox (g, 10, 36, 203, 131, false);
 
-			int imgX = TYPE_FIND_PROCESS_SKILL;
-			int imgY = TYPE_LINK_GET;
+			int imgX = 66;
+			int imgY = 47;
 			int minRectx = 90;
-			int minRecty = TYPE_ALL_INFO;
+			int minRecty = 63;
 			int xAcc = -game.map.Map.STEP_X;
 			int yAcc = game.map.Map.STEP_Y;
 			int scale = 128;
@@ -148,8 +148,8 @@ namespace form {
 				xAcc,
 				yAcc,
 				scale);
-			int iconX = imgX + (minRectx - TYPE_HARVEST_INFO) / 2;
-			int iconY = imgY + (minRecty - TYPE_HARVEST_INFO) / 2;
+			int iconX = imgX + (minRectx - 48) / 2;
+			int iconY = imgY + (minRecty - 48) / 2;
 
 			g.PushMatrix (Matrix.Scale (3f, 3f, 0, 0));
 			// The icon is drawn at the 8 surrounding one-pixel offsets with a blend mode first to
@@ -170,18 +170,18 @@ namespace form {
 			data.Hisyo.DrawJump(g, 185, 105);
 			chipModel_.DrawClerk(g, 39, 105, 0);
 
-			sebPosi = DrawBoard (g, TYPE_WEB, 120, 0, 199);
+			sebPosi = DrawBoard (g, 12, 120, 0, 199);
 
 			g.SetColor (255, 255, 255);
 
-			// The text is revealed 3 pixels of clip height per frame, capped at TYPE_BUILD_LIST.
+			// The text is revealed 3 pixels of clip height per frame, capped at 44.
 			int charCnt = frame_ * 3;
-			if (TYPE_BUILD_LIST < charCnt) {
-				charCnt = TYPE_BUILD_LIST;
+			if (44 < charCnt) {
+				charCnt = 44;
 			}
 
 			g.SetClip (12, 117, 199, charCnt);
-			TextLayout.Draw(g, eventText_, 12, 119, 199, 44, Graphics.GetColorOfRGB(255,255,255), 5, TYPE_CUSTOMER_DETAIL);
+			TextLayout.Draw(g, eventText_, 12, 119, 199, 44, Graphics.GetColorOfRGB(255,255,255), 5, 34);
 			g.ClearClip ();
 
 			surface.GameView.AddTouch (4);
@@ -229,46 +229,46 @@ namespace form {
 			int drawOffsetX = -12;
 
 			for(int tab=0; tab < qary1_.Length; tab++){
-				button_.Draw(g, 6, TYPE_CHIP_ADD_RESOURCE + tab * TYPE_SPONSOR + drawOffsetX, Enter(0xe0000 | tab), new int[]{tab});
+				button_.Draw(g, 6, 38 + tab * 26 + drawOffsetX, Enter(0xe0000 | tab), new int[]{tab});
 			}
 
-			int[] boxSize = apdat_.DrawBox(g, TYPE_MULTI_FIND_INVENTION, TYPE_LIFT_INFO + drawOffsetX, 154, 132, false);
+			int[] boxSize = apdat_.DrawBox(g, 58, 36 + drawOffsetX, 154, 132, false);
 
-			scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE + drawOffsetX, 130, true, true);
-			scrollList_.DrawList (g, TYPE_CREATE_FOOD, TYPE_RANK_UP + drawOffsetX + 2+6, TYPE_HARVEST_PROCESS, TYPE_LIFT_INFO + drawOffsetX + TYPE_MOVE_CAMERA, 154, 115, new ScrollList.DrawItem (DrawEquipBox), false, true, true);
+			scrollList_.DrawScrollBar(g, 215, 37 + drawOffsetX, 130, true, true);
+			scrollList_.DrawList (g, 61, 45 + drawOffsetX + 2+6, 60, 36 + drawOffsetX + 14, 154, 115, new ScrollList.DrawItem (DrawEquipBox), false, true, true);
 
 			//選択されたアイテムの詳細を表示する
 			data.Ski equip = scrollList_.GetSelectItem<data.Ski> ();
 			g.SetColor (main.AppData.COLOR_FONT_BLACK);
-			g.PushFont (TYPE_START_GAME);
-			g.DrawString (equip != null ? equip.name_ : LT ("所持していません"), boxSize [0] + 4, TYPE_LIFT_INFO + drawOffsetX+3);
-			DrawEquipSponsor (g, equip, boxSize[0] + boxSize[2] - 4, TYPE_LIFT_INFO + drawOffsetX + 1);
+			g.PushFont (10);
+			g.DrawString (equip != null ? equip.name_ : LT ("所持していません"), boxSize [0] + 4, 36 + drawOffsetX+3);
+			DrawEquipSponsor (g, equip, boxSize[0] + boxSize[2] - 4, 36 + drawOffsetX + 1);
 			g.PopFont ();
 
 			if (equip == null) {
 				return;
 			}
 
-			int x = TYPE_START_GAME;
+			int x = 10;
 			int y = 145 + 2 + 10;
 
 			// Slot 0 shows boost points; slots 1 onward show each parameter, negatives drawn with
 			// a sign.
 			for (int i = 0; i < data.Ski.PARAM_LIST.Length + 1; i++) {
 				if (i == 0) {
-					apdat_.resWindow_.DrawSeb (g, x, y, TYPE_CUSTOMER_DETAIL);
-					apdat_.DrawNumImage (g, TYPE_CHIP_ADD_RESOURCE, (long)equip.GetBoostPoint (), x + TYPE_WEB + 1 + TYPE_CONTRACT_EVENT, y + 2, 0, 4, null, 1.0f);
+					apdat_.resWindow_.DrawSeb (g, x, y, 34);
+					apdat_.DrawNumImage (g, 38, (long)equip.GetBoostPoint (), x + 12 + 1 + 28, y + 2, 0, 4, null, 1.0f);
 					x += 39;
 				} else {
 					int paramIndex = i - 1;
 					data.Customer.DrawParamIcon (g, paramIndex, x, y);
 					int param = equip.GetParam (paramIndex);
 					if (param < 0) {
-						ext.util.Lib.DrawSignNum (g, param, x + TYPE_INVENTION + 2 + TYPE_CONTRACT_EVENT, y + 2, 4, TYPE_CHECK_VERSION, TYPE_INVENTION);
+						ext.util.Lib.DrawSignNum (g, param, x + 15 + 2 + 28, y + 2, 4, 13, 15);
 					} else {
-						apdat_.DrawNumImage (g, TYPE_INVENTION, (long)equip.GetParam (paramIndex), x + TYPE_INVENTION + 2 + TYPE_CONTRACT_EVENT, y + 2, 0, 4, null, 1.0f);
+						apdat_.DrawNumImage (g, 15, (long)equip.GetParam (paramIndex), x + 15 + 2 + 28, y + 2, 0, 4, null, 1.0f);
 					}
-					x += TYPE_SEASON_END;
+					x += 56;
 				}
 			}
 
@@ -300,7 +300,7 @@ namespace form {
 
 			}
 
-			g.PushFont (TYPE_START_GAME);
+			g.PushFont (10);
 
 			// A sponsor with an empty short name draws nothing; the pushed font is popped before
 			// returning.
@@ -313,7 +313,7 @@ namespace form {
 
 			g.PushClip (x, y, barWidth, 14);
 
-			int[] sprite = apdat_.resWindow_.seb [TYPE_FIND_INVENTION].GetSprite (0, 0);
+			int[] sprite = apdat_.resWindow_.seb [30].GetSprite (0, 0);
 			g.DrawImage (apdat_.resWindow_.img[sprite[1]], x, y, sprite[4]-barWidth, sprite[3], barWidth, sprite[5]);
 			g.SetColor (main.AppData.COLOR_FONT_BLACK);
 			g.DrawString (sponsor.shortNameB_, x + 2, y + 4 -2);
@@ -322,12 +322,12 @@ namespace form {
 
 			if (sponsor.IsContract ()) {
 				int markX = x;
-				int markY = y - TYPE_ADVERT + 2 + 2;
+				int markY = y - 18 + 2 + 2;
 				string contractText = LT ("契約中");
 
-				ext.util.Lib.DrawWide (g, apdat_.resWindow_, TYPE_ALL_INFO, markX, markY, barWidth);
+				ext.util.Lib.DrawWide (g, apdat_.resWindow_, 63, markX, markY, barWidth);
 				g.SetColor (255, 255, 255);
-				g.DrawString (contractText, markX + barWidth / 2, markY + 7 , TYPE_CUSTOMER_DETAIL);
+				g.DrawString (contractText, markX + barWidth / 2, markY + 7 , 34);
 			}
 
 			g.PopFont ();
@@ -382,11 +382,11 @@ namespace form {
 				anim [2]--;
 				anim [1] ++;
 				if (anim [0] == 2) {
-					// The exp gain is eased over TYPE_START_GAME frames, and only the difference
+					// The exp gain is eased over 10 frames, and only the difference
 					// between this frame's and last frame's eased value is added, so the total fed
 					// to AddExp over the animation sums to anim[3].
-					int start = Graph.Easing (0, anim [3], TYPE_START_GAME, anim [1] - 1, 0);
-					int end = Graph.Easing (0, anim [3], TYPE_START_GAME, anim [1], 0);
+					int start = Graph.Easing (0, anim [3], 10, anim [1] - 1, 0);
+					int end = Graph.Easing (0, anim [3], 10, anim [1], 0);
 					int diff = end - start;
 					// A positive AddExp result is treated as a level gained; one pending bucket
 					// effect (type 0) has its frame reset so it replays, otherwise a new bucket
@@ -420,16 +420,16 @@ namespace form {
 			// 3 waits for confirmation to close. value1_ selects the clerk animation drawn by
 			// DrawTuneDesk.
 			if (processStep_ == 0) {
-				value1_ = TYPE_WEB;
-				int len = apdat_.resClerk_.seb [TYPE_WEB].GetMaxFrame ();
+				value1_ = 12;
+				int len = apdat_.resClerk_.seb [12].GetMaxFrame ();
 				frame_ = (frame_ + 1) % len;
 				if (frame_ == 0) {
 					processStep_++;
 				}
 
 			} else if (processStep_ == 1) {
-				value1_ = TYPE_MOVE_CAMERA;
-				int len = apdat_.resClerk_.seb [TYPE_MOVE_CAMERA].GetMaxFrame ();
+				value1_ = 14;
+				int len = apdat_.resClerk_.seb [14].GetMaxFrame ();
 				frame_ = (frame_ + 1) % len;
 
 				// Walked backwards because finished materials are removed from list_ inside the
@@ -488,7 +488,7 @@ namespace form {
 
 						} else if(objAry[0] is game.Player){
 							//スキーの経験値を上げる
-							add_exp = count [3] * TYPE_START_GAME;
+							add_exp = count [3] * 10;
 						}
 
 						AddTuneEffect (2, add_exp, compati);
@@ -503,15 +503,15 @@ namespace form {
 
 			} else if (processStep_ == 2) {
 				//1回アニメ終わるのを待つ
-				value1_ = TYPE_INVENTION_COMPLETE;
-				int len = apdat_.resClerk_.seb [TYPE_INVENTION_COMPLETE].GetMaxFrame ();
+				value1_ = 16;
+				int len = apdat_.resClerk_.seb [16].GetMaxFrame ();
 				frame_ = (frame_ + 1) % len;
 				if (frame_ == 0) {
 					processStep_++;
 				}
 
 			} else if (processStep_ == 3) {
-				value1_ = TYPE_WEB;
+				value1_ = 12;
 				frame_ = 0;
 
 				if (canvas_.CheckKeyPulse (1048576)) {
@@ -537,26 +537,26 @@ namespace form {
 					continue;
 				}
 				int alpha = 255;
-				// Alpha stays full for the first TYPE_START_GAME frames, then eases out to 0.
-				if (0 < anim [1] - TYPE_START_GAME) {
-					alpha = Graph.Easing (255, 0, TYPE_START_GAME, anim [1] - TYPE_START_GAME, 80);
+				// Alpha stays full for the first 10 frames, then eases out to 0.
+				if (0 < anim [1] - 10) {
+					alpha = Graph.Easing (255, 0, 10, anim [1] - 10, 80);
 				}
 				Lib.SetAlpha (g, alpha);
-				apdat_.resCom_.DrawSeb (g, x, y, TYPE_RECEIVE_BILLING, 1);
+				apdat_.resCom_.DrawSeb (g, x, y, 75, 1);
 				Lib.ClearAlpha (g);
 			}
 		}
 		private void DrawTuneEvent(Graphics g){
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, kairo.unity.util.StringUtil.Replace(LT("<0>をチューン"), equip_.name_));
 
-			int[] rect = apdat_.DrawBox (g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 131, false);
+			int[] rect = apdat_.DrawBox (g, 10, 36, 203, 131, false);
 
-			int expRectX = TYPE_FIND_PROCESS_SKILL;
-			int expRectY = TYPE_LINK_GET;
+			int expRectX = 66;
+			int expRectY = 47;
 			int expRectWidth = 90;
-			int expRectHeight = TYPE_ALL_INFO;
-			apdat_.resWindow_.DrawSeb (g, expRectX, expRectY, TYPE_EQUIP_LIST);
-			int expRectMarginX = TYPE_FIND_INVENTION;
+			int expRectHeight = 63;
+			apdat_.resWindow_.DrawSeb (g, expRectX, expRectY, 22);
+			int expRectMarginX = 30;
 
 			int expGaugeMarginY = 2;
 			int expGaugeWidth = expRectWidth - expRectMarginX - 4;
@@ -575,12 +575,12 @@ namespace form {
 
 			int expRectArrowX = expRectX + expRectWidth - expRectMarginX;
 			int expRectArrowY = expRectY + expRectHeight + expGaugeMarginY - 1;
-			apdat_.resCom_.DrawSeb (g, expRectArrowX, expRectArrowY, TYPE_BUILD_LIST_PAGE_2);
+			apdat_.resCom_.DrawSeb (g, expRectArrowX, expRectArrowY, 73);
 
 			if (equip_.lvo_.IsLvMax ()) {
-				apdat_.resCom_.DrawSeb (g, expRectArrowX + TYPE_WEB + 2, expRectArrowY + 1, TYPE_HISYO_SELECT);
+				apdat_.resCom_.DrawSeb (g, expRectArrowX + 12 + 2, expRectArrowY + 1, 74);
 			} else {
-				apdat_.DrawNumImage (g, TYPE_INVENTION_END, (long)equip_.lv_, expRectArrowX + expRectMarginX, expRectArrowY+1, 0, 4, null, 1.0f);
+				apdat_.DrawNumImage (g, 17, (long)equip_.lv_, expRectArrowX + expRectMarginX, expRectArrowY+1, 0, 4, null, 1.0f);
 			}
 
 			g.PushClip (expRectX, expRectY, expRectWidth, expRectHeight);
@@ -628,7 +628,7 @@ namespace form {
 					}
 
 					int itemX = expRectX + expRectWidth / 2;
-					int itemY = expRectY - TYPE_INVENTION_COMPLETE + Graph.Easing (-40, expRectHeight - 20, 20, anim [1], 80);
+					int itemY = expRectY - 16 + Graph.Easing (-40, expRectHeight - 20, 20, anim [1], 80);
 
 					Get.Draw (g, itemX + 4, itemY, 2, spt, false, false, true, 1.0f);
 				}
@@ -640,64 +640,64 @@ namespace form {
 				if (type == 0) {
 					//バケツが落ちてくるのを レベル表示の上に被せる
 					g.SetClip (expRectArrowX, expRectArrowY - 1, 50, 26);
-					int bucketX = Graph.Easing (-34, 0, TYPE_START_GAME, anim [1], 80);
+					int bucketX = Graph.Easing (-34, 0, 10, anim [1], 80);
 					apdat_.resCom_.DrawSeb (g, expRectArrowX + bucketX, expRectArrowY-1, 76);
 
 					g.ClearClip ();
 				} else if (type == 1) {
 				} else if (type == 2) {
 					int alpha = 255;
-					if (0 < anim [1] - TYPE_START_GAME) {
-						alpha = Graph.Easing (255, 0, TYPE_START_GAME, anim [1] - TYPE_START_GAME, 80);
+					if (0 < anim [1] - 10) {
+						alpha = Graph.Easing (255, 0, 10, anim [1] - 10, 80);
 					}
 					int y = Graph.Easing (0, 20, 20, anim [1], 80);
 
 					ext.util.Lib.SetAlpha (g, alpha);
-					int seb3 = anim [4] == 1 ? TYPE_CHIP_ADD_RESOURCE : TYPE_INVENTION;
-					ext.util.Lib.DrawSignNum (g, anim [3], expRectX + expRectWidth / 2, expRectY + expRectHeight - 20 - y, 2, seb3, TYPE_MOVE_CAMERA);
+					int seb3 = anim [4] == 1 ? 38 : 15;
+					ext.util.Lib.DrawSignNum (g, anim [3], expRectX + expRectWidth / 2, expRectY + expRectHeight - 20 - y, 2, seb3, 14);
 					ext.util.Lib.ClearAlpha (g);
 				}
 			}
 
 			g.PopClip ();
 
-			int[] boadPos = DrawBoard (g, TYPE_WEB, 120,0,199);
+			int[] boadPos = DrawBoard (g, 12, 120,0,199);
 			g.PushOrigin (g.GetOriginX()+boadPos[0], g.GetOriginY() + boadPos[1], false);
-			g.PushFont (TYPE_START_GAME);
+			g.PushFont (10);
 			g.SetColor (255, 255, 255);
 
 			apdat_.DrawStateIcon (g, 2, 4, 3);
 			g.DrawString (LT ("ﾚﾝﾀﾙ価格"), 20, 6);
 			Lib.DrawMoney (g, equip_.GetRentalPrice (), 104, 6, 4, 1);
-			DrawTuneBonus (g, TYPE_RANK_UP, -4, 0);
+			DrawTuneBonus (g, 45, -4, 0);
 
-			apdat_.resWindow_.DrawSeb (g, 109, 3, TYPE_CUSTOMER_DETAIL);
+			apdat_.resWindow_.DrawSeb (g, 109, 3, 34);
 			g.DrawString (LT ("加速回数"), 127, 6);
-			apdat_.DrawNumImage (g, TYPE_CHIP_ADD_RESOURCE, (long)equip_.GetBoostPoint (), 190, 6, 0, 4, null, 1.0f);
+			apdat_.DrawNumImage (g, 38, (long)equip_.GetBoostPoint (), 190, 6, 0, 4, null, 1.0f);
 			DrawTuneBonus (g, 152, -4, 1);
 
 			// Maps param index 0-2 to bonus slots 2-4, matching the bonus_ and AddTuneEffect slot
 			// order set in ProTuneEvent.
 			int[] createOffsetList = new int[]{ 2, 3, 4 };
 			for (int i = 0; i < data.Ski.PARAM_LIST.Length; i++) {
-				int offsetX = i * TYPE_ALL_INFO - 2;
+				int offsetX = i * 63 - 2;
 				int offsetY = -2;
-				data.Customer.DrawParamIcon (g, i, 3 + offsetX, TYPE_CONTRACT_END + offsetY - 1);
-				g.DrawString (data.Ski.PARAM_LIST [i], TYPE_STYLE_SELECT + offsetX, TYPE_CONTRACT_EVENT + offsetY);
+				data.Customer.DrawParamIcon (g, i, 3 + offsetX, 27 + offsetY - 1);
+				g.DrawString (data.Ski.PARAM_LIST [i], 21 + offsetX, 28 + offsetY);
 				int param = equip_.GetParam (i);
 				if (param < 0) {
-					Lib.DrawCommaNum (g, param, TYPE_HARVEST_PROCESS_EVENT + offsetX + 4, TYPE_CONTRACT_EVENT + offsetY, 4, 1, 1, 0);
+					Lib.DrawCommaNum (g, param, 62 + offsetX + 4, 28 + offsetY, 4, 1, 1, 0);
 				} else {
-					apdat_.DrawNumImage (g, TYPE_INVENTION, (long)equip_.GetParam (i), TYPE_HARVEST_PROCESS_EVENT + offsetX + 4, TYPE_CONTRACT_EVENT + offsetY, 0, 4, null, 1.0f);
+					apdat_.DrawNumImage (g, 15, (long)equip_.GetParam (i), 62 + offsetX + 4, 28 + offsetY, 0, 4, null, 1.0f);
 				}
-				DrawTuneBonus (g, 3 + offsetX + TYPE_FIND_INVENTION, TYPE_CONTRACT_END + offsetY - 1 - 8, createOffsetList [i]);
+				DrawTuneBonus (g, 3 + offsetX + 30, 27 + offsetY - 1 - 8, createOffsetList [i]);
 			}
 
 			g.PopOrigin ();
 			g.PopFont ();
 
 			if (processStep_ == 3) {
-				apdat_.resCom_.DrawSeb (g, boadPos [0] + boadPos [2] - TYPE_START_GAME, boadPos [1] + boadPos [3] - TYPE_START_GAME + 2, TYPE_WEB);
+				apdat_.resCom_.DrawSeb (g, boadPos [0] + boadPos [2] - 10, boadPos [1] + boadPos [3] - 10 + 2, 12);
 				surface.GameView.AddTouch (4);
 			}
 		}
@@ -726,13 +726,13 @@ namespace form {
 				} else if (num == 9 && equip.type_ == 4) {//リュック
 					img = apdat_.resWear_.img [equip.GetIconImgID()];
 					isRally = true;
-				} else if (num == TYPE_START_GAME && equip.type_ == 5) {
+				} else if (num == 10 && equip.type_ == 5) {
 					isSki = true;
-				} else if (num == TYPE_AUTO_SAVE && equip.type_ == 6) {
+				} else if (num == 11 && equip.type_ == 6) {
 					isSki = true;
-				} else if (num == TYPE_WEB && equip.type_ == 7) {
+				} else if (num == 12 && equip.type_ == 7) {
 					isSki = true;
-				} else if (num == TYPE_CHECK_VERSION) {//加速ディスク
+				} else if (num == 13) {//加速ディスク
 					img = apdat_.resClerk_.img [103];
 				}
 
@@ -787,7 +787,7 @@ namespace form {
 					return list;
 				}),
 				4,
-				TYPE_CHIP_INFO,
+				32,
 				1,
 				0
 			);

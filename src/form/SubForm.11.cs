@@ -23,7 +23,7 @@ namespace form
 		private void _DrawAchieve(kairo.unity.ui.Graphics g, int page = 1, int pageMax = 1)
 		{
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("実績一覧"), page, pageMax);
-			int[] box = apdat_.DrawBox(g, TYPE_START_GAME, TYPE_BALANCE_TABLE, 203, 131, false);
+			int[] box = apdat_.DrawBox(g, 10, 37, 203, 131, false);
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
 			int num = 0;
 			for (int i = 0; i < this.scrollList_.list_.Count; i++) {
@@ -32,11 +32,11 @@ namespace form
 					num++;
 				}
 			}
-			g.PushFont(TYPE_START_GAME);
+			g.PushFont(10);
 			g.DrawString(LT("<0>/<1>達成", num + "\t" + this.scrollList_.list_.Count), (float)(box[0] + box[2]), (float)(box[1] - 14), 4);
 			g.PopFont();
-			this.scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE, 130, true, true);
-			this.scrollList_.DrawList(g, TYPE_WEB, 39, 1, 39, 221, 129, new ScrollList.DrawItem(this.DrawListBox), false, false, true);
+			this.scrollList_.DrawScrollBar(g, 215, 37, 130, true, true);
+			this.scrollList_.DrawList(g, 12, 39, 1, 39, 221, 129, new ScrollList.DrawItem(this.DrawListBox), false, false, true);
 			if (this.scrollList_.list_.Count <= 0) {
 				g.SetColor(main.AppData.COLOR_FONT_BLACK);
 				g.DrawString(LT("実績はありません"), 112f, (float)(box[1] + 24), 2);
@@ -45,9 +45,9 @@ namespace form
 			if (selectItem == null) {
 				return;
 			}
-			g.SetOrigin(MyFormBase.view_.GetSideSoftWidth(false), MyFormBase.view_.GetGameHeight() - TYPE_SPONSOR);
+			g.SetOrigin(MyFormBase.view_.GetSideSoftWidth(false), MyFormBase.view_.GetGameHeight() - 26);
 			int num2 = MyFormBase.view_.GetGameWidth() - MyFormBase.view_.GetSideSoftWidth(false) * 2;
-			Lib.DrawWide(g, apdat_.resGame_, TYPE_MOVE_CAMERA, 0, 0, num2);
+			Lib.DrawWide(g, apdat_.resGame_, 14, 0, 0, num2);
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
 			g.DrawString(selectItem.explain_, (float)(num2 / 2), (float)(12 - 5), 2);
 		}
@@ -56,7 +56,7 @@ namespace form
 			if (gb == null) {
 				gb = new ScrollList.SetList(he);
 			}
-			this.scrollList_ = new ScrollList(gb, 6, TYPE_ADVERT, 1, 0);
+			this.scrollList_ = new ScrollList(gb, 6, 18, 1, 0);
 		}
 		private bool ProBuildList()
 		{
@@ -65,7 +65,7 @@ namespace form
 				// 選択した施設の中心点を表示する指示
 				game.map.Building selectItem = this.scrollList_.GetSelectItem<game.map.Building>();
 				int[] cellCenter = selectItem.parent_.GetCellCenter();
-				apdat_.frmGame_.AddCommandCamera(cellCenter[0], cellCenter[1], TYPE_START_GAME, true);
+				apdat_.frmGame_.AddCommandCamera(cellCenter[0], cellCenter[1], 10, true);
 				return Pop();
 			} else {
 				if (apdat_.IsPushSoftLabel(3)) {
@@ -83,9 +83,9 @@ namespace form
 			g.DrawString(LT("人気"), 6 + 8 + 95, 6 + 19);
 			g.DrawString(LT("環境"), 6 + 8 + 125, 6 + 19);
 			g.DrawString(LT("客数"), 6 + 8 + 163, 6 + 19);
-			int[] box = apdat_.DrawBox(g, TYPE_START_GAME, 35 + num, 203, 113, false);
+			int[] box = apdat_.DrawBox(g, 10, 35 + num, 203, 113, false);
 			this.scrollList_.DrawScrollBar(g, box[0] + box[2], box[1], box[3], true, true);
-			this.scrollList_.DrawList(g, TYPE_WEB, 37 + num, 1, 37 + num, 221, 111, new ScrollList.DrawItem(this.DrawListBox), true, false, true);
+			this.scrollList_.DrawList(g, 12, 37 + num, 1, 37 + num, 221, 111, new ScrollList.DrawItem(this.DrawListBox), true, false, true);
 			game.map.Building selectItem = this.scrollList_.GetSelectItem<game.map.Building>();
 			data.ChipModel model = selectItem.GetModel();
 			int num2 = 0;
@@ -100,7 +100,7 @@ namespace form
 		}
 		private void InitRankUp()
 		{
-			apdat_.player_.EventFlagOn(TYPE_START_GAME);
+			apdat_.player_.EventFlagOn(10);
 		}
 		private bool ProRankUp()
 		{
@@ -131,7 +131,7 @@ namespace form
 				if (apdat_.IsPushSoftLabel(3)) {
 					return Pop();
 				}
-				if (apdat_.IsPushSoftLabel(TYPE_CHIP_UPDATE_EVENT_2)) {
+				if (apdat_.IsPushSoftLabel(67)) {
 					return Push(new SubForm(TYPE_ACHIEVE));
 				}
 			}
@@ -145,18 +145,18 @@ namespace form
 			data.Rank rank = apdat_.player_.rank_;
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, kairo.unity.util.StringUtil.Replace(LT("<0>ランクアップ"), apdat_.player_.saveName_));
 			apdat_.DrawBox(g, 9, 6 + 19, 209, 113, false);
-			apdat_.resWindow_.DrawSeb(g, (float)(6 + 4), (float)(6 + 22), TYPE_FIND_INVENTION, 0);
+			apdat_.resWindow_.DrawSeb(g, (float)(6 + 4), (float)(6 + 22), 30, 0);
 			for (int j = 0; j < 2; j++) {
 				for (int k = 0; k < 3; k++) {
-					int x = ((j == 0) ? 38 : 146) + k * TYPE_INVENTION;
+					int x = ((j == 0) ? 38 : 146) + k * 15;
 					int y = 27;
-					apdat_.resWindow_.DrawSeb(g, (float)x, (float)y, TYPE_CREATE_FOOD, 2 + j);
+					apdat_.resWindow_.DrawSeb(g, (float)x, (float)y, 61, 2 + j);
 				}
 			}
 			g.SetColor(29, 32, 136);
 			g.DrawString(LT("昇格条件"), 112, 30, 2);
 			apdat_.DrawNumImage(g, 83, rank.id_ + 1, 162, 29 + 21 - 2, 0, 4, null, 1f);
-			apdat_.resWindow_.DrawSeb(g, 162 + 5, 29 + 21, TYPE_CREATE_FOOD, 0);
+			apdat_.resWindow_.DrawSeb(g, 162 + 5, 29 + 21, 61, 0);
 			apdat_.DrawNumImage(g, 83, rank.id_ + 2, 200, 29 + 21 - 2, 0, 4, null, 1f);
 			g.SetColor(24, 33, 140);
 			g.DrawString(LT("次ランク"), 25, 50);
@@ -173,10 +173,10 @@ namespace form
 				g.DrawRect(num2 + 155, num3 - 4, 19f, 19f);
 				g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
 				g.FillRect(num2 + 155 + 1, num3 - 4 + 1, 18f, 18f);
-				apdat_.resWindow_.DrawSeb(g, (float)(num2 + 155 + 3), (float)(num3 - 4 + 3), TYPE_RANKING, (!flag) ? 1 : 0);
+				apdat_.resWindow_.DrawSeb(g, (float)(num2 + 155 + 3), (float)(num3 - 4 + 3), 55, (!flag) ? 1 : 0);
 			}
 			apdat_.DrawBox(g, 9, 6 + 136, 209, 24, false);
-			apdat_.resWindow_.DrawSeb(g, 25f, (float)(6 + 139), TYPE_CREATE_FOOD, 1);
+			apdat_.resWindow_.DrawSeb(g, 25f, (float)(6 + 139), 61, 1);
 			g.SetColor(24, 33, 140);
 			g.DrawString(LT("申請費用"), 6 + 46, 6 + 143);
 			long oldCost = rank.requestCost_;
@@ -218,7 +218,7 @@ namespace form
 		{
 			this.list_ = new List<object>();
 			for (int i = 0; i < this.linkGet_.Count; i++) {
-				int num = this.list_.Count * TYPE_START_GAME;
+				int num = this.list_.Count * 10;
 				int[] array = this.EventToGet(this.linkGet_[i]);
 				if (array[0] == 8) {
 					data.WallDoor wallDoor = apdat_.wallDoorList_[array[1]];
@@ -236,7 +236,7 @@ namespace form
 					array
 				});
 			}
-			this.scrollList_ = new ScrollList(new java.util.Vector(), 4, TYPE_CHIP_INFO, 1, 0);
+			this.scrollList_ = new ScrollList(new java.util.Vector(), 4, 32, 1, 0);
 		}
 		private int[] EventToGet(int[] scr)
 		{
@@ -292,7 +292,7 @@ namespace form
 							}
 						} else if (array2[0] == 1) {
 							if (array2[1] == 0) {
-								apdat_.PlaySe(TYPE_RACE);
+								apdat_.PlaySe(19);
 							}
 							array2[1]++;
 							if (apdat_.GetEffectMaxFrame(5) - 1 < array2[1]) {
@@ -327,12 +327,12 @@ namespace form
 		{
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, (this.mode_ != 0) ? LT("スポンサー報酬") : LT("ランクアップ報酬"));
 			g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(0, 84, 255));
-			g.PushFont(TYPE_AUTO_SAVE);
+			g.PushFont(11);
 			g.DrawString(LT("◆報酬をたくさんもらいました◆"), 112, 6 + 17, 2);
 			g.PopFont();
-			apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 131, false);
-			this.scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE, 130, true, true);
-			this.scrollList_.DrawList(g, TYPE_WEB, 36 + 1, TYPE_START_GAME, 36 + 1, 221, 129, new ScrollList.DrawItem(this.DrawLinkGetList), false, true, this.processStep_ == 1);
+			apdat_.DrawBox(g, 10, 36, 203, 131, false);
+			this.scrollList_.DrawScrollBar(g, 215, 37, 130, true, true);
+			this.scrollList_.DrawList(g, 12, 36 + 1, 10, 36 + 1, 221, 129, new ScrollList.DrawItem(this.DrawLinkGetList), false, true, this.processStep_ == 1);
 			if (this.processStep_ == 1) {
 				base.DrawDecideButton(g, "OK", 112, 175, true, true, true, MyFormBase.Click(20, 1, 1));
 			}
@@ -363,7 +363,7 @@ namespace form
 			}
 			string str = Get.DrawIcon(g, x + 10 - 4, y + 2, scr, true);
 			g.SetColor(29, 32, 136);
-			g.PushFont(TYPE_AUTO_SAVE);
+			g.PushFont(11);
 			g.DrawString2(str, (float)(x + 10 + 34 - 4), (float)(y + 15), 32);
 			g.PopFont();
 			g.SetColor(62, 67, 75);
@@ -397,11 +397,11 @@ namespace form
 				int num3 = 24;
 				bool flag = num == apdat_.GetSeason();
 				g.SetColor((this.tab_ != num) ? kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255) : main.AppData.COLOR_FONT_BLACK);
-				g.PushFont(TYPE_AUTO_SAVE);
+				g.PushFont(11);
 				g.DrawString2(main.AppData.SEASON_LIST[num], x + (float)(num2 / 2) + (float)((!flag) ? 0 : 10), y + (float)(num3 / 2) - 2f, 34);
 				g.PopFont();
 				if (flag) {
-					apdat_.resCom_.DrawSeb(g, x + 2f, y + 2f, TYPE_TUNE_LIST, num);
+					apdat_.resCom_.DrawSeb(g, x + 2f, y + 2f, 41, num);
 				}
 			});
 		}
@@ -451,19 +451,19 @@ namespace form
 		{
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("獲得資源情報"), this.page_, 2);
 			if (this.page_ == 0) {
-				int[] box = apdat_.DrawBox(g, TYPE_CHIP_UPDATE_EVENT_2, TYPE_LIFT_INFO, 6 + 139, 6 + 126, false);
+				int[] box = apdat_.DrawBox(g, 67, 36, 6 + 139, 6 + 126, false);
 				g.SetColor(128, 128, 128);
 				g.DrawString(LT("所持数"), (float)(box[0] + box[2] - 4), (float)(6 + 17), 4);
 				for (int i = 0; i < main.AppData.SEASON_LIST.Length; i++) {
-					this.button_.Draw(g, (float)(6 + 8), (float)(box[1] + i * TYPE_LIFT_INFO), MyFormBase.Enter(1703936 | i), new int[] {
+					this.button_.Draw(g, (float)(6 + 8), (float)(box[1] + i * 36), MyFormBase.Enter(1703936 | i), new int[] {
 						i
 					});
 				}
-				this.scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE, 130, true, true);
+				this.scrollList_.DrawScrollBar(g, 215, 37, 130, true, true);
 				this.scrollList_.DrawList(g, box[0] + 4, box[1] + 8, box[0], box[1] + 2, box[2], box[3] - 4, new ScrollList.DrawItem(this.DrawHarvestInfoBox), false, true, true);
 			}
 			else {
-				int[] box = apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 6 + 197, 6 + 126, false);
+				int[] box = apdat_.DrawBox(g, 10, 36, 6 + 197, 6 + 126, false);
 				g.SetColor(128, 128, 128);
 				g.DrawString(LT("所持数"), (float)(box[0] + box[2] - 4 - 60), (float)(6 + 17), 4);
 				g.DrawString(LT("獲得時期"), (float)(box[0] + box[2] - 4), (float)(6 + 17), 4);

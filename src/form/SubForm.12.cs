@@ -84,7 +84,7 @@ namespace form
 			// A zero colour means no tint. Only harvest items (type 0) and rally items (type 1)
 			// get a tinted frame, and the blend mode is pushed and popped as a pair.
 			if( drawColor != 0 ) g.PushBlendMode( 2, drawColor );
-			apdat_.resWindow_.DrawSeb( g, x, y, TYPE_EQUIP_LIST );
+			apdat_.resWindow_.DrawSeb( g, x, y, 22 );
 			if( drawColor != 0 ) g.PopBlendMode();
 			int num = -1;
 			// For types 0 and 1, spot[0] picks the list the icon comes from: 1 is the harvest list
@@ -167,11 +167,11 @@ namespace form
 				g.SetColor( 28, 48, 170 );
 				g.DrawString( LF( "10,-10" ), LT( "所有" ), 143, 108+ofsY );
 				g.DrawString( LT( "個" ), 198, 108+ofsY );
-				apdat_.DrawNumImage( g, TYPE_CHIP_ADD_RESOURCE, num, 194, 108+ofsY, 0, 4 );
+				apdat_.DrawNumImage( g, 38, num, 194, 108+ofsY, 0, 4 );
 			}
-			int[] rect = DrawBoard( g, TYPE_WEB, 117, 0, 199 );
+			int[] rect = DrawBoard( g, 12, 117, 0, 199 );
 			g.SetColor( 255, 255, 255 );
-			g.PushFont( TYPE_START_GAME );
+			g.PushFont( 10 );
 			g.DrawString2( str, rect[0] + rect[2] / 2, rect[1] + rect[3] / 2, 34 );
 			g.PopFont();
 			DrawDecideButton( g, LT( "購入する" ), 112, 175, 0 < price, 0 < price, true, null );
@@ -188,10 +188,10 @@ namespace form
 
 		private void InitFoodAddExp()
 		{
-			// TYPE_START_GAME is reused here as the number of foods per page. Each page lays them
+			// A page holds 10 foods. Each page lays them
 			// out in columns of 5 rows, 86 pixels apart horizontally and 32 pixels apart
 			// vertically.
-			int count = TYPE_START_GAME;
+			int count = 10;
 			qary1_ = new java.util.Vector[Lib.GetPageMax( chipModel_.foodList_.Count, count )];
 			int all_exp = value1_;
 			value1_ = 0;
@@ -423,7 +423,7 @@ namespace form
 					g.ClearClip();
 					if( processStep_ == 7 ) {
 						apdat_.resCom_.DrawSeb( g, pos[0]+10+32, pos[1]+20+10, 73 );
-						apdat_.DrawNumImage( g, 0 < pos[6] ? TYPE_MOVE_CAMERA : TYPE_INVENTION, food.lv_, pos[0]+10+48, pos[1]+20+9, 0, 1 );
+						apdat_.DrawNumImage( g, 0 < pos[6] ? 14 : 15, food.lv_, pos[0]+10+48, pos[1]+20+9, 0, 1 );
 						Lib.DrawMater( g, apdat_.resWindow_, 64, pos[0]+10+31, pos[1]+20+20, food.lvo_.GetNextExpRatio(), null );
 					} else {
 						int ratio = food.lvo_.GetNextExpRatio();
@@ -432,13 +432,13 @@ namespace form
 						if( food.lvo_.IsLvMax() ) {
 							apdat_.resCom_.DrawSeb( g, pos[0]+10+31+9+effY+3, pos[1]+20+10, 7 );
 						} else if( processStep_ == 1 ) {
-							int num_type = TYPE_INVENTION;
+							int num_type = 15;
 							int num_x = pos[0]+10+31+effY+50, num_y = pos[1]+20+10;
 							int num_w = Lib.GetNumWidth( pos[5] ) * 8;
 							apdat_.resCom_.DrawSeb( g, num_x-num_w-10, num_y+1, num_type, 14 );
 							apdat_.DrawNumImage( g, num_type, pos[5], num_x, num_y );
 						} else {
-							apdat_.DrawNumImage( g, TYPE_INVENTION, food.lvo_.GetNextExp(), pos[0]+10+31+effY+50, pos[1]+20+10 );
+							apdat_.DrawNumImage( g, 15, food.lvo_.GetNextExp(), pos[0]+10+31+effY+50, pos[1]+20+10 );
 						}
 						effY = Graph.Easing( -50, 0, 8, pos[4], 80 );
 						Lib.DrawMater( g, apdat_.resWindow_, 64, pos[0]+10+31+effY, pos[1]+20+20, ratio, null );

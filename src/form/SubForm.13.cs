@@ -9,22 +9,22 @@ namespace form {
 		private void DrawLiftDetail(kairo.unity.ui.Graphics g) {
 			data.LiftModel lift = MyFormBase.apdat_.liftModelList_[value1_];
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT ("施設情報"));
-			int[] @base = MyFormBase.apdat_.DrawBox (g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 119, false);
+			int[] @base = MyFormBase.apdat_.DrawBox (g, 10, 36, 203, 119, false);
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
-			g.DrawString (lift.name_, @base [0] + 4, @base [1] - TYPE_MOVE_CAMERA + 1);
+			g.DrawString (lift.name_, @base [0] + 4, @base [1] - 14 + 1);
 			// 維持費
 			g.SetColor(main.AppData.COLOR_FONT_BLUE);
-			g.DrawString(MyFormBase.LT("維持費"), @base[0] + @base[2] - 4 - TYPE_SEASON_END, @base[1] - TYPE_MOVE_CAMERA + 1, 4);
-			ext.util.Lib.DrawMoney(g, lift.buildRunningCost_, @base[0] + @base[2] - 4, @base[1] - TYPE_MOVE_CAMERA + 1, 4, 1);
+			g.DrawString(MyFormBase.LT("維持費"), @base[0] + @base[2] - 4 - 56, @base[1] - 14 + 1, 4);
+			ext.util.Lib.DrawMoney(g, lift.buildRunningCost_, @base[0] + @base[2] - 4, @base[1] - 14 + 1, 4, 1);
 			// リフト外見
 			int lx = @base [0] + (@base [2] - 90) / 2, ly = @base [1] + 4;
-			MyFormBase.apdat_.resWindow_.DrawSeb (g, lx, ly, TYPE_EQUIP_LIST);
+			MyFormBase.apdat_.resWindow_.DrawSeb (g, lx, ly, 22);
 			lift.Draw (g, lx + 2, ly + 2);
 			// 説明
-			int[] box = DrawBoard (g, TYPE_WEB, 108, 0, 199);
+			int[] box = DrawBoard (g, 12, 108, 0, 199);
 			g.SetColor(255, 255, 255);
-			g.PushFont(TYPE_AUTO_SAVE);
-			ext.util.Lib.DrawString2(g, lift.explain_, box[0] + box[2] / 2, box[1] + box[3] / 2, TYPE_CUSTOMER_DETAIL, 2);
+			g.PushFont(11);
+			ext.util.Lib.DrawString2(g, lift.explain_, box[0] + box[2] / 2, box[1] + box[3] / 2, 34, 2);
 			g.PopFont();
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
 			g.DrawString(MyFormBase.LT("速いほど維持費がかかります"), 112, 157, 2);
@@ -165,12 +165,12 @@ namespace form {
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
 			g.DrawString2(ext.util.Lib.GetEraseTagStr(spot.name_, System.String.Empty), 112, 23, 2);
 			// 使用可否
-			g.PushFont(TYPE_START_GAME);
-			g.SetColor(usable ? kairo.unity.ui.Graphics.GetColorOfRGB(TYPE_RALLY_ITEM_SELECT, 102, 174) : kairo.unity.ui.Graphics.GetColorOfRGB(255, 0, 0));
+			g.PushFont(10);
+			g.SetColor(usable ? kairo.unity.ui.Graphics.GetColorOfRGB(23, 102, 174) : kairo.unity.ui.Graphics.GetColorOfRGB(255, 0, 0));
 			g.DrawString(usable ? MyFormBase.LT("建築可能") : MyFormBase.LT("建築不可"), 206, 25, 4);
 			g.PopFont();
 			// 必要な建築物
-			int[] @base = MyFormBase.apdat_.DrawBox (g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 131, false);
+			int[] @base = MyFormBase.apdat_.DrawBox (g, 10, 36, 203, 131, false);
 			int num = 0;
 			for (int n = 0; n < spot.chips_.Length; n++) {
 				int cipID = spot.chips_ [n] [0];
@@ -179,15 +179,15 @@ namespace form {
 				// repeated copies of the same chip share one position and one touch area.
 				for (int i = 0; i < cipNum; i++) {
 					data.ChipModel cm = MyFormBase.apdat_.chipModelList_ [cipID];
-					int from_x = TYPE_MOVE_CAMERA + num * TYPE_FIND_PROCESS_SKILL, from_y = TYPE_HARVEST_PROCESS;
+					int from_x = 14 + num * 66, from_y = 60;
 					// 名前
 					g.SetColor(cm.find_ == 0 ? main.AppData.COLOR_FONT_BLACK : main.AppData.COLOR_FONT_GRAY);
 					g.PushFont(9);
-					g.DrawString(cm.name_, from_x + 64 / 2, from_y - TYPE_INVENTION_END + 1, 2);
+					g.DrawString(cm.name_, from_x + 64 / 2, from_y - 17 + 1, 2);
 					g.PopFont();
-					int[] boundingRect3 = MyFormBase.apdat_.resWindow_.seb [TYPE_FIND_PROCESS_SKILL] .GetSprite (0, 0);
+					int[] boundingRect3 = MyFormBase.apdat_.resWindow_.seb [66] .GetSprite (0, 0);
 					int width3 = boundingRect3 [4], height3 = boundingRect3 [5];
-					MyFormBase.apdat_.resWindow_.DrawSeb (g, from_x, from_y, TYPE_FIND_PROCESS_SKILL);
+					MyFormBase.apdat_.resWindow_.DrawSeb (g, from_x, from_y, 66);
 					int[] boundingRect4 = cm.GetBoundingRect (1);
 					// The bounding rectangle is halved to match the 0.5 scale pushed before
 					// cm.Draw, so centering is computed in scaled units.
@@ -195,7 +195,7 @@ namespace form {
 						boundingRect4 [k] /= 2;
 					}
 					int posX = from_x - boundingRect4 [0] + (64 - boundingRect4 [2]) / 2;
-					int posY = from_y - boundingRect4 [1] + (TYPE_LIFT_DETAIL - boundingRect4 [3]) / 2;
+					int posY = from_y - boundingRect4 [1] + (52 - boundingRect4 [3]) / 2;
 					// 施設描画
 					float scale2 = 0.5f;
 					g.PushMatrix (kairo.unity.ui.Matrix.Scale (scale2, scale2, 0, 0));
@@ -209,36 +209,36 @@ namespace form {
 					}
 					// タッチ
 					if (ext.util.Lib.CheckLength((object[])SPOT_BUTTON, num)) {
-						AddTouch(g, from_x, from_y, 64, TYPE_LIFT_DETAIL, MyFormBase.Click(SPOT_BUTTON [num] [1], 1, 1));
+						AddTouch(g, from_x, from_y, 64, 52, MyFormBase.Click(SPOT_BUTTON [num] [1], 1, 1));
 					}
 				}
 				num++;
 			}
 			// ボード部分
-			int[] box = DrawBoard (g, TYPE_WEB, 120, 0, 199);
+			int[] box = DrawBoard (g, 12, 120, 0, 199);
 			// 必要なスコアリスト
 			for (int n2 = 0; n2 < spot.effect_.Length; n2++) {
 				int[] @base2 = spot.effect_ [n2];
 				// Effects are laid out in two columns across the board width after a fixed left
 				// margin; a third entry would run past the second column.
-				int x9 = box [0] + TYPE_CHIP_INFO + n2 * ((box [2] - TYPE_CHIP_INFO) / 2) - 6;
+				int x9 = box [0] + 32 + n2 * ((box [2] - 32) / 2) - 6;
 				int y8 = box [1] + 8;
 				// Kind 0 is shown as a plain comma number, every other kind with a sign and the
 				// manage icon.
 				if (@base2 [0] == 0) {
-					MyFormBase.apdat_.resCom_.DrawSeb(g, x9, y8, TYPE_NEW_MENU);
-					x9 += TYPE_ADVERT;
+					MyFormBase.apdat_.resCom_.DrawSeb(g, x9, y8, 40);
+					x9 += 18;
 					g.SetColor(255, 255, 255);
 					g.DrawString(data.Spot.SCR_LIST [@base2 [0]], x9, y8);
 					x9 += g.StringWidth(data.Spot.SCR_LIST [@base2 [0]]) + 2;
 					ext.util.Lib.DrawCommaNum(g, (long)@base2 [1], x9, y8 + 1, 1, 0, 0);
 				} else {
 					MyFormBase.apdat_.DrawManageIcon(g, x9, y8 - 3, 1, false);
-					x9 += TYPE_ADVERT;
+					x9 += 18;
 					g.SetColor(255, 255, 255);
 					g.DrawString(data.Spot.SCR_LIST [@base2 [0]], x9, y8);
 					x9 += g.StringWidth(data.Spot.SCR_LIST [@base2 [0]]) + 2;
-					ext.util.Lib.DrawSignNum(g, @base2 [1], x9, y8 + 1, 1, TYPE_INVENTION, TYPE_MOVE_CAMERA);
+					ext.util.Lib.DrawSignNum(g, @base2 [1], x9, y8 + 1, 1, 15, 14);
 				}
 			}
 			// 保持確認
@@ -246,13 +246,13 @@ namespace form {
 				g.SetColor(240, 240, 0);
 				System.String word = MyFormBase.LT("ホテル内に存在します");
 				int width4 = g.StringWidth(word);
-				g.DrawString(word, box [0] + box [2] / 2, box [1] + TYPE_RALLY_CEREMONY, 2);
+				g.DrawString(word, box [0] + box [2] / 2, box [1] + 24, 2);
 				int posX = box [0] + (box [2] - width4) / 2;
-				MyFormBase.apdat_.DrawManageIcon(g, posX - TYPE_INVENTION_COMPLETE - 2, box [1] + TYPE_RALLY_CEREMONY - 1, 2, false);
-				MyFormBase.apdat_.DrawManageIcon(g, posX + width4, box [1] + TYPE_RALLY_CEREMONY - 1, 2, false);
+				MyFormBase.apdat_.DrawManageIcon(g, posX - 16 - 2, box [1] + 24 - 1, 2, false);
+				MyFormBase.apdat_.DrawManageIcon(g, posX + width4, box [1] + 24 - 1, 2, false);
 			} else {
 				g.SetColor(255, 255, 255);
-				g.DrawString(MyFormBase.LT("ホテル内に存在しません"), box [0] + box [2] / 2, box [1] + TYPE_RALLY_CEREMONY, 2);
+				g.DrawString(MyFormBase.LT("ホテル内に存在しません"), box [0] + box [2] / 2, box [1] + 24, 2);
 			}
 			DrawUnderBarText(g, MyFormBase.LT("タッチで建築出来ます"));
 		}
@@ -331,13 +331,13 @@ namespace form {
 			if (MyFormBase.apdat_.IsWairoWindowMode() || icient) {
 				MyFormBase.apdat_.resWindow_.DrawSeb(g, 7, 22, 89);
 			} else {
-				MyFormBase.apdat_.resWindow_.DrawSeb(g, 7, 22, TYPE_RALLY_CEREMONY, obj.boxFrame);
+				MyFormBase.apdat_.resWindow_.DrawSeb(g, 7, 22, 24, obj.boxFrame);
 			}
 			// テキスト
 			obj.textLay_.Draw(g, 19, 31);
 			if (obj.textLay_.IsEnd()) {
-				MyFormBase.apdat_.resCom_.seb [TYPE_WEB].Frame();
-				MyFormBase.apdat_.resCom_.DrawSeb(g, 212, 124, TYPE_WEB);
+				MyFormBase.apdat_.resCom_.seb [12].Frame();
+				MyFormBase.apdat_.resCom_.DrawSeb(g, 212, 124, 12);
 			}
 			// 名前
 			g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(7, 7, 7));
@@ -400,7 +400,7 @@ namespace form {
 					return valY.CompareTo(valX);
 				});
 				return MyFormBase.apdat_.rankViewList_ = list;
-			}, 7, TYPE_INVENTION_COMPLETE, 1, 0);
+			}, 7, 16, 1, 0);
 			int size = scrollList_.list_.Count;
 			for (int i = 0; i < size; i++) {
 				// The row whose name matches the player's rank name is the player's own row; the
@@ -440,16 +440,16 @@ namespace form {
 			int ww = 224, wh = 173;
 			DrawWindow(g, ww, wh, 0, WINDOW_OFFSET_Y, MyFormBase.LT("<0>ランキング", data.Ranking.TYPE_LIST [value1_]), value1_, data.Ranking.TYPE_LIST.Length);
 			// 詳細説明
-			g.PushFont(TYPE_AUTO_SAVE);
+			g.PushFont(11);
 			g.SetColor(20, 20, 255);
 			g.DrawString(data.Ranking.EXPLAIN[value1_], ww / 2, 25, 2);
 			var smallStr = data.Ranking.EXPLAIN[value1_];
 			int size = g.StringWidth(smallStr);
-			data.Ranking.DrawIcon(g, value1_, (ww - size) / 2 - 8, TYPE_STYLE_SELECT);
-			data.Ranking.DrawIcon(g, value1_, (ww - size) / 2 + size + 8, TYPE_STYLE_SELECT);
+			data.Ranking.DrawIcon(g, value1_, (ww - size) / 2 - 8, 21);
+			data.Ranking.DrawIcon(g, value1_, (ww - size) / 2 + size + 8, 21);
 			g.PopFont();
 			// ランキングボックス
-			int[] @base = MyFormBase.apdat_.DrawBox (g, TYPE_START_GAME, TYPE_CHIP_ADD_RESOURCE, 203, 130, false);
+			int[] @base = MyFormBase.apdat_.DrawBox (g, 10, 38, 203, 130, false);
 
 			// スクロールバー
 			scrollList_.DrawScrollBar (g, @base[0] + @base[2] + 2, @base[1], @base[3], true);
@@ -471,8 +471,8 @@ namespace form {
 					break;
 				}
 			}
-			g.PushFont(TYPE_AUTO_SAVE);
-			g.SetColor(130, TYPE_NEW_MENU, 0);
+			g.PushFont(11);
+			g.SetColor(130, 40, 0);
 			System.String mySeasonInfo = main.AppData.CommaSeparate(MyFormBase.apdat_.player_.seasonInfo.GetValue(value1_));
 			if(value1_ == 0) {
 				// Type 0 is a money ranking, so its value gets the G suffix; the row drawer
@@ -480,17 +480,17 @@ namespace form {
 				mySeasonInfo += "G";
 			}
 			if (MyFormBase.Jp()) {
-				g.DrawString(myIndex < 0 ? MyFormBase.LT("圏外") : MyFormBase.LT("<0>位", (long)(myIndex + 1)), @base[0] + 2 + TYPE_RALLY_ITEM_SELECT, wh - TYPE_EQUIP_LIST + 2 + miy, 4);
+				g.DrawString(myIndex < 0 ? MyFormBase.LT("圏外") : MyFormBase.LT("<0>位", (long)(myIndex + 1)), @base[0] + 2 + 23, wh - 22 + 2 + miy, 4);
 			} else {
-				g.DrawString(myIndex < 0 ? "--" : System.String.Empty + (myIndex + 1), @base[0] + 2 + TYPE_RALLY_ITEM_SELECT - 8, wh - TYPE_EQUIP_LIST + 2 + miy, 4);
+				g.DrawString(myIndex < 0 ? "--" : System.String.Empty + (myIndex + 1), @base[0] + 2 + 23 - 8, wh - 22 + 2 + miy, 4);
 			}
-			g.DrawString(MyFormBase.apdat_.player_.saveName_, @base[0] + 2 + 105 + 3 + 6, wh - TYPE_EQUIP_LIST + 2 + miy, 4);
-			g.DrawString(mySeasonInfo, @base[0] + 2 + @base[2] - 6 - 4, wh - TYPE_EQUIP_LIST + 2 + miy, 4);
+			g.DrawString(MyFormBase.apdat_.player_.saveName_, @base[0] + 2 + 105 + 3 + 6, wh - 22 + 2 + miy, 4);
+			g.DrawString(mySeasonInfo, @base[0] + 2 + @base[2] - 6 - 4, wh - 22 + 2 + miy, 4);
 			g.PopFont();
 			// 注意
 			g.SetOrigin(view_.GetSideSoftWidth(false), view_.GetGameHeight() - 240);
 			int width = view_.GetGameWidth() - view_.GetSideSoftWidth(false) * 2;
-			ext.util.Lib.DrawWide(g, MyFormBase.apdat_.resGame_, TYPE_MOVE_CAMERA, 0, 214, width);
+			ext.util.Lib.DrawWide(g, MyFormBase.apdat_.resGame_, 14, 0, 214, width);
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
 			g.DrawString(MyFormBase.LT("シーズン終了時に更新されます"), width / 2, 221, 2);
 		}
@@ -515,20 +515,20 @@ namespace form {
 			if (value1_ == 0) {
 				value += "G";
 			}
-			g.PushFont(TYPE_AUTO_SAVE);
-			var col = mine ? kairo.unity.ui.Graphics.GetColorOfRGB(130, TYPE_NEW_MENU, 0) : main.AppData.COLOR_FONT_BLACK;
+			g.PushFont(11);
+			var col = mine ? kairo.unity.ui.Graphics.GetColorOfRGB(130, 40, 0) : main.AppData.COLOR_FONT_BLACK;
 			g.SetColor(col);
 			if (MyFormBase.Jp()) {
-				g.DrawString(MyFormBase.LT("<0>位", (long)(index + 1)), x + TYPE_RALLY_ITEM_SELECT, y + 1, 4);
+				g.DrawString(MyFormBase.LT("<0>位", (long)(index + 1)), x + 23, y + 1, 4);
 			} else {
-				g.DrawString(System.String.Empty + (index + 1), x + TYPE_RALLY_ITEM_SELECT - 8, y + 1, 4);
+				g.DrawString(System.String.Empty + (index + 1), x + 23 - 8, y + 1, 4);
 			}
 			g.DrawString(name, x + 105 + 4 + 6, y + 1, 4);
 			g.DrawString(value, x + 199 - 6, y + 1, 4);
 			g.PopFont();
 
 			// Returns the row size to ScrollList, which uses it to stack rows.
-			return new int[]{ 199, TYPE_INVENTION_COMPLETE };
+			return new int[]{ 199, 16 };
 		}
 	}
 
@@ -555,13 +555,13 @@ namespace form {
 		private bool ProSeasonEnd() {
 			if (processStep_ == -1) {
 				frame_++;
-				if (TYPE_INVENTION_COMPLETE < frame_) {
+				if (16 < frame_) {
 					frame_ = 0;
 					processStep_ = 0;
 				}
 			} else if (processStep_ == 0) {
 				frame_++;
-				if (TYPE_INVENTION_COMPLETE < frame_) {
+				if (16 < frame_) {
 					processStep_++;
 					frame_ = 0;
 					value1_ = 0;
@@ -573,7 +573,7 @@ namespace form {
 					int[] scr = (int[])list_[value1_];
 					if (scr [1] == 0) {
 						scr [2]++;
-						if (TYPE_START_GAME < scr [2]) {
+						if (10 < scr [2]) {
 							scr [1] = 1;
 							scr [2] = 0;
 						}
@@ -587,7 +587,7 @@ namespace form {
 						}
 					} else if (scr [1] == 2) {
 						scr [2]++;
-						if (TYPE_START_GAME < scr [2]) {
+						if (10 < scr [2]) {
 							scr [2] = 0;
 							scr [1] = 3;
 							value1_++;
@@ -622,7 +622,7 @@ namespace form {
 		}
 
 		private void DrawSeasonEndTitleBar(kairo.unity.ui.Graphics g, int x, int y, int width) {
-			MyFormBase.apdat_.resWindow_.DrawSeb(g, 0, y, TYPE_BUILD_LIST_2, 0);
+			MyFormBase.apdat_.resWindow_.DrawSeb(g, 0, y, 72, 0);
 			System.String title = MyFormBase.LT("シーズンリザルトランキング");
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
 			g.DrawString(title, width / 2, y + 5 - 1 + 1 + 2, 2);
@@ -634,21 +634,21 @@ namespace form {
 			ext.util.Lib.SetCenterOrigin(g, 232, 180);
 			g.SetOrigin(g.GetOriginX(), g.GetOriginY() + (MyFormBase.view_.IsSideMode() ? -MapFormBase.VIEW_Y / 2 : 0));
 			if (processStep_ == -1) {
-				ext.util.Lib.SetAlpha(g, kairo.unity.graph.Graph.Easing(0, 255, TYPE_INVENTION_COMPLETE, frame_, 0));
+				ext.util.Lib.SetAlpha(g, kairo.unity.graph.Graph.Easing(0, 255, 16, frame_, 0));
 				
 				DrawSeasonEndTitleBar(g, 0, 0, 232);
 				
-				MyFormBase.apdat_.resWindow_.DrawSeb(g, 2, 26, TYPE_BUILD_LIST_2, 1);
+				MyFormBase.apdat_.resWindow_.DrawSeb(g, 2, 26, 72, 1);
 				
 				ext.util.Lib.ClearAlpha(g);
 			} else if (processStep_ == 0) {
 				int y;
-				int winHeight = kairo.unity.graph.Graph.Easing(0, 139, TYPE_START_GAME, frame_, 80);// 全ウィンドウ高さ
+				int winHeight = kairo.unity.graph.Graph.Easing(0, 139, 10, frame_, 80);// 全ウィンドウ高さ
 				
 				y = 0;
 				DrawSeasonEndTitleBar(g, 0, y, 232);
 				
-				y += TYPE_SPONSOR;
+				y += 26;
 				if (0 < winHeight) {
 					ext.util.Lib.SetAlpha(g, 128);
 					g.SetColor(255, 255, 255);
@@ -656,17 +656,17 @@ namespace form {
 					ext.util.Lib.ClearAlpha(g);
 					
 					g.SetClip(2, y, 228, winHeight);
-					int w = TYPE_BUILD_LIST;
+					int w = 44;
 					for (int j = 0; j < list_.Count; j++) {
 						// Each row's slide-in is delayed 3 frames per index, and the clip hides
 						// rows while the window is still opening.
-						DrawSeasonEnd(g, 2 + kairo.unity.graph.Graph.Easing(-232, 0, TYPE_START_GAME, frame_ - j * 3, 80), y + 2 + j * w, (int[])list_[j]);
+						DrawSeasonEnd(g, 2 + kairo.unity.graph.Graph.Easing(-232, 0, 10, frame_ - j * 3, 80), y + 2 + j * w, (int[])list_[j]);
 					}
 					g.ClearClip();
 				}
 				y += winHeight;
 				
-				MyFormBase.apdat_.resWindow_.DrawSeb(g, 2, y, TYPE_BUILD_LIST_2, 1);
+				MyFormBase.apdat_.resWindow_.DrawSeb(g, 2, y, 72, 1);
 			} else if (1 <= processStep_) {
 				DrawSeasonEndTitleBar(g, 0, 0, 232);
 				
@@ -678,7 +678,7 @@ namespace form {
 				
 				for (int i = 0; i < list_.Count; i++) {
 					int x = 2;
-					int y = TYPE_CONTRACT_EVENT + i * TYPE_BUILD_LIST;
+					int y = 28 + i * 44;
 					DrawSeasonEnd(g, x, y, (int[])list_[i]);
 
 					if (processStep_ == 2) {
@@ -692,26 +692,26 @@ namespace form {
 						if (i == 2) {
 							type = 8;
 						}
-						AddTouch(g, x, y, 226, TYPE_GAME_FORM_EVENT, MyFormBase.Click(type, 1, 1));
+						AddTouch(g, x, y, 226, 46, MyFormBase.Click(type, 1, 1));
 					}
 				}
 				
-				MyFormBase.apdat_.resWindow_.DrawSeb(g, 2, TYPE_SPONSOR + winHeight, TYPE_BUILD_LIST_2, 1);
+				MyFormBase.apdat_.resWindow_.DrawSeb(g, 2, 26 + winHeight, 72, 1);
 				
 				// ボタン
 				if (2 <= processStep_) {
-					int y = TYPE_SPONSOR + winHeight + 2;
+					int y = 26 + winHeight + 2;
 					// Moves the hint line with a curve based on frame_, giving it a moving offset
 					// while step 2 waits.
 					y += ext.util.Lib.Bezier(0, 10, 0, 1365 * frame_);
 
 					System.String word = MyFormBase.LT("順位タップでランキング確認");
 					var width = g.StringWidth(word);
-					MyFormBase.apdat_.resWindow_.DrawSeb(g, ((232 - width) / 2 - TYPE_START_GAME), y - 6, TYPE_CONTRACT_END_SORT, 0);
-					MyFormBase.apdat_.resWindow_.DrawSeb(g, ((232 - width) / 2 + width + TYPE_START_GAME), y - 6, TYPE_CONTRACT_END_SORT, 1);
+					MyFormBase.apdat_.resWindow_.DrawSeb(g, ((232 - width) / 2 - 10), y - 6, 71, 0);
+					MyFormBase.apdat_.resWindow_.DrawSeb(g, ((232 - width) / 2 + width + 10), y - 6, 71, 1);
 					g.SetColor(20, 20, 255);
 					g.DrawString(word, 116, y + 3, 2);
-					DrawDecideButton(g, MyFormBase.LT("終了"), 116, TYPE_SPONSOR + winHeight + 2 + TYPE_HARVEST_LIST, true, true, true, null);
+					DrawDecideButton(g, MyFormBase.LT("終了"), 116, 26 + winHeight + 2 + 25, true, true, true, null);
 				}
 			}
 		}
@@ -720,14 +720,14 @@ namespace form {
 		 * x,yは0基準
 		 */
 		private void DrawSeasonEnd(kairo.unity.ui.Graphics g, int x, int y, int[] scr) {
-      MyFormBase.apdat_.resWindow_.DrawSeb(g, x, y, TYPE_HI_SCORE);
+      MyFormBase.apdat_.resWindow_.DrawSeb(g, x, y, 70);
       int rnkInd = scr[0];
 			int state = scr [1];
 			int anime = scr[2];
 			g.SetColor(255, 255, 255);
-			g.DrawStringBold(data.Ranking.TYPE_SHORT_LIST [rnkInd], x + TYPE_RALLY_CEREMONY, y + 7, kairo.unity.ui.Graphics.GetColorOfRGB(123, TYPE_BALANCE_TABLE, TYPE_BALANCE_TABLE), 2);
+			g.DrawStringBold(data.Ranking.TYPE_SHORT_LIST [rnkInd], x + 24, y + 7, kairo.unity.ui.Graphics.GetColorOfRGB(123, 37, 37), 2);
 			System.String num = "??";
-			int xx = x + TYPE_FIND_PROCESS_SKILL, yy = y + TYPE_MOVE_CAMERA;
+			int xx = x + 66, yy = y + 14;
 			int rank = MyFormBase.apdat_.player_.seasonInfo.GetRanking(rnkInd);
 			// A rank at or past the ranking list length counts as out of rank and shows as "--" or
 			// the out-of-rank label.
@@ -743,20 +743,20 @@ namespace form {
 				num = rank < 0 ? "--" : System.String.Empty + (rank + 1);
 				int oldRank = MyFormBase.apdat_.player_.GetSubOldRank(rnkInd);
 				if (0 <= oldRank) {
-					MyFormBase.apdat_.resWindow_.DrawSeb(g, x + 20, y + 25, TYPE_CLEAR_POINT, oldRank);
+					MyFormBase.apdat_.resWindow_.DrawSeb(g, x + 20, y + 25, 69, oldRank);
 				}
 			}
 			if (1 <= state && rank < 0) {
-				DrawSeasonString(g, MyFormBase.LT("圏外"), xx + 4, yy + 4, 2, TYPE_MOVE_CAMERA, LF("12,-10,+6"));
+				DrawSeasonString(g, MyFormBase.LT("圏外"), xx + 4, yy + 4, 2, 14, LF("12,-10,+6"));
 			} else if (MyFormBase.Jp()) {
-				DrawSeasonString(g, num, xx, yy, 2, TYPE_MOVE_CAMERA, null);
-				DrawSeasonString(g, MyFormBase.LT("位"), x + 77 + 4, y + TYPE_RALLY_ITEM_SELECT, 2, TYPE_MOVE_CAMERA, null);
+				DrawSeasonString(g, num, xx, yy, 2, 14, null);
+				DrawSeasonString(g, MyFormBase.LT("位"), x + 77 + 4, y + 23, 2, 14, null);
 			} else {
-				DrawSeasonString(g, MyFormBase.LT("位"), x + 77 + 4 - 20 + 2, y + TYPE_MOVE_CAMERA - 4, 2, 8, null);
-				DrawSeasonString(g, num, xx + TYPE_WEB + 2 + 4, yy + TYPE_START_GAME - 4, 2, TYPE_MOVE_CAMERA, null);
+				DrawSeasonString(g, MyFormBase.LT("位"), x + 77 + 4 - 20 + 2, y + 14 - 4, 2, 8, null);
+				DrawSeasonString(g, num, xx + 12 + 2 + 4, yy + 10 - 4, 2, 14, null);
 			}
 			// シーズン報酬
-			g.PushFont(TYPE_CHECK_VERSION);
+			g.PushFont(13);
 			System.String yen = "0";
 			if (state == 0) {
 				// While the row is in state 0, the value counts up from 0 over 10 frames, then
@@ -765,11 +765,11 @@ namespace form {
 			} else {
 				yen = main.AppData.CommaSeparate(MyFormBase.apdat_.player_.seasonInfo.GetValue(rnkInd));
 			}
-			g.SetColor(0, TYPE_FOOD_ADD_EXP, 132);
-			g.DrawString(yen + ((rnkInd == 0) ? "G" : "pt"), x + 208, y + TYPE_RALLY_CEREMONY, 4);
+			g.SetColor(0, 50, 132);
+			g.DrawString(yen + ((rnkInd == 0) ? "G" : "pt"), x + 208, y + 24, 4);
 			g.PopFont();
 			game.Player.SeasonInfo oldSeason = MyFormBase.apdat_.player_.GetOldSeasonInfo();
-			g.PushFont(TYPE_START_GAME);// 小文字に戻す
+			g.PushFont(10);// 小文字に戻す
 			System.String scrstr = MyFormBase.LT("前回<0><1>", (oldSeason == null) ? "--" + "\t" + ((rnkInd == 0) ? "G" : "pt") : main.AppData.CommaSeparate(oldSeason.GetValue(rnkInd)) + "\t" + ((rnkInd == 0) ? "G" : "pt"));
 			if (oldSeason != null) {
 				int oldRank = oldSeason.GetRanking(rnkInd);
@@ -777,7 +777,7 @@ namespace form {
 				// the same way.
 				scrstr += " " + (oldRank < MyFormBase.apdat_.rankingList_.Length ? MyFormBase.LT("<0>位", (long)(oldRank + 1)) : MyFormBase.LT("圏外"));
 			}
-			g.SetColor(0, TYPE_HARVEST_INFO, 255);
+			g.SetColor(0, 48, 255);
 			g.DrawString(LF("9,,+1"), scrstr, x + 208, y + 9, 4);
 			g.PopFont();
 		}

@@ -17,7 +17,7 @@ namespace form
             int fontSize = 14, kairo.unity.ui.TextFormat lf = null)
         {
             g.PushFont(fontSize);
-            g.SetColor(0, TYPE_FOOD_ADD_EXP, 132);
+            g.SetColor(0, 50, 132);
             g.DrawString(lf, text, x + 1, y + 1, anchor);
             g.SetColor(255, 255, 255);
             g.DrawString(lf, text, x, y, anchor);
@@ -44,15 +44,15 @@ namespace form
         void InitGoodsList()
         {
             scrollList_ = new ext.ui.ScrollList(((data.ChipModel)list_[page_]).GetFoodList(),
-                5, TYPE_ADVERT, 1, 0);
+                5, 18, 1, 0);
             value1_ = 1;
         }
         bool ProGoodsList()
         {
             if (NewMarks.CheckFindItem(TYPE_HARVEST_PROCESS))
             {
-                SetSoftLabel(TYPE_CONTRACT_END_SORT, 3);
-                if (apdat_.IsPushSoftLabel(TYPE_CONTRACT_END_SORT))
+                SetSoftLabel(71, 3);
+                if (apdat_.IsPushSoftLabel(71))
                 {
                     List<data.Harvest> harvesture_ = new List<data.Harvest>();
                     object[] obj = scrollList_.GetSelectItem<object[]>();
@@ -85,7 +85,7 @@ namespace form
             if (page_ != pagePre)
             {
                 scrollList_ = new ext.ui.ScrollList(((data.ChipModel)list_[page_]).GetFoodList(),
-                    5, TYPE_ADVERT, 1, 0);
+                    5, 18, 1, 0);
             }
             scrollList_.Update();
             if (canvas_.CheckKeyPulse(1048576))
@@ -146,19 +146,19 @@ namespace form
         }
         void DrawGoodsList(kairo.unity.ui.Graphics g)
         {
-            int boxX = TYPE_START_GAME;
-            int boxY = TYPE_RALLY_CEREMONY;
+            int boxX = 10;
+            int boxY = 24;
             int boxW = 203;
             int boxH = 145;
             data.ChipModel chipModel = (data.ChipModel)list_[page_];
-            string kind = chipModel.buildHotelType_ == TYPE_WEB ? LT("メニュー") : LT("商品");
+            string kind = chipModel.buildHotelType_ == 12 ? LT("メニュー") : LT("商品");
             if(!Jp())
             {
                 kind = LT("商品");
             }
             DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("", kind), page_, list_.Count);
             int[] box = apdat_.DrawBox(g, boxX, boxY, boxW, boxH, false);
-            apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, TYPE_FIND_INVENTION, 0);
+            apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, 30, 0);
             int find_ = 0;
             for (int i = 0; i < scrollList_.list_.Count; i++)
             {
@@ -172,42 +172,42 @@ namespace form
             g.SetColor(AppData.COLOR_FONT_BLACK);
             g.DrawString(LT("<0>一覧 <1>/<2>種", kind + "\t" + find_ + "\t" + scrollList_.list_.Count), 112,
                 box[1] + 3, 2);
-            scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + TYPE_ADVERT, box[3] - TYPE_ADVERT, true, true);
-            scrollList_.DrawList(g, box[0] + 2, box[1] + 1 + TYPE_INVENTION_COMPLETE, box[0] - 20, box[1] + 1 + TYPE_INVENTION_COMPLETE,
-                box[2] + TYPE_MOVE_CAMERA, box[3] - 2 - TYPE_CUSTOMER_DETAIL - 4 - TYPE_INVENTION_COMPLETE,
+            scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + 18, box[3] - 18, true, true);
+            scrollList_.DrawList(g, box[0] + 2, box[1] + 1 + 16, box[0] - 20, box[1] + 1 + 16,
+                box[2] + 14, box[3] - 2 - 34 - 4 - 16,
                 new ext.ui.ScrollList.DrawItem(DrawGoodsListBox), false, true, true);
             object[] obj = scrollList_.GetSelectItem<object[]>();
             Food food1 = (Food)obj[0];
-            int miniBoardX = TYPE_WEB;
+            int miniBoardX = 12;
             int miniBoardW = 132;
             int[] pos = DrawMiniBoard(g, miniBoardX, miniBoardW, 203 - 4);
             bool found = chipModel.CheckFoodFind(food1);
             if (found)
             {
-                g.PushFont(TYPE_START_GAME);
+                g.PushFont(10);
                 g.SetColor(255, 255, 255);
-                g.DrawString(food1.explain_, 112, pos[1] + TYPE_WEB - 7, 2);
-                DrawFoodExpInfo(g, 0, pos[1] + TYPE_WEB + TYPE_MOVE_CAMERA - 7,
+                g.DrawString(food1.explain_, 112, pos[1] + 12 - 7, 2);
+                DrawFoodExpInfo(g, 0, pos[1] + 12 + 14 - 7,
                     224, chipModel, food1, false);
                 g.PopFont();
                 DrawDecideButton(g, LT("開発済"), 224 / 2, 182 - 7, false, false, true, null);
             }
             else
             {
-                g.PushFont(TYPE_START_GAME);
+                g.PushFont(10);
                 for (int j = 0; j < food1.script_.Length; j++)
                 {
-                    int px = pos[1] + 5 + j * TYPE_INVENTION;
+                    int px = pos[1] + 5 + j * 15;
                     int add_xx = Jp() ? 0 : -8;
                     int add_2xx = Jp() ? 0 : 20;
                     data.Harvest harvest = apdat_.harvestList_[food1.script_[j][0]];
                     int num = food1.script_[j][1];
-                    int word_w_offset = TYPE_WEB;
+                    int word_w_offset = 12;
                     g.SetColor(harvest.find_ == 1 ? kairo.unity.ui.Graphics.GetColorOfRGB(200, 200, 200) :
                         kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
                     g.DrawString(LT("資源<0>: <1>",
-                        (j + 1) + "\t" + harvest.name_), TYPE_CHIP_INFO + add_xx, px);
-                    word_w_offset = TYPE_START_GAME;
+                        (j + 1) + "\t" + harvest.name_), 32 + add_xx, px);
+                    word_w_offset = 10;
                     if (harvest.GetNum() < num)
                     {
                         if(Jp())
@@ -233,7 +233,7 @@ namespace form
                     harvest.DrawIcon(g, 123 + word_w_offset + add_2xx, px - 4, 1f, false);
                     if (0 < harvest.create_.Length)
                     {
-                        data.Harvest.DrawProcessIcon(g, 123 + word_w_offset - TYPE_ADVERT + add_2xx, px - 1);
+                        data.Harvest.DrawProcessIcon(g, 123 + word_w_offset - 18 + add_2xx, px - 1);
                     }
                 }
                 g.PopFont();
@@ -268,18 +268,18 @@ namespace form
                 food.DrawIcon(g, x + 4 + add_xx, y - 1 + ADV_Y);
                 if (food.lvo_.IsLvMax())
                 {
-                    apdat_.resCom_.DrawSeb(g, x + 4 + TYPE_INVENTION_COMPLETE + add_xx - TYPE_INVENTION_END, y + TYPE_INVENTION_COMPLETE - 7 + 2,
-                        TYPE_HISYO_SELECT, 0);
+                    apdat_.resCom_.DrawSeb(g, x + 4 + 16 + add_xx - 17, y + 16 - 7 + 2,
+                        74, 0);
                 }
                 else
                 {
-                    apdat_.resCom_.DrawSeb(g, x + 4 - 6 + add_xx, y + TYPE_INVENTION_COMPLETE - 8 + 1,
-                        TYPE_BUILD_LIST_PAGE_2);
-                    apdat_.DrawNumImage(g, TYPE_INVENTION_END, food.lv_, x + 4 + TYPE_INVENTION_COMPLETE + add_xx, y + TYPE_INVENTION_COMPLETE - 7 + 1, 0, 4,
+                    apdat_.resCom_.DrawSeb(g, x + 4 - 6 + add_xx, y + 16 - 8 + 1,
+                        73);
+                    apdat_.DrawNumImage(g, 17, food.lv_, x + 4 + 16 + add_xx, y + 16 - 7 + 1, 0, 4,
                         null, 1f);
                 }
                 g.SetColor(AppData.COLOR_FONT_BLACK);
-                g.DrawString(food.name_, x + TYPE_INVENTION_COMPLETE + 4 + add_xx + 2, y + 3 + ADV_Y);
+                g.DrawString(food.name_, x + 16 + 4 + add_xx + 2, y + 3 + ADV_Y);
                 ext.util.Lib.DrawMoney(g, food.GetPrice(), x + 193 - 2, y + 4, 4, 1);
             }
             else
@@ -288,9 +288,9 @@ namespace form
                 food.DrawIcon(g, x + 4 + add_xx, y - 1 + ADV_Y);
                 g.SetRenderMode();
                 g.SetColor(AppData.COLOR_FONT_BLACK);
-                g.DrawString("??????", x + TYPE_INVENTION_COMPLETE + 4 + 5, y + 3 + ADV_Y);
+                g.DrawString("??????", x + 16 + 4 + 5, y + 3 + ADV_Y);
                 var check = 0;
-                if (food.new_ == 0 && (loopCounter_ / TYPE_WEB) % 2 == 0)
+                if (food.new_ == 0 && (loopCounter_ / 12) % 2 == 0)
                 {
                     DrawNewMark(g, x + 193 - 25 - 2, y + 6, true);
                 }
@@ -300,10 +300,10 @@ namespace form
                 }
             }
             //区切り線
-            g.SetColor(TYPE_HARVEST_PROCESS_EVENT, TYPE_CHIP_UPDATE_EVENT_2, TYPE_RECEIVE_BILLING);
-            g.FillRect(x, y + TYPE_ADVERT + 1, 193, 1);
+            g.SetColor(62, 67, 75);
+            g.FillRect(x, y + 18 + 1, 193, 1);
 
-            return new int[] { 193, TYPE_ADVERT };
+            return new int[] { 193, 18 };
         }
         public static SubForm CreateMultiFindInvention(int find1, int find2)
         {
@@ -366,9 +366,9 @@ namespace form
                     data.Help help = scrollList_.GetSelectItem<data.Help>();
                     page_ = 0;
                     textLay_ = new kairo.unity.ui.TextLayout();
-                    textLay_.SetSize(HELP_WIDTH - TYPE_CUSTOMER_DETAIL + (Jp() ? 0 : TYPE_WEB), 124);
+                    textLay_.SetSize(HELP_WIDTH - 34 + (Jp() ? 0 : 12), 124);
                     textLay_.SetLineSpace(6);
-                    textLay_.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(TYPE_FIND_INVENTION, TYPE_FIND_INVENTION, TYPE_FIND_INVENTION));
+                    textLay_.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
                     textLay_.SetText(help.text_[page_]);
                     textLay_.Flush();
                 }
@@ -426,7 +426,7 @@ namespace form
             {
                 DrawWindow(g, w_, 180, 0,
                     WINDOW_OFFSET_Y, LT("遊び方"));
-                int[] pos = apdat_.DrawBox(g, 8, TYPE_CONTRACT_END, w_ - TYPE_MOVE_CAMERA - 6, 147, false);
+                int[] pos = apdat_.DrawBox(g, 8, 27, w_ - 14 - 6, 147, false);
                 scrollList_.DrawScrollBar(g, pos[0] + pos[2] + 2, pos[1], pos[3], true, true);
                 scrollList_.DrawList(g, pos[0] + 2, pos[1] + 2, pos[0] + 2 - 20, pos[1] + 2, pos[2] - 4 + 20, pos[3] - 4, new ext.ui.ScrollList.DrawItem(DrawHelpListBox), false, false, true);
             }
@@ -436,14 +436,14 @@ namespace form
                 MyFormBase.DrawWindowLRTouch_ = true;
                 DrawWindow(g, w_, 180, 0, WINDOW_OFFSET_Y, help.headLine_, page_,
                     help.text_.Length);
-                int[] pos = apdat_.DrawBox(g, 8, TYPE_CONTRACT_END, w_ - TYPE_MOVE_CAMERA, 147, false);
+                int[] pos = apdat_.DrawBox(g, 8, 27, w_ - 14, 147, false);
                 if (scrollList_.list_.Count - 1 == scrollList_.select_)
                 {
-                    g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(TYPE_FIND_INVENTION, TYPE_FIND_INVENTION, TYPE_FIND_INVENTION));
+                    g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(30, 30, 30));
                     g.DrawString(LT("このゲームについて"), w_ / 2, 53 - 10, 2);
-                    g.SetClip(pos[0] + 5, pos[1], pos[2] - TYPE_START_GAME, pos[3]);
-                    apdat_.resWindow_.seb[TYPE_BUILD_LIST_PAGE_2].Frame();
-                    ext.util.Lib.DrawAnchorSeb(g, apdat_.resWindow_, w_ / 2, TYPE_ALL_INFO, TYPE_BUILD_LIST_PAGE_2, 2);
+                    g.SetClip(pos[0] + 5, pos[1], pos[2] - 10, pos[3]);
+                    apdat_.resWindow_.seb[73].Frame();
+                    ext.util.Lib.DrawAnchorSeb(g, apdat_.resWindow_, w_ / 2, 63, 73, 2);
                     g.ClearClip();
                     g.SetColor(AppData.COLOR_FONT_BLACK);
                     g.DrawString(cfg.MyConfig.APPLICATION_NAME + (kairo.common.cfg.Config.TRIAL_VERSION ? LT(" 体験版") : string.Empty), w_ / 2, 134, 2);
@@ -458,7 +458,7 @@ namespace form
         int[] DrawHelpListBox(kairo.unity.ui.Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
         {
             int w = HELP_WIDTH;
-            int listW = w - TYPE_MOVE_CAMERA - 8 - 6;
+            int listW = w - 14 - 8 - 6;
             if (select)
             {
                 g.SetColor(AppData.COLOR_COMMAND_BG);
@@ -469,7 +469,7 @@ namespace form
             g.SetColor(AppData.COLOR_FONT_BLACK);
             g.DrawString(help.headLine_, w / 2, y + 3 + 2, 2);
 
-            g.SetColor(TYPE_HARVEST_PROCESS_EVENT, TYPE_CHIP_UPDATE_EVENT_2, TYPE_RECEIVE_BILLING);
+            g.SetColor(62, 67, 75);
             g.FillRect(x + 2, y + 20 + 1, listW, 1);
 
             return new int[] { listW, 20 };
@@ -480,7 +480,7 @@ namespace form
         }
         void InitHarvestProcess()
         {
-            scrollList_ = new ext.ui.ScrollList(hk, 4, TYPE_CHIP_INFO, 1, 0);
+            scrollList_ = new ext.ui.ScrollList(hk, 4, 32, 1, 0);
         }
         bool ProHarvestProcess()
         {
@@ -589,12 +589,12 @@ namespace form
             {
                 DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y + (view_.IsSideMode() ? -MapFormBase.VIEW_Y / 2 : 0), LT("資源加工"));
                 g.SetColor(0, 84, 255);
-                g.PushFont(TYPE_AUTO_SAVE);
+                g.PushFont(11);
                 g.DrawString(LT("◆資源を加工をして新しい資源を作ります◆"), 112, 23, 2);
                 g.PopFont();
-                apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 131, false);
-                scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE, 130, true, true);
-                scrollList_.DrawList(g, TYPE_WEB, TYPE_BALANCE_TABLE, 1, TYPE_BALANCE_TABLE,
+                apdat_.DrawBox(g, 10, 36, 203, 131, false);
+                scrollList_.DrawScrollBar(g, 215, 37, 130, true, true);
+                scrollList_.DrawList(g, 12, 37, 1, 37,
                     211, 129, new ext.ui.ScrollList.DrawItem(DrawCreateFoodListBoxDrawListBox), false, false, true);
                 data.Harvest harvest = scrollList_.GetSelectItem<data.Harvest>();
                 if(harvest != null && harvest.createOk_)
@@ -603,11 +603,11 @@ namespace form
                 }
                 else
                 {
-                    g.SetOrigin(view_.GetSideSoftWidth(), view_.GetGameHeight() - TYPE_SPONSOR);
+                    g.SetOrigin(view_.GetSideSoftWidth(), view_.GetGameHeight() - 26);
                     int boardW = view_.GetGameWidth() - view_.GetSideSoftWidth() * 2;
-                    ext.util.Lib.DrawWide(g, apdat_.resGame_, TYPE_MOVE_CAMERA, 0, 0, boardW);
+                    ext.util.Lib.DrawWide(g, apdat_.resGame_, 14, 0, 0, boardW);
                     g.SetColor(AppData.COLOR_FONT_BLACK);
-                    g.DrawString(LT("研究・商品開発で開発力UP"), boardW / 2, 13, TYPE_CUSTOMER_DETAIL);
+                    g.DrawString(LT("研究・商品開発で開発力UP"), boardW / 2, 13, 34);
                 }
             }
             else if (processStep_ == 1)
@@ -615,12 +615,12 @@ namespace form
                 DrawWindow(g, 224, 137, 0, WINDOW_OFFSET_Y, LT("資源加工"),
                     scrollList_.select_, scrollList_.list_.Count);
                 data.Harvest harvest = scrollList_.GetSelectItem<data.Harvest>();
-                int[] pos = apdat_.DrawBox(g, TYPE_AUTO_SAVE, TYPE_CONTRACT_END, 202, 88, false);
-                g.SetColor(TYPE_HARVEST_PROCESS_EVENT, TYPE_CHIP_UPDATE_EVENT_2, TYPE_RECEIVE_BILLING);
+                int[] pos = apdat_.DrawBox(g, 11, 27, 202, 88, false);
+                g.SetColor(62, 67, 75);
                 for (int i = 0; i < 3; i++)
                 {
                     int bx = pos[0] + 2;
-                    int by = pos[1] + TYPE_EQUIP_LIST + i * TYPE_STYLE_SELECT;
+                    int by = pos[1] + 22 + i * 21;
                     int lw = pos[2] - 4;
                     g.FillRect(bx, by, lw, 1);
                 }
@@ -633,20 +633,20 @@ namespace form
                     int num = harvest.create_[i][1]
                         * (value1_ < 1 ? 1 : value1_);
                     data.Harvest hv = apdat_.harvestList_[id];
-                    hv.DrawIcon(g, 16, TYPE_SPOT_DICTIONARY + i * TYPE_STYLE_SELECT, 1f, false);
+                    hv.DrawIcon(g, 16, 53 + i * 21, 1f, false);
                     g.SetColor(AppData.COLOR_FONT_BLACK);
-                    g.DrawString(hv.name_, 36, TYPE_SEASON_END + i * TYPE_STYLE_SELECT);
+                    g.DrawString(hv.name_, 36, 56 + i * 21);
                     string str = hv.GetNum() + "/" + num;
                     if (hv.GetNum() < num)
                     {
                         str = "<co=255,0,0>" + str + "</co>";
                     }
-                    g.DrawString2(LT("",str), 184, TYPE_RANKING + i * TYPE_STYLE_SELECT, 2);
+                    g.DrawString2(LT("",str), 184, 55 + i * 21, 2);
                 }
                 harvest.DrawIcon(g, 96, 96, 1f, false);
                 g.SetColor(AppData.COLOR_FONT_BLACK);
                 g.DrawString((long)value1_, 112, 98);
-                DrawLRPanel(g, 87, 96, TYPE_FOOD_ADD_EXP, 2, 3, 0);
+                DrawLRPanel(g, 87, 96, 50, 2, 3, 0);
                 g.SetColor(AppData.COLOR_FONT_BLACK);
                 g.DrawString(harvest.createExplain_, 112, 120, 2);
                 string hv_str = LT("作成する");
@@ -685,7 +685,7 @@ namespace form
                 }
                 return list;
             }
-            , 4, TYPE_CHIP_INFO, 1, 0);
+            , 4, 32, 1, 0);
         }
 
         bool ProCreateFood()
@@ -722,16 +722,16 @@ namespace form
         {
             DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("商品開発"));
             g.SetColor(0, 84, 255);
-            g.PushFont(TYPE_AUTO_SAVE);
+            g.PushFont(11);
             g.DrawString(LT("◆資源を使って新商品を開発します◆"), 112, 23, 2);
             g.PopFont();
-            apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 131, false);
-            scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE, 130, true, true);
+            apdat_.DrawBox(g, 10, 36, 203, 131, false);
+            scrollList_.DrawScrollBar(g, 215, 37, 130, true, true);
             if (!Jp())
             {
-                g.PushFont(TYPE_AUTO_SAVE);
+                g.PushFont(11);
             }
-            scrollList_.DrawList(g, TYPE_WEB, TYPE_BALANCE_TABLE, 1, TYPE_BALANCE_TABLE,
+            scrollList_.DrawList(g, 12, 37, 1, 37,
                 211, 129, new ext.ui.ScrollList.DrawItem(DrawCreateFoodListBoxDrawListBox), false, false, true);
             if (!Jp())
             {

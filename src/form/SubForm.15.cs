@@ -24,7 +24,7 @@ namespace form
 		/// </summary>
 		private int[] DrawCreateFoodListBoxDrawListBox(Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
 		{
-			int rowHeight = TYPE_FIND_INVENTION;
+			int rowHeight = 30;
 			if (select)
 			{
 				g.SetColor(AppData.COLOR_COMMAND_BG);
@@ -670,7 +670,7 @@ namespace form
 		}
 		private bool ProBuild2()
 		{
-			if (MyFormBase.apdat_.eventList_[TYPE_HOTEL_EXTENSION].ExeEvent(-99, 0, string.Empty))
+			if (MyFormBase.apdat_.eventList_[33].ExeEvent(-99, 0, string.Empty))
 			{
 				return true;
 			}

@@ -15,12 +15,12 @@ namespace form
 		{
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("施設強化"));
 			//  施設情報
-			int[] wb = apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 131, false);
-			chipModel_.DrawThumbnail(g, TYPE_FIND_PROCESS_SKILL, TYPE_LINK_GET, 0, 0, 0);
-			apdat_.resGame_.DrawSeb(g, TYPE_FIND_PROCESS_SKILL + TYPE_START_GAME, TYPE_LINK_GET + TYPE_ALL_INFO - 4, TYPE_ADVERT, value1_);
+			int[] wb = apdat_.DrawBox(g, 10, 36, 203, 131, false);
+			chipModel_.DrawThumbnail(g, 66, 47, 0, 0, 0);
+			apdat_.resGame_.DrawSeb(g, 66 + 10, 47 + 63 - 4, 18, value1_);
 			// The clip keeps falling icons and effects inside the 90-wide thumbnail area, so it
 			// must be cleared before the lower board is drawn.
-			g.SetClip(TYPE_FIND_PROCESS_SKILL, TYPE_LINK_GET, 90, TYPE_ALL_INFO);
+			g.SetClip(66, 47, 90, 63);
 			// Walks the list from the end, so entries added last are drawn first and earlier
 			// entries end up on top. Each entry is { Harvest, int[] p }, where p[3] > 0 holds the
 			// entry back and it is not drawn yet.
@@ -38,20 +38,20 @@ namespace form
 				// instead.
 				if (p[1] == 0)
 				{
-					int x = TYPE_FIND_PROCESS_SKILL + 90 / 2;
-					int y = TYPE_LINK_GET - TYPE_INVENTION_COMPLETE + Graph.Easing(-40, TYPE_HOTEL_EXTENSION, TYPE_INVENTION, p[2], 80);
+					int x = 66 + 90 / 2;
+					int y = 47 - 16 + Graph.Easing(-40, 33, 15, p[2], 80);
 					game.Get.Draw(g, x, y, 2, game.Get.Harvest(harvest.id_, p[0]), false, false, true, 1f);
 				}
 				else if (p[1] == 1)
 				{
-					int x = TYPE_FIND_PROCESS_SKILL + (90 - TYPE_INVENTION_COMPLETE) / 2;
-					int y = TYPE_LINK_GET - TYPE_INVENTION_COMPLETE + TYPE_FIND_INVENTION;
-					apdat_.DrawEffect(g, x + 8, y + TYPE_INVENTION_COMPLETE, p[4], p[2]);
+					int x = 66 + (90 - 16) / 2;
+					int y = 47 - 16 + 30;
+					apdat_.DrawEffect(g, x + 8, y + 16, p[4], p[2]);
 				}
 			}
 			g.ClearClip();
 			//  画面下
-			int[] wp = DrawBoard(g, TYPE_WEB, 120, 0, 199);
+			int[] wp = DrawBoard(g, 12, 120, 0, 199);
 			g.SetColor(255, 255, 255);
 			// Each row is { label, LvupObject or null, value }. The running-cost row has no level
 			// object, so no exp bar is drawn for it.
@@ -61,17 +61,17 @@ namespace form
 				new object[] { LT("人気"), chipModel_.bonusPopularLv_, chipModel_.GetPopular(false) },
 				new object[] { LT("維持費"), null, chipModel_.GetRunningCost() },
 			};
-			g.PushFont(TYPE_AUTO_SAVE);
+			g.PushFont(11);
 			for (int i = 0; i < ws.Length; i++)
 			{
 				string wk = (string)ws[i][0];
 				LvupObject lvo = (LvupObject)ws[i][1];
 				int vm = (int)ws[i][2];
-				int y = wp[1] + 6 + i * TYPE_CHECK_VERSION - 2;
+				int y = wp[1] + 6 + i * 13 - 2;
 				int x2 = wp[0] + 4 + 4;
 				if (i == 0)
 				{
-					apdat_.resCom_.DrawSeb(g, x2, y, TYPE_NEW_MENU);
+					apdat_.resCom_.DrawSeb(g, x2, y, 40);
 				}
 				else if (i == 1)
 				{
@@ -79,10 +79,10 @@ namespace form
 				}
 
 				g.SetColor(255, 255, 255);
-				g.DrawString(wk, TYPE_FIND_PROCESS_SKILL - 4, y, 4);
+				g.DrawString(wk, 66 - 4, y, 4);
 				if (lvo != null)
 				{
-					DrawExpBar(g, TYPE_FIND_PROCESS_SKILL + 2, y + 1, 90 - 4, lvo);
+					DrawExpBar(g, 66 + 2, y + 1, 90 - 4, lvo);
 				}
 				g.SetColor(255, 255, 255);
 				// Row 1 (popularity) is a plain count and gets no money formatting. The other rows
@@ -100,22 +100,22 @@ namespace form
 					if (m[0] == 2)
 					{
 						int alpha = 255;
-						if (0 < m[1] - TYPE_START_GAME)
+						if (0 < m[1] - 10)
 						{
-							alpha = Graph.Easing(255, 0, TYPE_START_GAME, m[1] - TYPE_START_GAME, 80);
+							alpha = Graph.Easing(255, 0, 10, m[1] - 10, 80);
 						}
 						Lib.SetAlpha(g, alpha);
-						int y = wp[1] + 6 + i * TYPE_CHECK_VERSION - 2 - Graph.Easing(0, TYPE_START_GAME, 20, m[1], 80);
-						int type = m[4] == 1 ? TYPE_CHIP_ADD_RESOURCE : TYPE_INVENTION;
-						Lib.DrawSignNum(g, m[3], TYPE_FIND_PROCESS_SKILL + (90 - TYPE_SPONSOR) / 2 - 4, y, 2, type, TYPE_MOVE_CAMERA);
+						int y = wp[1] + 6 + i * 13 - 2 - Graph.Easing(0, 10, 20, m[1], 80);
+						int type = m[4] == 1 ? 38 : 15;
+						Lib.DrawSignNum(g, m[3], 66 + (90 - 26) / 2 - 4, y, 2, type, 14);
 						Lib.ClearAlpha(g);
 					}
 					else if (m[0] == 0)
 					{
-						int cx = TYPE_FIND_PROCESS_SKILL + 2 + 90 - 4 - TYPE_FIND_INVENTION - 4 + 4;
-						int cy = wp[1] + 6 + i * TYPE_CHECK_VERSION - 2 - 1 + 2;
+						int cx = 66 + 2 + 90 - 4 - 30 - 4 + 4;
+						int cy = wp[1] + 6 + i * 13 - 2 - 1 + 2;
 						g.SetClip(cx, cy - 1, 50, 26);
-						int cd = Graph.Easing(-34, 0, TYPE_START_GAME, m[1], 80);
+						int cd = Graph.Easing(-34, 0, 10, m[1], 80);
 						apdat_.resCom_.DrawSeb(g, cx + cd, cy - 1, 76);
 						g.ClearClip();
 					}
@@ -125,14 +125,14 @@ namespace form
 			// only then.
 			if (processStep_ == 1)
 			{
-				apdat_.resCom_.DrawSeb(g, wp[0] + wp[2] - TYPE_START_GAME, wp[1] + wp[3] - TYPE_START_GAME, TYPE_WEB);
+				apdat_.resCom_.DrawSeb(g, wp[0] + wp[2] - 10, wp[1] + wp[3] - 10, 12);
 				surface.GameView.AddTouch(4);
 			}
 		}
 
 		private void DrawExpBar(Graphics g, int boxX, int boxY, int boxW, LvupObject lvo)
 		{
-			int baseW = boxW - TYPE_FIND_INVENTION - 4;
+			int baseW = boxW - 30 - 4;
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
 			g.FillRect(boxX, boxY, baseW, 6);
 			// The green fill is scaled by the exp ratio, given as a percentage. For example, with
@@ -144,17 +144,17 @@ namespace form
 				g.SetColor(0, 255, 0);
 				g.FillRect(boxX + 1, boxY + 1, baseW, 4);
 			}
-			int buildW = boxX + boxW - TYPE_FIND_INVENTION;
+			int buildW = boxX + boxW - 30;
 			int btunY = boxY - 1;
 			// BOX
-			apdat_.resCom_.DrawSeb(g, buildW, btunY, TYPE_BUILD_LIST_PAGE_2);
+			apdat_.resCom_.DrawSeb(g, buildW, btunY, 73);
 			if (lvo.IsLvMax())
 			{
-				apdat_.resCom_.DrawSeb(g, buildW + TYPE_WEB + 2, btunY + 1, TYPE_HISYO_SELECT);
+				apdat_.resCom_.DrawSeb(g, buildW + 12 + 2, btunY + 1, 74);
 			}
 			else
 			{
-				apdat_.DrawNumImage(g, TYPE_INVENTION_END, lvo.lv_, buildW + TYPE_FIND_INVENTION, btunY + 1, 0, 4, null);
+				apdat_.DrawNumImage(g, 17, lvo.lv_, buildW + 30, btunY + 1, 0, 4, null);
 			}
 		}
 		#region GET_EVENT
@@ -238,7 +238,7 @@ namespace form
 				if (resEvent_.seb[0].GetSprite(value1_, 0)[1] == -99)
 				{
 					value2_ = 0;
-					apdat_.PlaySe(TYPE_MOVE_CAMERA);
+					apdat_.PlaySe(14);
 				}
 			}
 			else
@@ -295,8 +295,8 @@ namespace form
 			{
 				DrawGetBox(g, list1_, boxX, boxY, boxW, boxH);
 				g.PushMatrix(Matrix.Scale(2f, 2f, 0f, 0f));
-				apdat_.DrawEffect(g, boxX + boxW / 2, boxY - TYPE_FIND_INVENTION, 5, frame_);
-				apdat_.resCom_.DrawSeb(g, boxX + (boxW - TYPE_MULTI_FIND_INVENTION) / 2, boxY - TYPE_FIND_INVENTION, 6);
+				apdat_.DrawEffect(g, boxX + boxW / 2, boxY - 30, 5, frame_);
+				apdat_.resCom_.DrawSeb(g, boxX + (boxW - 58) / 2, boxY - 30, 6);
 				g.PopMatrix();
 			}
 			// メッセージ
@@ -309,8 +309,8 @@ namespace form
 				lineCount = 64;
 			}
 			g.SetClip(wp[0], wp[1], 199, lineCount);
-			TextLayout.Draw(g, eventText_, wp[0], wp[1], 199, 44, Graphics.GetColorOfRGB(255, 255, 255), 5, TYPE_CUSTOMER_DETAIL);
-			apdat_.resCom_.DrawSeb(g, wp[0] + wp[2] - TYPE_START_GAME, wp[1] + wp[3] - TYPE_START_GAME + 2, TYPE_WEB);
+			TextLayout.Draw(g, eventText_, wp[0], wp[1], 199, 44, Graphics.GetColorOfRGB(255, 255, 255), 5, 34);
+			apdat_.resCom_.DrawSeb(g, wp[0] + wp[2] - 10, wp[1] + wp[3] - 10 + 2, 12);
 			g.ClearClip();
 			surface.GameView.AddTouch(4);
 		}
@@ -320,7 +320,7 @@ namespace form
 			if (list1_[0] == 0)
 			{
 				//  お金
-				boxY += (boxH - TYPE_START_GAME) / 2;
+				boxY += (boxH - 10) / 2;
 				game.Get.Draw(g, boxX + boxW / 2, boxY, 2, list1_, true, false, true, 1f);
 			}
 			else if (list1_[0] == 1 || list1_[0] == 2)
@@ -335,8 +335,8 @@ namespace form
 				{
 					vx -= w * 2;
 				}
-				var px = boxX + (boxW - TYPE_CHIP_INFO) / 2;
-				var py = boxY + (boxH - TYPE_CHIP_INFO) / 2;
+				var px = boxX + (boxW - 32) / 2;
+				var py = boxY + (boxH - 32) / 2;
 				int[] get2 = list1_[0] == 1 ? game.Get.Harvest(list1_[1], list1_[2]) : game.Get.RallyItem(list1_[1], list1_[2]);
 				game.Get.Draw(g, px + vx, py, 2, get2, false, false, true, scale);
 				g.PopMatrix();
@@ -350,11 +350,11 @@ namespace form
 				{
 					var n = Lib.GetNumWidth(list1_[2]) * 8;
 					var numX = boxX + boxW - 4;
-					numX -= TYPE_CHECK_VERSION + n;
-					var numY = boxY + boxH - TYPE_MOVE_CAMERA;
-					apdat_.resCom_.DrawSeb(g, numX, numY, TYPE_MOVE_CAMERA, TYPE_CHECK_VERSION);
-					numX += TYPE_CHECK_VERSION;
-					apdat_.DrawNumImage(g, TYPE_MOVE_CAMERA, list1_[2], numX, numY - 1, 0, 1, null);
+					numX -= 13 + n;
+					var numY = boxY + boxH - 14;
+					apdat_.resCom_.DrawSeb(g, numX, numY, 14, 13);
+					numX += 13;
+					apdat_.DrawNumImage(g, 14, list1_[2], numX, numY - 1, 0, 1, null);
 				}
 				g.ClearClip();
 			}
@@ -362,7 +362,7 @@ namespace form
 			{
 				Ski ski = apdat_.skiList_[list1_[1]];
 				int[] skiSp = apdat_.resSki_.seb[0].GetSprite(ski.type_, 1);
-				Lib.DrawScaleCenter(g, boxX, boxY - TYPE_START_GAME, boxW, boxH, skiSp[4], skiSp[5], 2f, (drawX, drawY) =>
+				Lib.DrawScaleCenter(g, boxX, boxY - 10, boxW, boxH, skiSp[4], skiSp[5], 2f, (drawX, drawY) =>
 				{
 					ski.DrawIcon(g, drawX - skiSp[6], drawY - skiSp[7]);
 				});
@@ -405,7 +405,7 @@ namespace form
 				int[] p = (int[])os[1];
 				totalPoint_ += p[0];
 			}
-			scrollList_ = new ScrollList(list_, 4, TYPE_CHIP_INFO);
+			scrollList_ = new ScrollList(list_, 4, 32);
 		}
 
 		private void AddClearCommand(string title, int point, string text)
@@ -420,7 +420,7 @@ namespace form
 			if (processStep_ == 0)
 			{
 				processStep_ = 1;
-				apdat_.eventList_[TYPE_FOOD_ADD_EXP].ExeEvent(-99, 0, "");
+				apdat_.eventList_[50].ExeEvent(-99, 0, "");
 			}
 			else if (processStep_ == 1)
 			{
@@ -469,11 +469,11 @@ namespace form
 					{
 						apdat_.sysSave_.lngs[0] = totalPoint_;
 						apdat_.sysSave_.strs[0] = apdat_.player_.saveName_;
-						apdat_.eventList_[TYPE_BUILD_RANK].ExeEvent(-99, 0, main.AppData.CommaSeparate(totalPoint_) + "P");
+						apdat_.eventList_[51].ExeEvent(-99, 0, main.AppData.CommaSeparate(totalPoint_) + "P");
 					}
 					else
 					{
-						apdat_.eventList_[TYPE_LIFT_DETAIL].ExeEvent(-99, 0, main.AppData.CommaSeparate(totalPoint_) + "P");
+						apdat_.eventList_[52].ExeEvent(-99, 0, main.AppData.CommaSeparate(totalPoint_) + "P");
 					}
 					// The flag, the ticket and SaveNextGame run on both paths before the form
 					// closes.
@@ -491,7 +491,7 @@ namespace form
 			DrawWindow(g, 229, 182, 0, WINDOW_OFFSET_Y, LT("クリアポイント"));
 			apdat_.resWindow_.DrawSeb(g, 114, 2, 97);
 			//  リスト
-			int[] wp = apdat_.DrawBox(g, TYPE_AUTO_SAVE, TYPE_EQUIP_LIST, 207, 139, false);
+			int[] wp = apdat_.DrawBox(g, 11, 22, 207, 139, false);
 			bool pat = processStep_ == 2;
 			if (pat == true)
 			{
@@ -505,7 +505,7 @@ namespace form
 			apdat_.resWindow_.DrawSeb(g, 46, 214, 99, value1_ < 10 ? 0 : 1);
 			apdat_.resWindow_.DrawSeb(g, 183, 214, 98, value1_ < 10 ? 0 : 1);
 			g.SetColor(main.AppData.COLOR_FONT_BLUE);
-			g.DrawString(LT("合計"), wp[0] + 2 + TYPE_HARVEST_LIST + 6, 166);
+			g.DrawString(LT("合計"), wp[0] + 2 + 25 + 6, 166);
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
 			g.DrawString(main.AppData.CommaSeparate(totalPoint_) + "P", 163, 166, 4);
 			if (apdat_.sysSave_.lngs[0] < totalPoint_)
@@ -525,7 +525,7 @@ namespace form
 				g.FillRect(x, y - 2, 187, 30);
 			}
 			g.SetColor(128, 128, 128);
-			g.FillRect(x, y + TYPE_FIND_INVENTION - 1, 187, 1);
+			g.FillRect(x, y + 30 - 1, 187, 1);
 			object[] os = (object[])obj;
 			string s = (string)os[0];
 			int[] p = (int[])os[1];
@@ -533,17 +533,17 @@ namespace form
 			if (p[1] != 0 || p[2] != 0)
 			{
 				g.SetColor(main.AppData.COLOR_FONT_BLUE);
-				g.DrawString(s, x + TYPE_HARVEST_LIST, y);
+				g.DrawString(s, x + 25, y);
 				g.SetColor(main.AppData.COLOR_FONT_BLACK);
-				g.DrawString(t + " =>", 112, y + TYPE_INVENTION_COMPLETE, 4);
+				g.DrawString(t + " =>", 112, y + 16, 4);
 				int n = p[0];
 				if (p[1] == 0)
 				{
-					// The tally eases from 0 up to the points over TYPE_START_GAME frames. Rows
+					// The tally eases from 0 up to the points over 10 frames. Rows
 					// that have not started are left blank.
-					n = Graph.Easing(0, p[0], TYPE_START_GAME, p[2], 100);
+					n = Graph.Easing(0, p[0], 10, p[2], 100);
 				}
-				g.DrawString(main.AppData.CommaSeparate(n) + "P", 163, y + TYPE_INVENTION_COMPLETE, 4);
+				g.DrawString(main.AppData.CommaSeparate(n) + "P", 163, y + 16, 4);
 			}
 			return null;
 		}
@@ -574,8 +574,8 @@ namespace form
 			//  ハイスコア
 			for (int i = 0; i < 2; i++)
 			{
-				int vy = i * TYPE_EQUIP_LIST;
-				apdat_.DrawBox(g, TYPE_MOVE_CAMERA, 135 + vy, 197, TYPE_INVENTION_END, false);
+				int vy = i * 22;
+				apdat_.DrawBox(g, 14, 135 + vy, 197, 17, false);
 				// Row 0 is the best money held, and row 1 is the clear-point high score. Zero or
 				// less shows the "no record" text.
 				long value = i == 0 ? apdat_.GetMoneyHighScore() : apdat_.sysSave_.lngs[0];
@@ -589,8 +589,8 @@ namespace form
 					string head = i == 0 ? LT("最高資金") : LT("ハイスコア");
 					string vs = main.AppData.CommaSeparate(value) + (i == 0 ? "G" : "P");
 					g.SetColor(255, 255, 102);
-					g.DrawStringBold(head, 26, 138 + vy, Graphics.GetColorOfRGB(165, 78, TYPE_CUSTOMER_DETAIL));
-					g.DrawStringBold(vs, 197, 138 + vy, Graphics.GetColorOfRGB(165, 78, TYPE_CUSTOMER_DETAIL), 4);
+					g.DrawStringBold(head, 26, 138 + vy, Graphics.GetColorOfRGB(165, 78, 34));
+					g.DrawStringBold(vs, 197, 138 + vy, Graphics.GetColorOfRGB(165, 78, 34), 4);
 				}
 			}
 		}
@@ -724,7 +724,7 @@ namespace form
 				var mt = m1 != null ? m1.id_ - apdat_.chipModelIdOffset_ : 1000 + (l1.typeId_ * LiftModel.EXT) + l1.id_;
 				return ms - mt;
 			});
-			scrollList_ = new ScrollList(list, 6, TYPE_ADVERT);
+			scrollList_ = new ScrollList(list, 6, 18);
 		}
 
 		private bool ProBuildList2()
@@ -755,7 +755,7 @@ namespace form
 						return true;
 					}
 					//  移動する
-					apdat_.frmGame_.AddCommandCamera(p[0], p[1], TYPE_START_GAME, true);
+					apdat_.frmGame_.AddCommandCamera(p[0], p[1], 10, true);
 					return Pop();
 				}
 			}
@@ -798,16 +798,16 @@ namespace form
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("施設一覧 <0>", BUILD_LIST_PAGE[page_]), page_, BUILD_LIST_PAGE.Length);
 			if (Jp() == false)
 			{
-				g.PushFont(TYPE_AUTO_SAVE);
+				g.PushFont(11);
 			}
 			g.SetColor(20, 20, 255);
 			g.DrawString(LT("名前"), 17, 25);
 			g.DrawString(LT("設置数"), 115, 25);
 			g.DrawString(LT("維持費"), 169, 25);
 			//  リスト
-			int[] wp = apdat_.DrawBox(g, TYPE_START_GAME, TYPE_FIND_CUSTOMER + dy, 203, 113, false);
+			int[] wp = apdat_.DrawBox(g, 10, 35 + dy, 203, 113, false);
 			scrollList_.DrawScrollBar(g, wp[0] + wp[2] + 2, wp[1], wp[3], true, true);
-			scrollList_.DrawList(g, TYPE_WEB, TYPE_BALANCE_TABLE + dy, 1, TYPE_BALANCE_TABLE + dy, 221, 111, DrawBuildListBox, false, false, true);
+			scrollList_.DrawList(g, 12, 37 + dy, 1, 37 + dy, 221, 111, DrawBuildListBox, false, false, true);
 			//  総合
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
 			g.DrawString2(StringUtil.Replace(LT("<co=20,20,255>合計</co><0>種類"), "" + scrollList_.list_.Count), 17, 157);

@@ -356,7 +356,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		// textStep comes from the last reward that set it, and textName from the first, so with
 		// mixed kinds the template and the name can come from different entries.
 		eventText_		= StringUtil.Replace(textStep, textName);
-		resEvent_		= EvMessage.GetResource(TYPE_WEB);
+		resEvent_		= EvMessage.GetResource(12);
 		value1_			= 0;
 
 		value2_			= 1;
@@ -364,7 +364,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	bool ProInventionComplete() {
 		if(frame_ == 0) {
-			apdat_.PlaySe(TYPE_MOVE_CAMERA);
+			apdat_.PlaySe(14);
 		}
 
 		frame_++;
@@ -393,11 +393,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		inv_.DrawThumbnail(g, 66, 37);
 
 		Hisyo.DrawJump(g, 185, 97);
-		apdat_.resWindow_.DrawSeb(g, 11, 100, TYPE_STYLE_SELECT);
+		apdat_.resWindow_.DrawSeb(g, 11, 100, 21);
 		g.SetColor(AppData.COLOR_FONT_BLACK);
 		g.DrawString(inv_.name_, 112, 102, 2);
 
-		DrawBoard(g, TYPE_WEB, 117, 1, 199);
+		DrawBoard(g, 12, 117, 1, 199);
 		// The text is revealed 3 pixels per frame up to its 44-pixel box, so it is fully shown
 		// after 15 frames.
 		int num = frame_ * 3;
@@ -430,7 +430,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		// 開始
 		case 0:
 			if(frame_ == 0) {
-				apdat_.PlaySe(TYPE_RALLY_CEREMONY);
+				apdat_.PlaySe(24);
 			}
 
 			frame_++;
@@ -538,7 +538,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	bool ProAdvert() {
 		// While the event runs it takes every frame and the list does not take input.
-		if(apdat_.eventList_[TYPE_MOVE_CAMERA].ExeEvent(-99, 0, string.Empty)) {
+		if(apdat_.eventList_[14].ExeEvent(-99, 0, string.Empty)) {
 			return true;
 		}
 
@@ -584,7 +584,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 		int x = 4;
 		int y = MapFormBase.VIEW_Y + 10 - 6;
 
-		apdat_.resCom_.DrawSeb(g, x, y, TYPE_CONTRACT_END_SORT, apdat_.player_.weather_);
+		apdat_.resCom_.DrawSeb(g, x, y, 71, apdat_.player_.weather_);
 
 		Advert advert = scrollList_.GetSelectItem<Advert>();
 		LvupObject fever	= apdat_.player_.feverExp_;
@@ -686,11 +686,11 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 			int w = g.StringWidth(rally.name_);
 			// The two icons sit just outside either end of the centred name, which is 224 wide.
-			apdat_.DrawStateIcon(g, (224 - w) / 2 - 18, 23, TYPE_MOVE_CAMERA);
-			apdat_.DrawStateIcon(g, 224 - (224 - w) / 2 + 1, 23, TYPE_MOVE_CAMERA);
+			apdat_.DrawStateIcon(g, (224 - w) / 2 - 18, 23, 14);
+			apdat_.DrawStateIcon(g, 224 - (224 - w) / 2 + 1, 23, 14);
 
 			if(rally.infinite_ == 0) {
-				apdat_.resCom_.DrawSeb(g, 13, 34, TYPE_HARVEST_PROCESS_EVENT);
+				apdat_.resCom_.DrawSeb(g, 13, 34, 62);
 			}
 
 			g.PushFont(11);
@@ -713,7 +713,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 			
 			apdat_.resWindow_.DrawSeb(g, 88, 74, 32, rally.GetWeatherLv());
 
-			DrawBoard(g, TYPE_WEB, 108, 0, 199);
+			DrawBoard(g, 12, 108, 0, 199);
 
 			g.SetColor(255, 255, 255);
 			g.PushFont(10);

@@ -32,17 +32,17 @@ namespace form {
 					list.Add(item);
 				}
 			}
-			scrollList_ = new ScrollList(list, 9, 39, 3, TYPE_CHIP_ADD_RESOURCE);
+			scrollList_ = new ScrollList(list, 9, 39, 3, 38);
 			button_ = new MyFormBase.Button(this, null);
 			button_.SetArea(delegate(System.Object obj) {
 				if(obj is object[]) {
 					buttonArea_[0] = 0;
 					buttonArea_[1] = 0;
-					buttonArea_[2] = TYPE_CUSTOMER_DETAIL;
-					buttonArea_[3] = TYPE_CUSTOMER_DETAIL;
+					buttonArea_[2] = 34;
+					buttonArea_[3] = 34;
 					
 				}else if (obj is int[]){
-					return apdat_.resWindow_.seb[TYPE_NEW_MENU].GetBoundingRect();
+					return apdat_.resWindow_.seb[40].GetBoundingRect();
 				}
 				return buttonArea_;
 			});
@@ -55,13 +55,13 @@ namespace form {
 					if(item != null){
 						c = enable ? COLOR_TABLE[0] : COLOR_TABLE[1];
 						if(item.id_ == apdat_.player_.rallyItem_[value1_]) {
-							DrawSelectBox(g , x , y , TYPE_CUSTOMER_DETAIL , TYPE_CUSTOMER_DETAIL);
+							DrawSelectBox(g , x , y , 34 , 34);
 						}
 					}
 					Lib.DrawBox(g, x, y, 34f, 34f, c);
 					if(item != null) {
 						g.PushRenderMode(1, 64, 191);
-						Lib.DrawSebUV(g, apdat_.resWindow_ , TYPE_TUNE_LIST, x + 1f, y + 1f, item.type_ + 1, 0, 0, null);
+						Lib.DrawSebUV(g, apdat_.resWindow_ , 41, x + 1f, y + 1f, item.type_ + 1, 0, 0, null);
 						g.PopRenderMode();
 						item.DrawIcon(g, x + 9f, y + 9f + 3f);
 						if(item.IsContractSponsor()) {
@@ -76,18 +76,18 @@ namespace form {
 								num++;
 							}
 						}
-						apdat_.DrawNumImage(g , TYPE_GOODS_LIST, ":" + (item.GetNum() - num), x + 34f - 2f, y + 2f, 0, 4);
+						apdat_.DrawNumImage(g , 57, ":" + (item.GetNum() - num), x + 34f - 2f, y + 2f, 0, 4);
 					} else {
-						apdat_.resCom_.DrawSeb(g, x + 6f, y + 6f, TYPE_RANK_UP);
+						apdat_.resCom_.DrawSeb(g, x + 6f, y + 6f, 45);
 					}
 				}else if(obj is int[]){
 					int index = ((int[])obj)[0];
 					int find = apdat_.player_.rallyItem_[index];
 					if(index == value1_){
-						DrawSelectBox(g , x - 1 , y , TYPE_LIFT_INFO , TYPE_BALANCE_TABLE);
+						DrawSelectBox(g , x - 1 , y , 36 , 37);
 					}
 					if(find < 0){
-						apdat_.resWindow_.DrawSeb(g , x , y , TYPE_NEW_MENU);
+						apdat_.resWindow_.DrawSeb(g , x , y , 40);
 					}else{
 						apdat_.rallyItemList_[find].DrawButton(g , x , y );
 						if(apdat_.rallyItemList_[find].IsContractSponsor()){
@@ -143,19 +143,19 @@ namespace form {
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("アイテム選択"));
 			int a = -12;
 			for(int i = 0; i < apdat_.player_.rallyItem_.Length; i++){
-				button_.Draw( g , 27 , TYPE_CHIP_ADD_RESOURCE  + i * TYPE_GAME_FORM_EVENT + a, Enter(0x000E0000 | i), new int[] { i });
+				button_.Draw( g , 27 , 38  + i * 46 + a, Enter(0x000E0000 | i), new int[] { i });
 			}
-			int[] bound = apdat_.DrawBox(g, 87, TYPE_LIFT_INFO + a, 125, 132, false);
-			scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE + a, 130, true, true);//スクロールバー
-			scrollList_.DrawList(g, 95, TYPE_RANK_UP + a + 2 + 6, 89, TYPE_LIFT_INFO + a + TYPE_MOVE_CAMERA, 125, 115, DrawEquipBox, false, false , true);//リスト
+			int[] bound = apdat_.DrawBox(g, 87, 36 + a, 125, 132, false);
+			scrollList_.DrawScrollBar(g, 215, 37 + a, 130, true, true);//スクロールバー
+			scrollList_.DrawList(g, 95, 45 + a + 2 + 6, 89, 36 + a + 14, 125, 115, DrawEquipBox, false, false , true);//リスト
 			RallyItem item = scrollList_.GetSelectItem<RallyItem>();
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			g.PushFont(10);
-			g.DrawString(item != null ? item.name_ : LT("はずす"), bound[0] + 4, TYPE_LIFT_INFO + a + 3);
+			g.DrawString(item != null ? item.name_ : LT("はずす"), bound[0] + 4, 36 + a + 3);
 			if(item != null) {
 				g.DrawString(item.GetExplain(), 112, 158, 0x0002);
 			}
-			DrawEquipSponsor(g, item, bound[0] + bound[2] - 4, (TYPE_LIFT_INFO  + a) + 1);
+			DrawEquipSponsor(g, item, bound[0] + bound[2] - 4, (36  + a) + 1);
 			g.PopFont();
 		}
 
@@ -168,7 +168,7 @@ namespace form {
 
 		void InitRallyCeremony(){
 			resEvent_ = new ResourceManager();
-			resEvent_.Load(RecordStore.ReadRecord(1, TYPE_RALLY_CEREMONY) , 3);
+			resEvent_.Load(RecordStore.ReadRecord(1, 24) , 3);
 			//リストが4人以上いたら削除
 			while(3 < racer_.Count){
 				racer_.RemoveAt(racer_.Count - 1);
@@ -206,7 +206,7 @@ namespace form {
 				if(20 < frame_){
 					value4_++;
 				}
-				if(TYPE_HARVEST_PROCESS < frame_ || f) {
+				if(60 < frame_ || f) {
 					// Set when the announcement that is ending is the player's, so the trophy
 					// stays drawn for the rest of the ceremony.
 					if(racer_[value1_].IsPlayer()){
@@ -234,7 +234,7 @@ namespace form {
 				formMan_.ChangeCurrentForm(MyFormBase.apdat_.frmGame_, false);
 				if(rally_.clearNum_ <= 1) {
 					
-					int e = value3_ == 0 ? 25 : TYPE_SPONSOR;
+					int e = value3_ == 0 ? 25 : 26;
 					MyFormBase.apdat_.StartEvent(e, rally_.name_);
 				}
 			}
@@ -259,11 +259,11 @@ namespace form {
 				int y = dh;
 				int ease = 0;
 				if(processStep_ == 0) {
-					ease = Graph.Easing(TYPE_NEW_MENU, 0, 20, frame_, 100);
+					ease = Graph.Easing(40, 0, 20, frame_, 100);
 				}
 				y += ease;
 				if(240 < dh) {
-					y -= TYPE_BUILD_LIST;
+					y -= 44;
 				}
 				if(index == 0) {
 					img = imgs[0];
@@ -279,11 +279,11 @@ namespace form {
 					Racer racer = racer_[num];
 					int ox = x + dat[6];
 					int oy = y + dat[7];
-					int actFrame = TYPE_START_GAME;
+					int actFrame = 10;
 					int bwFrame = 0;
 					if(processStep_ == 1 && value1_ == num && 20 < frame_) {
 						if(num == 0) {
-							actFrame = TYPE_CUSTOMER_DETAIL;
+							actFrame = 34;
 							bwFrame = value4_ % apdat_.resWear_.seb[actFrame].GetMaxFrame();
 						} else {
 							actFrame = 20;
@@ -295,7 +295,7 @@ namespace form {
 						Customer.DrawWearBody(g, ox, oy, actFrame, bwFrame, racer.imgHead_, racer.equip_, racer.age_, racer.gender_, 0, 0, false, true, -1, -1);
 					}
 					if(racer.IsPlayer()) {
-						apdat_.resCom_.DrawSeb(g, ox - 6, oy - TYPE_CONTRACT_EVENT - 8, 80);
+						apdat_.resCom_.DrawSeb(g, ox - 6, oy - 28 - 8, 80);
 					}
 					if(racer.IsPlayer()) {
 						img = imgs[rally_.ceremonyTrophy_];
@@ -308,7 +308,7 @@ namespace form {
 						int w = img.GetWidth();
 						int h = img.GetHeight();
 						int tx = x - w / 2 + dat[6];
-						int ty = y - h + dat[7] - TYPE_FOOD_ADD_EXP;
+						int ty = y - h + dat[7] - 50;
 						if(value2_ == 0) {
 							g.DrawImage(img, tx, ty);
 						} else if(processStep_ == 1 && value1_ == num) {
@@ -318,19 +318,19 @@ namespace form {
 								continue;
 							}
 							// After the 20-frame delay the trophy goes through three phases of
-							// TYPE_START_GAME frames each (fade in, shine sweep, effect) and then
+							// 10 frames each (fade in, shine sweep, effect) and then
 							// is drawn still; t is the phase and f the frame within it.
-							int f = (frame_ - 20) % TYPE_START_GAME;
-							int t = (frame_ - 20) / TYPE_START_GAME;
+							int f = (frame_ - 20) % 10;
+							int t = (frame_ - 20) / 10;
 							if(t == 0) {
-								Lib.SetAlpha(g, Graph.Easing(0 , 0xFF , TYPE_START_GAME , f, 80));
+								Lib.SetAlpha(g, Graph.Easing(0 , 0xFF , 10 , f, 80));
 								g.DrawImage(img, tx, ty);
 								Lib.ClearAlpha(g);
 							} else if(t == 1) {
 								g.DrawImage(img, tx, ty);
 								int n = img.GetWidth() / 3;
 								g.SetRenderMode(1 , 0xFF , 0xFF);
-								Lib.DrawSlashShiningImg(g, img, tx, ty, n, tx + Graph.Easing(0, img.GetWidth(), TYPE_START_GAME, f, 100));
+								Lib.DrawSlashShiningImg(g, img, tx, ty, n, tx + Graph.Easing(0, img.GetWidth(), 10, f, 100));
 								Lib.ClearAlpha(g);
 							} else if(t == 2) {
 								g.DrawImage(img, tx, ty);
@@ -352,10 +352,10 @@ namespace form {
 				g.DrawImage(img, x + dat[6], y + dat[7], dat[2], dat[3], dat[4], dat[5]);
 			}
 			int WIDTH = 240;
-			int HEIGHT = TYPE_BUILD_LIST;
+			int HEIGHT = 44;
 			int px = (dw - WIDTH) / 2;
 			int py = dh - HEIGHT;
-			Lib.DrawWide(g , apdat_.resWindow_ , TYPE_TUNE_EVENT, px, py, 240 , -1 , 0 , 0);
+			Lib.DrawWide(g , apdat_.resWindow_ , 42, px, py, 240 , -1 , 0 , 0);
 			g.SetColor(255, 255, 255);
 			g.DrawString(rally_.name_, px + WIDTH / 2, py + 7, 2);
 			if(processStep_ == 1 || processStep_ == 2) {
@@ -372,7 +372,7 @@ namespace form {
 				text = text + " " + racer_[value1_].GetName();
 				int num2 = g.StringWidth(text);
 				int x2 = px + (WIDTH - num2) / 2;
-				int y2 = (int) (py + TYPE_RALLY_CEREMONY);
+				int y2 = (int) (py + 24);
 				if(processStep_ == 1) {
 					// In step 1 the caption types out over 20 frames, one share of characters at a
 					// time.
@@ -399,13 +399,13 @@ namespace form {
 		}
 		
 		int[] DrawBoard(kairo.unity.ui.Graphics g , int x , int y , int type = 0 , int w = 199){
-			Lib.DrawWide(g , apdat_.resWindow_ , TYPE_TUNE_EVENT , x , y , w , -1 , 0 , type);		
+			Lib.DrawWide(g , apdat_.resWindow_ , 42 , x , y , w , -1 , 0 , type);		
 			DrawBoardTmp_[0] = x;
 			DrawBoardTmp_[1] = y;
 			DrawBoardTmp_[2] = w;
 			// The height is read from sprite 0 of the board graphic; the array is shared, so it is
 			// overwritten by the next call.
-			DrawBoardTmp_[3] = MyFormBase.apdat_.resWindow_.seb[TYPE_TUNE_EVENT].GetSprite(0 , 0)[5];
+			DrawBoardTmp_[3] = MyFormBase.apdat_.resWindow_.seb[42].GetSprite(0 , 0)[5];
 			return DrawBoardTmp_;
 		}
 
@@ -438,7 +438,7 @@ namespace form {
 				//戻る
 				return Pop();
 			}
-			if(apdat_.eventList_[TYPE_CHECK_VERSION].ExeEvent(-99, 0, string.Empty)) {
+			if(apdat_.eventList_[13].ExeEvent(-99, 0, string.Empty)) {
 				return true;
 			}
 			if(processStep_ == 0) {
@@ -531,22 +531,22 @@ namespace form {
 				DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("スポンサー"));
 				g.SetColor(0, 84, 255);
 				g.DrawString(LT("◆スポンサーと契約を結びます◆"), 112, 23, 2);
-				MyFormBase.apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 131, false);
-				scrollList_.DrawScrollBar(g, 215, TYPE_BALANCE_TABLE , 130, true, true);//スクロールバー
-				scrollList_.DrawList(g, TYPE_WEB, TYPE_BALANCE_TABLE, 1, TYPE_BALANCE_TABLE, 211, 129, DrawListBox, false, false, true);
+				MyFormBase.apdat_.DrawBox(g, 10, 36, 203, 131, false);
+				scrollList_.DrawScrollBar(g, 215, 37 , 130, true, true);//スクロールバー
+				scrollList_.DrawList(g, 12, 37, 1, 37, 211, 129, DrawListBox, false, false, true);
 				DrawUnderBarText(g, LT("残り契約可能数 <0>", MyFormBase.apdat_.player_.GetPossibleContractNum()));
 			}else if(processStep_ == 1){
 				DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("スポンサー"), scrollList_.select_, scrollList_.list_.Count);
 				Sponsor sponsor = scrollList_.GetSelectItem<Sponsor>();
-				MyFormBase.apdat_.DrawBox(g, TYPE_START_GAME, TYPE_EQUIP_LIST, 203, 131, false);
-				MyFormBase.apdat_.resWindow_.DrawSeb(g, 10, 23, TYPE_FIND_INVENTION, 0);
+				MyFormBase.apdat_.DrawBox(g, 10, 22, 203, 131, false);
+				MyFormBase.apdat_.resWindow_.DrawSeb(g, 10, 23, 30, 0);
 				g.SetColor(AppData.COLOR_FONT_BLACK);
 				g.DrawString(sponsor.name_, 112, 25, 2);
 				sponsor.Draw(g, 58, 72, false);
-				int a = TYPE_HI_SCORE;
-				int b = TYPE_CREATE_FOOD;
+				int a = 70;
+				int b = 61;
 				DrawContractMark(g, a, b, sponsor.IsContract());
-				g.PushFont(TYPE_START_GAME);
+				g.PushFont(10);
 				g.SetColor(AppData.COLOR_FONT_BLACK);
 				g.DrawString(LT("期間"), 116, 47);
 				if(sponsor.IsContract()) {
@@ -558,18 +558,18 @@ namespace form {
 				}
 				g.PopFont();
 				g.SetColor(AppData.COLOR_FONT_BLACK);
-				g.FillRect(116, TYPE_BUILD_2 + (sponsor.IsContract() ? 6 : 0), 89, 1);
+				g.FillRect(116, 65 + (sponsor.IsContract() ? 6 : 0), 89, 1);
 				g.PushFont(8);
 				g.SetColor(AppData.COLOR_FONT_BLACK);
 				g.DrawString(LT("友好度"), 28, 78);
 				apdat_.DrawManageIcon(g, 13, 73, 1, false);
-				int x = TYPE_RALLY_ITEM_SELECT;
+				int x = 23;
 				int y = 97;
 				int w = 177;
 				int h = 8;
-				g.SetColor(TYPE_ALL_INFO, TYPE_ALL_INFO, TYPE_ALL_INFO);
+				g.SetColor(63, 63, 63);
 				g.FillRect(x, y, w, h);
-				Lib.FillGradationRectV(g, x + 1, y + 1, w - 2, h - 2, Lib.GetColorOfRGB(91, 91, 91), Lib.GetColorOfRGB(TYPE_ALL_INFO, TYPE_ALL_INFO, TYPE_ALL_INFO), 2);
+				Lib.FillGradationRectV(g, x + 1, y + 1, w - 2, h - 2, Lib.GetColorOfRGB(91, 91, 91), Lib.GetColorOfRGB(63, 63, 63), 2);
 				// Bar width is the friend point percentage of the inner width: 50 percent of 175
 				// gives 87.
 				int w2 = (w - 2) * sponsor.GetFriendPointRatio() / 100;
@@ -581,17 +581,17 @@ namespace form {
 					// Invention and event markers sit at their required percentage on the same
 					// scale.
 					int num = (w - 2) * sponsor.invention_[i][0] / 100;
-					apdat_.resWindow_.DrawSeb(g, x + num, y, TYPE_LINK_GET, (sponsor.inventionOk_[i] == 0) ? 1 : 0);
+					apdat_.resWindow_.DrawSeb(g, x + num, y, 47, (sponsor.inventionOk_[i] == 0) ? 1 : 0);
 				}
 				for(int j = 0; j < sponsor.event_.Length; j++) {
 					int num = (w - 2) * sponsor.event_[j][0] / 100;
-					apdat_.resWindow_.DrawSeb(g, x + num, y, TYPE_LINK_GET , (sponsor.eventOk_[j] == 0) ? 1 : 0);
+					apdat_.resWindow_.DrawSeb(g, x + num, y, 47 , (sponsor.eventOk_[j] == 0) ? 1 : 0);
 				}
 				g.PopFont();
-				DrawBoard(g, TYPE_WEB, 109, 0, 199);
-				g.PushFont(TYPE_START_GAME);
+				DrawBoard(g, 12, 109, 0, 199);
+				g.PushFont(10);
 				g.SetColor(255, 255, 255);
-				Lib.DrawString2(g, sponsor.explain_ , 112, 131, TYPE_CUSTOMER_DETAIL, 4);
+				Lib.DrawString2(g, sponsor.explain_ , 112, 131, 34, 4);
 				g.PopFont();
 				g.SetColor(AppData.COLOR_FONT_BLACK);
 				g.DrawString(LT("現在契約数 <0>" , (long)MyFormBase.apdat_.player_.GetContractNum()), 10, 158);
@@ -615,10 +615,10 @@ namespace form {
 				// opposite state.
 				red = !red;
 			}
-			MyFormBase.apdat_.resWindow_.DrawSeb(g, x, y, TYPE_RACE, red ? 0 : 1);
+			MyFormBase.apdat_.resWindow_.DrawSeb(g, x, y, 19, red ? 0 : 1);
 			g.SetColor(red ? kairo.unity.ui.Graphics.GetColorOfRGB(0xFF, 0xFF, 0xFF) : AppData.COLOR_FONT_BLACK);
-			g.PushFont(TYPE_START_GAME);
-			g.DrawString(text, x + 19, y + 7, TYPE_CUSTOMER_DETAIL);
+			g.PushFont(10);
+			g.DrawString(text, x + 19, y + 7, 34);
 			g.PopFont();
 		}
 

@@ -20,8 +20,8 @@ namespace form {
 				title = LT("<0> <1>回目", advert_.name_ + "\t" + advert_.exeNum_);
 			}
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, title, page, pageMax);
-			apdat_.DrawBox(g, 10, TYPE_RALLY_CEREMONY, 203, 131, false);
-			apdat_.resWindow_.DrawSeb(g, 11, 25, TYPE_FIND_INVENTION, 0);
+			apdat_.DrawBox(g, 10, 24, 203, 131, false);
+			apdat_.resWindow_.DrawSeb(g, 11, 25, 30, 0);
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			g.PushFont(10);
 			g.DrawString(StringUtil.Replace(LT("<0>のファン"), apdat_.player_.saveName_), 14, 28);
@@ -30,7 +30,7 @@ namespace form {
 			g.SetColor(91, 138, 204);
 			g.DrawRect(12, 41, 198, 111);
 			int dy = 4;
-			apdat_.resWindow_.DrawSeb(g, 18, TYPE_ALL_INFO + dy, TYPE_HARVEST_INFO);
+			apdat_.resWindow_.DrawSeb(g, 18, 63 + dy, 48);
 			// Draws one bar per fan group: i is the customer group and j the gender, with 0 as
 			// male (blue) and 1 as female (red). p is only used by the clamp in the final step.
 			for(int p, i = 0; i < apdat_.player_.fan_.Length; i++) {
@@ -46,7 +46,7 @@ namespace form {
 					}
 					// Bar height is scaled against 9999, so a group at 5000 fans gets 60*50/100 =
 					// 30 pixels, if GetRatio returns a whole percent.
-					int w = TYPE_MOVE_CAMERA, h = 60 * Lib.GetRatio(num, 9999) / 100;
+					int w = 14, h = 60 * Lib.GetRatio(num, 9999) / 100;
 					// Groups sit 46 pixels apart and the two genders 21 pixels apart within a
 					// group; the bar bottom stays at 133 plus dy whatever its height.
 					int x = 34 + 46 * i + 21 * j + 6 - 4 - 2, y = 132 - h + 1 + dy;
@@ -56,7 +56,7 @@ namespace form {
 					}
 					// The icon is drawn even for a zero-height bar, so every group keeps its
 					// marker.
-					Lib.DrawSebUV(g, apdat_.resWindow_, TYPE_PUMPKIN, x + w / 2, y, fi, apdat_.IsWinter() ? 0 : 1, 0, null);
+					Lib.DrawSebUV(g, apdat_.resWindow_, 49, x + w / 2, y, fi, apdat_.IsWinter() ? 0 : 1, 0, null);
 					if(qlist1_ != null) {
 						int px = x + w / 2, py = y - 28 - 6;
 						// Step 0 blinks the pending gain, visible on 10 frames and hidden on the
@@ -86,7 +86,7 @@ namespace form {
 								}
 								Lib.DrawMiniNum(g, p, px, py, 2, false);
 							} else {
-								apdat_.DrawNumImage(g, TYPE_INVENTION_END, apdat_.player_.fan_[i][j], px, py, 0, 2);
+								apdat_.DrawNumImage(g, 17, apdat_.player_.fan_[i][j], px, py, 0, 2);
 							}
 						}
 					}
@@ -111,13 +111,13 @@ namespace form {
 				g.PopFont();
 			}
 			if(qlist1_ != null && processStep_ == 2) {
-				apdat_.resCom_.DrawSeb(g, 205, 163, TYPE_WEB);
+				apdat_.resCom_.DrawSeb(g, 205, 163, 12);
 			}
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			// value1_ set to 1 in step 2 is used here to show that the advert had no effect; the
 			// weather bonus line only appears while value1_ is 0 and before step 2.
 			if(qlist1_ != null && processStep_ == 2 && value1_ == 1) {
-				g.PushFont(TYPE_AUTO_SAVE);
+				g.PushFont(11);
 				g.DrawString(LT("この広告では効果が無いようです"), 112, 157, Graphics.HCENTER);
 				g.PopFont();
 			} else if(advert_ != null && advert_.IsWeatherUp() && value1_ == 0 && processStep_ != 2) {
@@ -125,7 +125,7 @@ namespace form {
 				g.DrawString(LT("お天気で広告効果20%UP!!"), 112, 157, Graphics.HCENTER);
 			} else {
 				int add = apdat_.player_.GetFanNum() - apdat_.player_.oldSeasonFan_;
-				g.PushFont(TYPE_AUTO_SAVE);
+				g.PushFont(11);
 				// The sign is passed as text and the amount as its absolute value, so a drop of 12
 				// reads "-12" and no change reads "+0".
 				g.DrawString(LT("前シーズンからの全体の伸び <0><1>", ((add < 0 ? "-" : "+") + "\t" + Math.Abs(add))), 112, 157, Graphics.HCENTER);
@@ -138,11 +138,11 @@ namespace form {
 		/// bars scale to FAN_MAX with a 70-pixel peak.
 		/// </summary>
 		static void DrawFunBox(Graphics g, string title, int[][] fan, int FAN_MAX) {
-			apdat_.resWindow_.DrawSeb(g, 11, 25, TYPE_FIND_INVENTION, 0);
+			apdat_.resWindow_.DrawSeb(g, 11, 25, 30, 0);
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			g.DrawString(title, 111, 28, Graphics.HCENTER);
 			int dy = 4;
-			apdat_.resWindow_.DrawSeb(g, 18, TYPE_ALL_INFO + dy, TYPE_HARVEST_INFO);
+			apdat_.resWindow_.DrawSeb(g, 18, 63 + dy, 48);
 			for(int i = 0; i < fan.Length; i++) {
 				for(int j = 0; j < fan[i].Length; j++) {
 					int num = fan[i][j];
@@ -150,13 +150,13 @@ namespace form {
 					if(num <= 0) {
 						continue;
 					}
-					int w = TYPE_MOVE_CAMERA, h = 70 * Lib.GetRatio(num, FAN_MAX) / 100;
+					int w = 14, h = 70 * Lib.GetRatio(num, FAN_MAX) / 100;
 					int x = 34 + 46 * i + 21 * j + 6 - 4 - 2, y = 132 - h + 1 + dy;
 					if(0 < h) {
 						g.SetColor(j == 0 ? Graphics.GetColorOfRGB(3, 96, 175) : Graphics.GetColorOfRGB(230, 0, 18));
 						g.FillRect(x, y, w, h);
 					}
-					Lib.DrawSebUV(g, apdat_.resWindow_, TYPE_PUMPKIN, x + w / 2, y, fi, apdat_.IsWinter() ? 0 : 1, 0, null);
+					Lib.DrawSebUV(g, apdat_.resWindow_, 49, x + w / 2, y, fi, apdat_.IsWinter() ? 0 : 1, 0, null);
 				}
 			}
 			for(int i = 0; i < 2; i++) {
@@ -229,12 +229,12 @@ namespace form {
 						}
 						tups2.Add(ski);
 					}
-					scrolls_[2] = new ScrollList(tups2, 8, TYPE_INVENTION_COMPLETE, 1, 0);
+					scrolls_[2] = new ScrollList(tups2, 8, 16, 1, 0);
 				} else if(model.IsInterestChip(false)) {
 					chipPage_.Add(0);
 					if(model.IsRestaurant() && 0 < model.foodList_.Count) {
 						chipPage_.Add(3);
-						scrolls_[1] = new ScrollList(model.GetFoodList(build), 4, TYPE_INVENTION_COMPLETE, 1, 0);
+						scrolls_[1] = new ScrollList(model.GetFoodList(build), 4, 16, 1, 0);
 					}
 					chipPage_.Add(1);
 					// Its row count depends on mode_: two rows in mode 0, one in mode 1.
@@ -257,7 +257,7 @@ namespace form {
 						for(int i = 0; i < build.buildCombo_.Count; i++) {
 							tups.Add(build.buildCombo_[i]);
 						}
-						scrolls_[0] = new ScrollList(tups, 5, TYPE_INVENTION_COMPLETE, 1, 0);
+						scrolls_[0] = new ScrollList(tups, 5, 16, 1, 0);
 					}
 				} else if(model.IsPisteHarvestChip(true)) {
 					chipPage_.Add(0);
@@ -270,7 +270,7 @@ namespace form {
 							tups3.Add(build.harvestTime_[i]);
 						}
 						return tups3;
-					}, 8, TYPE_INVENTION_COMPLETE, 1, 0);
+					}, 8, 16, 1, 0);
 				}
 			} else if(model.type_ == 8) {
 				chipPage_.Add(0);
@@ -283,7 +283,7 @@ namespace form {
 							tups3.Add(build.harvestTime_[i]);
 						}
 						return tups3;
-					}, 8, TYPE_INVENTION_COMPLETE, 1, 0);
+					}, 8, 16, 1, 0);
 				}
 			}
 		}
@@ -326,8 +326,8 @@ namespace form {
 					// The ranking button is only offered on pages 0 and 6, or on any page of a
 					// slope building.
 					if(page == 0 || page == 6 || model.buildHotelType_ == 2) {
-						SetSoftLabel(TYPE_GET_EVENT_2, 3);
-						if(apdat_.IsPushSoftLabel(TYPE_GET_EVENT_2)) {
+						SetSoftLabel(68, 3);
+						if(apdat_.IsPushSoftLabel(68)) {
 							return Push(CreateBuildRank((game.map.Building)chip_.building_));
 						}
 					} else {

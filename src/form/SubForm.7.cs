@@ -23,19 +23,19 @@ namespace form
 
 			int type = Lib.CheckLength(chipPage_, chipPageScroll_) ? chipPage_[chipPageScroll_] : -1;
 
-			int soft = TYPE_START_GAME;
-			int top = TYPE_LIFT_INFO;
+			int soft = 10;
+			int top = 36;
 			int w = 203;
 			int h = 131;
 
 			if (type == 1)
 			{
-				top = TYPE_RALLY_CEREMONY;
+				top = 24;
 			}
 			else if (type == 2 || type == 5)
 			{
-				top -= TYPE_WEB;
-				h += TYPE_MOVE_CAMERA;
+				top -= 12;
+				h += 14;
 			}
 			else if (type == 0)
 			{
@@ -43,7 +43,7 @@ namespace form
 			}
 			else if (type == 4)
 			{
-				top -= TYPE_WEB;
+				top -= 12;
 			}
 
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("施設情報"), chipPageScroll_, chipPage_.Count);
@@ -52,11 +52,11 @@ namespace form
 			if (chipPageScroll_ == 0)
 			{
 				g.SetColor(AppData.COLOR_FONT_BLACK);
-				g.DrawString(chip.name_, box[0] + 4, box[1] - TYPE_MOVE_CAMERA + 1);
+				g.DrawString(chip.name_, box[0] + 4, box[1] - 14 + 1);
 
 				g.SetColor(AppData.COLOR_FONT_BLUE);
-				g.DrawString(LT("維持費"), box[0] + box[2] - 4 - TYPE_HARVEST_INFO - 2, box[1] - TYPE_MOVE_CAMERA + 1, Graphics.RIGHT);
-				Lib.DrawMoney(g, chip.GetRunningCost(), box[0] + box[2] - 4, box[1] - TYPE_MOVE_CAMERA + 1, Graphics.RIGHT, 1);
+				g.DrawString(LT("維持費"), box[0] + box[2] - 4 - 48 - 2, box[1] - 14 + 1, Graphics.RIGHT);
+				Lib.DrawMoney(g, chip.GetRunningCost(), box[0] + box[2] - 4, box[1] - 14 + 1, Graphics.RIGHT, 1);
 			}
 
 			if (chip.type_ == 7)
@@ -76,10 +76,10 @@ namespace form
 							chip.DrawThumbnail(g, box[0] + 4, box[1] + 4, 0, 0, 0);
 							if (apdat_.player_.CheckEventFlag(9))
 							{
-								chip.DrawBonusLv(g, box[0] + 4 + 4, box[1] + 4 + TYPE_ALL_INFO + 4, TYPE_RANK_UP);
+								chip.DrawBonusLv(g, box[0] + 4 + 4, box[1] + 4 + 63 + 4, 45);
 							}
 
-							apdat_.DrawBox(g, 108, TYPE_NEW_TALK, 104, TYPE_PUMPKIN, true);
+							apdat_.DrawBox(g, 108, 54, 104, 49, true);
 
 							object[][] desc = new object[][]{
 							new object[]{LT("料金"), building.GetDefVisitFee(), -1},
@@ -91,8 +91,8 @@ namespace form
 
 							for (int i1 = 0; i1 < desc.Length; i1++)
 							{
-								int x1 = box[0] + 4 + 90 + TYPE_START_GAME - 4;
-								int y = box[1] + 4 + i1 * TYPE_INVENTION_COMPLETE + 1;
+								int x1 = box[0] + 4 + 90 + 10 - 4;
+								int y = box[1] + 4 + i1 * 16 + 1;
 								int x2 = box[0] + box[2] - 4;
 
 								if (i1 == 4) y += 2;
@@ -102,14 +102,14 @@ namespace form
 								object val = dat[1];
 
 								g.SetColor(AppData.COLOR_FONT_BLUE);
-								g.DrawString(title, x1 + (2 < dat.Length ? TYPE_INVENTION_COMPLETE : 0), y);
+								g.DrawString(title, x1 + (2 < dat.Length ? 16 : 0), y);
 
 								if (2 < dat.Length)
 								{
 									int value = (int)dat[2];
 									if (value == -1)
 									{
-										apdat_.resCom_.DrawSeb(g, x1, y, TYPE_NEW_MENU);
+										apdat_.resCom_.DrawSeb(g, x1, y, 40);
 									}
 									else
 									{
@@ -121,8 +121,8 @@ namespace form
 								{
 									if (0 < chip.foodList_.Count)
 									{
-										Lib.DrawMoney(g, (int)val, x2 - TYPE_WEB, y, Graphics.RIGHT, 1);
-										apdat_.resCom_.DrawSeb(g, x2 - 9, y + 2, TYPE_BUILD_LIST_2);
+										Lib.DrawMoney(g, (int)val, x2 - 12, y, Graphics.RIGHT, 1);
+										apdat_.resCom_.DrawSeb(g, x2 - 9, y + 2, 72);
 									}
 									else
 									{
@@ -131,7 +131,7 @@ namespace form
 								}
 								else if (i1 == 1 || i1 == 2)
 								{
-									apdat_.DrawNumImage(g, TYPE_CHIP_ADD_RESOURCE, (int)val, x2, y, 0, Graphics.RIGHT);
+									apdat_.DrawNumImage(g, 38, (int)val, x2, y, 0, Graphics.RIGHT);
 								}
 								else if (i1 == 3)
 								{
@@ -144,37 +144,37 @@ namespace form
 								}
 							}
 
-							int[] useibox = DrawBoard(g, TYPE_WEB, 122, 0, 199);
+							int[] useibox = DrawBoard(g, 12, 122, 0, 199);
 							g.SetColor(255, 255, 255);
-							g.PushFont(TYPE_AUTO_SAVE);
-							Lib.DrawString2(g, chip.explain_, useibox[0] + (useibox[2] / 2), useibox[1] + (useibox[3] / 2), TYPE_CUSTOMER_DETAIL, Graphics.HCENTER);
+							g.PushFont(11);
+							Lib.DrawString2(g, chip.explain_, useibox[0] + (useibox[2] / 2), useibox[1] + (useibox[3] / 2), 34, Graphics.HCENTER);
 							g.PopFont();
 						}
 					}
 					else if (type == 1)
 					{
 
-						scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + TYPE_INVENTION_COMPLETE + 2, box[3] - TYPE_ADVERT, true, true);
-						g.PushFont(TYPE_AUTO_SAVE);
+						scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + 16 + 2, box[3] - 18, true, true);
+						g.PushFont(11);
 						g.DrawString(LT("興味が高いほどお客さんの満足度ｱｯﾌﾟ"), 112, 157, Graphics.HCENTER);
 						g.PopFont();
 						if (scrollList_.scrollValue_ == 0)
 						{
-							DrawFunBox(g, LT("<0>への興味", building.GetModel().name_), building.interest_, TYPE_FOOD_ADD_EXP);
+							DrawFunBox(g, LT("<0>への興味", building.GetModel().name_), building.interest_, 50);
 						}
 						else
 						{
-							apdat_.resWindow_.DrawSeb(g, 11, 25, TYPE_FIND_INVENTION, 0);
+							apdat_.resWindow_.DrawSeb(g, 11, 25, 30, 0);
 							g.SetColor(AppData.COLOR_FONT_BLACK);
 							g.DrawString(LT("利用客詳細"), 111, 28, Graphics.HCENTER);
 
 							g.PushOrigin(g.GetOriginX(), g.GetOriginY(), false);
 							int ox = -10;
-							int oy = TYPE_START_GAME;
+							int oy = 10;
 							g.SetColor(214, 255, 237);
-							g.FillRect(95 + ox, TYPE_LIFT_DETAIL + oy, 52, 90);
-							g.FillRect(163 + ox, TYPE_LIFT_DETAIL + oy, 52, 90);
-							g.SetColor(TYPE_INVENTION_END, 80, 255);
+							g.FillRect(95 + ox, 52 + oy, 52, 90);
+							g.FillRect(163 + ox, 52 + oy, 52, 90);
+							g.SetColor(17, 80, 255);
 							g.DrawString(Customer.GENDER_LIST[0], 106, 47);
 							g.SetColor(255, 2, 2);
 							g.DrawString(Customer.GENDER_LIST[1], 106 + 66, 47);
@@ -182,7 +182,7 @@ namespace form
 							for (int y = 0; y < building.interest_.Length; y++)
 							{
 								g.SetColor(AppData.COLOR_FONT_BLACK);
-								g.DrawString(Customer.AGE_LIST[y], 26, TYPE_FIND_PROCESS_SKILL + TYPE_RALLY_CEREMONY * y);
+								g.DrawString(Customer.AGE_LIST[y], 26, 66 + 24 * y);
 
 								for (int x = 0; x < building.interest_[y].Length; x++)
 								{
@@ -190,16 +190,16 @@ namespace form
 									int si = building.interest_[y].Length * y + x;
 									if (dat <= 0) continue;
 									int ratio = Lib.GetRatio(dat, 50);
-									int sx = TYPE_LIFT_DETAIL * ratio / 100;
+									int sx = 52 * ratio / 100;
 									if (sx < 2) sx = 2;
-									g.SetColor(x == 0 ? Graphics.GetColorOfRGB(3, 96, 175) : Graphics.GetColorOfRGB(230, 0, TYPE_ADVERT));
-									int getx = 95 + x * TYPE_GET_EVENT_2 - TYPE_WEB;
-									int gety = TYPE_SEASON_END + y * TYPE_RALLY_CEREMONY;
-									int fonti = x == 0 ? TYPE_INVENTION : TYPE_CHECK_VERSION;
-									apdat_.DrawNumImage(g, fonti, building.guestNum_[y][x], getx + TYPE_LIFT_DETAIL - 8 - 8, gety + oy, 0, Graphics.RIGHT);
-									apdat_.resCom_.DrawSeb(g, getx + TYPE_LIFT_DETAIL - 8 - 8, gety + 1 + oy, fonti, TYPE_STYLE_SELECT);
-									g.PushClip(getx - 20 - TYPE_START_GAME, gety, 30, 22);
-									Lib.DrawSebUV(g, apdat_.resWindow_, TYPE_PUMPKIN, getx - 6 + ((y == 3) ? (-2) : 0), gety + TYPE_SPONSOR + 5, si, apdat_.IsWinter() ? 0 : 1, 0);
+									g.SetColor(x == 0 ? Graphics.GetColorOfRGB(3, 96, 175) : Graphics.GetColorOfRGB(230, 0, 18));
+									int getx = 95 + x * 68 - 12;
+									int gety = 56 + y * 24;
+									int fonti = x == 0 ? 15 : 13;
+									apdat_.DrawNumImage(g, fonti, building.guestNum_[y][x], getx + 52 - 8 - 8, gety + oy, 0, Graphics.RIGHT);
+									apdat_.resCom_.DrawSeb(g, getx + 52 - 8 - 8, gety + 1 + oy, fonti, 21);
+									g.PushClip(getx - 20 - 10, gety, 30, 22);
+									Lib.DrawSebUV(g, apdat_.resWindow_, 49, getx - 6 + ((y == 3) ? (-2) : 0), gety + 26 + 5, si, apdat_.IsWinter() ? 0 : 1, 0);
 									g.PopClip();
 								}
 							}
@@ -208,14 +208,14 @@ namespace form
 					}
 					else if (type == 2)
 					{
-						apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, TYPE_FIND_INVENTION, 0);
+						apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, 30, 0);
 						g.SetColor(AppData.COLOR_FONT_BLACK);
 						g.DrawString(StringUtil.Replace(LT("<0>に影響のある施設"), chip.name_), 112, box[1] + 3, Graphics.HCENTER);
 						if (0 < scrollList_.list_.Count)
 						{
-							scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + TYPE_ADVERT, box[3] - TYPE_ADVERT, true, true);
-							scrollList_.DrawList(g, box[0] + 2, box[1] + 1 + TYPE_INVENTION_COMPLETE, box[0] - 20, box[1] + 1 + TYPE_INVENTION_COMPLETE, box[2] + TYPE_NEW_MENU, 83, DrawBuildComboBox, false, true, true);
-							int[] useibox = DrawBoard(g, TYPE_WEB, 122, 0, 199);
+							scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + 18, box[3] - 18, true, true);
+							scrollList_.DrawList(g, box[0] + 2, box[1] + 1 + 16, box[0] - 20, box[1] + 1 + 16, box[2] + 40, 83, DrawBuildComboBox, false, true, true);
+							int[] useibox = DrawBoard(g, 12, 122, 0, 199);
 
 							object obj = scrollList_.GetSelectItem(scrollList_.select_);
 							if (obj is object[])
@@ -225,7 +225,7 @@ namespace form
 								{
 									BuildCombo bc = (BuildCombo)objs[0];
 
-									g.PushFont(TYPE_START_GAME);
+									g.PushFont(10);
 									g.SetColor(255, 255, 255);
 									g.DrawString(LT("興味への影響"), useibox[0] + 4, useibox[1] + 4);
 									g.PopFont();
@@ -238,12 +238,12 @@ namespace form
 											int si = bc.interest_[y].Length * y + x;
 											if (dat == 0) continue;
 											int colori;
-											int getx = useibox[0] + TYPE_GAME_FORM_EVENT * y + TYPE_STYLE_SELECT * x + 6 - 4 - 2 + 20;
+											int getx = useibox[0] + 46 * y + 21 * x + 6 - 4 - 2 + 20;
 											int gety = useibox[1] + useibox[3] - 4;
-											colori = dat < 0 ? TYPE_EQUIP_LIST : TYPE_STYLE_SELECT;
-											Lib.DrawSignNum(g, dat, getx, gety - TYPE_SPONSOR + 2, Graphics.HCENTER, colori, dat < 0 ? TYPE_START_GAME : TYPE_AUTO_SAVE);
-											g.PushClip(getx - TYPE_INVENTION, gety - TYPE_SPONSOR + 4, 30, 22);
-											Lib.DrawSebUV(g, apdat_.resWindow_, TYPE_PUMPKIN, getx, gety + 3 + 4 + 2, si, apdat_.IsWinter() ? 0 : 1, 0);
+											colori = dat < 0 ? 22 : 21;
+											Lib.DrawSignNum(g, dat, getx, gety - 26 + 2, Graphics.HCENTER, colori, dat < 0 ? 10 : 11);
+											g.PushClip(getx - 15, gety - 26 + 4, 30, 22);
+											Lib.DrawSebUV(g, apdat_.resWindow_, 49, getx, gety + 3 + 4 + 2, si, apdat_.IsWinter() ? 0 : 1, 0);
 											g.PopClip();
 										}
 									}
@@ -259,8 +259,8 @@ namespace form
 								g.SetColor(255, 255, 255);
 								g.DrawString(spotCaption, useibox[0] + 4, useibox[1] + 4);
 
-								int xx = g.StringWidth(spotCaption) + useibox[0] + TYPE_INVENTION_COMPLETE + 4;
-								int yy = useibox[1] + 4 + TYPE_WEB - 6;
+								int xx = g.StringWidth(spotCaption) + useibox[0] + 16 + 4;
+								int yy = useibox[1] + 4 + 12 - 6;
 								int height = 0;
 								for (int y = 0; y < spot.chips_.Length; y++)
 								{
@@ -268,8 +268,8 @@ namespace form
 									{
 										ChipModel model = apdat_.chipModelList_[spot.chips_[y][0]];
 
-										g.DrawString(model.name_, xx, yy + height * TYPE_START_GAME);
-										model.DrawBuildTypeIcon(g, xx - TYPE_INVENTION_COMPLETE, yy + height * TYPE_START_GAME - 2);
+										g.DrawString(model.name_, xx, yy + height * 10);
+										model.DrawBuildTypeIcon(g, xx - 16, yy + height * 10 - 2);
 										height++;
 									}
 								}
@@ -279,7 +279,7 @@ namespace form
 						else
 						{
 							g.SetColor(AppData.COLOR_FONT_BLACK);
-							g.DrawString(LT("影響のある施設はありません"), 112, box[1] + TYPE_INVENTION_COMPLETE + TYPE_WEB, Graphics.HCENTER);
+							g.DrawString(LT("影響のある施設はありません"), 112, box[1] + 16 + 12, Graphics.HCENTER);
 						}
 					}
 					else if (type == 3)
@@ -288,12 +288,12 @@ namespace form
 					}
 					else if (type == 4)
 					{
-						apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, TYPE_FIND_INVENTION, 0);
+						apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, 30, 0);
 						g.SetColor(AppData.COLOR_FONT_BLACK);
 						g.DrawString(StringUtil.Replace(LT("レンタルしている装備品一覧"), chip.name_), 112, box[1] + 3, Graphics.HCENTER);
 
-						scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + TYPE_INVENTION_COMPLETE + 2, box[3] - TYPE_ADVERT, true, true);
-						scrollList_.DrawList(g, box[0], box[1] + 1 + TYPE_INVENTION_COMPLETE, box[0] - 20, box[1] + 1 + TYPE_INVENTION_COMPLETE, box[2] + 20, box[3] - TYPE_ADVERT, DrawBuildComboBox, false, true, true);
+						scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + 16 + 2, box[3] - 18, true, true);
+						scrollList_.DrawList(g, box[0], box[1] + 1 + 16, box[0] - 20, box[1] + 1 + 16, box[2] + 20, box[3] - 18, DrawBuildComboBox, false, true, true);
 
 						g.SetColor(AppData.COLOR_FONT_BLACK);
 						g.DrawString2(LT("<co=20,20,255><0></co>で装備を強化できます", apdat_.chipModelList_[ChipModel.TUNE_SHOP_ID].name_), 112, 158, Graphics.HCENTER);
@@ -305,7 +305,7 @@ namespace form
 						DrawDecideButton(g, chip.IsRestaurant() ? LT("強化・商品開発") : LT("資源で強化"), 112, 175, true, true, true);
 						if (chip.IsRestaurant())
 						{
-							DrawCreateAndNewMark(g, TYPE_CONTRACT_END_SORT, 173, chip.CheckCreateFood(), chip.CheckNewFood(), false);
+							DrawCreateAndNewMark(g, 71, 173, chip.CheckCreateFood(), chip.CheckNewFood(), false);
 						}
 					}
 				}
@@ -325,20 +325,20 @@ namespace form
 
 						chip.DrawThumbnail(g, box[0] + 4, box[1] + 4, 0, 0, 0);
 
-						apdat_.DrawBox(g, 108, TYPE_NEW_TALK, 104, TYPE_PUMPKIN, true);
+						apdat_.DrawBox(g, 108, 54, 104, 49, true);
 
 						object[][] desc = new object[][]{
 						new object[]{LT("料金"), building.GetDefVisitFee(), -1},
 						new object[]{AppData.MANAGE_LIST[2][1], chip_.map_.mood_, 2},
 						new object[]{LT("ﾎﾞｰﾅｽ"), building.GetVisitFeeBonus()}
 					 };
-						int[] useibox = DrawBoard(g, TYPE_WEB, 122, 0, 199);
+						int[] useibox = DrawBoard(g, 12, 122, 0, 199);
 
 						for (int i1 = 0; i1 < desc.Length; i1++)
 						{
 							int x2 = box[0] + box[2] - 4;
-							int y = box[1] + 4 + (i1) * TYPE_RALLY_CEREMONY + 1;
-							int x1 = box[0] + 4 + 90 + TYPE_START_GAME - 4;
+							int y = box[1] + 4 + (i1) * 24 + 1;
+							int x1 = box[0] + 4 + 90 + 10 - 4;
 
 							if (0 < i1) y -= 4;
 
@@ -347,14 +347,14 @@ namespace form
 							object val = dat[1];
 
 							g.SetColor(AppData.COLOR_FONT_BLUE);
-							g.DrawString(title, x1 + (2 < dat.Length ? TYPE_INVENTION_COMPLETE : 0), y);
+							g.DrawString(title, x1 + (2 < dat.Length ? 16 : 0), y);
 
 							if (2 < dat.Length)
 							{
 								int value = (int)dat[2];
 								if (value == -1)
 								{
-									apdat_.resCom_.DrawSeb(g, x1, y, TYPE_NEW_MENU);
+									apdat_.resCom_.DrawSeb(g, x1, y, 40);
 								}
 								else
 								{
@@ -368,7 +368,7 @@ namespace form
 							}
 							else if (i1 == 1)
 							{
-								apdat_.DrawNumImage(g, TYPE_CHIP_ADD_RESOURCE, (int)val, x2, y, 0, Graphics.RIGHT);
+								apdat_.DrawNumImage(g, 38, (int)val, x2, y, 0, Graphics.RIGHT);
 							}
 							else if (i1 == 2)
 							{
@@ -377,8 +377,8 @@ namespace form
 						}
 
 						g.SetColor(255, 255, 255);
-						g.PushFont(TYPE_AUTO_SAVE);
-						Lib.DrawString2(g, chip.explain_, useibox[0] + (useibox[2] / 2), useibox[1] + (useibox[3] / 2), TYPE_CUSTOMER_DETAIL, Graphics.HCENTER);
+						g.PushFont(11);
+						Lib.DrawString2(g, chip.explain_, useibox[0] + (useibox[2] / 2), useibox[1] + (useibox[3] / 2), 34, Graphics.HCENTER);
 						g.PopFont();
 					}
 
@@ -435,22 +435,22 @@ namespace form
 				str = LT("#sout<composit><style=" + WOOD_STYLE_STAR + ">¶</style>" + str + "</composit>");
 			}
 
-			g.SetOrigin(view_.GetSideSoftWidth(false), view_.GetGameHeight() - TYPE_SPONSOR);
+			g.SetOrigin(view_.GetSideSoftWidth(false), view_.GetGameHeight() - 26);
 			int gw = view_.GetGameWidth() - view_.GetSideSoftWidth(false) * 2;
-			Lib.DrawWide(g, apdat_.resGame_, TYPE_MOVE_CAMERA, 0, 0, gw);
+			Lib.DrawWide(g, apdat_.resGame_, 14, 0, 0, gw);
 			g.SetColor(AppData.COLOR_FONT_BLACK);
 			g.DrawString2(str, view_.GetGameWidth() / 2, 7, Graphics.HCENTER);
 		}
 
 		void DrawHarvestPage(Graphics g, int[] box)
 		{
-			apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, TYPE_FIND_INVENTION, 0);
+			apdat_.resWindow_.DrawSeb(g, box[0] + 1, box[1] + 1, 30, 0);
 			g.SetColor(AppData.COLOR_FONT_BLACK);
-			g.DrawString(LT("獲得できる資源"), box[0] + TYPE_START_GAME, box[1] + 3, 1);
-			g.DrawString(LT("獲得時期"), box[0] + box[2] - TYPE_START_GAME, box[1] + 3, Graphics.RIGHT);
+			g.DrawString(LT("獲得できる資源"), box[0] + 10, box[1] + 3, 1);
+			g.DrawString(LT("獲得時期"), box[0] + box[2] - 10, box[1] + 3, Graphics.RIGHT);
 
-			scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + TYPE_INVENTION_COMPLETE + 2, box[3] - TYPE_ADVERT, true, true);
-			scrollList_.DrawList(g, box[0], box[1] + 1 + TYPE_INVENTION_COMPLETE, box[0] - 20, box[1] + 1, box[2] + TYPE_NEW_MENU, box[3] - 2, DrawBuildComboBox, false, true, true);
+			scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1] + 16 + 2, box[3] - 18, true, true);
+			scrollList_.DrawList(g, box[0], box[1] + 1 + 16, box[0] - 20, box[1] + 1, box[2] + 40, box[3] - 2, DrawBuildComboBox, false, true, true);
 		}
 
 		int[] DrawBuildComboBox(Graphics g, int x, int y,
@@ -496,15 +496,15 @@ namespace form
 
 						if (info.lvo_.IsLvMax())
 						{
-							apdat_.resCom_.DrawSeb(g, x + 4 + TYPE_INVENTION_COMPLETE + add - TYPE_INVENTION_END, y + TYPE_INVENTION_COMPLETE - 7 + 2, TYPE_HISYO_SELECT, 0);
+							apdat_.resCom_.DrawSeb(g, x + 4 + 16 + add - 17, y + 16 - 7 + 2, 74, 0);
 						}
 						else
 						{
-							apdat_.resCom_.DrawSeb(g, x + 4 - 6 + add, y + TYPE_INVENTION_COMPLETE - 8 + 1, TYPE_BUILD_LIST_PAGE_2);
-							apdat_.DrawNumImage(g, TYPE_INVENTION_END, info.lv_, x + 4 + TYPE_INVENTION_COMPLETE + add, y + TYPE_INVENTION_COMPLETE - 7 + 1, 0, Graphics.RIGHT);
+							apdat_.resCom_.DrawSeb(g, x + 4 - 6 + add, y + 16 - 8 + 1, 73);
+							apdat_.DrawNumImage(g, 17, info.lv_, x + 4 + 16 + add, y + 16 - 7 + 1, 0, Graphics.RIGHT);
 						}
 						g.SetColor(AppData.COLOR_FONT_BLACK);
-						g.DrawString(info.name_, x + TYPE_INVENTION_COMPLETE + 4 + add + 2, y + 3);
+						g.DrawString(info.name_, x + 16 + 4 + add + 2, y + 3);
 
 						if (building != null && building.foodStock_[info.id_] <= 0)
 						{
@@ -522,7 +522,7 @@ namespace form
 						info.DrawIcon(g, x + 4 + add, y - 1);
 						g.SetRenderMode();
 						g.SetColor(AppData.COLOR_FONT_BLACK);
-						g.DrawString("??????", x + TYPE_INVENTION_COMPLETE + 4 + 5, y + 3);
+						g.DrawString("??????", x + 16 + 4 + 5, y + 3);
 					}
 				}
 				else if (objs[0] is BuildCombo)
@@ -549,10 +549,10 @@ namespace form
 			{
 				Ski info = (Ski)obj;
 
-				int i = TYPE_START_GAME;
+				int i = 10;
 				info.DrawIcon(g, x + 4 + i, y);
 				g.SetColor(AppData.COLOR_FONT_BLACK);
-				g.DrawString(info.name_, x + 4 + TYPE_INVENTION_COMPLETE + 4 + i, y + 3);
+				g.DrawString(info.name_, x + 4 + 16 + 4 + i, y + 3);
 
 				Lib.DrawMoney(g, info.GetRentalPrice(), x + 193 - 2, y + 4, Graphics.RIGHT, 1);
 			}
@@ -568,11 +568,11 @@ namespace form
 					apdat_.resCom_.DrawSeb(g, x - 6, y + 8 + 2, 3);
 				}
 
-				int i = TYPE_START_GAME;
+				int i = 10;
 				info.DrawIcon(g, x + 4 + i, y + 1);
 
 				g.SetColor(AppData.COLOR_FONT_BLACK);
-				g.DrawString(info.name_, x + 4 + TYPE_INVENTION_COMPLETE + 4 + i, y + 3);
+				g.DrawString(info.name_, x + 4 + 16 + 4 + i, y + 3);
 				String txt = string.Empty;
 				for (int si = 0; si < AppData.SEASON_LIST.Length; si++)
 				{
@@ -589,17 +589,17 @@ namespace form
 				g.DrawString2(txt, x + 193, y + 3, Graphics.RIGHT);
 
 			}
-			g.SetColor(TYPE_HARVEST_PROCESS_EVENT, TYPE_CHIP_UPDATE_EVENT_2, TYPE_RECEIVE_BILLING); g.FillRect(x, y + TYPE_INVENTION_COMPLETE + 1, 193, 1);
+			g.SetColor(62, 67, 75); g.FillRect(x, y + 16 + 1, 193, 1);
 
-			return new int[] { 193, TYPE_INVENTION_COMPLETE };
+			return new int[] { 193, 16 };
 		}
 
 		void DrawChipInfo(Graphics g, ChipModel model)
 		{
-			int x = TYPE_FIND_PROCESS_SKILL;
-			int y = TYPE_LINK_GET;
+			int x = 66;
+			int y = 47;
 			int w = 90;
-			int h = TYPE_ALL_INFO;
+			int h = 63;
 
 			model.DrawThumbnail(g, x, y, 0, 0, 0);
 
@@ -619,16 +619,16 @@ namespace form
 			if (0 < caption.Length)
 			{
 				g.SetColor(20, 20, 255);
-				g.PushFont(TYPE_START_GAME);
-				g.DrawStringBold(caption, x + 4, y + h - 4 - TYPE_START_GAME, Graphics.GetColorOfRGB(255, 255, 255));
+				g.PushFont(10);
+				g.DrawStringBold(caption, x + 4, y + h - 4 - 10, Graphics.GetColorOfRGB(255, 255, 255));
 				g.PopFont();
-				apdat_.DrawNumImage(g, TYPE_CHIP_ADD_RESOURCE, value, x + w - 4, y + h - 4 - TYPE_START_GAME, 0, Graphics.RIGHT);
+				apdat_.DrawNumImage(g, 38, value, x + w - 4, y + h - 4 - 10, 0, Graphics.RIGHT);
 			}
 
-			int[] board = DrawBoard(g, TYPE_WEB, 120, 0, 199);
+			int[] board = DrawBoard(g, 12, 120, 0, 199);
 			g.SetColor(255, 255, 255);
-			g.PushFont(TYPE_AUTO_SAVE);
-			Lib.DrawString2(g, model.explain_, board[0] + (board[2] / 2), board[1] + (board[3] / 2), TYPE_CUSTOMER_DETAIL, Graphics.HCENTER);
+			g.PushFont(11);
+			Lib.DrawString2(g, model.explain_, board[0] + (board[2] / 2), board[1] + (board[3] / 2), 34, Graphics.HCENTER);
 			g.PopFont();
 		}
 

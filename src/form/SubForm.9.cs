@@ -31,7 +31,7 @@ namespace form
 				var set = node.liftSet_;
 				var model = node.liftSet_.GetModel();
 				DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("施設情報"));
-				int[] boardXywh = apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 119, false);
+				int[] boardXywh = apdat_.DrawBox(g, 10, 36, 203, 119, false);
 				g.SetColor(AppData.COLOR_FONT_BLACK);
 				g.DrawString(model.name_, boardXywh[0] + 4, boardXywh[1] - 14 + 1);
 				g.SetColor(AppData.COLOR_FONT_BLUE);
@@ -54,10 +54,10 @@ namespace form
 				g.DrawString(set.GetSpeedStr(), boardXywh[0] + boardXywh[2] - 4 - 35 - 16 + 4, boardXywh[1] + 4 + 6 + 30 + iYoko + 16, 2);
 				DrawLRArrow(g, boardXywh[0] + boardXywh[2] - 4 - 40 - 15 - 20 - 16 + 4, boardXywh[1] + 4 + 6 + 30 + 5 + iYoko + 16, 78);
 
-				int[] snows = DrawBoard(g, TYPE_WEB, 108, 0, 199);
+				int[] snows = DrawBoard(g, 12, 108, 0, 199);
 				g.SetColor(255, 255, 255);
-				g.PushFont(TYPE_AUTO_SAVE);
-				ext.util.Lib.DrawString2(g, model.explain_, snows[0] + snows[2] / 2, snows[1] + snows[3] / 2, TYPE_CUSTOMER_DETAIL, 2);
+				g.PushFont(11);
+				ext.util.Lib.DrawString2(g, model.explain_, snows[0] + snows[2] / 2, snows[1] + snows[3] / 2, 34, 2);
 				g.PopFont();
 				g.SetColor(AppData.COLOR_FONT_BLACK);
 				g.DrawString(LT("速いほど維持費がかかります"), 112, 157, 2);
@@ -68,26 +68,26 @@ namespace form
 			else if(processStep_ == 1) {
 				//リフト変更
 				DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("リフト変更"));
-				int[] boardXywh = apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 131, false);
+				int[] boardXywh = apdat_.DrawBox(g, 10, 36, 203, 131, false);
 				var model = (LiftModel)list_[value1_];
-				int ix = TYPE_FIND_PROCESS_SKILL;
-				int iy = TYPE_LINK_GET;
+				int ix = 66;
+				int iy = 47;
 				int BOARD_W = 90;
-				int BOARD_H = TYPE_ALL_INFO;
+				int BOARD_H = 63;
 				apdat_.resWindow_.DrawSeb(g, ix, iy, 22);
 				model.Draw(g, ix + 2, iy + 2);
 
 				if(1 < list_.Count) {
-					DrawLRArrow(g, ix + BOARD_W / 2 - TYPE_HARVEST_PROCESS, iy + BOARD_H / 2, 120);
+					DrawLRArrow(g, ix + BOARD_W / 2 - 60, iy + BOARD_H / 2, 120);
 					g.SetColor(20, 20, 255);
 					g.DrawStringBold((value1_ + 1) + "/" + list_.Count, ix + BOARD_W - 4, iy + BOARD_H - 12 - 4, Graphics.GetColorOfRGB(255, 255, 255), 4);
 				}
 
-				int[] snows = DrawBoard(g, TYPE_WEB, 120, 0, 199);
+				int[] snows = DrawBoard(g, 12, 120, 0, 199);
 				string describe = model.name_ + "<br>" + model.explain_;
 				g.SetColor(255, 255, 255);
-				g.PushFont(TYPE_AUTO_SAVE);
-				ext.util.Lib.DrawString2(g, describe, snows[0] + snows[2] / 2, snows[1] + snows[3] / 2, TYPE_CUSTOMER_DETAIL, 2);
+				g.PushFont(11);
+				ext.util.Lib.DrawString2(g, describe, snows[0] + snows[2] / 2, snows[1] + snows[3] / 2, 34, 2);
 				g.PopFont();
 
 				bool bCostPriceOk = GetChangeLiftCost() <= apdat_.player_.GetMoney();
@@ -127,12 +127,12 @@ namespace form
 		void _DrawBalanceTable(Graphics g, int page = 1/*現在表示Box番号*/, int pageMax = 1/*Box総数*/) {
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("収支表"), page, pageMax);
 
-			int[] xywh = apdat_.DrawBox(g, TYPE_WEB, TYPE_LIFT_INFO, 197, 132, false);
+			int[] xywh = apdat_.DrawBox(g, 12, 36, 197, 132, false);
 			//スクロールバー
 			DrawScroll(g, xywh[0] + xywh[2] + 2 + 3, xywh[1], xywh[3], 2, 1,
 				917504, 262144);
 
-			g.PushFont(TYPE_AUTO_SAVE);
+			g.PushFont(11);
 			g.SetColor(20, 20, 255);
 			{
 				if(Jp()) {
@@ -397,20 +397,20 @@ namespace form
 
 			//各Pageで更新
 			if(page_ == 0) {
-				int[] xywh = apdat_.DrawBox(g, TYPE_START_GAME, TYPE_LIFT_INFO, 203, 115, false);
+				int[] xywh = apdat_.DrawBox(g, 10, 36, 203, 115, false);
 				g.SetColor(20, 20, 255);
 				if(!Jp()) {
-					g.PushFont(TYPE_AUTO_SAVE);
+					g.PushFont(11);
 				}
-				g.DrawString(LT("名前"), xywh[0] + 20 + 4, xywh[1] - TYPE_CHECK_VERSION);
-				g.DrawString(LT("投入個数"), xywh[0] + xywh[2] - 20 + TYPE_WEB - 6 - 30 + (Jp() ? 0 : -10), xywh[1] - TYPE_CHECK_VERSION, 4);
-				g.DrawString(LT("相性"), xywh[0] + xywh[2] - 20 + TYPE_WEB + (Jp() ? 0 : 4), xywh[1] - TYPE_CHECK_VERSION, 4);
+				g.DrawString(LT("名前"), xywh[0] + 20 + 4, xywh[1] - 13);
+				g.DrawString(LT("投入個数"), xywh[0] + xywh[2] - 20 + 12 - 6 - 30 + (Jp() ? 0 : -10), xywh[1] - 13, 4);
+				g.DrawString(LT("相性"), xywh[0] + xywh[2] - 20 + 12 + (Jp() ? 0 : 4), xywh[1] - 13, 4);
 				if(!Jp()) {
 					g.PopFont();
 				}
 				if(scrollList_.list_.Count <= 0) {
 					g.SetColor(AppData.COLOR_FONT_BLACK);
-					g.DrawString(LT("資源がありません"), 112, xywh[1] + TYPE_START_GAME, 2);
+					g.DrawString(LT("資源がありません"), 112, xywh[1] + 10, 2);
 					return;
 				}
 				scrollList_.DrawScrollBar(g, xywh[0] + xywh[2] + 2, xywh[1], xywh[3], true, true);
@@ -460,7 +460,7 @@ namespace form
 					string costMoneyStr = ext.util.Lib.CommaMoney(gi.GetCost(object_));
 					if(apdat_.player_.GetMoney() < sumCostM + gi.GetCost(object_))
 						costMoneyStr = "<co=255,0,0>" + costMoneyStr + "</co>";
-					g.DrawString2(LT("<0>必要", costMoneyStr), xywh[0] + xywh[2] - 20 + TYPE_WEB, 155, 4);
+					g.DrawString2(LT("<0>必要", costMoneyStr), xywh[0] + xywh[2] - 20 + 12, 155, 4);
 				}
 				else if(sel[0] is game.Player) {
 					g.SetColor(AppData.COLOR_FONT_BLACK);
@@ -485,7 +485,7 @@ namespace form
 
 		void DrawGoodsPage(Graphics g, int width, Building build, ChipModel model) {
 			//点線の枠線
-			int[] xywh = apdat_.DrawBox(g, TYPE_START_GAME, TYPE_RALLY_CEREMONY, 203, 145, false);
+			int[] xywh = apdat_.DrawBox(g, 10, 24, 203, 145, false);
 			apdat_.resWindow_.DrawSeb(g, xywh[0] + 1, xywh[1] + 1, 30, 0);
 
 			//小さいウィンドウ
@@ -499,20 +499,20 @@ namespace form
 			}
 			g.DrawString(LT("<0>一覧 <1>/<2>種", title + "\t" + findNum + "\t" + scrollList_.list_.Count), width / 2, xywh[1] + 3, 2);
 
-			scrollList_.DrawScrollBar(g, xywh[0] + xywh[2] + 2, xywh[1] + TYPE_ADVERT, xywh[3] - TYPE_ADVERT,
+			scrollList_.DrawScrollBar(g, xywh[0] + xywh[2] + 2, xywh[1] + 18, xywh[3] - 18,
 				true, true);
-			scrollList_.DrawList(g, xywh[0] + 2, xywh[1] + 1 + TYPE_INVENTION_COMPLETE, xywh[0] - 20, xywh[1] + 1 + TYPE_INVENTION_COMPLETE,
-				xywh[2] + 14, TYPE_CHIP_UPDATE_EVENT_2, DrawBuildComboBox,
+			scrollList_.DrawList(g, xywh[0] + 2, xywh[1] + 1 + 16, xywh[0] - 20, xywh[1] + 1 + 16,
+				xywh[2] + 14, 67, DrawBuildComboBox,
 				/*MaxFont*/false, /*スクロール*/true, /*ループ*/true);
 
 			//以降選択商品に対する表示
 			var addSel = scrollList_.GetSelectItem<object[]>();
 			var sel = (Food)addSel[0];
 			if(build != null) {
-				DrawFoodExpInfo(g, 0, xywh[1] + 1 + TYPE_INVENTION_COMPLETE + TYPE_INVENTION_COMPLETE * scrollList_.showMax_ + 4, width, model, sel);
+				DrawFoodExpInfo(g, 0, xywh[1] + 1 + 16 + 16 * scrollList_.showMax_ + 4, width, model, sel);
 			}
 			//資源一覧
-			DrawFindFoodBoard(g, TYPE_WEB, 122, model, sel, build);
+			DrawFindFoodBoard(g, 12, 122, model, sel, build);
 		}
 		void DrawFoodExpInfo(Graphics g, int x, int y, int width, ChipModel model, Food f, bool mode = true) {
 			g.SetColor(mode ? AppData.COLOR_FONT_BLACK : Graphics.GetColorOfRGB(255, 255, 255));
@@ -552,17 +552,17 @@ namespace form
 						}
 						else if(i == 2) {
 							int ex = 4;
-							apdat_.DrawNumImage(g, TYPE_INVENTION, f.GetStock(),
+							apdat_.DrawNumImage(g, 15, f.GetStock(),
 						snows[0] + snows[2] - 20 - 20 + ex, py, 0);
-							apdat_.resCom_.DrawSeb(g, snows[0] + snows[2] - 20 - 20 - 7 - 3 + ex, py, TYPE_INVENTION, 16);
-							apdat_.DrawNumImage(g, TYPE_INVENTION, build.foodStock_[f.id_],
+							apdat_.resCom_.DrawSeb(g, snows[0] + snows[2] - 20 - 20 - 7 - 3 + ex, py, 15, 16);
+							apdat_.DrawNumImage(g, 15, build.foodStock_[f.id_],
 						snows[0] + snows[2] - 20 - 20 - 7 - 3 - 3 + ex, py, 0, 4);
 						}
 					}
 				}
 			}
 			else {
-				g.PushFont(TYPE_START_GAME);
+				g.PushFont(10);
 				for(int i = 0; i < f.script_.Length; i++) {
 					int py = snows[1] + 5 + i * 18 + 2;
 					var h = apdat_.harvestList_[f.script_[i][0]];
@@ -587,8 +587,8 @@ namespace form
 		/// <param name="y"></param>
 		/// <returns></returns>
 		int[] DrawMiniBoard(Graphics g, int x, int y, int w = 199) {
-			ext.util.Lib.DrawWide(g, apdat_.resWindow_, TYPE_HISYO_SELECT, x, y, w, -1);
-			int h = apdat_.resWindow_.seb[TYPE_HISYO_SELECT].GetSprite(0)[5];
+			ext.util.Lib.DrawWide(g, apdat_.resWindow_, 74, x, y, w, -1);
+			int h = apdat_.resWindow_.seb[74].GetSprite(0)[5];
 			DrawBoardTmp_[0] = x;
 			DrawBoardTmp_[1] = y;
 			DrawBoardTmp_[2] = w;

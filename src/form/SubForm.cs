@@ -24,12 +24,12 @@ namespace form
             {
                 x += 20;
                 yoffset2 = -8;
-                yoffset = TYPE_LIFT_INFO;
+                yoffset = 36;
             }
 
             DrawWindow(g, x, y, 0, WINDOW_OFFSET_Y, LT("メッセージ"));
 
-            int[] buf = apdat_.DrawBox(g, TYPE_CHECK_VERSION + yoffset2, TYPE_CONTRACT_EVENT, 184 + yoffset, TYPE_HI_SCORE, false);
+            int[] buf = apdat_.DrawBox(g, 13 + yoffset2, 28, 184 + yoffset, 70, false);
             int rows = 0;
             rows = StringUtil.Split(text_, "\n").Length;
             rows += StringUtil.Split(text_, "<br>").Length;
@@ -42,7 +42,7 @@ namespace form
                 space += 2;
             }
 
-            TextLayout.Draw(g, text_, buf[0], buf[1], buf[2], buf[3], Graphics.GetColorOfRGB(6, 6, 6), space, TYPE_CUSTOMER_DETAIL);
+            TextLayout.Draw(g, text_, buf[0], buf[1], buf[2], buf[3], Graphics.GetColorOfRGB(6, 6, 6), space, 34);
             Font f = g.GetFont(null);
 
             // Type 6 shows no buttons until saveState_ reaches 2.
@@ -64,12 +64,12 @@ namespace form
                 maxButtonWidth += 2;
                 int buttonWidth = 84;
 
-                // Buttons wider than the 84 default are scaled by TYPE_INVENTION /
-                // TYPE_START_GAME. With more than two buttons the plain widest text is used, so
+                // Buttons wider than the 84 default are scaled by 15 /
+                // 10. With more than two buttons the plain widest text is used, so
                 // they fit side by side.
                 if (buttonWidth < maxButtonWidth)
                 {
-                    buttonWidth = maxButtonWidth * TYPE_INVENTION / TYPE_START_GAME;
+                    buttonWidth = maxButtonWidth * 15 / 10;
                 }
 
                 if (2 < selectButtons_.Length)
@@ -82,7 +82,7 @@ namespace form
                     // Buttons are centered on the dialog, spaced by buttonWidth. For example, two
                     // 84-wide buttons at x 230 sit at 73 and 157.
                     int xx = x / 2 - ((selectButtons_.Length - 1) * buttonWidth / 2) + i * buttonWidth;
-                    DrawSelectBox(g, selectButtons_[i], xx, y - TYPE_EQUIP_LIST, maxButtonWidth + TYPE_START_GAME + TYPE_START_GAME, 2, true, i == select_, selectButtons_.Length == 1 ? null : Drug(131072 | i, 1, 0));
+                    DrawSelectBox(g, selectButtons_[i], xx, y - 22, maxButtonWidth + 10 + 10, 2, true, i == select_, selectButtons_.Length == 1 ? null : Drug(131072 | i, 1, 0));
                 }
             }
 
@@ -162,12 +162,12 @@ namespace form
 
                 button_.SetArea(new Button.Area(((object obj) =>
                 {
-                    return apdat_.resWindow_.seb[TYPE_CONTRACT_EVENT].GetBoundingRect();
+                    return apdat_.resWindow_.seb[28].GetBoundingRect();
                 })));
 
                 button_.SetRender(new Button.Render(((Graphics g, float x, float y, object obj) =>
                 {
-                    apdat_.resWindow_.DrawSeb(g, x, y, TYPE_CONTRACT_EVENT);
+                    apdat_.resWindow_.DrawSeb(g, x, y, 28);
                     DrawTipsTitle(g, LT("大会"), x + 15f, y + 23f);
 
                     if (value2_ == 0)
@@ -262,9 +262,9 @@ namespace form
                 else if (id == 3)
                 {
                     SetSystemButtonArea_ = apdat_.resWindow_.seb[91].GetBoundingRect();
-                    // The photo-mode area is extended down by TYPE_CONTRACT_EVENT to cover the
+                    // The photo-mode area is extended down by 28 to cover the
                     // label drawn under the sprite.
-                    SetSystemButtonArea_[3] += TYPE_CONTRACT_EVENT;
+                    SetSystemButtonArea_[3] += 28;
                 }
 
                 return SetSystemButtonArea_;
@@ -305,12 +305,12 @@ namespace form
                     // The photo label sits under the button's own sprite, offset by its height
                     // from sprite data index 5.
                     int dy = apdat_.resWindow_.seb[91].GetSprite(0, 0)[5];
-                    int[] res = apdat_.resWindow_.seb[TYPE_INVENTION].GetSprite(0, 0);
+                    int[] res = apdat_.resWindow_.seb[15].GetSprite(0, 0);
                     int width = res[4];
                     int height = res[5];
-                    apdat_.resWindow_.DrawSeb(g, x - width / 2, y + dy, TYPE_INVENTION, 1);
+                    apdat_.resWindow_.DrawSeb(g, x - width / 2, y + dy, 15, 1);
                     g.SetColor(20, 20, 255);
-                    g.DrawString(LT("撮影モード"), x, y + dy + height / 2, TYPE_CUSTOMER_DETAIL);
+                    g.DrawString(LT("撮影モード"), x, y + dy + height / 2, 34);
                 }
 
                 return;
@@ -354,15 +354,15 @@ namespace form
                 }
             }
 
-            // While the TYPE_WEB event is still pending, input is ignored; after TYPE_START_GAME
+            // While event 12 is still pending, input is ignored; after 10
             // frames the event is run once so the menu can start.
-            if (!apdat_.eventList_[TYPE_WEB].CheckEvent())
+            if (!apdat_.eventList_[12].CheckEvent())
             {
                 value1_++;
 
-                if (TYPE_START_GAME < value1_)
+                if (10 < value1_)
                 {
-                    apdat_.eventList_[TYPE_WEB].ExeEvent(-99, 0, string.Empty);
+                    apdat_.eventList_[12].ExeEvent(-99, 0, string.Empty);
                 }
 
                 return true;
@@ -378,7 +378,7 @@ namespace form
                 return Push(new SubForm(6));
             }
 
-            if (apdat_.IsPushSoftLabel(TYPE_AUTO_SAVE))
+            if (apdat_.IsPushSoftLabel(11))
             {
                 dialog_ = MakeDialog(LT("<0>カイロパークへ接続します", Config.APPLI_TYPE == 0 ? LT("ゲームを終了して\n") : " "), BUTTONSTR_HAI_IIE);
                 dialog_.dialogId_ = 0;
@@ -571,7 +571,7 @@ namespace form
         private void DrawMainMenu(Graphics g)
         {
             AddTouchFullBack();
-            int[] res = apdat_.resWindow_.seb[TYPE_MOVE_CAMERA].GetSprite(0, 0);
+            int[] res = apdat_.resWindow_.seb[14].GetSprite(0, 0);
             int menuWidth = res[4];
             int menuHeight = res[5];
             int menuFrameSpace = 2;
@@ -602,8 +602,8 @@ namespace form
                     g.PushClip(x, y, clipWidth, clipHeight);
                 }
 
-                apdat_.resWindow_.DrawSeb(g, x, y, TYPE_MOVE_CAMERA, focus ? 1 : 0);
-                apdat_.resWindow_.DrawSeb(g, x, y, TYPE_INVENTION_COMPLETE, id);
+                apdat_.resWindow_.DrawSeb(g, x, y, 14, focus ? 1 : 0);
+                apdat_.resWindow_.DrawSeb(g, x, y, 16, id);
                 bool createMark = false;
                 bool newMark = false;
                 bool ok = false;
@@ -629,13 +629,13 @@ namespace form
 
                 if (id == 0 && apdat_.player_.IsBuildWarning())
                 {
-                    apdat_.resWindow_.DrawSeb(g, x + 106 - TYPE_MOVE_CAMERA, y + TYPE_START_GAME, TYPE_GOODS_LIST);
+                    apdat_.resWindow_.DrawSeb(g, x + 106 - 14, y + 10, 57);
                 }
 
                 DrawCreateAndNewMark(g, x, y - 1, newMark, createMark, ok);
-                int centerX = x + TYPE_CONTRACT_END + (menuWidth - TYPE_CONTRACT_END) / 2;
+                int centerX = x + 27 + (menuWidth - 27) / 2;
                 int centerY = y + menuHeight / 2;
-                DrawMenuFont(g, label, centerX, centerY, focus, TYPE_CUSTOMER_DETAIL);
+                DrawMenuFont(g, label, centerX, centerY, focus, 34);
 
                 // Side panels for developments and sponsors are drawn only after the open
                 // animation, with the clip reset to the whole screen.
@@ -652,34 +652,34 @@ namespace form
                         // exist; the heading still shows the full count.
                         for (int invLoop = 0; invLoop < apdat_.player_.createInvention_.Count && invLoop < 4; invLoop++)
                         {
-                            int ix = invX + 3 + invLoop * TYPE_FIND_INVENTION;
+                            int ix = invX + 3 + invLoop * 30;
                             int iy = invY;
                             Invention inv = apdat_.player_.createInvention_[invLoop];
                             inv.DrawIcon(g, ix, iy);
-                            int barWidth = TYPE_CONTRACT_EVENT;
+                            int barWidth = 28;
                             int barHeight = 2;
                             int bx = ix;
-                            int by = iy + TYPE_CONTRACT_EVENT - barHeight;
+                            int by = iy + 28 - barHeight;
                             g.SetColor(0, 0, 0);
                             g.FillRect(bx, by, barWidth, barHeight);
                             // Progress bar width scales with GetExeRatio as a percentage; at 50
-                            // percent a TYPE_CONTRACT_EVENT-wide bar fills half.
+                            // percent a 28-wide bar fills half.
                             barWidth = barWidth * inv.GetExeRatio() / 100;
 
                             if (0 < barWidth)
                             {
-                                g.SetColor(TYPE_CONTRACT_END, 234, TYPE_INVENTION_COMPLETE);
+                                g.SetColor(27, 234, 16);
                                 g.FillRect(bx, by, barWidth, barHeight);
                             }
                         }
 
                         string label2 = LT("作成中 <0>件", (long)apdat_.player_.createInvention_.Count);
-                        g.PushFont(TYPE_START_GAME);
+                        g.PushFont(10);
                         int tx = invX + 3;
-                        int ty = invY - TYPE_ADVERT + 4;
+                        int ty = invY - 18 + 4;
                         apdat_.resWindow_.DrawSeb(g, tx, ty, 20, 0);
                         g.SetColor(255, 255, 255);
-                        g.DrawString(label2, tx + TYPE_CHIP_INFO, ty + 7, TYPE_CUSTOMER_DETAIL);
+                        g.DrawString(label2, tx + 32, ty + 7, 34);
                         g.PopFont();
                     }
                     else if (id == 2 && 0 < apdat_.player_.contractSponsor_.Count)
@@ -687,15 +687,15 @@ namespace form
                         int sponX = x + menuWidth + 2;
                         int sponY = y;
                         int wideWidth = 240 - sponX;
-                        int kind = (int)apdat_.player_.state_[0] < 3 ? TYPE_HELP_2 : TYPE_HARVEST_PROCESS;
+                        int kind = (int)apdat_.player_.state_[0] < 3 ? 59 : 60;
                         Lib.DrawWide(g, apdat_.resWindow_, kind, sponX, sponY, wideWidth);
-                        g.PushFont(TYPE_START_GAME);
+                        g.PushFont(10);
 
                         // One row per contract slot from state_[0]; slots beyond the signed
                         // sponsors show as not contracted.
                         for (int contractLoop = 0; contractLoop < (int)apdat_.player_.state_[0]; contractLoop++)
                         {
-                            int contractY = sponY + contractLoop * TYPE_INVENTION_COMPLETE + TYPE_WEB + 4;
+                            int contractY = sponY + contractLoop * 16 + 12 + 4;
 
                             // With a single slot the row is moved down 8 to center it in the
                             // smaller panel.
@@ -704,7 +704,7 @@ namespace form
                                 contractY += 8;
                             }
 
-                            g.SetColor(100, TYPE_CUSTOMER_DETAIL, TYPE_CUSTOMER_DETAIL);
+                            g.SetColor(100, 34, 34);
 
                             if (contractLoop < apdat_.player_.contractSponsor_.Count)
                             {
@@ -719,10 +719,10 @@ namespace form
                         }
 
                         int tx = sponX + 3;
-                        int ty = sponY - TYPE_ADVERT + TYPE_INVENTION_COMPLETE;
+                        int ty = sponY - 18 + 16;
                         apdat_.resWindow_.DrawSeb(g, tx, ty, 20, 2);
                         g.SetColor(255, 255, 255);
-                        g.DrawString(LT("契約中"), tx + TYPE_CHIP_INFO, ty + 7, TYPE_CUSTOMER_DETAIL);
+                        g.DrawString(LT("契約中"), tx + 32, ty + 7, 34);
                         g.PopFont();
                     }
 
@@ -751,7 +751,7 @@ namespace form
                 {
                     g.SetColor(0, 0, 0, 96);
                     g.FillRect(x, y, menuWidth, menuHeight);
-                    AddTouch(g, x, y, menuWidth, menuHeight, Click(TYPE_INVENTION_COMPLETE, 1, 1));
+                    AddTouch(g, x, y, menuWidth, menuHeight, Click(16, 1, 1));
                 }
 
                 // Matches the PushClip above: in step 0 a clip is pushed each entry. After the
@@ -765,10 +765,10 @@ namespace form
             if (processStep_ == 0 && button_ != null)
             {
                 g.PushOrigin(0, 0, false);
-                int bx = view_.GetGameWidth() - TYPE_BUILD_RANK + 6 - view_.GetSideSoftWidth(false);
-                int by = view_.GetGameHeight() - TYPE_BUILD_RANK;
+                int bx = view_.GetGameWidth() - 51 + 6 - view_.GetSideSoftWidth(false);
+                int by = view_.GetGameHeight() - 51;
                 button_.Draw(g, bx, by, Click(1, 1, 1), null);
-                apdat_.resWindow_.DrawSeb(g, bx - 4, by + TYPE_WEB, TYPE_NEW_TALK);
+                apdat_.resWindow_.DrawSeb(g, bx - 4, by + 12, 54);
                 string tips = LT("大会開催中です。<br>是非参加しましょう!!");
 
                 if (button_.object_ is Achieve)
@@ -778,8 +778,8 @@ namespace form
                 }
 
                 g.SetColor(AppData.COLOR_FONT_BLACK);
-                g.PushFont(TYPE_START_GAME);
-                g.DrawString2(tips, bx - TYPE_START_GAME - 93, by + TYPE_WEB + TYPE_INVENTION_END - TYPE_CHECK_VERSION, TYPE_CUSTOMER_DETAIL);
+                g.PushFont(10);
+                g.DrawString2(tips, bx - 10 - 93, by + 12 + 17 - 13, 34);
                 g.PopFont();
                 g.PopOrigin();
             }
@@ -800,7 +800,7 @@ namespace form
             }
 
             // Draw submenu
-            int[] resInvention = apdat_.resWindow_.seb[TYPE_INVENTION].GetSprite(0, 0);
+            int[] resInvention = apdat_.resWindow_.seb[15].GetSprite(0, 0);
             int invWidth = resInvention[4];
             int invHeight = resInvention[5];
             // If the submenu would run past the bottom of the screen, it is shifted up by the
@@ -823,8 +823,8 @@ namespace form
                 int clipWidth = Graph.Easing(0, invWidth, 3, value1_, 100);
                 int clipHeight = Graph.Easing(0, invHeight, 3, value1_, 100);
                 g.SetClip(subX, subY, clipWidth, clipHeight);
-                apdat_.resWindow_.DrawSeb(g, subX, subY, TYPE_INVENTION, subFocus ? 1 : 0);
-                DrawMenuFont(g, label, subX + invWidth / 2, subY + invHeight / 2, subFocus, TYPE_CUSTOMER_DETAIL);
+                apdat_.resWindow_.DrawSeb(g, subX, subY, 15, subFocus ? 1 : 0);
+                DrawMenuFont(g, label, subX + invWidth / 2, subY + invHeight / 2, subFocus, 34);
                 bool newMark = newMarks_.IsNew(id);
                 bool ok = newMarks_.IsOk(id);
                 // Arguments go in the order (ok, newMark) to the (create, newMark) parameters, so
@@ -874,7 +874,7 @@ namespace form
                             Lib.SetAlpha(g, 178);
                         }
 
-                        sysButton_.Draw(g, 3f, rgh - TYPE_GAME_FORM_EVENT, Click(rkey, 1, 1), j);
+                        sysButton_.Draw(g, 3f, rgh - 46, Click(rkey, 1, 1), j);
 
                         if (type != 4)
                         {
@@ -883,11 +883,11 @@ namespace form
                     }
                     else if (j == 1 && Hisyo.IsChangeOk())
                     {
-                        sysButton_.Draw(g, 67f, rgh - TYPE_LINK_GET, Click(rkey, 1, 1), j);
+                        sysButton_.Draw(g, 67f, rgh - 47, Click(rkey, 1, 1), j);
                     }
                     else if (j == 2)
                     {
-                        sysButton_.Draw(g, rgw - TYPE_RANK_UP, 27f, Click(rkey, 1, 1), j);
+                        sysButton_.Draw(g, rgw - 45, 27f, Click(rkey, 1, 1), j);
                     }
                     else if (j == 3)
                     {
@@ -925,7 +925,7 @@ namespace form
 
                     if (j == 0)
                     {
-                        sysButton_.Draw(g, rgw - TYPE_GET_EVENT_2, 28f, Click(rkey, 1, 1), j);
+                        sysButton_.Draw(g, rgw - 68, 28f, Click(rkey, 1, 1), j);
                     }
                     else if (j == 1 && Hisyo.IsChangeOk())
                     {
@@ -947,7 +947,7 @@ namespace form
                             plus *= ratio;
                         }
 
-                        sysButton_.Draw(g, rgw - view_.GetSideSoftWidth(false) - TYPE_NEW_MENU + plus, 144f, Click(rkey, 1, 1), j);
+                        sysButton_.Draw(g, rgw - view_.GetSideSoftWidth(false) - 40 + plus, 144f, Click(rkey, 1, 1), j);
                     }
                 }
             }
@@ -956,15 +956,15 @@ namespace form
         private void DrawCreateAndNewMark(Graphics g, int px, int py, bool create, bool newMark, bool ok = false)
         {
             // The ok argument only feeds draw and is then forced to true, so the OK mark is always
-            // drawn instead of the TYPE_ADVERT sprite in the branches below.
+            // drawn instead of sprite 18 in the branches below.
             bool draw = create || ok;
             ok = true;
 
             if (draw && newMark)
             {
-                // Alternates between the OK mark and the new mark every TYPE_WEB frames when both
+                // Alternates between the OK mark and the new mark every 12 frames when both
                 // apply.
-                if (loopCounter_ / TYPE_WEB % 2 == 0)
+                if (loopCounter_ / 12 % 2 == 0)
                 {
                     if (ok)
                     {
@@ -972,7 +972,7 @@ namespace form
                     }
                     else
                     {
-                        apdat_.resWindow_.DrawSeb(g, px, py - 2, TYPE_ADVERT);
+                        apdat_.resWindow_.DrawSeb(g, px, py - 2, 18);
                     }
                 }
                 else
@@ -988,7 +988,7 @@ namespace form
                 }
                 else
                 {
-                    apdat_.resWindow_.DrawSeb(g, px, py - 2, TYPE_ADVERT);
+                    apdat_.resWindow_.DrawSeb(g, px, py - 2, 18);
                 }
             }
             else if (newMark)
@@ -1016,7 +1016,7 @@ namespace form
             data.News news = apdat.newsList_[id];
             string str = apdat.Replace(news.text_, arg);
             // English text gets a wider board than Japanese, and the layout width gets
-            // TYPE_START_GAME extra outside Japanese.
+            // 10 extra outside Japanese.
             int boardWidth = Jp() ? 196 : 230;
             SubForm form = new SubForm();
             form.type_ = 7;
@@ -1024,13 +1024,13 @@ namespace form
             form.y_ = 0;
             form.select_ = 0;
             form.text_ = str;
-            form.textLay_ = CreateTextLayout(boardWidth - TYPE_LIFT_INFO + (Jp() ? 0 : TYPE_START_GAME), 103, 3000, Graphics.GetColorOfRGB(TYPE_BALANCE_TABLE, TYPE_FIND_CUSTOMER, TYPE_NEW_TALK), 6, str, false);
+            form.textLay_ = CreateTextLayout(boardWidth - 36 + (Jp() ? 0 : 10), 103, 3000, Graphics.GetColorOfRGB(37, 35, 54), 6, str, false);
             form.textLay_.Flush();
             form.page_ = 0;
-            // Page count rounds up: line count is (height + 6) / TYPE_ADVERT, then ceiling-divided
+            // Page count rounds up: line count is (height + 6) / 18, then ceiling-divided
             // by NEWS_LINES. For example, if that gives 7 lines and NEWS_LINES is 3, (7 + 2) / 3 =
             // 3 pages.
-            form.pagesNum_ = ((form.textLay_.GetHeight() + 6) / TYPE_ADVERT + (NEWS_LINES - 1)) / NEWS_LINES;
+            form.pagesNum_ = ((form.textLay_.GetHeight() + 6) / 18 + (NEWS_LINES - 1)) / NEWS_LINES;
             form.newsHeadLine_ = news.headLine_;
             form.resEvent_ = EvMessage.GetResource(EvMessage.NEWS_LIST[news.effect_]);
             return form;
