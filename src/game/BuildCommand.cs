@@ -69,7 +69,7 @@ namespace game {
 					apdat_.resCom_.DrawSeb(g, x - 18, y - 18, 32);
 				} else {
 					AppData.SHORTCUT_ICON[TYPE_ICON_LIST[type]].Draw(g, x, y);
-					if (type == 3) {
+					if (type == TYPE_DEVELOP) {
 						g.PushRenderMode(0, 255, 0);
 						int workerNum = apdat_.player_.GetWorkerNum();
 						int staffNum = (int)apdat_.player_.state_[7];
@@ -79,15 +79,15 @@ namespace game {
 						}
 						float drawX = x - (width / 2) + 1;
 						float ofsY = 16;
-						apdat_.DrawNumImage(g, TYPE_BACKSPACE, workerNum, drawX, y + ofsY, 0, 1);
+						apdat_.DrawNumImage(g, 14, workerNum, drawX, y + ofsY, 0, 1);
 						drawX = drawX + Lib.GetNumWidth(workerNum) * 8 + 1;
-						apdat_.resCom_.DrawSeb(g, drawX, y + ofsY, TYPE_BACKSPACE, 16);
+						apdat_.resCom_.DrawSeb(g, drawX, y + ofsY, 14, 16);
 						drawX = drawX + 8;
-						apdat_.DrawNumImage(g, TYPE_BACKSPACE, staffNum, drawX, y + ofsY, 0, 1);
+						apdat_.DrawNumImage(g, 14, staffNum, drawX, y + ofsY, 0, 1);
 						drawX = drawX + Lib.GetNumWidth(staffNum) * 8 + 1;
-						apdat_.resCom_.DrawSeb(g, drawX, y + 2 + ofsY, TYPE_BACKSPACE, 21);
+						apdat_.resCom_.DrawSeb(g, drawX, y + 2 + ofsY, 14, 21);
 						g.PopRenderMode();
-					} else if (type == 5) {
+					} else if (type == TYPE_UPDATE) {
 						if (!(obj_ is game.map.MapChip)) {
 							return;
 						}
@@ -131,7 +131,7 @@ namespace game {
 						}
 						if(0 < canPosBool.Count && 0 < parent_.editLift_.node_.Count) {
 							int[] inf = canPosBool[0].GetCellCenter();
-							parent_.Push(SubForm.CreateMoveCamera(inf[0], inf[1], TYPE_EDIT));
+							parent_.Push(SubForm.CreateMoveCamera(inf[0], inf[1], 10));
 						}
 					}));
 				}
@@ -147,7 +147,7 @@ namespace game {
 							}
 							if(0 < canPosBool.Count) {
 								int[] inf = canPosBool[0].GetCellCenter();
-								parent_.Push(SubForm.CreateMoveCamera(inf[0], inf[1], TYPE_EDIT));
+								parent_.Push(SubForm.CreateMoveCamera(inf[0], inf[1], 10));
 							}
 						}));
 					}
@@ -160,7 +160,7 @@ namespace game {
 							apdat_.player_.UpdataMapInfo(new Player.BuildLiftInfo(parent_.editLift_, parent_.liftReverse_, parent_.liftEnd_), true);
 						}
 						int[] inf = apdat_.player_.GetCurrentMap().GetCellCenter(node.ax_, node.ay_);
-						parent_.Push(SubForm.CreateMoveCamera(inf[0], inf[1], TYPE_EDIT));
+						parent_.Push(SubForm.CreateMoveCamera(inf[0], inf[1], 10));
 					}));
 				}
 			} else if (obj is ChipModel) {
@@ -179,10 +179,10 @@ namespace game {
 				}));
 			} else if (obj is int) {
 				int state = (int)obj;
-				if (state == TYPE_MOVE) {
+				if (state == GameForm.STATE_BUILD) {
 					ChipModel buildModel = apdat_.chipModelList_[parent_.buildNo_];
 					AddBuildCommand(buildModel);
-				} else if (state == TYPE_TUNE) {
+				} else if (state == GameForm.STATE_REPLACE) {
 					if (parent_.replaceX_ == -1 && parent_.replaceY_ == -1) {
 					} else {
 						AddBuildCommand(parent_.replaceModel_);
@@ -193,7 +193,7 @@ namespace game {
 				if (mapChip.building_ is game.map.Building) {
 					game.map.Building build = (game.map.Building)mapChip.building_;
 					ChipModel model = build.GetModel();
-					if (model.noBuild_ == TYPE_DESTRUCT) {
+					if (model.noBuild_ == 0) {
 						return false;
 					}
 					if (model.type_ == 6) {
@@ -233,7 +233,7 @@ namespace game {
 							eventId = 16;
 						} else if (model.buildHotelType_ == 15) {
 							eventId = 17;
-						} else if (model.buildHotelType_ == TYPE_SUPPLY) {
+						} else if (model.buildHotelType_ == ChipModel.HOTEL_RESTAURANT) {
 							eventId = 18;
 						} else if (model.IsInterestChip(false)) {
 							eventId = 19;
@@ -249,33 +249,33 @@ namespace game {
 						}
 					}
 					if (model.type_ == 7) {
-						if (model.buildHotelType_ == TYPE_DESTRUCT) {
-							AddBuildInfo(Language.LT("全体来客数"), TYPE_DESTRUCT, () => {
+						if (model.buildHotelType_ == ChipModel.HOTEL_FRONT) {
+							AddBuildInfo(Language.LT("全体来客数"), UNIT_NINN, () => {
 								return (int)apdat_.player_.count_[1];
 							});
-							AddBuildInfo(Language.LT("全体利益"), TYPE_MOVE, () => {
+							AddBuildInfo(Language.LT("全体利益"), UNIT_PLUS_G, () => {
 								return (int)apdat_.player_.GetMonthProfit();
 							});
 						} else if (0 < model.foodList_.Count) {
-							AddBuildInfo(Language.LT("来客人数"), TYPE_DESTRUCT, () => {
+							AddBuildInfo(Language.LT("来客人数"), UNIT_NINN, () => {
 								return build.GetGuestNum();
 							});
-							AddBuildInfo(Language.LT("売上"), TYPE_MOVE, () => {
+							AddBuildInfo(Language.LT("売上"), UNIT_PLUS_G, () => {
 								return (int)build.monthlyProfit_;
 							});
-							AddBuildInfo(Language.LT("材料費"), TYPE_INFO, () => {
+							AddBuildInfo(Language.LT("材料費"), UNIT_MINUS_G, () => {
 								return (int)build.monthlyCost_;
 							});
-							AddBuildInfo(Language.LT("在庫"), TYPE_DEVELOP, () => {
+							AddBuildInfo(Language.LT("在庫"), UNIT_KO, () => {
 								return build.foodStockAllNum_;
 							}, () => {
 								return build.foodStockAllMax_;
 							});
 						} else if (model.IsInterestChip(false) || model.buildHotelType_ == 2 || model.buildHotelType_ == 1) {
-							AddBuildInfo(Language.LT("来客人数"), TYPE_DESTRUCT, () => {
+							AddBuildInfo(Language.LT("来客人数"), UNIT_NINN, () => {
 								return build.GetGuestNum();
 							});
-							AddBuildInfo(Language.LT("売上"), TYPE_MOVE, () => {
+							AddBuildInfo(Language.LT("売上"), UNIT_PLUS_G, () => {
 								return (int)build.monthlyProfit_;
 							});
 						}
@@ -363,7 +363,7 @@ namespace game {
 						if (0 < recheck.Count) {
 							AddCommand(TYPE_RESERVE, new Command.Func(() => {
 								if (parent_.developReserve_.Count <= 0) {
-									parent_.ChangeState(TYPE_EDIT);
+									parent_.ChangeState(GameForm.STATE_DEVELOP_RESERVE);
 								}
 								game.map.MapChip tag_chip = (game.map.MapChip)obj_;
 								game.map.Map tag_map = (game.map.Map)parent_.GetCurrentMap();
@@ -373,8 +373,8 @@ namespace game {
 							}));
 						}
 					}
-					if (parent_.state_ == TYPE_EDIT) {
-						int sec = 0 < parent_.developReserve_.Count ? TYPE_BACKSPACE : 8;
+					if (parent_.state_ == GameForm.STATE_DEVELOP_RESERVE) {
+						int sec = 0 < parent_.developReserve_.Count ? 14 : 8;
 						AddCommand(sec, new Command.Func(() => {
 						}));
 					}
@@ -404,7 +404,7 @@ namespace game {
 			if (Language.English() && !title.Contains(":")) {
 				title += ":";
 			}
-			buildInfo_.Add(new object[]{ title, new int[]{ unit, value1, TYPE_DESTRUCT }, value, value2 });
+			buildInfo_.Add(new object[]{ title, new int[]{ unit, value1, 0 }, value, value2 });
 		}
 
 		private void AddCommand(int type, Command.Func func, int[] overwriteKey = null) {
@@ -418,7 +418,7 @@ namespace game {
 				}));
 			}
 			if (model.type_ == 6) {
-				List<WallDoor> list = WallDoor.GetList(TYPE_DESTRUCT);
+				List<WallDoor> list = WallDoor.GetList(0);
 				if (1 < list.Count) {
 					AddCommand(TYPE_MODE_CHANGE, new Command.Func(() => {
 						parent_.buildEntrance_ = (parent_.buildEntrance_ + 1) % list.Count;
@@ -427,10 +427,10 @@ namespace game {
 			}
 			if (model.IsRotate()) {
 				AddCommand(TYPE_ROTATE, new Command.Func(() => {
-					if (model.exRotate_ == TYPE_DESTRUCT) {
-						int max = model.GetSeb(TYPE_MOVE).GetMaxFrame();
+					if (model.exRotate_ == 0) {
+						int max = model.GetSeb(1).GetMaxFrame();
 						if (parent_.buildExRotate_ == -1) {
-							parent_.buildExRotate_ = TYPE_DESTRUCT;
+							parent_.buildExRotate_ = 0;
 						}
 						parent_.buildExRotate_ = (parent_.buildExRotate_ + 1) % max;
 					} else {
@@ -540,7 +540,7 @@ namespace game {
 			FormBase form = mgr.GetTopForm();
 			if (form is SubForm) {
 				SubForm subForm = (SubForm)form;
-				return (subForm.type_ == TYPE_DESTRUCT);
+				return (subForm.type_ == 0);
 			}
 			return (false);
 		}
@@ -556,12 +556,12 @@ namespace game {
 			game.map.Map map = chip.map_;
 			DevelopArea dev = chip.GetDevelopArea();
 			if (dev != null) {
-				int[] inf0 = map.GetCellCenter(chip.GetDevelopAx() + TYPE_MOVE, chip.GetDevelopAy() + TYPE_MOVE);
-				inf0[TYPE_DESTRUCT] = (inf0[TYPE_DESTRUCT] + ofsX) * scale / 100;
-				inf0[TYPE_MOVE] = (inf0[TYPE_MOVE] + ofsY - game.map.Map.STEP_Y) * scale / 100;
+				int[] inf0 = map.GetCellCenter(chip.GetDevelopAx() + 1, chip.GetDevelopAy() + 1);
+				inf0[0] = (inf0[0] + ofsX) * scale / 100;
+				inf0[1] = (inf0[1] + ofsY - game.map.Map.STEP_Y) * scale / 100;
 				inf0[1] = inf0[1] + 60 * (100 - scale) / 100;
 				int[][] list = dev.GetHarvestList();
-				inf0 = DrawBigBalloon(g, inf0[TYPE_DESTRUCT], inf0[TYPE_MOVE], 140, 
+				inf0 = DrawBigBalloon(g, inf0[0], inf0[1], 140, 
 					list.Length, new DrawHeader((x, y, w, h) => {
 						g.SetColor(AppData.COLOR_FONT_BLACK);
 						g.DrawString(Language.LT("開拓で獲得"), x + w / 2, y + 4, 2);
@@ -575,11 +575,11 @@ namespace game {
 						}
 					}), new DrawFooter((x, y, w, h) => {
 						string inf = "";
-						if (parent_.state_ == TYPE_EDIT) {
+						if (parent_.state_ == GameForm.STATE_DEVELOP_RESERVE) {
 							int cost = parent_.GetDevelopReserveCost();
-							if (dev.developItem_ == TYPE_DESTRUCT && !apdat_.player_.CheckEventFlag(TYPE_DESTRUCT)) {
+							if (dev.developItem_ == 0 && !apdat_.player_.CheckEventFlag(Player.FLAG_CHAIN_SAW)) {
 								inf = Language.LT("<co=255,0,0>チェーンソー</co>が必要です");
-							} else if (dev.developItem_ == TYPE_MOVE && !apdat_.player_.CheckEventFlag(TYPE_MOVE)) {
+							} else if (dev.developItem_ == 1 && !apdat_.player_.CheckEventFlag(Player.FLAG_ROCK_DRILL)) {
 								inf = Language.LT("<co=255,0,0>削岩機</co>が必要です");
 							} else {
 								string value = Lib.CommaMoney(cost);
@@ -592,9 +592,9 @@ namespace game {
 							inf = Language.LT("<co=255,0,0>開拓中です</co>");
 						} else if (!map.CheckDevelop(chip)) {
 							inf = Language.LT("<co=255,0,0>周囲</co>を開拓しましょう");
-						} else if (dev.developItem_ == TYPE_DESTRUCT && !apdat_.player_.CheckEventFlag(TYPE_DESTRUCT)) {
+						} else if (dev.developItem_ == 0 && !apdat_.player_.CheckEventFlag(Player.FLAG_CHAIN_SAW)) {
 							inf = Language.LT("<co=255,0,0>チェーンソー</co>が必要です");
-						} else if (dev.developItem_ == TYPE_MOVE && !apdat_.player_.CheckEventFlag(TYPE_MOVE)) {
+						} else if (dev.developItem_ == 1 && !apdat_.player_.CheckEventFlag(Player.FLAG_ROCK_DRILL)) {
 							inf = Language.LT("<co=255,0,0>削岩機</co>が必要です");
 						} else {
 							string value = Lib.CommaMoney(dev.GetCost());
@@ -604,7 +604,7 @@ namespace game {
 							inf = Language.LT("", value);
 						}
 						g.SetColor(AppData.COLOR_FONT_BLACK);
-						g.PushFont(TYPE_BACK);
+						g.PushFont(11);
 						g.DrawString2(inf, x + w / 2, y + h - 20 + 2 + 1 + 1, 2);
 						g.PopFont();
 					}), 16);
@@ -626,20 +626,20 @@ namespace game {
 			}
 			game.map.Building build = (game.map.Building)chip.building_;
 			int[] inf0 = map.GetCellCenter(build.ax_ - (build.width_ - 1) + 1, build.ay_ - (build.height_ - 1) + 1);
-			inf0[TYPE_DESTRUCT] = (inf0[TYPE_DESTRUCT] + ofsX) * scale / 100;
-			inf0[TYPE_MOVE] = (inf0[TYPE_MOVE] + ofsY - game.map.Map.STEP_Y) * scale / 100;
+			inf0[0] = (inf0[0] + ofsX) * scale / 100;
+			inf0[1] = (inf0[1] + ofsY - game.map.Map.STEP_Y) * scale / 100;
 			if (build.width_ < 2 || build.height_ < 2) {
-				inf0 = map.GetCellCenter(chip.building_.parent_.ax_ - TYPE_MOVE, chip.building_.parent_.ay_ - TYPE_MOVE);
-				inf0[TYPE_DESTRUCT] = (inf0[TYPE_DESTRUCT] + ofsX) * scale / 100;
+				inf0 = map.GetCellCenter(chip.building_.parent_.ax_ - 1, chip.building_.parent_.ay_ - 1);
+				inf0[0] = (inf0[0] + ofsX) * scale / 100;
 				inf0[1] = (inf0[1] + ofsY - game.map.Map.STEP_Y * 2) * scale / 100;
 			}
 			if (100 < scale) {
 				inf0[1] = inf0[1] + 60 * (100 - scale) / 100;
 			}
-			DrawBigBalloon(g, inf0[TYPE_DESTRUCT], inf0[TYPE_MOVE], 160, 
+			DrawBigBalloon(g, inf0[0], inf0[1], 160, 
 				build.harvestTime_.Length, new DrawHeader((x, y, w, h) => {
 					g.SetColor(AppData.COLOR_FONT_BLACK);
-					g.DrawString(Language.LT("獲得数"), x + w - TYPE_SUPPLY, y + 4, 4);
+					g.DrawString(Language.LT("獲得数"), x + w - 12, y + 4, 4);
 				}), new DrawMainBlock((x, y, w, h, start, showMax, STEP) => {
 					for (int i = start; i < start + showMax && i < build.harvestTime_.Length; i++) {
 						int[] time = build.harvestTime_[i];
@@ -649,15 +649,15 @@ namespace game {
 						g.SetColor(AppData.COLOR_FONT_BLACK);
 						g.DrawString(harv.name_, x + 4 + 20, ay + 1);
 						if ((harv.harvestSeason_ & apdat_.GetSeasonFlag()) != 0) {
-							int fix = TYPE_MOVE;
-							apdat_.DrawNumImage(g, TYPE_BACKSPACE, time[2], x + w - 16 - 8, ay + fix, 0, 4);
-							apdat_.resCom_.DrawSeb(g, x + w - 16 - 8, ay + fix, TYPE_BACKSPACE, 22);
+							int fix = 1;
+							apdat_.DrawNumImage(g, 14, time[2], x + w - 16 - 8, ay + fix, 0, 4);
+							apdat_.resCom_.DrawSeb(g, x + w - 16 - 8, ay + fix, 14, 22);
 							int bx;
 							int by;
 							int bw;
 							int bh;
 							bx = x + w - 16 - 8 - 8;
-							by = ay + TYPE_EDIT + fix;
+							by = ay + 10 + fix;
 							bw = 18;
 							bh = 4;
 							g.SetColor(0, 0, 0);
@@ -665,11 +665,11 @@ namespace game {
 							bw = (bw - 2) * Lib.GetRatio(time[1], harv.harvestHour_) / 100;
 							if (0 < bw) {
 								g.SetColor(0, 255, 0);
-								g.FillRect(bx + TYPE_MOVE, by + TYPE_MOVE, bw, bh - TYPE_MOVE - TYPE_MOVE);
+								g.FillRect(bx + 1, by + 1, bw, bh - 1 - 1);
 							}
 						} else {
 							g.SetColor(AppData.COLOR_FONT_BLACK);
-							g.DrawString(Language.LT("季節外"), x + w - TYPE_SUPPLY, ay + TYPE_MOVE, 4);
+							g.DrawString(Language.LT("季節外"), x + w - 12, ay + 1, 4);
 						}
 					}
 				}), new DrawFooter((x, y, w, h) => {
@@ -697,16 +697,16 @@ namespace game {
 			if (model.type_ != 7) {
 				return;
 			}
-			if (buildInfo_.Count == TYPE_DESTRUCT) {
+			if (buildInfo_.Count == 0) {
 				return;
 			}
-			int[] inf0 = map.GetCellCenter(chip.building_.parent_.ax_ - TYPE_MOVE, chip.building_.parent_.ay_ - TYPE_MOVE);
-			inf0[TYPE_DESTRUCT] = (inf0[TYPE_DESTRUCT] + ofsX) * scale / 100;
+			int[] inf0 = map.GetCellCenter(chip.building_.parent_.ax_ - 1, chip.building_.parent_.ay_ - 1);
+			inf0[0] = (inf0[0] + ofsX) * scale / 100;
 			inf0[1] = (inf0[1] + ofsY - game.map.Map.STEP_Y * 2) * scale / 100;
 			if (100 < scale) {
 				inf0[1] = inf0[1] + 60 * (100 - scale) / 100;
 			}
-			DrawBigBalloon(g, inf0[TYPE_DESTRUCT], inf0[TYPE_MOVE], 120, 
+			DrawBigBalloon(g, inf0[0], inf0[1], 120, 
 				buildInfo_.Count, new DrawHeader((x, y, w, h) => {
 					g.SetColor(AppData.COLOR_FONT_BLACK);
 					g.DrawString(Language.LT("月間情報"), x + w / 2, y + 4, 2);
@@ -718,27 +718,27 @@ namespace game {
 						int value1 = ((BuildValue)set[2]).Invoke();
 						BuildValue func = (BuildValue)set[3];
 						int ay = y + (i - start + 1) * STEP + 4 + 2 + 2;
-						int add = TYPE_INFO;
+						int add = 2;
 						g.SetColor(AppData.COLOR_FONT_BLACK);
 						g.DrawString(title, x + 4, ay);
-						if (unit[TYPE_DESTRUCT] == TYPE_DESTRUCT) {
+						if (unit[0] == UNIT_NINN) {
 							// 数値
 							int[] inf = Lib.DrawNumAnime(g, value1, x + w - 4 - 20 + 4 + add, ay + 1, 4, 
-								TYPE_BACKSPACE, -1, NUM_ANIME_TABLE, unit[2], 1);
-							apdat_.resCom_.DrawSeb(g, inf[0] + inf[2] + 2 + add, inf[1] + 1, TYPE_BACKSPACE, 21);
-						} else if (unit[TYPE_DESTRUCT] == TYPE_MOVE || unit[TYPE_DESTRUCT] == TYPE_INFO) {
-							int color = (unit[TYPE_DESTRUCT] == TYPE_INFO || value1 < 0 ? TYPE_RESERVE : TYPE_BACKSPACE);
+								14, -1, NUM_ANIME_TABLE, unit[2], 1);
+							apdat_.resCom_.DrawSeb(g, inf[0] + inf[2] + 2 + add, inf[1] + 1, 14, 21);
+						} else if (unit[0] == UNIT_PLUS_G || unit[0] == UNIT_MINUS_G) {
+							int color = (unit[0] == UNIT_MINUS_G || value1 < 0 ? 13 : 14);
 							int[] inf = Lib.DrawNumAnime(g, value1, x + w - 4 - 20 + 2 + 4 - 2 + add, ay + 1, 4, 
 								color, -1, NUM_ANIME_TABLE, unit[2], 1);
-							apdat_.resCom_.DrawSeb(g, inf[0] + inf[2] + 2 + add, inf[1], color, TYPE_EDIT);
-						} else if (unit[TYPE_DESTRUCT] == 3) {
+							apdat_.resCom_.DrawSeb(g, inf[0] + inf[2] + 2 + add, inf[1], color, 10);
+						} else if (unit[0] == UNIT_KO) {
 							add += 4;
 							apdat_.DrawNumImage(g, 15, func.Invoke(), x + w - 20 - 20 + add, ay + 1, 0, 1);
 							apdat_.resCom_.DrawSeb(g, x + w - 20 - 20 - 7 - 3 + add, ay + 1, 15, 16);
 							apdat_.DrawNumImage(g, 15, value1, x + w - 20 - 20 - 7 - 3 - 3 + add, ay + 1, 0, 4);
 						}
 					}
-				}), null, (buildInfo_.Count <= 2 ? 16 : TYPE_RESERVE));
+				}), null, (buildInfo_.Count <= 2 ? 16 : 13));
 		}
 
 		public void DrawLiftInfo(Graphics g, int ofsX, int ofsY, int scale) {
@@ -754,16 +754,16 @@ namespace game {
 				return;
 			}
 			game.map.LiftSet.Node node = (game.map.LiftSet.Node)chip.building_;
-			if(node.type_ == TYPE_MOVE) {
+			if(node.type_ == game.map.LiftSet.Node.TYPE_SHAFT) {
 				return;
 			}
-			int[] inf0 = map.GetCellCenter(chip.building_.parent_.ax_ - TYPE_MOVE, chip.building_.parent_.ay_ - TYPE_MOVE);
-			inf0[TYPE_DESTRUCT] = (inf0[TYPE_DESTRUCT] + ofsX) * scale / 100;
+			int[] inf0 = map.GetCellCenter(chip.building_.parent_.ax_ - 1, chip.building_.parent_.ay_ - 1);
+			inf0[0] = (inf0[0] + ofsX) * scale / 100;
 			inf0[1] = (inf0[1] + ofsY - game.map.Map.STEP_Y * 2) * scale / 100;
 			if (100 < scale) {
 				inf0[1] = inf0[1] + 60 * (100 - scale) / 100;
 			}
-			game.map.MapChip chip2 = node.liftSet_.node_[node.liftSet_.node_.Count - TYPE_MOVE].parent_;
+			game.map.MapChip chip2 = node.liftSet_.node_[node.liftSet_.node_.Count - 1].parent_;
 			object[][] list = new object[][]{
 				new object[]{0, Language.LT("行先")}, 
 				new object[]{1, (Language.Japanese() ? Language.LT("標高") : "") + " " 
@@ -771,7 +771,7 @@ namespace game {
 				new object[]{0, Language.LT("速度")}, 
 				new object[]{1, node.liftSet_.GetSpeedStr()}
 			};
-			DrawBigBalloon(g, inf0[TYPE_DESTRUCT], inf0[TYPE_MOVE], 120, 
+			DrawBigBalloon(g, inf0[0], inf0[1], 120, 
 				list.Length, new DrawHeader((x, y, w, h) => {
 					g.SetColor(AppData.COLOR_FONT_BLACK);
 					g.DrawString(Language.LT("リフト情報"), x + w / 2, y + 4, 2);
@@ -781,9 +781,9 @@ namespace game {
 						int ay = y + (i - start + 1) * STEP + 4 + 2 + 2;
 						object[] set = list[i];
 						int tp = (int)set[0];
-						string str = (string)set[TYPE_MOVE];
+						string str = (string)set[1];
 						g.SetColor(AppData.COLOR_FONT_BLACK);
-						if (tp == TYPE_DESTRUCT) {
+						if (tp == 0) {
 							g.DrawString2(str, x + 4, ay);
 						} else {
 							g.DrawString2(str, x + w - 4, ay, 4);
@@ -821,7 +821,7 @@ namespace game {
 			if (footer == null) {
 				reverseFormat += 4;
 			}
-			g.PushRenderMode(TYPE_MOVE, 200, 55);
+			g.PushRenderMode(1, 200, 55);
 			int[] pos = apdat_.DrawBalloon(g, x, y, w, 4 + balanceFormat * STEP + 4 + reverseFormat);
 			g.PopRenderMode();
 			if (header != null) {
@@ -831,12 +831,12 @@ namespace game {
 			}
 			int ofs = 0;
 			int page = Lib.GetPageMax(listLength, showMax);
-			if (TYPE_MOVE < page) {
+			if (1 < page) {
 				ofs = (GameForm.loopCounter_ / 40) % page;
 				ofs *= showMax;
 			}
 			main(pos[0], pos[1], pos[2], pos[3], ofs, showMax, STEP);
-			if (TYPE_MOVE < page) {
+			if (1 < page) {
 				int ay = pos[1] + showMax * STEP + 4 + 2;
 				g.SetColor(AppData.COLOR_FONT_BLACK);
 				g.DrawString((ofs / showMax) + 1 + "/" + page, pos[0] + pos[2] - 4, ay, 4);
@@ -844,7 +844,7 @@ namespace game {
 				int wid = 18 * delay / 100;
 				if (0 < wid) {
 					g.SetColor(0, 255, 0);
-					g.FillRect(pos[0] + pos[2] - 4 - 18, ay + TYPE_SUPPLY, wid, 1);
+					g.FillRect(pos[0] + pos[2] - 4 - 18, ay + 12, wid, 1);
 				}
 			}
 			if (footer != null) {
@@ -859,7 +859,7 @@ namespace game {
 			int id = (int)obj;
 			game.map.Map map = (game.map.Map)parent_.GetCurrentMap();
 			if (id == TYPE_DEVELOP || id == TYPE_RESERVE) {
-				if (parent_.state_ == TYPE_EDIT) {
+				if (parent_.state_ == GameForm.STATE_DEVELOP_RESERVE) {
 					if (apdat_.player_.GetMoney() < parent_.GetDevelopReserveCost()) {
 						active = false;
 					}
@@ -869,15 +869,15 @@ namespace game {
 						active = (false);
 						return;
 					}
-					if (dev.developItem_ == TYPE_DESTRUCT && !apdat_.player_.CheckEventFlag(TYPE_DESTRUCT)) {
+					if (dev.developItem_ == 0 && !apdat_.player_.CheckEventFlag(Player.FLAG_CHAIN_SAW)) {
 						active = (false);
 						return;
 					}
-					if (dev.developItem_ == TYPE_MOVE && !apdat_.player_.CheckEventFlag(TYPE_MOVE)) {
+					if (dev.developItem_ == 1 && !apdat_.player_.CheckEventFlag(Player.FLAG_ROCK_DRILL)) {
 						active = (false);
 						return;
 					}
-				} else if (apdat_.player_.GetWorkerNum() <= TYPE_DESTRUCT) {
+				} else if (apdat_.player_.GetWorkerNum() <= 0) {
 					active = (false);
 				} else if (!apdat_.player_.WorkerCheck((game.map.MapChip)obj_)) {
 					active = (false);
@@ -890,11 +890,11 @@ namespace game {
 						active = (false);
 						return;
 					}
-					if (dev.developItem_ == TYPE_DESTRUCT && !apdat_.player_.CheckEventFlag(TYPE_DESTRUCT)) {
+					if (dev.developItem_ == 0 && !apdat_.player_.CheckEventFlag(Player.FLAG_CHAIN_SAW)) {
 						active = (false);
 						return;
 					}
-					if (dev.developItem_ == TYPE_MOVE && !apdat_.player_.CheckEventFlag(TYPE_MOVE)) {
+					if (dev.developItem_ == 1 && !apdat_.player_.CheckEventFlag(Player.FLAG_ROCK_DRILL)) {
 						active = (false);
 						return;
 					}
@@ -921,11 +921,11 @@ namespace game {
 				};
 				type_ = type;
 				if (overwriteKey != null) {
-					key_ = overwriteKey[TYPE_DESTRUCT];
-					touch_ = overwriteKey[TYPE_MOVE];
+					key_ = overwriteKey[0];
+					touch_ = overwriteKey[1];
 				} else {
-					key_ = list[index][TYPE_DESTRUCT];
-					touch_ = list[index][TYPE_MOVE];
+					key_ = list[index][0];
+					touch_ = list[index][1];
 				}
 				func_ = func;
 			}
