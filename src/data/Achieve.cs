@@ -178,7 +178,8 @@ namespace data
 				return EventData.alreadySponsorFriendMaxAll_;
 			}
 			else if(type == TERM_DEVELOP_NUM){
-				int num_ = term_[1+BaseData.apdat_.save_.ints[TERM_FIND_CUSTOMER_ALL]];
+				// The target is the one for the map in save_.ints[13]: map 0 reads term_[1].
+				int num_ = term_[1+BaseData.apdat_.save_.ints[13]];
 				return num_ <= apdat_.player_.count_[0];
 			}
 			else if(type == TERM_DEVELOP_ALL){

@@ -390,7 +390,7 @@ namespace form
 			for (int i = 0; i < apdat_.achieveList_.Length; i++)
 			{
 				var achieve = apdat_.achieveList_[i];
-				// Achievements that are already cleared, or that have no terms, add no points.
+				// Achievements not yet cleared (clear_ 1), or that have no terms, add no points.
 				if (achieve.clear_ == 1 || achieve.term_.Length <= 0)
 				{
 					continue;

@@ -2538,13 +2538,13 @@ internal override bool Script( int thisIndex )
 									}
 									else {
 										script[ 1 ] = 4;	//終了命令
-										InsertCommandAddInterest( LOCKER_RUCK_OUT + dir_, build.GetInterest( this ) );
+										InsertCommandAddInterest( 32 + dir_, build.GetInterest( this ) );
 									}
 								}
 							}
 						}
 						else if( script[ 8 ] == 3 ) {
-							this.overwriteSeb_ = LOCKER_RUCK_OUT + dir_;
+							this.overwriteSeb_ = 32 + dir_;
 							script[ 2 ]++;
 							if( 20 < script[ 2 ] ) {
 								// After eating, guests on a chair go to state 4 to stand up
@@ -2556,7 +2556,7 @@ internal override bool Script( int thisIndex )
 									script[ 8 ] = 4;
 								}
 
-								InsertCommandAddInterest( LOCKER_RUCK_OUT + dir_, build.GetInterest( this ) );
+								InsertCommandAddInterest( 32 + dir_, build.GetInterest( this ) );
 							}
 						}
 						else if( script[ 8 ] == 4 ) {
@@ -2569,7 +2569,7 @@ internal override bool Script( int thisIndex )
 							this.drawAddX_ = freeSet.addX_;
 							this.drawAddY_ = freeSet.addY_;
 							dir_ = freeSet.dir_;
-							overwriteSeb_ = LOCKER_RUCK_OUT + freeSet.dir_;
+							overwriteSeb_ = 32 + freeSet.dir_;
 							// Process returning 2 means the guest has left the chair and the visit
 							// ends.
 							if( ret == 1 || ret == 2 ) {

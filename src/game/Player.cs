@@ -855,7 +855,7 @@ namespace game {
 
 		public void NewGame(int mapId) {
 			count_ = new int[COUNT_END];
-			apdat_.save_.ints[FLAG_CHECK_OPEN_TUNE] = mapId;
+			apdat_.save_.ints[13] = mapId;
 			map_ = map.Map.CreateMap("map_" + mapId + ".map");
 			List<Building>[] list = new List<Building>[] { map_.hotelBuild_, map_.pisteBuild_ };
 			for (int j = 0; j < list.Length; j++) {
@@ -1108,12 +1108,12 @@ namespace game {
 				int rg = 0;
 				int stf = i * 2;
 				int frm = 0;
-				int cX = POINT_MAX_RESOURCES * x;
+				int cX = 100 * x;
 				int vX = 0;
-				int cY = POINT_MAX_RESOURCES * y;
-				int vY = Lib.GetRand(-2, 2) * POINT_MAX_RESOURCES;
-				int vYY = -Lib.GetRand(5, 10) * POINT_MAX_RESOURCES;
-				int vXX = Lib.GetRand(-2, 2) * POINT_MAX_RESOURCES;
+				int cY = 100 * y;
+				int vY = Lib.GetRand(-2, 2) * 100;
+				int vYY = -Lib.GetRand(5, 10) * 100;
+				int vXX = Lib.GetRand(-2, 2) * 100;
 				int hrd = 0;
 				int ml = Lib.GetRand(60, 80);
 				int ml1 = ml;
@@ -1151,15 +1151,15 @@ namespace game {
 					continue;
 				}
 				effect[6] += effect[9];
-				effect[7] += effect[10] + effect[FLAG_HARD] * 98;
+				effect[7] += effect[10] + effect[12] * 98;
 				effect[8] += effect[11];
 				if (0 <= effect[7]) {
-					effect[9] = effect[9] * 60 / POINT_MAX_RESOURCES;
-					effect[10] = effect[10] * 60 / POINT_MAX_RESOURCES;
-					effect[11] = effect[11] * 60 / POINT_MAX_RESOURCES;
-					effect[FLAG_HARD] = 0;
+					effect[9] = effect[9] * 60 / 100;
+					effect[10] = effect[10] * 60 / 100;
+					effect[11] = effect[11] * 60 / 100;
+					effect[12] = 0;
 				} else {
-					effect[FLAG_HARD]++;
+					effect[12]++;
 				}
 			}
 		}
@@ -1179,8 +1179,8 @@ namespace game {
 				}
 				g.PushRenderMode(1, alpha, 255 - alpha);
 
-				int posX = (int)(effect[6] / POINT_MAX_RESOURCES) + ofsX;
-				int posY = (int)(((effect[8] / POINT_MAX_RESOURCES)) + (effect[7] / POINT_MAX_RESOURCES)) + ofsY;
+				int posX = (effect[6] / 100) + ofsX;
+				int posY = (((effect[8] / 100)) + (effect[7] / 100)) + ofsY;
 				int icon = 0;
 				if (effect[0] == 0) {
 					icon = 1;
@@ -1640,7 +1640,7 @@ namespace game {
 			}
 			int now = this.map_.developData_.Count - devComp;
 			int max = map_.developMaxNum_ - devComp;
-			this.map_.developRatio_ = POINT_MAX_RESOURCES - Lib.GetRatio(now, max);
+			this.map_.developRatio_ = 100 - Lib.GetRatio(now, max);
 			if (CheckEventFlag(FLAG_OPEN_RANK)) {
 				for (int i = 0; i < apdat_.inventionList_.Length; i++) {
 					Invention inv = apdat_.inventionList_[i];
