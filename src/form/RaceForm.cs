@@ -1120,7 +1120,7 @@ public class RaceForm : MapFormBase {
 						apdat_.resCom_.DrawSeb(g, mx+6, my, 80);
 					}
 					g.SetColor(app.COLOR_FONT_BLACK);
-					g.DrawString(racer.GetName(), mx+START_FADE_LENGTH, my+5);
+					g.DrawString(racer.GetName(), mx+24, my+5);
 					if ( racer.goal_ ) {
 						DrawTime(g, racer.time_, mx+163, my+12);
 						if ( racer.IsPlayer() ) {

@@ -1030,9 +1030,9 @@ internal override bool Script( int thisIndex )
 			else
 			if( script[ 1 ] == 1 ) {	//1=移動
 				script[ 2 ]++;
-				// script[2] counts waiting ticks. A balloon shows at tick PHYSICAL_MUL, and the
+				// script[2] counts waiting ticks. A balloon shows at tick 250, and the
 				// guest gives up and leaves after CONGESTION_COUNT ticks.
-				if( script[ 2 ] == PHYSICAL_MUL ) {
+				if( script[ 2 ] == 250 ) {
 					this.SetFukidashi( SCR_GET_EXP, 20 );
 				}
 				if( CONGESTION_COUNT < script[ 2 ] ) {
