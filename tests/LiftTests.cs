@@ -6,7 +6,7 @@ using game.map;
 using Xunit;
 
 namespace tests {
-/// <summary>Job 4 (lifts) and the rules it rests on, driven with the keys as a player would.</summary>
+/// <summary>Lifts and the rules they rest on, driven with the keys as a player would.</summary>
 public class LiftTests {
 	/// <summary>The keys of a BuildCommand's first, second and third button (BuildCommand.Command).</summary>
 	const int COMMAND_1 = 2048, COMMAND_2 = 64, COMMAND_3 = 128;
@@ -72,7 +72,7 @@ public class LiftTests {
 		return GameRun.Apdat.player_.moneyTable_[Player.MONEY_TYPE_BUILD][Player.MONEY_MONTH][Player.MONEY_MONTH];
 	}
 
-	/// <summary>Job 4: build a lift from the palette, speed it up in lift info, move its exit, remove it.</summary>
+	/// <summary>Build a lift from the palette, speed it up in lift info, move its exit, remove it.</summary>
 	[Fact]
 	public void BuildEditSpeedUpAndRemoveALift() {
 		NewGameWithLiftSlot();

@@ -71,7 +71,7 @@ public class MenuTests {
 	}
 
 	/// <summary>
-	/// Job 7: a research started from the menu is paid, runs with the clock (which adds to every
+	/// A research started from the menu is paid, runs with the clock (which adds to every
 	/// running research), ends on the frame its time is reached, not the one before, and gives its result.
 	/// </summary>
 	[Fact]
@@ -101,7 +101,7 @@ public class MenuTests {
 		Assert.Equal(1, wood.exeNum_);
 	}
 
-	/// <summary>Job 6: a facility's info pages, and an upgrade with a resource: paid, used up, animated, and its level raised.</summary>
+	/// <summary>A facility's info pages, and an upgrade with a resource: paid, used up, animated, and its level raised.</summary>
 	[Fact]
 	public void FacilityInfoPagesAndAnUpgradeWithAResource() {
 		GameRun.NewGame();
@@ -128,7 +128,7 @@ public class MenuTests {
 		Close();
 	}
 
-	/// <summary>Job 8: an advert run from the menu is paid and counted, its effect adds fans, and the fan chart shows them.</summary>
+	/// <summary>An advert run from the menu is paid and counted, its effect adds fans, and the fan chart shows them.</summary>
 	[Fact]
 	public void AnAdvertAddsFansShownInTheFanChart() {
 		GameRun.NewGame();
@@ -151,7 +151,7 @@ public class MenuTests {
 	}
 
 	/// <summary>
-	/// Job 10: a sponsor contracted from its list, its contract event, which opens a second slot for
+	/// A sponsor contracted from its list, its contract event, which opens a second slot for
 	/// another; two contracts ending in the same hour end in turn, with the rewards and the list again.
 	/// </summary>
 	[Fact]
@@ -189,7 +189,7 @@ public class MenuTests {
 	}
 
 	/// <summary>
-	/// Job 11: a kind of guest found is named, then listed (the list dragged down to it) with its
+	/// A kind of guest found is named, then listed (the list dragged down to it) with its
 	/// detail, paged through the other kinds.
 	/// </summary>
 	[Fact]
@@ -212,7 +212,7 @@ public class MenuTests {
 		Close();
 	}
 
-	/// <summary>Job 12: all info pages through, the ranking from it, and the achievements with the one cleared at the start.</summary>
+	/// <summary>All info pages through, the ranking from it, and the achievements with the one cleared at the start.</summary>
 	[Fact]
 	public void AllInfoPagesRankingAndAchievements() {
 		GameRun.NewGame();
@@ -233,7 +233,7 @@ public class MenuTests {
 	}
 
 	/// <summary>
-	/// Job 6: product development: a restaurant built opens 商品開発; the resources a new dish
+	/// Product development: a restaurant built opens 商品開発; the resources a new dish
 	/// needs, put into the restaurant, bring it out as a new menu item, then listed with its goods.
 	/// </summary>
 	[Fact]
@@ -268,7 +268,7 @@ public class MenuTests {
 	}
 
 	/// <summary>
-	/// Job 6: at the day's end each facility model that sold items gets the food-exp screen: its
+	/// At the day's end each facility model that sold items gets the food-exp screen: its
 	/// foods gain the items sold as exp (the shop sells the restaurant's foods too), and rise in level.
 	/// </summary>
 	[Fact]
@@ -290,7 +290,7 @@ public class MenuTests {
 	}
 
 	/// <summary>
-	/// Job 6: a tune shop built opens 装備強化; gear chosen there is tuned with tune points (the
+	/// A tune shop built opens 装備強化; gear chosen there is tuned with tune points (the
 	/// research points), which its tune event turns into experience.
 	/// </summary>
 	[Fact]
@@ -315,7 +315,7 @@ public class MenuTests {
 	}
 
 	/// <summary>
-	/// Job 6: a research done finds a processing skill; processing then turns the resources it
+	/// A research done finds a processing skill; processing then turns the resources it
 	/// takes into the new one, with its result screen.
 	/// </summary>
 	[Fact]
@@ -343,7 +343,7 @@ public class MenuTests {
 		Close();
 	}
 
-	/// <summary>Job 6: the facility lists (by kind, then its page of buildings; and the one by building) take the camera to the one chosen.</summary>
+	/// <summary>The facility lists (by kind, then its page of buildings; and the one by building) take the camera to the one chosen.</summary>
 	[Theory]
 	[InlineData("施設一覧", 2)]
 	[InlineData("施設の人気", 1)]
@@ -498,7 +498,7 @@ public class MenuTests {
 		Close();
 	}
 
-	/// <summary>Job 12: the pumpkin shop, come at 15:00, sells its goods for money.</summary>
+	/// <summary>The pumpkin shop, come at 15:00, sells its goods for money.</summary>
 	[Fact]
 	public void ThePumpkinShopSellsItsGoods() {
 		GameRun.NewGame();
@@ -514,7 +514,7 @@ public class MenuTests {
 		Close();
 	}
 
-	/// <summary>Job 12: the ending's clear points count up, their total becomes the high score, which the system menu shows.</summary>
+	/// <summary>The ending's clear points count up, their total becomes the high score, which the system menu shows.</summary>
 	[Fact]
 	public void ClearPointsMakeTheHighScore() {
 		GameRun.NewGame();
@@ -530,7 +530,7 @@ public class MenuTests {
 		Close();
 	}
 
-	/// <summary>Job 12: summer's first day ends the season with the season's ranking and its hint on screen, each of whose kinds opens its full list.</summary>
+	/// <summary>Summer's first day ends the season with the season's ranking and its hint on screen, each of whose kinds opens its full list.</summary>
 	[Fact]
 	public void TheSeasonEndsWithItsRanking() {
 		GameRun.NewGame();

@@ -7,7 +7,7 @@ using game.race;
 using Xunit;
 
 namespace tests {
-/// <summary>Job 9 (tournaments) and the race rules it rests on.</summary>
+/// <summary>Tournaments and the race rules they rest on.</summary>
 public class RaceTests {
 	static RallyData Rally => GameRun.Apdat.rallyDataList_[0];
 
@@ -37,7 +37,7 @@ public class RaceTests {
 		Assert.True(race.GetPlayer().goal_, "the player's racer never reached the goal");
 	}
 
-	/// <summary>Job 9: menu, tournament list, style select, another athlete from the entrants, start; the race runs to the result table, experience, and back to the resort with a record.</summary>
+	/// <summary>Menu, tournament list, style select, another athlete from the entrants, start; the race runs to the result table, experience, and back to the resort with a record.</summary>
 	[Fact]
 	public void RaceFromTournamentListBackToResort() {
 		GameRun.NewGame();

@@ -28,7 +28,7 @@ public class ResortTests {
 
 	static long YearMoney(int type, int inOut) => Player.moneyTable_[type][Player.MONEY_YEAR][inOut];
 
-	/// <summary>Job 2: a winter month goes by; the weather changes, guests arrive and pay, and the month ends with its running cost and report.</summary>
+	/// <summary>A winter month goes by; the weather changes, guests arrive and pay, and the month ends with its running cost and report.</summary>
 	[Fact]
 	public void ResortRunsAMonthWithPayingGuests() {
 		GameRun.NewGame();
@@ -47,7 +47,7 @@ public class ResortTests {
 		Assert.Contains("月間報告", GameRun.Screen());
 	}
 
-	/// <summary>Job 2: a lodger arriving in the evening checks in and pays, sleeps the night in its room, and leaves the next day.</summary>
+	/// <summary>A lodger arriving in the evening checks in and pays, sleeps the night in its room, and leaves the next day.</summary>
 	[Fact]
 	public void ALodgerStaysTheNight() {
 		GameRun.NewGame();
@@ -67,7 +67,7 @@ public class ResortTests {
 		Assert.InRange(Apdat.GetHour(), 7, 23);
 	}
 
-	/// <summary>Job 2: the camera follows a drag and a pinch, the top bar opens the whole map, a tapped guest is followed, then detailed.</summary>
+	/// <summary>The camera follows a drag and a pinch, the top bar opens the whole map, a tapped guest is followed, then detailed.</summary>
 	[Fact]
 	public void CameraWholeMapAndGuestTaps() {
 		GameForm game = GameRun.NewGame();
@@ -107,7 +107,7 @@ public class ResortTests {
 		GameRun.Settle();
 	}
 
-	/// <summary>Job 2: a guest at a built arcade plays the arcade's guest sprite (its row's visitSeb) through all its frames.</summary>
+	/// <summary>A guest at a built arcade plays the arcade's guest sprite (its row's visitSeb) through all its frames.</summary>
 	[Fact]
 	public void AnArcadeGuestPlaysTheArcadesSprite() {
 		GameRun.NewGame();
@@ -118,7 +118,7 @@ public class ResortTests {
 		GameRun.RunUntil(() => Guests().Any(h => h.overwriteSeb_ == seb && h.frame_ == last));
 	}
 
-	/// <summary>Job 2: month 5 turns into summer (season end), and month 11 into winter (a new year and season record).</summary>
+	/// <summary>Month 5 turns into summer (season end), and month 11 into winter (a new year and season record).</summary>
 	[Fact]
 	public void SeasonsTurnWithTheMonths() {
 		GameForm game = GameRun.NewGame();
@@ -139,7 +139,7 @@ public class ResortTests {
 		GameRun.Settle();
 	}
 
-	/// <summary>Job 3: from the palette a locker room is turned, placed by touch, stands on the map and its cost is paid.</summary>
+	/// <summary>From the palette a locker room is turned, placed by touch, stands on the map and its cost is paid.</summary>
 	[Fact]
 	public void PaletteBuildsALockerRoom() {
 		GameForm game = GameRun.NewGame();
@@ -247,7 +247,7 @@ public class ResortTests {
 		Assert.Equal(new[] { 1, 3, 5 }, new[] { (int)Player.state_[5], (int)Player.state_[2], (int)Player.state_[3] });
 	}
 
-	/// <summary>Job 3: a restaurant built in the hotel serves guests: they come, eat (the food counts as bought) and pay.</summary>
+	/// <summary>A restaurant built in the hotel serves guests: they come, eat (the food counts as bought) and pay.</summary>
 	[Fact]
 	public void ABuiltRestaurantServesGuests() {
 		GameRun.NewGame();
@@ -263,7 +263,7 @@ public class ResortTests {
 	static bool Opened(MapChip area) =>
 		Enumerable.Range(0, 9).All(i => area.map_.mapchips_[area.ay_ + i / 3][area.ax_ + i % 3].develop_ == null);
 
-	/// <summary>Job 5: once land development opens, an area chosen from the palette is paid for, a worker goes, and the area opens with its resources.</summary>
+	/// <summary>Once land development opens, an area chosen from the palette is paid for, a worker goes, and the area opens with its resources.</summary>
 	[Fact]
 	public void DevelopAnAreaWithAWorker() {
 		GameForm game = GameRun.NewGame();
@@ -292,7 +292,7 @@ public class ResortTests {
 		Assert.True(Apdat.harvestList_.Where((h, i) => harvest[i] < h.GetNum()).Any());
 	}
 
-	/// <summary>Job 5: the next area is reserved beside the first; both are paid at once and the worker opens them in turn.</summary>
+	/// <summary>The next area is reserved beside the first; both are paid at once and the worker opens them in turn.</summary>
 	[Fact]
 	public void ReserveTheNextArea() {
 		GameForm game = GameRun.NewGame();

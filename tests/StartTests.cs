@@ -3,7 +3,7 @@ using Xunit;
 
 namespace tests {
 public class StartTests {
-	/// <summary>Job 1: boot loads the package, the title offers a new game, which opens the main screen; then continuing is offered.</summary>
+	/// <summary>Boot loads the package, the title offers a new game, which opens the main screen; then continuing is offered.</summary>
 	[Fact]
 	public void BootTitleNewGameThenContinue() {
 		GameForm game = GameRun.NewGame();

@@ -46,7 +46,7 @@ public class SystemTests {
 		return data;
 	}
 
-	//== Job 13: events
+	//== Events
 
 	/// <summary>Event 6 waits for 10:00, then shows its talk, and after its delay step its news (its whole text) and event message.</summary>
 	[Fact]
@@ -106,7 +106,7 @@ public class SystemTests {
 		GameRun.Settle();
 	}
 
-	//== Job 14: save and load
+	//== Save and load
 
 	/// <summary>Saving from the menu's save dialog, then continuing from the title, brings the resort back as it was saved.</summary>
 	[Fact]
@@ -226,7 +226,7 @@ public class SystemTests {
 		Apdat.SaveSystem();
 	}
 
-	//== Job 15: photo
+	//== Photo
 
 	static int Quality => Apdat.save_.ints[DataKeys.DATA_QUALITY];
 	static int SharedNum => kairo.unity.util.SNSShareUtil.Shared.Count;
@@ -266,7 +266,7 @@ public class SystemTests {
 		Assert.Equal(new[] { GameForm.FORM_STATE, 1, shared }, new[] { game.state_, Quality, SharedNum });
 	}
 
-	//== Job 16: system menu
+	//== System menu
 
 	/// <summary>The system menu's web page goes through the web-box plugin; "to the title" saves and shows the title.</summary>
 	[Fact]
@@ -328,7 +328,7 @@ public class SystemTests {
 		GameRun.ToTitle();
 	}
 
-	//== Job 17: errors
+	//== Errors
 
 	/// <summary>A form that fails in a frame throws into the main loop.</summary>
 	class FailingForm : FormBase {
@@ -378,7 +378,7 @@ public class SystemTests {
 		GameRun.ToTitle();
 	}
 
-	//== Job 18: text entry
+	//== Text entry
 
 	/// <summary>A new game asks the resort's name on the text-entry panel and keeps what was entered; an empty entry keeps the default name.</summary>
 	[Fact]
@@ -394,7 +394,7 @@ public class SystemTests {
 		GameRun.Settle();
 	}
 
-	//== Job 19: native calls
+	//== Native calls
 
 	/// <summary>The Android plugin calls reach the plugin stand-in; page views, their parts joined with "/", reach the analytics stand-in.</summary>
 	[Fact]
