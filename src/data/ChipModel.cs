@@ -222,7 +222,7 @@ namespace data
 		{
 			LvupObject ret = new LvupObject();
 			ret.SetLvMax(new LvupObject.LvMax(delegate() { return 10; }));
-			ret.SetLvExp(new LvupObject.LvExp(delegate(int lv) { return (long)(lv * lv * 100); }));
+			ret.SetLvExp(new LvupObject.LvExp(delegate(int lv) { return lv * lv * 100; }));
 			return ret;
 		}
 

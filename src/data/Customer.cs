@@ -135,7 +135,7 @@ public class Customer : BaseData{
 		ret.SetLvMax(new LvupObject.LvMax(delegate(){ return 99; }));
 		// Experience needed for a level grows with the square of the level, lv * lv * 1000. Level
 		// 10 needs 100000, and levels stop at 99.
-		ret.SetLvExp(new LvupObject.LvExp(delegate(int lv){return (long)(lv * lv * 250 * 4); }));
+		ret.SetLvExp(new LvupObject.LvExp(delegate(int lv){return lv * lv * 250 * 4; }));
 		return ret;
 	}
 	public RallySkill GetSkill(){

@@ -948,18 +948,18 @@ namespace data
 						if (type == TERM_HOUR) {
 							p1 = nowHour;
 						}
-						if (Lib.Comp ((int)scr [1], (int)scr [2], p1) == false) {
+						if (Lib.Comp (scr[1], scr[2], p1) == false) {
 							return false;
 						}
 						// 初期資金条件
 					} else if (type == TERM_MONEY) {
 						long money = apdat_.player_.GetMoney ();
-						if (Lib.Comp ((int)scr [1], (int)scr [2], money) == false) {
+						if (Lib.Comp (scr[1], scr[2], money) == false) {
 							return false;
 						}
 						// ラリークリア数条件
 					} else if (type == TERM_RALLY_CLEAR_NUM) {
-						if (Lib.Comp ((int)scr [1], (int)scr [2], alreadyRallyClearNum_) == false) {
+						if (Lib.Comp (scr[1], scr[2], alreadyRallyClearNum_) == false) {
 							return false;
 						}
 						// ラリークリア条件
@@ -967,7 +967,7 @@ namespace data
 						return apdat_.rallyDataList_ [scr [1]].IsWin ();
 						// スポンサー
 					} else if (type == TERM_SPONSOR) {
-						if (Lib.Comp ((int)scr [1], (int)scr [2], alreadySponsorNum_) == false) {
+						if (Lib.Comp (scr[1], scr[2], alreadySponsorNum_) == false) {
 							return false;
 						}
 						// 広告

@@ -85,7 +85,7 @@ namespace data
 			lvo_.SetLvMax(new LvupObject.LvMax(delegate() { return LV_MAX; }));
 			// Level 1 from the start; the sales needed for the next level grow by ten each level
 			// (10 to level 2, 20 more to level 3 ...).
-			lvo_.SetLvExp(new LvupObject.LvExp(delegate(int lv) { return (long)((lv - 1) * lv * 5); }));
+			lvo_.SetLvExp(new LvupObject.LvExp(delegate(int lv) { return (lv - 1) * lv * 5; }));
 			lvo_.AddExp(0);
 		}
 

@@ -22,7 +22,7 @@ namespace form
 			}
 			int x = MyFormBase.view_.GetGameWidth();
 			int y = MapFormBase.VIEW_Y;
-			MyFormBase.apdat_.resGame_.DrawSeb(g, (float)x, (float)y, 50);
+			MyFormBase.apdat_.resGame_.DrawSeb(g, x, y, 50);
 			int[] sprite = MyFormBase.apdat_.resGame_.seb[50].GetSprite(0, 0);
 			x += sprite[6];
 			g.SetColor(AppData.COLOR_FONT_BLACK);
@@ -32,10 +32,10 @@ namespace form
 			int textX = x + (sprite[4] - textWidth) / 2;
 			if (GameForm.loopCounter_ / 20 % 2 == 0)
 			{
-				MyFormBase.apdat_.resWindow_.DrawSeb(g, (float)textX, (float)y, 57);
+				MyFormBase.apdat_.resWindow_.DrawSeb(g, textX, y, 57);
 			}
 			textX += 16;
-			g.DrawString(text, (float)textX, (float)(y + 4));
+			g.DrawString(text, textX, y + 4);
 			g.PopFont();
 		}
 		public void DrawPisteScore(Graphics g)
@@ -43,7 +43,7 @@ namespace form
 			int x = MyFormBase.view_.GetGameWidth();
 			int y = MapFormBase.VIEW_Y;
 			int[] effect = this.pisteScoreEffect_;
-			MyFormBase.apdat_.resGame_.DrawSeb(g, (float)x, (float)y, 46);
+			MyFormBase.apdat_.resGame_.DrawSeb(g, x, y, 46);
 			Map cm = (Map)MyFormBase.apdat_.player_.GetCurrentMap();
 			x += MyFormBase.apdat_.resGame_.seb[46].GetSprite(0, 0)[6];
 			g.SetColor(AppData.COLOR_FONT_BLACK);
@@ -68,10 +68,10 @@ namespace form
 				}
 				int labelX = x + 79;
 				int rowY = y + 4 + i * 15;
-				g.DrawString(text, (float)(x + 79), (float)rowY, 4);
+				g.DrawString(text, x + 79, rowY, 4);
 				if (type == 3)
 				{
-					g.DrawString(cm.GetDevelopRatio() + "%", (float)(x + 108), (float)rowY, 4);
+					g.DrawString(cm.GetDevelopRatio() + "%", x + 108, rowY, 4);
 				}
 				int iconOffset = 0;
 				if (!MyFormBase.Jp())
@@ -105,11 +105,11 @@ namespace form
 						g.SetColor(AppData.COLOR_FONT_BLACK);
 						if (j == 0)
 						{
-							g.DrawString((long)cm.mood_, (float)(x + 108), (float)(y + 4), 4);
+							g.DrawString(cm.mood_, x + 108, y + 4, 4);
 						}
 						if (j == 1)
 						{
-							g.DrawString((long)cm.popular_, (float)(x + 108), (float)(y + 20 - 1), 4);
+							g.DrawString(cm.popular_, x + 108, y + 20 - 1, 4);
 						}
 					}
 					else if (effect[0] == 0)
@@ -117,8 +117,8 @@ namespace form
 						string deltaText = ((delta >= 0) ? "+" : string.Empty) + delta;
 						g.SetColor((delta >= 0) ? Graphics.GetColorOfRGB(20, 20, 255) : Graphics.GetColorOfRGB(255, 0, 0));
 						int slide = Graph.Easing(-25, 0, 10, effect[1], 80);
-						g.PushClip((float)(x + 83), (float)(y + j * 15), 25f, 15f);
-						g.DrawString(deltaText, (float)(x + 108 + slide), (float)(y + 4 + j * 15), 4);
+						g.PushClip(x + 83, y + j * 15, 25f, 15f);
+						g.DrawString(deltaText, x + 108 + slide, y + 4 + j * 15, 4);
 						g.PopClip();
 					}
 					else if (effect[0] == 1)
@@ -126,14 +126,14 @@ namespace form
 						int baseValue = (j == 0) ? effect[4] : effect[2];
 						int step = Graph.Easing(0, delta, 20, effect[1], 80);
 						g.SetColor((delta >= 0) ? Graphics.GetColorOfRGB(20, 20, 255) : Graphics.GetColorOfRGB(255, 0, 0));
-						g.DrawString((long)(baseValue + step), (float)(x + 108), (float)(y + 4 + j * 15), 4);
+						g.DrawString(baseValue + step, x + 108, y + 4 + j * 15, 4);
 					}
 				}
 			}
 			else
 			{
-				g.DrawString((long)cm.mood_, (float)(x + 108), (float)(y + 4), 4);
-				g.DrawString((long)cm.popular_, (float)(x + 108), (float)(y + 19), 4);
+				g.DrawString(cm.mood_, x + 108, y + 4, 4);
+				g.DrawString(cm.popular_, x + 108, y + 19, 4);
 			}
 			g.PopFont();
 		}
@@ -142,7 +142,7 @@ namespace form
 			this.SetView();
 			if (this.state_ == 9)
 			{
-				g.DrawScaledImage(this.miniOffScreen_.Image, (float)MapFormBase.VIEW_X, (float)MapFormBase.VIEW_Y, (float)MapFormBase.VIEW_W, (float)MapFormBase.VIEW_H, MapFormBase.VIEW_X, MapFormBase.VIEW_Y, MyFormBase.view_.GetGameWidth(), MyFormBase.view_.GetGameHeight());
+				g.DrawScaledImage(this.miniOffScreen_.Image, MapFormBase.VIEW_X, MapFormBase.VIEW_Y, MapFormBase.VIEW_W, MapFormBase.VIEW_H, MapFormBase.VIEW_X, MapFormBase.VIEW_Y, MyFormBase.view_.GetGameWidth(), MyFormBase.view_.GetGameHeight());
 				this.DrawMiniMapInfoBar(g);
 				return;
 			}
@@ -150,7 +150,7 @@ namespace form
 			ChipBase cursorChip = this.GetCursorChip();
 			int offsetX = MapFormBase.VIEW_X - this.camX_;
 			int offsetY = MapFormBase.VIEW_Y - this.camY_;
-			g.DrawScaledImage(this.offScreen_.Image, (float)MapFormBase.VIEW_X, (float)MapFormBase.VIEW_Y, (float)MapFormBase.VIEW_W, (float)MapFormBase.VIEW_H, MapFormBase.VIEW_X, MapFormBase.VIEW_Y, base.GetGameWidth(), base.GetGameHeight());
+			g.DrawScaledImage(this.offScreen_.Image, MapFormBase.VIEW_X, MapFormBase.VIEW_Y, MapFormBase.VIEW_W, MapFormBase.VIEW_H, MapFormBase.VIEW_X, MapFormBase.VIEW_Y, base.GetGameWidth(), base.GetGameHeight());
 			if (this.state_ == 1 && MyFormBase.apdat_.chipModelList_[this.buildNo_].buildCostHarvest_ != null)
 			{
 				MyFormBase.apdat_.DrawHarvestCostBar(g, MyFormBase.view_.GetGameWidth(), MapFormBase.VIEW_Y, MyFormBase.apdat_.chipModelList_[this.buildNo_].buildCostHarvest_, this.buildFrame_);
@@ -161,7 +161,7 @@ namespace form
 				MapChip cursorMapChip = (MapChip)cursorChip;
 				if (this.buildCommand_ != null)
 				{
-					g.PushClip((float)MapFormBase.VIEW_X, (float)MapFormBase.VIEW_Y, (float)MapFormBase.VIEW_W, (float)MapFormBase.VIEW_H);
+					g.PushClip(MapFormBase.VIEW_X, MapFormBase.VIEW_Y, MapFormBase.VIEW_W, MapFormBase.VIEW_H);
 					if (this.state_ == 7)
 					{
 						if (cursorMapChip != null)
@@ -204,10 +204,10 @@ namespace form
 							g.SetRenderMode(1, alpha);
 							int chipX = MapFormBase.VIEW_X + (dragChip.x_ + Map.STEP_X - this.camX_) * this.GetScale() / 100;
 							int chipY = MapFormBase.VIEW_Y + (dragChip.y_ + Map.STEP_Y - this.camY_) * this.GetScale() / 100;
-							MyFormBase.apdat_.resGame_.DrawSeb(g, (float)(chipX + 60), (float)(chipY - 30), 4, 0);
-							MyFormBase.apdat_.resGame_.DrawSeb(g, (float)(chipX + 60), (float)(chipY + 30), 4, 1);
-							MyFormBase.apdat_.resGame_.DrawSeb(g, (float)(chipX - 60), (float)(chipY + 30), 4, 2);
-							MyFormBase.apdat_.resGame_.DrawSeb(g, (float)(chipX - 60 - 2), (float)(chipY - 30 - 7), 4, 3);
+							MyFormBase.apdat_.resGame_.DrawSeb(g, chipX + 60, chipY - 30, 4, 0);
+							MyFormBase.apdat_.resGame_.DrawSeb(g, chipX + 60, chipY + 30, 4, 1);
+							MyFormBase.apdat_.resGame_.DrawSeb(g, chipX - 60, chipY + 30, 4, 2);
+							MyFormBase.apdat_.resGame_.DrawSeb(g, chipX - 60 - 2, chipY - 30 - 7, 4, 3);
 							g.SetRenderMode();
 						}
 					}
@@ -218,22 +218,22 @@ namespace form
 					if (touchY < MapFormBase.VIEW_Y + 24)
 					{
 						MyFormBase.apdat_.DrawSebScale(g, MapFormBase.VIEW_X, MapFormBase.VIEW_Y, MyFormBase.apdat_.resGame_.seb[6], 0, areaW, -1);
-						MyFormBase.apdat_.resGame_.DrawSeb(g, (float)(MapFormBase.VIEW_X + areaW / 2), (float)MapFormBase.VIEW_Y, 5, 0);
+						MyFormBase.apdat_.resGame_.DrawSeb(g, MapFormBase.VIEW_X + areaW / 2, MapFormBase.VIEW_Y, 5, 0);
 					}
 					if (touchX > MapFormBase.VIEW_X + areaW - 24)
 					{
 						MyFormBase.apdat_.DrawSebScale(g, MapFormBase.VIEW_X + areaW, MapFormBase.VIEW_Y, MyFormBase.apdat_.resGame_.seb[6], 1, -1, areaH);
-						MyFormBase.apdat_.resGame_.DrawSeb(g, (float)(MapFormBase.VIEW_X + areaW), (float)(MapFormBase.VIEW_Y + areaH / 2), 5, 1);
+						MyFormBase.apdat_.resGame_.DrawSeb(g, MapFormBase.VIEW_X + areaW, MapFormBase.VIEW_Y + areaH / 2, 5, 1);
 					}
 					if (touchY > MapFormBase.VIEW_Y + areaH - 24)
 					{
 						MyFormBase.apdat_.DrawSebScale(g, MapFormBase.VIEW_X, MapFormBase.VIEW_Y + areaH, MyFormBase.apdat_.resGame_.seb[6], 2, areaW, -1);
-						MyFormBase.apdat_.resGame_.DrawSeb(g, (float)(MapFormBase.VIEW_X + areaW / 2), (float)(MapFormBase.VIEW_Y + areaH), 5, 2);
+						MyFormBase.apdat_.resGame_.DrawSeb(g, MapFormBase.VIEW_X + areaW / 2, MapFormBase.VIEW_Y + areaH, 5, 2);
 					}
 					if (touchX < MapFormBase.VIEW_X + 24)
 					{
 						MyFormBase.apdat_.DrawSebScale(g, MapFormBase.VIEW_X, MapFormBase.VIEW_Y, MyFormBase.apdat_.resGame_.seb[6], 3, -1, areaH);
-						MyFormBase.apdat_.resGame_.DrawSeb(g, (float)MapFormBase.VIEW_X, (float)(MapFormBase.VIEW_Y + areaH / 2), 5, 3);
+						MyFormBase.apdat_.resGame_.DrawSeb(g, MapFormBase.VIEW_X, MapFormBase.VIEW_Y + areaH / 2, 5, 3);
 					}
 				}
 				if (MyFormBase.apdat_.IsTopForm(this) && this.state_ != 11)
@@ -324,7 +324,7 @@ namespace form
 								if (0 < java.lang.StringEx.Length(message))
 								{
 									g.SetColor(AppData.COLOR_FONT_BLACK);
-									g.DrawString2(message, (float)ANCRX(232), 224f, 4);
+									g.DrawString2(message, ANCRX(232), 224f, 4);
 								}
 								if (0 < price)
 								{
@@ -334,7 +334,7 @@ namespace form
 										price = -price;
 									}
 									MyFormBase.apdat_.resCom_.DrawSeb(g, 10f, 223f, 40);
-									ext.util.Lib.DrawCommaNum(g, (long)price, 28f, 224f, 1, (sbyte)1, (sbyte)0, (sbyte)1);
+									ext.util.Lib.DrawCommaNum(g, price, 28f, 224f, 1, 1, 0, 1);
 								}
 							}
 							finally
@@ -396,8 +396,8 @@ namespace form
 				}
 				if (trickExp == null)
 				{
-					MyFormBase.apdat_.resCom_.DrawSeb(g, (float)ANCRX(179), 5f, 69, 0);
-					ext.util.Lib.DrawMater(g, 70, (float)ANCRX(208), 7f, customer.GetPhysicalRatio(), null);
+					MyFormBase.apdat_.resCom_.DrawSeb(g, ANCRX(179), 5f, 69, 0);
+					ext.util.Lib.DrawMater(g, 70, ANCRX(208), 7f, customer.GetPhysicalRatio(), null);
 				}
 				else
 				{
@@ -422,10 +422,10 @@ namespace form
 								attrType = 2;
 							}
 							Customer.DrawParamIcon(g, attrType, itemX, itemY - 4 - 2);
-							MyFormBase.apdat_.resGame_.DrawSeb(g, (float)itemX, (float)(itemY + 6), 51);
+							MyFormBase.apdat_.resGame_.DrawSeb(g, itemX, itemY + 6, 51);
 							if (trickExp[j] < 1000)
 							{
-								ext.util.Lib.DrawCommaNum(g, (long)trickExp[j], (float)(itemX + 28 + 8), (float)(itemY - 2), 2, (sbyte)0, (sbyte)1);
+								ext.util.Lib.DrawCommaNum(g, trickExp[j], itemX + 28 + 8, itemY - 2, 2, 0, 1);
 							}
 							else
 							{
@@ -434,8 +434,8 @@ namespace form
 						}
 						else
 						{
-							MyFormBase.apdat_.resCom_.DrawSeb(g, (float)itemX, 3f, 69, 0);
-							ext.util.Lib.DrawMater(g, 70, (float)itemX, 14f, customer.GetPhysicalRatio(), null);
+							MyFormBase.apdat_.resCom_.DrawSeb(g, itemX, 3f, 69, 0);
+							ext.util.Lib.DrawMater(g, 70, itemX, 14f, customer.GetPhysicalRatio(), null);
 						}
 					}
 				}
@@ -493,7 +493,7 @@ namespace form
 					g.PushOrigin(MyFormBase.view_.GetSideSoftWidth(false), MyFormBase.view_.GetGameHeight() - 26 + 4 + barOffset, false);
 					ext.util.Lib.DrawWide(g, MyFormBase.apdat_.resGame_, 14, 0, 0, MyFormBase.view_.GetGameWidth() - MyFormBase.view_.GetSideSoftWidth(false) * 2);
 					g.SetColor(AppData.COLOR_FONT_BLACK);
-					g.DrawString2(MyFormBase.LT("標高") + " " + ext.util.Lib.GetFt(elevation) + " " + chip.GetElevationRankText(), (float)ANCRX(236), 6f, 4);
+					g.DrawString2(MyFormBase.LT("標高") + " " + ext.util.Lib.GetFt(elevation) + " " + chip.GetElevationRankText(), ANCRX(236), 6f, 4);
 					g.PopOrigin();
 					return true;
 				}
@@ -540,7 +540,7 @@ namespace form
 						int value = pairs[i][1];
 						int itemX = ANCRX(236) - 100 + i * 50;
 						MyFormBase.apdat_.DrawManageIcon(g, itemX, 4f, type, false);
-						MyFormBase.apdat_.DrawNumImage(g, 38, (long)value, (float)(itemX + 16 + 24 + 4), 6f, 0, 4, null, 1f);
+						MyFormBase.apdat_.DrawNumImage(g, 38, value, itemX + 16 + 24 + 4, 6f, 0, 4, null, 1f);
 					}
 				}
 				g.PopOrigin();
@@ -580,11 +580,11 @@ namespace form
 				{
 					if (MyFormBase.apdat_.player_.GetMoney() < cost)
 					{
-						BalloonData.DrawFukidashi(g, 0, 32f, (float)(221 + offsetY + GameForm.loopCounter_ / 12 % 2), false);
+						BalloonData.DrawFukidashi(g, 0, 32f, 221 + offsetY + GameForm.loopCounter_ / 12 % 2, false);
 						cost = -cost;
 					}
-					MyFormBase.apdat_.resCom_.DrawSeb(g, 10f, (float)(223 + offsetY), 40);
-					ext.util.Lib.DrawCommaNum(g, (long)cost, 28f, (float)(224 + offsetY), 1, (sbyte)1, (sbyte)0, (sbyte)1);
+					MyFormBase.apdat_.resCom_.DrawSeb(g, 10f, 223 + offsetY, 40);
+					ext.util.Lib.DrawCommaNum(g, cost, 28f, 224 + offsetY, 1, 1, 0, 1);
 					int costWidth = ext.util.Lib.GetNumWidth(cost) * 8;
 					for (int i = 0; harvestCost != null && i < harvestCost.Length; i++)
 					{
@@ -593,23 +593,23 @@ namespace form
 						Harvest harvest = MyFormBase.apdat_.harvestList_[harvestType];
 						int iconX = 28 + costWidth + 8 + i * 30 + 12;
 						int iconY = 217 + offsetY;
-						harvest.DrawIcon(g, (float)iconX, (float)iconY);
+						harvest.DrawIcon(g, iconX, iconY);
 						int numType = 17;
 						if (harvest.GetNum() < harvestNum)
 						{
 							numType = 22;
 						}
-						MyFormBase.apdat_.resCom_.DrawSeb(g, (float)iconX, (float)(iconY + 16 - 7 + 1 + 5), numType, 13);
-						MyFormBase.apdat_.DrawNumImage(g, numType, (long)harvestNum, (float)(iconX + 16), (float)(iconY + 16 - 7 + 5), 0, 4, null, 1f);
+						MyFormBase.apdat_.resCom_.DrawSeb(g, iconX, iconY + 16 - 7 + 1 + 5, numType, 13);
+						MyFormBase.apdat_.DrawNumImage(g, numType, harvestNum, iconX + 16, iconY + 16 - 7 + 5, 0, 4, null, 1f);
 						if (harvest.GetNum() < harvestNum)
 						{
-							BalloonData.DrawFukidashi(g, 0, (float)(iconX + 8), (float)(221 + offsetY + GameForm.loopCounter_ / 12 % 2), false);
+							BalloonData.DrawFukidashi(g, 0, iconX + 8, 221 + offsetY + GameForm.loopCounter_ / 12 % 2, false);
 						}
 					}
 				}
 				int yofs = 223;
 				g.SetColor(AppData.COLOR_FONT_BLACK);
-				g.DrawString(name, (float)ANCRX(232), (float)(yofs + offsetY), 4);
+				g.DrawString(name, ANCRX(232), yofs + offsetY, 4);
 			}
 			finally
 			{

@@ -31,9 +31,9 @@ namespace form
             int befMin = apdat_.save_.ints[IDX_MIN];
             // IDX_MIN holds seconds since midnight (0..86399), so dividing by 3600 gives the hour,
             // e.g. 45300 -> 12.
-            int befHour = (int)(befMin / 3600);
+            int befHour = befMin / 3600;
             // Minutes inside the current hour: 45300 - 12*3600 = 2100 seconds, / 60 = 35.
-            int befLunarDay = (int)((befMin - (befHour * (60 * 60))) / 60);
+            int befLunarDay = (befMin - (befHour * (60 * 60))) / 60;
             int befDay = apdat_.save_.ints[IDX_DAY];
             int befYear = apdat_.save_.ints[IDX_YEAR];
 
@@ -100,8 +100,8 @@ namespace form
             }
             int newDay = apdat_.save_.ints[IDX_DAY];
             int newMin = apdat_.save_.ints[IDX_MIN];
-            int newHour = (int)(newMin / 3600);
-            int newLunarDay = (int)((newMin - (newHour * (60 * 60))) / 60);
+            int newHour = newMin / 3600;
+            int newLunarDay = (newMin - (newHour * (60 * 60))) / 60;
             // proSec_ is the raw difference of seconds-of-day, so it goes negative when a day
             // boundary was crossed; only proMin_ is wrapped back into range.
             proSec_ = newMin - befMin;
@@ -140,7 +140,7 @@ namespace form
                 // block below.
                 for (int i = 0; i < map.buildAll_.Count; i++)
                 {
-                    Building build = (Building)map.buildAll_[i];
+                    Building build = map.buildAll_[i];
                     if (build.GetModel().IsPisteHarvestChip(true) == false) continue;
                     build.UpdateHarvest();
                 }
@@ -188,7 +188,7 @@ namespace form
                 bool isHarvestInfo = false;
                 for (int i = 0; i < map.buildAll_.Count; i++)
                 {
-                    Building build = (Building)map.buildAll_[i];
+                    Building build = map.buildAll_[i];
                     if (build.GetModel().IsPisteHarvestChip(true) == false) continue;
                     if (build.MonthHarvest())
                     {
@@ -598,7 +598,7 @@ namespace form
             {
                 int[] locations = map.GetCellLocation(drug[0], drug[1]);
 
-                return (ChipBase)map.GetAryBaseChip(locations[0], locations[1]);
+                return map.GetAryBaseChip(locations[0], locations[1]);
             }
             catch (System.Exception)
             {
@@ -927,7 +927,7 @@ namespace form
                                         int w = 27;
                                         int h = 31;
                                         int lx = focus_.drawX_ - w / 2;
-                                        int ly = focus_.drawY_ - h - (int)focus_.drawH_ / 4096;
+                                        int ly = focus_.drawY_ - h - focus_.drawH_ / 4096;
                                         // A tap inside the 27x31 box of the pursued person
                                         // triggers select.
                                         bool isHit = lx < tx && tx < lx + w && ly < ty && ty < ly + h;
@@ -1191,7 +1191,7 @@ namespace form
                     }
                     int lx = chara.drawX_ - w / 2;
                     // drawH_ is fixed point with 4096 as one unit; height raises the hit box.
-                    int ly = chara.drawY_ - h - (int)chara.drawH_ / 4096;
+                    int ly = chara.drawY_ - h - chara.drawH_ / 4096;
                     bool isHit = lx < tx && tx < lx + w && ly < ty && ty < ly + h;
                     if (isHit && chara.Visible())
                     {

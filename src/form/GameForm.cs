@@ -452,10 +452,10 @@ public partial class GameForm : MapFormBase
 		Lib.DrawWide(g, MyFormBase.apdat_.resGame_, 2, 0, 0, MyFormBase.view_.GetGameWidth());
 		MyFormBase.apdat_.resCom_.DrawSeb(g, 2f, 4f, 41, MyFormBase.apdat_.GetSeason(MyFormBase.apdat_.save_.ints[2]));
 		int num = 10;
-		MyFormBase.apdat_.DrawNumImage(g, 59, (long)MyFormBase.apdat_.save_.ints[1], (float)(34 + num), 5f, 0, 4, null, 1f);
-		MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(36 + num), 7f, 59, 10);
-		MyFormBase.apdat_.DrawNumImage(g, 59, (long)MyFormBase.apdat_.save_.ints[2], (float)(68 + num), 5f, 0, 4, null, 1f);
-		MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(70 + num), 7f, 59, 11);
+		MyFormBase.apdat_.DrawNumImage(g, 59, MyFormBase.apdat_.save_.ints[1], 34 + num, 5f, 0, 4, null, 1f);
+		MyFormBase.apdat_.resCom_.DrawSeb(g, 36 + num, 7f, 59, 10);
+		MyFormBase.apdat_.DrawNumImage(g, 59, MyFormBase.apdat_.save_.ints[2], 68 + num, 5f, 0, 4, null, 1f);
+		MyFormBase.apdat_.resCom_.DrawSeb(g, 70 + num, 7f, 59, 11);
 		// save_.ints[3] is a count of seconds. Hours are shown along with minutes rounded down to
 		// 10. For example, 4500 becomes 1 and 10.
 		int num2 = MyFormBase.apdat_.save_.ints[3] / 3600;
@@ -463,12 +463,12 @@ public partial class GameForm : MapFormBase
 		num3 = num3 / 10 * 10;
 		int num4 = 2;
 		num4--;
-		MyFormBase.apdat_.DrawNumImage(g, 58, (long)num2, (float)(104 + num4 + 1), 8f, -1, 4, null, 1f);
-		MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(104 + num4 + 2), 9f, 58, 10);
-		MyFormBase.apdat_.DrawNumImage(g, 58, StringUtil.FormatString(string.Concat(num3), 2, '0'), (float)(124 + num4 + 2), 8f, -1, 4);
+		MyFormBase.apdat_.DrawNumImage(g, 58, num2, 104 + num4 + 1, 8f, -1, 4, null, 1f);
+		MyFormBase.apdat_.resCom_.DrawSeb(g, 104 + num4 + 2, 9f, 58, 10);
+		MyFormBase.apdat_.DrawNumImage(g, 58, StringUtil.FormatString(string.Concat(num3), 2, '0'), 124 + num4 + 2, 8f, -1, 4);
 		int num5 = MyFormBase.view_.GetGameWidth() - 240;
 		g.SetColor((MyFormBase.apdat_.player_.GetMoney() < 0L) ? Graphics.GetColorOfRGB(255, 0, 0) : AppData.COLOR_FONT_BLACK);
-		g.DrawString(MyFormBase.LT("<0>Ｇ", AppData.CommaSeparate(MyFormBase.apdat_.player_.GetMoney())), (float)(233 + num5), 7f, 4);
+		g.DrawString(MyFormBase.LT("<0>Ｇ", AppData.CommaSeparate(MyFormBase.apdat_.player_.GetMoney())), 233 + num5, 7f, 4);
 	}
 	public int[][] UpdateOffscreen()
 	{
@@ -525,7 +525,7 @@ public partial class GameForm : MapFormBase
 			{
 				g.SetRenderMode(1, num, 255 - num);
 				g.SetColor(0, 0, 0);
-				g.FillRect(0f, 0f, (float)MyFormBase.view_.GetGameWidth(), (float)MyFormBase.view_.GetGameHeight());
+				g.FillRect(0f, 0f, MyFormBase.view_.GetGameWidth(), MyFormBase.view_.GetGameHeight());
 				g.SetRenderMode();
 			}
 		}
@@ -610,23 +610,23 @@ public partial class GameForm : MapFormBase
 						int num13 = -Graph.Easing(18 * array2[1], 18 * (array2[1] + 1), 10, array2[2], 80);
 						// The clip shows two 18-pixel rows. Scrolling the pair by 18 per phase
 						// makes each row slide in and then out.
-						g.PushClip((float)num11, (float)(num12 - 36 - 2 + num7), (float)num10, 36f);
+						g.PushClip(num11, num12 - 36 - 2 + num7, num10, 36f);
 						g.PushFont(10);
 						for (int j = 0; j < 2; j++)
 						{
 							int num14 = num11;
 							int num15 = num12 + num13 + j * 18 + num7;
-							MyFormBase.apdat_.resCom_.DrawSeb(g, (float)num14, (float)num15, 79);
-							MyFormBase.apdat_.resWindow_.DrawSeb(g, (float)(num14 + 2), (float)(num15 - 1), 52, 0);
+							MyFormBase.apdat_.resCom_.DrawSeb(g, num14, num15, 79);
+							MyFormBase.apdat_.resWindow_.DrawSeb(g, num14 + 2, num15 - 1, 52, 0);
 							g.SetColor(AppData.COLOR_FONT_BLACK);
 							if (j == 0)
 							{
-								g.DrawString(MyFormBase.LT("実績が達成されました"), (float)(num14 + 15), (float)(num15 + 1));
+								g.DrawString(MyFormBase.LT("実績が達成されました"), num14 + 15, num15 + 1);
 							}
 							else
 							{
 								string str = MyFormBase.apdat_.achieveList_[array2[0]].GetName();
-								g.DrawString(str, (float)(num14 + 19), (float)(num15 + 1));
+								g.DrawString(str, num14 + 19, num15 + 1);
 							}
 						}
 						g.PopFont();
@@ -661,18 +661,18 @@ public partial class GameForm : MapFormBase
 							int num20 = gameHeight + num18 * num17;
 							if (0 < text.Length)
 							{
-								MyFormBase.apdat_.resGame_.DrawSeb(g, (float)num19, (float)num20, 49, k);
+								MyFormBase.apdat_.resGame_.DrawSeb(g, num19, num20, 49, k);
 								g.PushFont(10);
 								g.SetColor(AppData.COLOR_FONT_BLACK);
-								g.DrawString(text, (float)(num19 + 15 - num16 + 8), (float)(num20 + 3));
+								g.DrawString(text, num19 + 15 - num16 + 8, num20 + 3);
 								g.PopFont();
 								num18++;
 							}
 						}
 						if (num18 == 0)
 						{
-							Lib.DrawNumAnime(g, (long)MyFormBase.apdat_.player_.GetResearchPoint(), gameWidth - 3, gameHeight + 4, 4, 38, -1, BuildCommand.NUM_ANIME_TABLE, MyFormBase.apdat_.player_.researchPointAnimeFrame_[0], 1);
-							MyFormBase.apdat_.player_.DrawResearchIcon(g, (float)(gameWidth - 44), (float)(gameHeight + 1));
+							Lib.DrawNumAnime(g, MyFormBase.apdat_.player_.GetResearchPoint(), gameWidth - 3, gameHeight + 4, 4, 38, -1, BuildCommand.NUM_ANIME_TABLE, MyFormBase.apdat_.player_.researchPointAnimeFrame_[0], 1);
+							MyFormBase.apdat_.player_.DrawResearchIcon(g, gameWidth - 44, gameHeight + 1);
 							if (MyFormBase.apdat_.player_.IsFever())
 							{
 								int num21 = gameWidth - 99;
@@ -681,17 +681,17 @@ public partial class GameForm : MapFormBase
 								// state_[8] is measured in units of 64800. The meter shows the
 								// remainder, and the count of full units is drawn as a multiplier
 								// of the count plus 1.
-								Lib.DrawMater(g, MyFormBase.apdat_.resGame_, 53, (float)num21, (float)num22, Lib.GetRatio((long)((int)MyFormBase.apdat_.player_.state_[8] % 64800), 64800L), null);
+								Lib.DrawMater(g, MyFormBase.apdat_.resGame_, 53, num21, num22, Lib.GetRatio((int)MyFormBase.apdat_.player_.state_[8] % 64800, 64800L), null);
 								int num23 = (int)MyFormBase.apdat_.player_.state_[8] / 64800;
 								g.SetColor(111, 0, 0);
 								g.PushFont(12);
-								g.DrawStringBold((0 < num23) ? MyFormBase.LF("11,,-1") : null, "fever", (float)(num21 + boundingRect[2] / 2 + ((0 < num23) ? -10 : 0)), (float)(num22 + boundingRect[3] / 2), Graphics.GetColorOfRGB(255, 255, 255), 34);
+								g.DrawStringBold((0 < num23) ? MyFormBase.LF("11,,-1") : null, "fever", num21 + boundingRect[2] / 2 + ((0 < num23) ? -10 : 0), num22 + boundingRect[3] / 2, Graphics.GetColorOfRGB(255, 255, 255), 34);
 								g.PopFont();
 								if (0 < num23)
 								{
 									Lib.DrawSignNum(g, num23 + 1, num21 + 36 - 6 + 2, num22 + 4, 1, 14, 13);
 								}
-								MyFormBase.apdat_.resGame_.DrawSeb(g, (float)num21, (float)num22, 54);
+								MyFormBase.apdat_.resGame_.DrawSeb(g, num21, num22, 54);
 							}
 							int num24 = (int)MyFormBase.apdat_.player_.state_[7];
 							// Worker rows move down 20 pixels when the spare worker count is shown
@@ -701,12 +701,12 @@ public partial class GameForm : MapFormBase
 							{
 								int num26 = MyFormBase.view_.GetGameWidth() - 40;
 								int num27 = MapFormBase.VIEW_Y + 34 + 2;
-								MyFormBase.apdat_.resGame_.DrawSeb(g, (float)num26, (float)num27, 34);
+								MyFormBase.apdat_.resGame_.DrawSeb(g, num26, num27, 34);
 								num26 += 3;
 								num27 -= 14;
-								MyFormBase.apdat_.DrawNumImage(g, 14, (long)num25, (float)(num26 + 20), (float)num27, 0, 4, null, 1f);
-								MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(num26 + 20), (float)num27, 14, 16);
-								MyFormBase.apdat_.DrawNumImage(g, 14, (long)num24, (float)(num26 + 20 + 7 + 7 + 2), (float)num27, 0, 4, null, 1f);
+								MyFormBase.apdat_.DrawNumImage(g, 14, num25, num26 + 20, num27, 0, 4, null, 1f);
+								MyFormBase.apdat_.resCom_.DrawSeb(g, num26 + 20, num27, 14, 16);
+								MyFormBase.apdat_.DrawNumImage(g, 14, num24, num26 + 20 + 7 + 7 + 2, num27, 0, 4, null, 1f);
 							}
 							for (int l = 0; l < MyFormBase.apdat_.player_.workers_.Count; l++)
 							{
@@ -719,27 +719,27 @@ public partial class GameForm : MapFormBase
 									int num29 = MapFormBase.VIEW_Y + 34 + l * 20 + ((0 < num25) ? 20 : 0) + 2;
 									// The meter shows the used share of the worker's life as a
 									// percentage.
-									int num30 = 100 - Lib.GetRatio((long)worker.life_, (long)worker.GetChipModel().GetLife());
-									Lib.DrawMater(g, 95, (float)(num28 - 2), (float)(num29 - 4), num30, null);
+									int num30 = 100 - Lib.GetRatio(worker.life_, worker.GetChipModel().GetLife());
+									Lib.DrawMater(g, 95, num28 - 2, num29 - 4, num30, null);
 									num28 += 3;
 									num29 -= 15;
-									MyFormBase.apdat_.DrawNumImage(g, 14, (long)devChipNum, (float)(num28 + 20), (float)num29, 0, 4, null, 1f);
-									MyFormBase.apdat_.resCom_.DrawSeb(g, (float)(num28 + 20), (float)num29, 14, 16);
-									MyFormBase.apdat_.DrawNumImage(g, 14, (long)devChipMaxNum, (float)(num28 + 20 + 7 + 7 + 2), (float)num29, 0, 4, null, 1f);
+									MyFormBase.apdat_.DrawNumImage(g, 14, devChipNum, num28 + 20, num29, 0, 4, null, 1f);
+									MyFormBase.apdat_.resCom_.DrawSeb(g, num28 + 20, num29, 14, 16);
+									MyFormBase.apdat_.DrawNumImage(g, 14, devChipMaxNum, num28 + 20 + 7 + 7 + 2, num29, 0, 4, null, 1f);
 									g.PushFont(10);
 									if (MyFormBase.Jp())
 									{
 										g.SetColor(AppData.COLOR_FONT_BLACK);
-										g.DrawString(MyFormBase.LT("開拓中"), (float)(num28 - 19 + 1), (float)(num29 + 1));
+										g.DrawString(MyFormBase.LT("開拓中"), num28 - 19 + 1, num29 + 1);
 										g.SetColor(255, 255, 255);
-										g.DrawString(MyFormBase.LT("開拓中"), (float)(num28 - 19), (float)num29);
+										g.DrawString(MyFormBase.LT("開拓中"), num28 - 19, num29);
 									}
 									else
 									{
 										g.SetColor(AppData.COLOR_FONT_BLACK);
-										g.DrawString(MyFormBase.LT("開拓中"), (float)(num28 - 19 + 1 + 24), (float)(num29 + 1 - 2), 4);
+										g.DrawString(MyFormBase.LT("開拓中"), num28 - 19 + 1 + 24, num29 + 1 - 2, 4);
 										g.SetColor(255, 255, 255);
-										g.DrawString(MyFormBase.LT("開拓中"), (float)(num28 - 19 + 24), (float)(num29 - 2), 4);
+										g.DrawString(MyFormBase.LT("開拓中"), num28 - 19 + 24, num29 - 2, 4);
 									}
 									g.PopFont();
 								}
@@ -776,16 +776,16 @@ public partial class GameForm : MapFormBase
 			if (MyFormBase.apdat_.player_.weatherFrame_ < 30)
 			{
 				int num32 = Graph.Easing(0, -22, 30, MyFormBase.apdat_.player_.weatherFrame_, 80);
-				g.PushClip((float)num31, (float)num9, 22f, 22f);
+				g.PushClip(num31, num9, 22f, 22f);
 				for (int n = 0; n < 2; n++)
 				{
-					MyFormBase.apdat_.resCom_.DrawSeb(g, (float)num31, (float)(num9 + n * 22 + num32), 71, (n == 0) ? MyFormBase.apdat_.player_.weather_ : MyFormBase.apdat_.player_.weatherNext_);
+					MyFormBase.apdat_.resCom_.DrawSeb(g, num31, num9 + n * 22 + num32, 71, (n == 0) ? MyFormBase.apdat_.player_.weather_ : MyFormBase.apdat_.player_.weatherNext_);
 				}
 				g.PopClip();
 			}
 			else
 			{
-				MyFormBase.apdat_.resCom_.DrawSeb(g, (float)num31, (float)num9, 71, MyFormBase.apdat_.player_.weather_);
+				MyFormBase.apdat_.resCom_.DrawSeb(g, num31, num9, 71, MyFormBase.apdat_.player_.weather_);
 			}
 			if (this.state_ == 11 && !this.captured_)
 			{
@@ -794,9 +794,9 @@ public partial class GameForm : MapFormBase
 				int num34 = sprite[5];
 				int x = (MyFormBase.view_.GetGameWidth() - num33) / 2;
 				int num35 = MyFormBase.view_.GetGameHeight() - num34 - 12;
-				MyFormBase.apdat_.resWindow_.DrawSeb(g, (float)x, (float)num35, 15, 1);
+				MyFormBase.apdat_.resWindow_.DrawSeb(g, x, num35, 15, 1);
 				g.SetColor(20, 20, 255);
-				g.DrawString(MyFormBase.LT("撮影"), x + num33 / 2, (float)(num35 + num34 / 2 - (MyFormBase.En() ? 1 : 0)), 34);
+				g.DrawString(MyFormBase.LT("撮影"), x + num33 / 2, num35 + num34 / 2 - (MyFormBase.En() ? 1 : 0), 34);
 				this.AddTouch(g, x, num35, num33, num34, MyFormBase.Click(0, 0, 1));
 			}
 		}

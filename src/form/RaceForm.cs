@@ -536,7 +536,7 @@ public class RaceForm : MapFormBase {
 		}
 
 		for ( int i = dashHeal_.Count-1; 0 <= i; i-- ) {
-			int[] dat = (int[])dashHeal_[i];
+			int[] dat = dashHeal_[i];
 			if ( dat[3] == 0 ) {
 				dat[2]++;
 				if ( 10 < dat[2] ) {
@@ -931,7 +931,7 @@ public class RaceForm : MapFormBase {
 		g.PushFont(10);
 		DrawShadowString(g, LT("ゴールまで"), 6f, 4f, 1);
 		Lib.DrawCommaNumSeb_ = 38;
-		Lib.DrawCommaNum(g, (long)(int)Lib.ChangeFt(dce), 89f, 4f, 4);
+		Lib.DrawCommaNum(g, (int)Lib.ChangeFt(dce), 89f, 4f, 4);
 		DrawShadowString(g, Lib.GetFtUnit(), 91f, 4f, 1);
 		g.PopFont();
 

@@ -416,7 +416,7 @@ namespace form {
 				int type = sprite[1];
 				if(type == -2) {
 					int alpha = (int)((sprite[11] & 0xFF000000) >> 24);
-					int col2 = (int)(sprite[11] & 0xFFFFFF);
+					int col2 = sprite[11] & 0xFFFFFF;
 					int r = (col2 & 0xff0000) >> 16;
 					int gg = (col2 & 0x00ff00) >> 8;
 					int b = (col2 & 0x0000ff);

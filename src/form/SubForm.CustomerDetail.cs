@@ -211,7 +211,7 @@ namespace form {
                 int viewY = (MapFormBase.VIEW_Y - MyFormBase.apdat_.frmGame_.camY_);
                 for (int i = 0; (i < this.mapchips_.Count); i++) {
                     int[] pos = this.mapchips_[i].GetCellCenter();
-                    MyFormBase.apdat_.DrawEffect(g, ((float)((pos[0] + viewX))), ((float)((pos[1] + viewY))), 0, this.frame_);
+                    MyFormBase.apdat_.DrawEffect(g, (pos[0] + viewX), (pos[1] + viewY), 0, this.frame_);
                 }
             }
         }
@@ -250,9 +250,9 @@ namespace form {
             MyFormBase.apdat_.resWindow_.DrawSeb(g, 11f, 25f, 21);
             g.SetColor(main.AppData.COLOR_FONT_BLACK);
             if ((this.select_ == 0)) {
-                g.DrawString(customer.name_, ((float)((aryInfo[0] + 12))), 28f, 1);
-                g.DrawString2(game.map.Map.ELEVATION_LIST[this.human_.GetClassLevel()], (float)(((aryInfo[0] 
-                                + (aryInfo[2] - 12)))), ((float)(28)), 4);
+                g.DrawString(customer.name_, (aryInfo[0] + 12), 28f, 1);
+                g.DrawString2(game.map.Map.ELEVATION_LIST[this.human_.GetClassLevel()], ((aryInfo[0]
+                                + (aryInfo[2] - 12))), 28, 4);
             }
             else {
                 g.DrawString(MyFormBase.LT("レンタルしている装備品"), 112f, 28f, 2);
@@ -262,7 +262,7 @@ namespace form {
             }
             if ((this.select_ == 0)) {
                 MyFormBase.apdat_.resWindow_.DrawSeb(g, 18f, 43f, 36, customer.gender_);
-                customer.DrawBody(g, 58f, 72f, 11, 0, 1, -1, ((data.Food)(null)), ((System.Collections.Generic.List<int>)(null)), -1, 0, ((System.Collections.Generic.List<int>)(null)));
+                customer.DrawBody(g, 58f, 72f, 11, 0, 1, -1, null, null, -1, 0, null);
                 // The touch id is 917504 (0xE0000) ORed with the item index, so 917512 selects
                 // item 8, the portrait.
                 this.AddTouch(g, 18, 43, 80, 30, MyFormBase.Drug(917512, ((sbyte)((this.value1_ == 8) ? 0 : 1)), 1));
@@ -282,14 +282,14 @@ namespace form {
                     data.Customer.DrawParamIcon(g, paramNo, (x - 3 + 6), (by - 1));
                     g.SetColor(main.AppData.COLOR_FONT_BLACK);
                     g.PushFont(10);
-                    g.DrawString(paramName, ((float)(((x + 16 
-                                        + 6)))), ((float)(by)));
+                    g.DrawString(paramName, ((x + 16
+                                        + 6)), by);
                     g.PopFont();
-                    MyFormBase.apdat_.DrawNumImage(g, 15, this.human_.GetParam(paramNo), 98, ((float)(by)), 0, 4);
+                    MyFormBase.apdat_.DrawNumImage(g, 15, this.human_.GetParam(paramNo), 98, by, 0, 4);
                     this.AddTouch(g, ((x + 4) 
                                     - 2), (by - 2), 84, 16, MyFormBase.Drug((917504 | ary[i]), ((sbyte)((this.value1_ == ary[i]) ? 0 : 1)), 1));
                     if ((this.value1_ == ary[i])) {
-                        MyFormBase.apdat_.resWindow_.DrawSeb(g, ((float)((x - 12))), ((float)(by)), 67);
+                        MyFormBase.apdat_.resWindow_.DrawSeb(g, (x - 12), by, 67);
                     }
                 }
                 int[] ary2 = new int[4] {
@@ -322,9 +322,9 @@ namespace form {
                     MyFormBase.apdat_.DrawStateIcon(g, (x - 3), (by - 1), iconType);
                     g.SetColor(main.AppData.COLOR_FONT_BLACK);
                     g.PushFont(10);
-                    g.DrawString(name, ((float)(((x + 16 - 2)))), 
-                            ((float)((((by + 2) 
-                                            - 1)))));
+                    g.DrawString(name, ((x + 16 - 2)),
+                            (((by + 2)
+                                            - 1)));
                     g.PopFont();
                     if ((iconType == 3)) {
                         ext.util.Lib.DrawMoney(g, this.human_.money_, (x + 16 + 68 + 12), (by + 1), 4, 1);
@@ -337,9 +337,9 @@ namespace form {
                         int max = (this.human_.GetPhysicalMax() / 250);
                         int bx = (x + 50 + 23 - 6);
                         int numY = (by + 1);
-                        MyFormBase.apdat_.resCom_.DrawSeb(g, ((float)(bx)), ((float)(numY)), 15, 16);
-                        MyFormBase.apdat_.DrawNumImage(g, 15, (cur + 100), ((float)(bx)), ((float)(numY)), 0, 4);
-                        MyFormBase.apdat_.DrawNumImage(g, 15, (max + 100), (((float)(bx)) + 6), ((float)(numY)), 0, 1);
+                        MyFormBase.apdat_.resCom_.DrawSeb(g, bx, numY, 15, 16);
+                        MyFormBase.apdat_.DrawNumImage(g, 15, (cur + 100), bx, numY, 0, 4);
+                        MyFormBase.apdat_.DrawNumImage(g, 15, (max + 100), (((float)(bx)) + 6), numY, 0, 1);
                     }
                     else if ((iconType == 11)) {
                         ext.util.Lib.DrawMater(g, 44, (((float)(x)) + 16 + 2 + 4 + 22 + 6), (((float)(by)) + 1), this.human_.GetHungryRatio());
@@ -349,8 +349,8 @@ namespace form {
                     }
                     this.AddTouch(g, (x - 1), (by - 2), 102, 16, MyFormBase.Drug((917504 | ary2[i]), ((sbyte)((this.value1_ == ary2[i]) ? 0 : 1)), 1));
                     if ((this.value1_ == ary2[i])) {
-                        MyFormBase.apdat_.resWindow_.DrawSeb(g, ((float)(((x - 12) 
-                                            - 1))), ((float)(by)), 67);
+                        MyFormBase.apdat_.resWindow_.DrawSeb(g, ((x - 12)
+                                            - 1), by, 67);
                     }
                 }
                 int[] aryX = new int[2] {
@@ -361,7 +361,7 @@ namespace form {
                     int y = (112 + ((i * 21) + 4));
                     g.PushFont(10);
                     g.SetColor(main.AppData.COLOR_FONT_BLACK);
-                    g.DrawString(((i == 0) ? MyFormBase.LT("ｽｷｰ興味") : MyFormBase.LT("満足")), ((float)(x)), ((float)(y)));
+                    g.DrawString(((i == 0) ? MyFormBase.LT("ｽｷｰ興味") : MyFormBase.LT("満足")), x, y);
                     g.PopFont();
                     int ratio = ((i == 0) ? customer.GetInterestRatio() : customer.GetSatisfactionRatio());
                     int color = ((i == 0) ? kairo.unity.ui.Graphics.GetColorOfRGB(0, 126, 255) : kairo.unity.ui.Graphics.GetColorOfRGB(255, 126, 0));
@@ -370,8 +370,8 @@ namespace form {
                     this.AddTouch(g, ((x - 1) 
                                     - 2), (y - 2), 196, 16, MyFormBase.Drug((917504 | aryX[i]), ((sbyte)((this.value1_ == aryX[i]) ? 0 : 1)), 1));
                     if ((this.value1_ == aryX[i])) {
-                        MyFormBase.apdat_.resWindow_.DrawSeb(g, ((float)((((x - 12) 
-                                            - 1) - 2))), ((float)(y)), 67);
+                        MyFormBase.apdat_.resWindow_.DrawSeb(g, (((x - 12)
+                                            - 1) - 2), y, 67);
                     }
                 }
                 g.SetColor(main.AppData.COLOR_FONT_BLACK);
@@ -410,14 +410,14 @@ namespace form {
                     int bx = 28;
                     int by = (43 + ((i * 22) + 4));
                     g.SetColor(main.AppData.COLOR_FONT_BLACK);
-                    g.DrawString(data.Customer.EQUIP_LIST[i], ((float)(((bx + 12)))), 
-                            ((float)(by)), 2);
+                    g.DrawString(data.Customer.EQUIP_LIST[i], ((bx + 12)),
+                            by, 2);
                     if ((ski != null)) {
                         ski.DrawIcon(g, (bx + 30 + 2), (by - 4));
-                        g.DrawString(ski.name_, ((float)(((bx + 30 + 30)))), ((float)(by)));
+                        g.DrawString(ski.name_, ((bx + 30 + 30)), by);
                     }
                     else {
-                        g.DrawString("------", ((float)(((bx + 30 + 30)))), ((float)(by)));
+                        g.DrawString("------", ((bx + 30 + 30)), by);
                     }
                 }
                 g.SetColor(main.AppData.COLOR_FONT_BLACK);
@@ -426,8 +426,8 @@ namespace form {
             // Draws the empty bar background first. The level row for every ski param is then
             // drawn on top of it, in the same origin.
             this.DrawUnderBarText(g, string.Empty);
-            g.PushOrigin(((float)(MyFormBase.view_.GetSideSoftWidth(false))), 
-                    ((float)((MyFormBase.view_.GetGameHeight() - 26))));
+            g.PushOrigin(MyFormBase.view_.GetSideSoftWidth(false),
+                    (MyFormBase.view_.GetGameHeight() - 26));
             int wBar = (MyFormBase.view_.GetGameWidth() - (MyFormBase.view_.GetSideSoftWidth(false) * 2));
             int spare = (wBar - 170);
             // Centres a 170-pixel-wide row inside the bar. For example, a bar 320 wide leaves 150
@@ -438,45 +438,45 @@ namespace form {
                 int x = (bx2 + (i * 60));
                 int y = (topY + 2 + 4);
                 data.Customer.DrawParamIcon(g, i, x, y);
-                MyFormBase.apdat_.resCom_.DrawSeb(g, ((float)((x + 16))), ((float)((y + 4))), 73);
+                MyFormBase.apdat_.resCom_.DrawSeb(g, (x + 16), (y + 4), 73);
                 if (customer.lvo_[i].IsLvMax()) {
-                    MyFormBase.apdat_.resCom_.DrawSeb(g, ((float)((((x + 16) + 16)))), ((float)(
-                                        ((y + 2) + 4))), 74);
+                    MyFormBase.apdat_.resCom_.DrawSeb(g, (((x + 16) + 16)),
+                                        ((y + 2) + 4), 74);
                 }
                 else {
-                    MyFormBase.apdat_.DrawNumImage(g, 15, customer.lvo_[i].lv_, ((float)((x + 16 + 16 + 12 + 4))), ((float)((y + 2))), 0, 4);
+                    MyFormBase.apdat_.DrawNumImage(g, 15, customer.lvo_[i].lv_, (x + 16 + 16 + 12 + 4), (y + 2), 0, 4);
                 }
                 int hx = (x + 2);
                 int hy = ((y + 16) - 2);
                 int hw = 45;
                 int hh = 3;
                 g.SetColor(0, 0, 0);
-                g.FillRect(((float)(hx)), ((float)(hy)), ((float)(hw)), ((float)(hh)));
+                g.FillRect(hx, hy, hw, hh);
                 // Experience bar width is a percentage of 45 pixels; for example, 50% gives 22.
                 // Nothing is filled at 0.
                 int hw2 = (hw * customer.lvo_[i].GetNextExpRatio() / 100);
                 if ((0 < hw2)) {
                     g.SetColor(0, 255, 0);
-                    g.FillRect(((float)(hx)), ((float)(hy)), ((float)(hw2)), ((float)(hh)));
+                    g.FillRect(hx, hy, hw2, hh);
                 }
             }
             g.PopOrigin();
         }
         
         private void DrawUnderBarText(kairo.unity.ui.Graphics g, string text, string text2 = null) {
-            g.PushOrigin(((float)(MyFormBase.view_.GetSideSoftWidth(false))), ((float)(
-                            ((MyFormBase.view_.GetGameHeight() - 26)))));
+            g.PushOrigin(MyFormBase.view_.GetSideSoftWidth(false),
+                            ((MyFormBase.view_.GetGameHeight() - 26)));
             int wBar = (MyFormBase.view_.GetGameWidth() - (MyFormBase.view_.GetSideSoftWidth(false) * 2));
             ext.util.Lib.DrawWide(g, MyFormBase.apdat_.resGame_, 14, 0, 0, wBar);
             g.SetColor(main.AppData.COLOR_FONT_BLACK);
             // With a single text it is drawn centred. With two, the first is left-aligned and the
             // second right-aligned, 12 pixels from each edge.
             if ((text2 == null)) {
-                g.DrawString(text, ((float)((wBar / 2))), 13f, 34);
+                g.DrawString(text, (wBar / 2), 13f, 34);
             }
             else {
                 g.DrawString(text, 12f, 13f, 33);
-                g.DrawString(text2, ((float)((wBar - 12))), 13f, 36);
+                g.DrawString(text2, (wBar - 12), 13f, 36);
             }
             g.PopOrigin();
         }
@@ -527,7 +527,7 @@ namespace form {
             int h = 173;
             this.DrawWindow(g, w, h, 0, MyFormBase.WINDOW_OFFSET_Y, MyFormBase.LT("イベント"));
             int[] sprCut = this.resEvent_.seb[0].GetSprite(0, 1);
-            g.SetClip(((float)((22 + sprCut[6]))), ((float)((23 + sprCut[7]))), ((float)(sprCut[4])), ((float)(sprCut[5])));
+            g.SetClip((22 + sprCut[6]), (23 + sprCut[7]), sprCut[4], sprCut[5]);
             int[][] sprites = this.resEvent_.seb[0].GetSprites(this.frame_);
             for (int i = 0; (i < sprites.GetLength(0)); i++) {
                 sprCut = sprites[i];
@@ -552,9 +552,9 @@ namespace form {
                             int offsetX = 0;
                             int offsetY = 0;
                             cus.GetHeadOffset(ref offsetX, ref offsetY, sprCut[2], sprCut[4], sprCut[8]);
-                            ext.util.Lib.DrawSprite(g, MyFormBase.apdat_.resHead_.img[cus.imgHead_], sprCut, ((float)(((22 - cOfs) 
-                                                + ((20 * j) + offsetX)))), ((float)((23 
-                                                + offsetY))));
+                            ext.util.Lib.DrawSprite(g, MyFormBase.apdat_.resHead_.img[cus.imgHead_], sprCut, ((22 - cOfs)
+                                                + ((20 * j) + offsetX)), (23
+                                                + offsetY));
                         }
                         continue;
                     }
@@ -562,8 +562,8 @@ namespace form {
                         int cOfs = (20 * (this.findCustomer_.Count - 1));
                         for (int j = 0; (j < this.findCustomer_.Count); j++) {
                             data.Customer cus = this.findCustomer_[j];
-                            ext.util.Lib.DrawSprite(g, MyFormBase.apdat_.resBody_.img[cus.GetBodyImgID()], sprCut, ((float)(((22 - cOfs) 
-                                                + (20 * j)))), 23f);
+                            ext.util.Lib.DrawSprite(g, MyFormBase.apdat_.resBody_.img[cus.GetBodyImgID()], sprCut, ((22 - cOfs)
+                                                + (20 * j)), 23f);
                         }
                         continue;
                     }
@@ -576,8 +576,8 @@ namespace form {
                         }
                         g.SetColor(20, 20, 255);
                         data.BalloonData.DrawFukidashi(g, 119, ((22 
-                                            + sprCut[6]) + (sprCut[4] / 2)), ((float)(((23 
-                                            + sprCut[7]) + sprCut[5]))), false);
+                                            + sprCut[6]) + (sprCut[4] / 2)), ((23
+                                            + sprCut[7]) + sprCut[5]), false);
                         continue;
                     }
                     else if ((type2 == 5)) {

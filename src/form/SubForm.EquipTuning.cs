@@ -257,7 +257,7 @@ namespace form {
 			for (int i = 0; i < data.Ski.PARAM_LIST.Length + 1; i++) {
 				if (i == 0) {
 					apdat_.resWindow_.DrawSeb (g, x, y, 34);
-					apdat_.DrawNumImage (g, 38, (long)equip.GetBoostPoint (), x + 12 + 1 + 28, y + 2, 0, 4, null, 1.0f);
+					apdat_.DrawNumImage (g, 38, equip.GetBoostPoint(), x + 12 + 1 + 28, y + 2, 0, 4, null, 1.0f);
 					x += 39;
 				} else {
 					int paramIndex = i - 1;
@@ -266,7 +266,7 @@ namespace form {
 					if (param < 0) {
 						ext.util.Lib.DrawSignNum (g, param, x + 15 + 2 + 28, y + 2, 4, 13, 15);
 					} else {
-						apdat_.DrawNumImage (g, 15, (long)equip.GetParam (paramIndex), x + 15 + 2 + 28, y + 2, 0, 4, null, 1.0f);
+						apdat_.DrawNumImage (g, 15, equip.GetParam(paramIndex), x + 15 + 2 + 28, y + 2, 0, 4, null, 1.0f);
 					}
 					x += 56;
 				}
@@ -580,7 +580,7 @@ namespace form {
 			if (equip_.lvo_.IsLvMax ()) {
 				apdat_.resCom_.DrawSeb (g, expRectArrowX + 12 + 2, expRectArrowY + 1, 74);
 			} else {
-				apdat_.DrawNumImage (g, 17, (long)equip_.lv_, expRectArrowX + expRectMarginX, expRectArrowY+1, 0, 4, null, 1.0f);
+				apdat_.DrawNumImage (g, 17, equip_.lv_, expRectArrowX + expRectMarginX, expRectArrowY+1, 0, 4, null, 1.0f);
 			}
 
 			g.PushClip (expRectX, expRectY, expRectWidth, expRectHeight);
@@ -673,7 +673,7 @@ namespace form {
 
 			apdat_.resWindow_.DrawSeb (g, 109, 3, 34);
 			g.DrawString (LT ("加速回数"), 127, 6);
-			apdat_.DrawNumImage (g, 38, (long)equip_.GetBoostPoint (), 190, 6, 0, 4, null, 1.0f);
+			apdat_.DrawNumImage (g, 38, equip_.GetBoostPoint(), 190, 6, 0, 4, null, 1.0f);
 			DrawTuneBonus (g, 152, -4, 1);
 
 			// Maps param index 0-2 to bonus slots 2-4, matching the bonus_ and AddTuneEffect slot
@@ -688,7 +688,7 @@ namespace form {
 				if (param < 0) {
 					Lib.DrawCommaNum (g, param, 62 + offsetX + 4, 28 + offsetY, 4, 1, 1, 0);
 				} else {
-					apdat_.DrawNumImage (g, 15, (long)equip_.GetParam (i), 62 + offsetX + 4, 28 + offsetY, 0, 4, null, 1.0f);
+					apdat_.DrawNumImage (g, 15, equip_.GetParam(i), 62 + offsetX + 4, 28 + offsetY, 0, 4, null, 1.0f);
 				}
 				DrawTuneBonus (g, 3 + offsetX + 30, 27 + offsetY - 1 - 8, createOffsetList [i]);
 			}

@@ -623,7 +623,7 @@ namespace form
 			int w0 = 199, h0 = 16;
 			// The building this screen was opened for is highlighted with a reference comparison,
 			// so it stays marked after sorting.
-			if( (object) building == (object) build_ ) {
+			if(building == build_) {
 				g.SetColor( 200, 255, 200 );
 				g.FillRect( x+2, y+2-1, 195, 16 );
 			}

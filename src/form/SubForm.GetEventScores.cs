@@ -781,7 +781,7 @@ namespace form
 				ChipModel m0 = (ChipModel)os[0];
 				int[] p = (int[])os[1];
 				LiftModel l = (LiftModel)os[2];
-				dialog_ = CreateBuildListPage2(m0 != null ? (object)m0 : l);
+				dialog_ = CreateBuildListPage2(m0 != null ? m0 : l);
 				return Push(dialog_);
 			}
 			if (apdat_.IsPushSoftLabel(3) == true)

@@ -645,7 +645,7 @@ namespace form
                 }
                 harvest.DrawIcon(g, 96, 96, 1f, false);
                 g.SetColor(AppData.COLOR_FONT_BLACK);
-                g.DrawString((long)value1_, 112, 98);
+                g.DrawString(value1_, 112, 98);
                 DrawLRPanel(g, 87, 96, 50, 2, 3, 0);
                 g.SetColor(AppData.COLOR_FONT_BLACK);
                 g.DrawString(harvest.createExplain_, 112, 120, 2);

@@ -471,7 +471,7 @@ namespace form
 					}
 					MyFormBase.apdat_.resCom_.DrawSeb(g, x + 185 - 9 + iconOffsetX, y + 4 + iconOffsetY, 15, sign);
 				}
-				MyFormBase.apdat_.DrawNumImage(g, 15, (long)value, (float)(x + 185 + offsetX), (float)(y + 4), 0, 4, null, 1f);
+				MyFormBase.apdat_.DrawNumImage(g, 15, value, x + 185 + offsetX, y + 4, 0, 4, null, 1f);
 			}
 			g.SetColor(200, 200, 200);
 			g.FillRect(x + 2, y + 14 + 1, 207, 1);

@@ -372,7 +372,7 @@ namespace form {
 				text = text + " " + racer_[value1_].GetName();
 				int num2 = g.StringWidth(text);
 				int x2 = px + (WIDTH - num2) / 2;
-				int y2 = (int) (py + 24);
+				int y2 = py + 24;
 				if(processStep_ == 1) {
 					// In step 1 the caption types out over 20 frames, one share of characters at a
 					// time.
@@ -387,7 +387,7 @@ namespace form {
 					g.DrawString(text, x2, y2);
 				}
 				// The "next" marker blinks, switching every 12 loop ticks.
-				if(processStep_ == 2 && (int) ((float) loopCounter_ / 12f) % 2 == 0) {
+				if(processStep_ == 2 && (int) (loopCounter_ / 12f) % 2 == 0) {
 					apdat_.resCom_.DrawSeb(g, px + WIDTH - 14, py + HEIGHT - 3, 4);
 				}
 			}

@@ -33,13 +33,13 @@ namespace form
 				}
 			}
 			g.PushFont(10);
-			g.DrawString(LT("<0>/<1>達成", num + "\t" + this.scrollList_.list_.Count), (float)(box[0] + box[2]), (float)(box[1] - 14), 4);
+			g.DrawString(LT("<0>/<1>達成", num + "\t" + this.scrollList_.list_.Count), box[0] + box[2], box[1] - 14, 4);
 			g.PopFont();
 			this.scrollList_.DrawScrollBar(g, 215, 37, 130, true, true);
 			this.scrollList_.DrawList(g, 12, 39, 1, 39, 221, 129, new ScrollList.DrawItem(this.DrawListBox), false, false, true);
 			if (this.scrollList_.list_.Count <= 0) {
 				g.SetColor(main.AppData.COLOR_FONT_BLACK);
-				g.DrawString(LT("実績はありません"), 112f, (float)(box[1] + 24), 2);
+				g.DrawString(LT("実績はありません"), 112f, box[1] + 24, 2);
 			}
 			Achieve selectItem = this.scrollList_.GetSelectItem<Achieve>();
 			if (selectItem == null) {
@@ -49,7 +49,7 @@ namespace form
 			int num2 = MyFormBase.view_.GetGameWidth() - MyFormBase.view_.GetSideSoftWidth(false) * 2;
 			Lib.DrawWide(g, apdat_.resGame_, 14, 0, 0, num2);
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
-			g.DrawString(selectItem.explain_, (float)(num2 / 2), (float)(12 - 5), 2);
+			g.DrawString(selectItem.explain_, num2 / 2, 12 - 5, 2);
 		}
 		private void InitBuildList()
 		{
@@ -95,8 +95,8 @@ namespace form
 				}
 			}
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
-			g.DrawString(LT("<0>の総数", model.name_), (float)(6 + 6), (float)(6 + 151));
-			g.DrawString(LT("", num2), (float)(box[0] + box[2]), (float)(6 + 151), 4);
+			g.DrawString(LT("<0>の総数", model.name_), 6 + 6, 6 + 151);
+			g.DrawString(LT("", num2), box[0] + box[2], 6 + 151, 4);
 		}
 		private void InitRankUp()
 		{
@@ -145,12 +145,12 @@ namespace form
 			data.Rank rank = apdat_.player_.rank_;
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, kairo.unity.util.StringUtil.Replace(LT("<0>ランクアップ"), apdat_.player_.saveName_));
 			apdat_.DrawBox(g, 9, 6 + 19, 209, 113, false);
-			apdat_.resWindow_.DrawSeb(g, (float)(6 + 4), (float)(6 + 22), 30, 0);
+			apdat_.resWindow_.DrawSeb(g, 6 + 4, 6 + 22, 30, 0);
 			for (int j = 0; j < 2; j++) {
 				for (int k = 0; k < 3; k++) {
 					int x = ((j == 0) ? 38 : 146) + k * 15;
 					int y = 27;
-					apdat_.resWindow_.DrawSeb(g, (float)x, (float)y, 61, 2 + j);
+					apdat_.resWindow_.DrawSeb(g, x, y, 61, 2 + j);
 				}
 			}
 			g.SetColor(29, 32, 136);
@@ -173,10 +173,10 @@ namespace form
 				g.DrawRect(num2 + 155, num3 - 4, 19f, 19f);
 				g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
 				g.FillRect(num2 + 155 + 1, num3 - 4 + 1, 18f, 18f);
-				apdat_.resWindow_.DrawSeb(g, (float)(num2 + 155 + 3), (float)(num3 - 4 + 3), 55, (!flag) ? 1 : 0);
+				apdat_.resWindow_.DrawSeb(g, num2 + 155 + 3, num3 - 4 + 3, 55, (!flag) ? 1 : 0);
 			}
 			apdat_.DrawBox(g, 9, 6 + 136, 209, 24, false);
-			apdat_.resWindow_.DrawSeb(g, 25f, (float)(6 + 139), 61, 1);
+			apdat_.resWindow_.DrawSeb(g, 25f, 6 + 139, 61, 1);
 			g.SetColor(24, 33, 140);
 			g.DrawString(LT("申請費用"), 6 + 46, 6 + 143);
 			long oldCost = rank.requestCost_;
@@ -348,7 +348,7 @@ namespace form
 			int[] scr = array[1];
 			if (select && this.processStep_ == 1) {
 				g.SetColor(main.AppData.COLOR_COMMAND_BG);
-				g.FillRect((float)x, (float)y, 199f, 30f);
+				g.FillRect(x, y, 199f, 30f);
 			}
 			if (array2[0] == 0) {
 				x += kairo.unity.graph.Graph.Easing(-199, 0, 20, array2[1], 80);
@@ -356,20 +356,20 @@ namespace form
 			else if (array2[0] == 1 || array2[0] == 2) {
 				int num = x + 10 + 173;
 				int num2 = y + 2 + 14;
-				apdat_.resCom_.DrawSeb(g, (float)(num - 14), (float)(num2 - 6), 6);
+				apdat_.resCom_.DrawSeb(g, num - 14, num2 - 6, 6);
 				if (array2[0] == 1) {
-					apdat_.DrawEffect(g, (float)num, (float)num2, 5, array2[1]);
+					apdat_.DrawEffect(g, num, num2, 5, array2[1]);
 				}
 			}
 			string str = Get.DrawIcon(g, x + 10 - 4, y + 2, scr, true);
 			g.SetColor(29, 32, 136);
 			g.PushFont(11);
-			g.DrawString2(str, (float)(x + 10 + 34 - 4), (float)(y + 15), 32);
+			g.DrawString2(str, x + 10 + 34 - 4, y + 15, 32);
 			g.PopFont();
 			g.SetColor(62, 67, 75);
-			g.FillRect((float)x, (float)(y + 31), 199f, 1f);
+			g.FillRect(x, y + 31, 199f, 1f);
 			if (select && this.processStep_ == 1) {
-				apdat_.resCom_.DrawSeb(g, (float)(x + 199), (float)(y + 15), 2);
+				apdat_.resCom_.DrawSeb(g, x + 199, y + 15, 2);
 			}
 			return new int[] {
 				199,
@@ -398,7 +398,7 @@ namespace form
 				bool flag = num == apdat_.GetSeason();
 				g.SetColor((this.tab_ != num) ? kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255) : main.AppData.COLOR_FONT_BLACK);
 				g.PushFont(11);
-				g.DrawString2(main.AppData.SEASON_LIST[num], x + (float)(num2 / 2) + (float)((!flag) ? 0 : 10), y + (float)(num3 / 2) - 2f, 34);
+				g.DrawString2(main.AppData.SEASON_LIST[num], x + num2 / 2 + ((!flag) ? 0 : 10), y + num3 / 2 - 2f, 34);
 				g.PopFont();
 				if (flag) {
 					apdat_.resCom_.DrawSeb(g, x + 2f, y + 2f, 41, num);
@@ -453,9 +453,9 @@ namespace form
 			if (this.page_ == 0) {
 				int[] box = apdat_.DrawBox(g, 67, 36, 6 + 139, 6 + 126, false);
 				g.SetColor(128, 128, 128);
-				g.DrawString(LT("所持数"), (float)(box[0] + box[2] - 4), (float)(6 + 17), 4);
+				g.DrawString(LT("所持数"), box[0] + box[2] - 4, 6 + 17, 4);
 				for (int i = 0; i < main.AppData.SEASON_LIST.Length; i++) {
-					this.button_.Draw(g, (float)(6 + 8), (float)(box[1] + i * 36), MyFormBase.Enter(1703936 | i), new int[] {
+					this.button_.Draw(g, 6 + 8, box[1] + i * 36, MyFormBase.Enter(1703936 | i), new int[] {
 						i
 					});
 				}
@@ -465,8 +465,8 @@ namespace form
 			else {
 				int[] box = apdat_.DrawBox(g, 10, 36, 6 + 197, 6 + 126, false);
 				g.SetColor(128, 128, 128);
-				g.DrawString(LT("所持数"), (float)(box[0] + box[2] - 4 - 60), (float)(6 + 17), 4);
-				g.DrawString(LT("獲得時期"), (float)(box[0] + box[2] - 4), (float)(6 + 17), 4);
+				g.DrawString(LT("所持数"), box[0] + box[2] - 4 - 60, 6 + 17, 4);
+				g.DrawString(LT("獲得時期"), box[0] + box[2] - 4, 6 + 17, 4);
 				this.scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1], box[3], true, true);
 				this.scrollList_.DrawList(g, box[0] + 4, box[1] + 8, box[0], box[1] + 2, box[2], box[3] - 4, new ScrollList.DrawItem(this.DrawHarvestInfoBox), false, true, true);
 			}
@@ -477,27 +477,27 @@ namespace form
 			int num2 = 20;
 			if (obj is int) {
 				data.Harvest harvest = apdat_.harvestList_[(int)obj];
-				harvest.DrawIcon(g, (float)x, (float)y);
+				harvest.DrawIcon(g, x, y);
 				g.SetColor(main.AppData.COLOR_FONT_BLACK);
-				g.DrawString(harvest.name_, (float)(x + num2), (float)(y + 4));
+				g.DrawString(harvest.name_, x + num2, y + 4);
 				g.SetColor((harvest.find_ != 1) ? main.AppData.COLOR_FONT_BLACK : kairo.unity.ui.Graphics.GetColorOfRGB(128, 128, 128));
-				g.DrawString((harvest.find_ != 1) ? LT("<0>個", harvest.GetNum()) : LT("未取得"), (float)(x + num - 8), (float)(y + 4), 4);
+				g.DrawString((harvest.find_ != 1) ? LT("<0>個", harvest.GetNum()) : LT("未取得"), x + num - 8, y + 4, 4);
 			}
 			else if (obj is int[]) {
 				num = 203;
 				int[] array = (int[])obj;
 				int num3 = array[0];
 				int num4 = array[1];
-				if ((num4 & main.AppData.SEASON_FLAG[(int)apdat_.GetSeason()]) != 0) {
+				if ((num4 & main.AppData.SEASON_FLAG[apdat_.GetSeason()]) != 0) {
 					g.SetColor(200, 255, 200);
-					g.FillRect((float)(x + 2 - 2), (float)(y + 2 - 2 - 1 + 1), (float)(num - 12 + 4), (float)(num2 - 3 + 2 + 1 - 2));
+					g.FillRect(x + 2 - 2, y + 2 - 2 - 1 + 1, num - 12 + 4, num2 - 3 + 2 + 1 - 2);
 				}
 				data.Harvest harvest = apdat_.harvestList_[num3];
-				harvest.DrawIcon(g, (float)x, (float)y);
+				harvest.DrawIcon(g, x, y);
 				g.SetColor(main.AppData.COLOR_FONT_BLACK);
-				g.DrawString(harvest.name_, (float)(x + num2), (float)(y + 4 - 1));
+				g.DrawString(harvest.name_, x + num2, y + 4 - 1);
 				g.SetColor((harvest.find_ != 1) ? main.AppData.COLOR_FONT_BLACK : kairo.unity.ui.Graphics.GetColorOfRGB(128, 128, 128));
-				g.DrawString((harvest.find_ != 1) ? LT("<0>個", harvest.GetNum()) : LT("未取得"), (float)(x + num - 8 - 60), (float)(y + 4 - 1), 4);
+				g.DrawString((harvest.find_ != 1) ? LT("<0>個", harvest.GetNum()) : LT("未取得"), x + num - 8 - 60, y + 4 - 1, 4);
 				string str = string.Empty;
 				for (int i = 0; i < main.AppData.SEASON_LIST.Length; i++) {
 					if ((num4 & main.AppData.SEASON_FLAG[i]) != 0) {
@@ -507,7 +507,7 @@ namespace form
 					}
 				}
 				g.SetColor(main.AppData.COLOR_FONT_BLACK);
-				g.DrawString2(str, (float)(x + num - 8), (float)(y + 4 - 1), 4);
+				g.DrawString2(str, x + num - 8, y + 4 - 1, 4);
 			}
 			return new int[] {
 				num,

@@ -231,7 +231,7 @@ namespace form {
 					g.SetColor(255, 255, 255);
 					g.DrawString(data.Spot.SCR_LIST [@base2 [0]], x9, y8);
 					x9 += g.StringWidth(data.Spot.SCR_LIST [@base2 [0]]) + 2;
-					ext.util.Lib.DrawCommaNum(g, (long)@base2 [1], x9, y8 + 1, 1, 0, 0);
+					ext.util.Lib.DrawCommaNum(g, @base2[1], x9, y8 + 1, 1, 0, 0);
 				} else {
 					MyFormBase.apdat_.DrawManageIcon(g, x9, y8 - 3, 1, false);
 					x9 += 18;
@@ -761,7 +761,7 @@ namespace form {
 			if (state == 0) {
 				// While the row is in state 0, the value counts up from 0 over 10 frames, then
 				// stays fixed.
-				yen = main.AppData.CommaSeparate(kairo.unity.graph.Graph.Easing(0L, MyFormBase.apdat_.player_.seasonInfo.GetValue(rnkInd), 10L, (long)anime, 80));
+				yen = main.AppData.CommaSeparate(kairo.unity.graph.Graph.Easing(0L, MyFormBase.apdat_.player_.seasonInfo.GetValue(rnkInd), 10L, anime, 80));
 			} else {
 				yen = main.AppData.CommaSeparate(MyFormBase.apdat_.player_.seasonInfo.GetValue(rnkInd));
 			}

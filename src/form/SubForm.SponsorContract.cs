@@ -47,7 +47,7 @@ namespace form
     			// touch jumps frame_ to 30 so the meter advances and the continue prompt appears
     			// sooner.
     			int easing = Graph.Easing(this.sponsor_.oldFriendship_, this.sponsor_.friendship_, 20, this.frame_, 80);
-    			int ratio = Lib.GetRatio((long)easing, (long)this.sponsor_.friendshipMax_);
+    			int ratio = Lib.GetRatio(easing, this.sponsor_.friendshipMax_);
     			for (int i = 0; i < this.sponsor_.invention_.Length; i++) {
     				// An invention unlocks once the eased meter ratio reaches its threshold
     				// percentage and its inventionOk_ flag is still set; effect_[i][3] reset to 0
@@ -67,7 +67,7 @@ namespace form
     				this.processStep_ = 3;
     			} else if (30 < this.frame_ && touch) {
     				int num = this.sponsor_.GetFriendPointRatio();
-    				int ratio2 = Lib.GetRatio((long)this.sponsor_.evaluation_, (long)this.sponsor_.evaluationMax_);
+    				int ratio2 = Lib.GetRatio(this.sponsor_.evaluation_, this.sponsor_.evaluationMax_);
     				this.effect_ = new List<int[]>();
     				List<int[]> list = new List<int[]>();
     				// Sponsor fee scales donations_ by the evaluation percentage with a floor of
@@ -210,8 +210,8 @@ namespace form
     				// steps show the final value.
     				num4 = Graph.Easing(0, sponsor_.evaluation_, 20, frame_, 80);
     			}
-    			DrawSponsorMater(g, num, num2, Lib.GetRatio((long)num4, (long)sponsor_.evaluationMax_), false);
-    			apdat_.DrawNumImage(g, 17, (long)num4, (float)(num + num3 - 2), (float)(num2 + 4), 0, 4, null);
+    			DrawSponsorMater(g, num, num2, Lib.GetRatio(num4, sponsor_.evaluationMax_), false);
+    			apdat_.DrawNumImage(g, 17, num4, num + num3 - 2, num2 + 4, 0, 4, null);
     			g.PushFont(8);
     			g.SetColor(AppData.COLOR_FONT_BLACK);
     			g.DrawString(LT("友好度"), 18f, 110f);
@@ -224,13 +224,13 @@ namespace form
     			if (processStep_ == 2 || processStep_ == 3) {
     				num4 = Graph.Easing(sponsor_.oldFriendship_, sponsor_.friendship_, 20, frame_, 80);
     			}
-    			DrawSponsorMater(g, num, num2, Lib.GetRatio((long)num4, (long)sponsor_.friendshipMax_), true);
-    			apdat_.DrawNumImage(g, 17, (long)num4, (float)(num + num3 - 2), (float)(num2 + 4), 0, 4, null);
+    			DrawSponsorMater(g, num, num2, Lib.GetRatio(num4, sponsor_.friendshipMax_), true);
+    			apdat_.DrawNumImage(g, 17, num4, num + num3 - 2, num2 + 4, 0, 4, null);
     			for (int i = 0; i < sponsor_.invention_.Length; i++) {
     				// Marker x is the threshold percentage of the 175-pixel inner bar width; e.g.
     				// a 40% threshold lands 70 pixels in.
     				int num5 = (num3 - 2) * sponsor_.invention_[i][0] / 100;
-    				apdat_.resWindow_.DrawSeb(g, (float)(num + num5), (float)num2, 47, (sponsor_.inventionOk_[i] == 0) ? 1 : 0);
+    				apdat_.resWindow_.DrawSeb(g, num + num5, num2, 47, (sponsor_.inventionOk_[i] == 0) ? 1 : 0);
     				if (processStep_ == 3 && sponsor_.inventionOk_[i] == 0) {
     					int[] array2 = effect_[i];
     					Invention invention = apdat_.inventionList_[sponsor_.invention_[i][1]];
@@ -238,13 +238,13 @@ namespace form
     						// The icon rises along a curve driven by array[1] times 204; it is
     						// hidden once array[0] is 1.
     						int num6 = 204 * array2[1];
-    						invention.DrawIcon(g, (float)(num + num5 - 14), (float)(num2 - 28 - 4 + Lib.Bezier(0L, -40L, 0L, (long)num6)));
+    						invention.DrawIcon(g, num + num5 - 14, num2 - 28 - 4 + Lib.Bezier(0L, -40L, 0L, num6));
     					}
     				}
     			}
     			for (int i = 0; i < sponsor_.event_.Length; i++) {
     				int num7 = (num3 - 2) * sponsor_.event_[i][0] / 100;
-    				apdat_.resWindow_.DrawSeb(g, (float)(num + num7), (float)num2, 47, (sponsor_.eventOk_[i] == 0) ? 1 : 0);
+    				apdat_.resWindow_.DrawSeb(g, num + num7, num2, 47, (sponsor_.eventOk_[i] == 0) ? 1 : 0);
     			}
     			if (processStep_ == 2 && 30 < frame_) {
     				apdat_.resCom_.DrawSeb(g, 204f, 165f, 12);
@@ -270,27 +270,27 @@ namespace form
     					}
     					// Clipping to the box interior keeps sliding text from being drawn outside
     					// the window.
-    					g.SetClip((float)(array3[0] + 4), (float)array3[1], (float)(array3[2] - 8), (float)array3[3]);
+    					g.SetClip(array3[0] + 4, array3[1], array3[2] - 8, array3[3]);
     					if (array4[0] == 0) {
     						g.SetColor(AppData.COLOR_FONT_BLACK);
-    						g.DrawString(LT("スポンサー料"), (float)(array3[0] + 4 + 16 + num10), (float)num9);
-    						Lib.DrawCommaNum(g, (long)array4[1], (float)(array3[0] + array3[2] - 5 + num10 + value2), (float)num9, 4, 1, 0);
+    						g.DrawString(LT("スポンサー料"), array3[0] + 4 + 16 + num10, num9);
+    						Lib.DrawCommaNum(g, array4[1], array3[0] + array3[2] - 5 + num10 + value2, num9, 4, 1, 0);
     					} else if (array4[0] == 1) {
     						Harvest harvest = apdat_.harvestList_[array4[1]];
     						int num11 = array4[2];
     						g.SetColor(AppData.COLOR_FONT_BLACK);
-    						harvest.DrawIcon(g, (float)(array3[0] + 4 + num10), (float)(num9 - 2));
-    						g.DrawString(harvest.name_, (float)(array3[0] + 4 + 16 + num10), (float)num9);
-    						apdat_.DrawNumImage(g, 57, ":" + num11, (float)(array3[0] + array3[2] - 5 + num10 + value2), (float)num9, 0, 4);
+    						harvest.DrawIcon(g, array3[0] + 4 + num10, num9 - 2);
+    						g.DrawString(harvest.name_, array3[0] + 4 + 16 + num10, num9);
+    						apdat_.DrawNumImage(g, 57, ":" + num11, array3[0] + array3[2] - 5 + num10 + value2, num9, 0, 4);
     					}
     					g.ClearClip();
     					if (array4[5] == 1 || array4[5] == 2) {
     						int x = array3[0] + array3[2] - 10 + 3;
     						int num12 = num9 + 10;
     						if (array4[5] == 1) {
-    							apdat_.DrawEffect(g, (float)x, (float)(num12 - 6), 5, array4[4]);
+    							apdat_.DrawEffect(g, x, num12 - 6, 5, array4[4]);
     						}
-    						apdat_.resCom_.DrawSeb(g, (float)(x - 14), (float)(num12 - 12), 6);
+    						apdat_.resCom_.DrawSeb(g, x - 14, num12 - 12, 6);
     					}
     				}
     			}
@@ -308,13 +308,13 @@ namespace form
     		int num2 = y;
     		int num3 = 177;
     		int num4 = 8;
-    		g.FillRect((float)num, (float)num2, (float)num3, (float)num4);
+    		g.FillRect(num, num2, num3, num4);
     		Lib.FillGradationRectV(g, num + 1, num2 + 1, num3 - 2, num4 - 2, Lib.GetColorOfRGB(91, 91, 91), Lib.GetColorOfRGB(63, 63, 63), 2);
     		// At 0% nothing is filled; a ratio above 100 would run past the frame.
     		int num5 = (num3 - 2) * ratio / 100;
     		if (num5 > 0) {
     			g.SetColor(friendship ? Graphics.GetColorOfRGB(255, 126, 0) : Graphics.GetColorOfRGB(0, 126, 255));
-    			g.FillRect((float)(num + 1), (float)(num2 + 1), (float)num5, (float)(num4 - 2));
+    			g.FillRect(num + 1, num2 + 1, num5, num4 - 2);
     		}
     		return num3;
     	}
@@ -386,7 +386,7 @@ namespace form
     					image = Hisyo.GetHisyo().GetJumpImg();
     				}
     				if (image != null) {
-    					Lib.DrawSprite(g, image, array2, (float)(array[0] + num2), (float)(array[1] + num3), 1f);
+    					Lib.DrawSprite(g, image, array2, array[0] + num2, array[1] + num3, 1f);
     				}
     			}
     		}
@@ -404,11 +404,11 @@ namespace form
     		if (num7 < num8) {
     			num8 = num7;
     		}
-    		g.SetClip((float)num4, (float)num5, (float)num6, (float)num8);
+    		g.SetClip(num4, num5, num6, num8);
     		g.SetColor(255, 255, 255);
     		Lib.DrawString2(g, text_, num4 + num6 / 2, num5 + num7 / 2, 34, 4);
     		if (value1_ == 0) {
-    			apdat_.resCom_.DrawSeb(g, (float)(num4 + num6 - 10), (float)(num5 + num7 - 10 + 2), 12);
+    			apdat_.resCom_.DrawSeb(g, num4 + num6 - 10, num5 + num7 - 10 + 2, 12);
     		}
     		g.ClearClip();
     		GameView.AddTouch(4);
@@ -449,7 +449,7 @@ namespace form
     				} else {
     					harvest.DrawIcon(g, x + 9f, y + 9f);
     				}
-    				apdat_.DrawNumImage(g, flag ? 14 : 15, (long)harvest.GetNum(), x + 34f, y + 34f - 10f, 0, 4, null);
+    				apdat_.DrawNumImage(g, flag ? 14 : 15, harvest.GetNum(), x + 34f, y + 34f - 10f, 0, 4, null);
     			}
     		});
     	}

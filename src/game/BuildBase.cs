@@ -126,8 +126,8 @@ namespace game
 			{
 				int aw = width_;
 				int ah = height_;
-				int ax = parent_.ax_ - (int)(aw - 1);
-				int ay = parent_.ay_ - (int)(ah - 1);
+				int ax = parent_.ax_ - (aw - 1);
+				int ay = parent_.ay_ - (ah - 1);
 				return new int[] { ax, ay, aw, ah };
 			}
 

@@ -251,7 +251,7 @@ namespace game {
 					if (model.type_ == 7) {
 						if (model.buildHotelType_ == ChipModel.HOTEL_FRONT) {
 							AddBuildInfo(Language.LT("全体来客数"), UNIT_NINN, () => {
-								return (int)apdat_.player_.count_[1];
+								return apdat_.player_.count_[1];
 							});
 							AddBuildInfo(Language.LT("全体利益"), UNIT_PLUS_G, () => {
 								return (int)apdat_.player_.GetMonthProfit();
@@ -389,7 +389,7 @@ namespace game {
 		private void ChangeWall(List<WallDoor> list, ref SecureInt id) {
 			int index = 0;
 			for (int i = 0; i < list.Count; i++) {
-				if((int)list[i].id_ == (int)id) {
+				if(list[i].id_ == (int)id) {
 					index = i;
 					break;
 				}

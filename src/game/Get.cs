@@ -183,7 +183,7 @@ public static class Get {
 		}
 		DrawIcon(g, x, y, get, true);
 		if (num && 2 < get.Length) {
-			apdat_.DrawNumImage(g, 17, (long)get[2], x + 16, y + 8);
+			apdat_.DrawNumImage(g, 17, get[2], x + 16, y + 8);
 		}
 	}
 }

@@ -243,7 +243,7 @@ public abstract class HumanBase : ScriptObjectBase
 			return null;
 		}
 		int[] cell = map.GetCellLocation(x_, y_);
-		return (ChipBase)map.GetAryBaseChip(cell[0], cell[1]);
+		return map.GetAryBaseChip(cell[0], cell[1]);
 	}
 
 	/// <summary>

@@ -145,7 +145,7 @@ namespace game
 				int w = 52;
 				int x = sx - w / 2;
 				int y = sy - 28 - 4;
-				ext.ui.LvupObject lvo = GetModel().lvo_[(int)script[4]];
+				ext.ui.LvupObject lvo = GetModel().lvo_[script[4]];
 				Customer.DrawParamIcon(g, script[4], x, y - 16);
 				apdat_.resCom_.DrawSeb(g, x + w - 9 - 2 - 10, y - 8, 17, 12);
 				apdat_.DrawNumImage(g, 17, lvo.lv_, x + w, y - 8, 0, 4, null);
@@ -291,7 +291,7 @@ namespace game
 				}
 				// The frame is wrapped to the current resource's frame count, keeping it valid
 				// after a switch between wear, swimsuit, nude or body sprites.
-				drawInfoTmp_[1] = frame_ = (int)(frame_ % max_frame);
+				drawInfoTmp_[1] = frame_ = frame_ % max_frame;
 			}
 			return drawInfoTmp_;
 		}
@@ -368,7 +368,7 @@ namespace game
 			{
 				return 71;
 			}
-			return (int)0;
+			return 0;
 		}
 
 		private int GetLiftGetOffseb(bool reverse)
@@ -677,7 +677,7 @@ namespace game
 						kairo.unity.ui.Seb seb_env = GetResource().seb[seb + dir_];
 						int max_frame = seb_env.GetMaxFrame();
 
-						frame_ = (int)((frame_ + 1) % max_frame);
+						frame_ = (frame_ + 1) % max_frame;
 						MapChip chip = GetUnderChip();
 						if (chip != null)
 						{
@@ -1222,7 +1222,7 @@ namespace game
 				{
 					int[] script = GetFirstScript();
 
-					int[] l = map_.GetCellLocation((int)script[1], (int)script[2]);
+					int[] l = map_.GetCellLocation(script[1], script[2]);
 
 					if (chip.ax_ == l[0] && chip.ay_ == l[1])
 					{

@@ -3010,8 +3010,8 @@ internal override bool Script( int thisIndex )
 						if( !cus.IsMaxInterest() ) {
 							// Notification 5 fires only on the tick interest crosses 50% of its
 							// maximum.
-							if( ( ext.util.Lib.GetRatio( (long)cus.interest_, (long)cus.maxInterest_ ) < 50 ) &&
-								 50 <= ext.util.Lib.GetRatio( (long)( cus.interest_ + interests ), (long)cus.maxInterest_ ) ) {
+							if( ( ext.util.Lib.GetRatio(cus.interest_, cus.maxInterest_) < 50 ) &&
+								 50 <= ext.util.Lib.GetRatio(cus.interest_ + interests, cus.maxInterest_) ) {
 								ScriptObjectBase.apdat_.frmGame_.AddCommandToObject( this, 5, string.Empty );
 							}
 							cus.interest_ += interests;

@@ -89,7 +89,7 @@ namespace game
 						// Per-frame gravity term grows with the square of air time, so the upward
 						// power drops faster each frame. Example: on the 4th airborne frame it is
 						// 4*4*0.098*0.25 = 0.392.
-						float num2 = (float)(this.jumpFrame_ * this.jumpFrame_) * 0.098f * 0.25f;
+						float num2 = this.jumpFrame_ * this.jumpFrame_ * 0.098f * 0.25f;
 						this.jumpPow_ -= num2;
 						this.jumpHeight_ += this.jumpPow_;
 						// Landing: rewards scale with frames spent in the air and with the
@@ -104,7 +104,7 @@ namespace game
 							h.SubPhysical((this.jumpFrame_ + elevationRank) * PHYSICAL_MUL * subHPMul);
 							// Model 0x12e gives half the multiplier gain (50*2 = 100) of every
 							// other ramp (100*2 = 200).
-							h.AddExpMul(scr, expMulType, ((int) ((this.modelID_ != 0x12e ? 0x64 : 0x32) * 0x2)), false);
+							h.AddExpMul(scr, expMulType, (this.modelID_ != 0x12e ? 0x64 : 0x32) * 0x2, false);
 							// Clearing the jump state before switching to step 1 keeps this branch
 							// from firing again on the next frame.
 							this.jumpFrame_ = 0x0;
@@ -206,7 +206,7 @@ namespace game
 				{
 					// A lost multiplier drifts up along a Bezier curve; the parameter is scaled to
 					// 0..4096 over the effect's frame count.
-					y += (float)ext.util.Lib.Bezier(0L, -20L, 0L, 4096 / ScriptObjectBase.apdat_.GetEffectMaxFrame(0x6) * this.frame_);
+					y += ext.util.Lib.Bezier(0L, -20L, 0L, 4096 / ScriptObjectBase.apdat_.GetEffectMaxFrame(0x6) * this.frame_);
 				}
 				ScriptObjectBase.apdat_.resCom_.DrawSeb(g, x, y, 0x57);
 				ScriptObjectBase.apdat_.resGame_.DrawSeb(g, x - 8f, y - 23f, 0x33);
@@ -225,7 +225,7 @@ namespace game
 				// Layout width: 5 pixels per integer digit, 6 for the leading sign, 3 for the
 				// decimal point, and 5 for each of the two decimal digits. Example: 1234 is
 				// "12.34", width 6 + 10 + 3 + 10 = 29.
-				int num5 = ext.util.Lib.GetNumWidth((long)(num3 / 0x64)) * 0x5;
+				int num5 = ext.util.Lib.GetNumWidth(num3 / 0x64) * 0x5;
 				int num6 = (ext.util.Lib.GetNumWidth(0x64L) - 0x1) * 0x5;
 				int num7 = 0x6 + num5 + 0x3 + num6;
 				float num8 = x - num7 / 0x2;
@@ -234,12 +234,12 @@ namespace game
 				// rest.
 				if (this.frame_ < NUM_ANIME_TABLE.Length)
 				{
-					num9 += (float)NUM_ANIME_TABLE[this.frame_];
+					num9 += NUM_ANIME_TABLE[this.frame_];
 				}
 				ScriptObjectBase.apdat_.resCom_.DrawSeb(g, num8, num9, num4, 0xd);
 				num8 += 6f;
-				ScriptObjectBase.apdat_.DrawNumImage(g, num4, (long)(num3 / 0x64), num8, num9, 0x0, 0x1, null, 1f);
-				num8 += (float)num5;
+				ScriptObjectBase.apdat_.DrawNumImage(g, num4, num3 / 0x64, num8, num9, 0x0, 0x1, null, 1f);
+				num8 += num5;
 				ScriptObjectBase.apdat_.resCom_.DrawSeb(g, num8, num9 + 4f, num4, 0xe);
 				num8 += 3f;
 				// The fraction is zero-padded to two digits, so 105 shows as "1.05", not "1.5".
@@ -256,21 +256,21 @@ namespace game
 			/// </summary>
 			public static void DrawCommaNum(kairo.unity.ui.Graphics g, int val, float sx, float sy, int anchor, int seb)
 			{
-				int num = ext.util.Lib.GetNumWidth((long)(val / 0x64)) * 0x5;
+				int num = ext.util.Lib.GetNumWidth(val / 0x64) * 0x5;
 				int num2 = (ext.util.Lib.GetNumWidth(0x64L) - 0x1) * 0x5;
 				int num3 = 0x6 + num + 0x3 + num2;
 				if ((anchor & 0x2) != 0)
 				{
-					sx -= (float)(num3 / 0x2);
+					sx -= num3 / 0x2;
 				}
 				if ((anchor & 0x4) != 0)
 				{
-					sx -= (float)num3;
+					sx -= num3;
 				}
 				ScriptObjectBase.apdat_.resCom_.DrawSeb(g, sx, sy, seb, 0xd);
 				sx += 6f;
-				ScriptObjectBase.apdat_.DrawNumImage(g, seb, (long)(val / 0x64), sx, sy, 0x0, 0x1, null, 1f);
-				sx += (float)num;
+				ScriptObjectBase.apdat_.DrawNumImage(g, seb, val / 0x64, sx, sy, 0x0, 0x1, null, 1f);
+				sx += num;
 				ScriptObjectBase.apdat_.resCom_.DrawSeb(g, sx, sy + 4f, seb, 0xe);
 				sx += 3f;
 				ScriptObjectBase.apdat_.DrawNumImage(g, seb, kairo.unity.util.StringUtil.FormatString(string.Empty + val % 0x64, ext.util.Lib.GetNumWidth(0x64L) - 0x1, '0'), sx, sy);
@@ -460,7 +460,7 @@ namespace game
 				{
 					// Straight nodes pick their frame from the ski angle in steps of 30, clamped
 					// to the sprite's frame range.
-					int num2 = h.ColSkiAngle((float)this.x_, (float)this.y_) / 0x1e;
+					int num2 = h.ColSkiAngle(this.x_, this.y_) / 0x1e;
 					int maxFrame = ScriptObjectBase.apdat_.resWear_.seb[this.GetSeb()].GetMaxFrame();
 					if (num2 < 0)
 					{
@@ -626,10 +626,10 @@ namespace game
 					int num6 = playAreaCellCenter[0x1];
 					num3 += (num5 - num3) / 0x4;
 					num4 += (num6 - num4) / 0x4;
-					if ((float)num4 < this.y_ + 0xa)
+					if (num4 < this.y_ + 0xa)
 					{
 						float[] array3 = new float[0x2];
-						if (KairoMath.CheckHitLine((float)num3, (float)num4, (float)num5, (float)num6, this.x_, this.y_ + 0xa, this.x_, this.y_ + 0x3e8, array3))
+						if (KairoMath.CheckHitLine(num3, num4, num5, num6, this.x_, this.y_ + 0xa, this.x_, this.y_ + 0x3e8, array3))
 						{
 							num3 = (int)array3[0x0];
 							num4 = (int)array3[0x1];
@@ -679,10 +679,10 @@ namespace game
 					playAreaCellCenter = this.map_.GetPlayAreaCellCenter(array2[0x0], array2[0x1], 0x0, 0x0);
 					int num10 = playAreaCellCenter[0x0];
 					int num11 = playAreaCellCenter[0x1];
-					if ((float)num9 < this.y_ + 0xa)
+					if (num9 < this.y_ + 0xa)
 					{
 						float[] array5 = new float[0x2];
-						if (KairoMath.CheckHitLine((float)num8, (float)num9, (float)num10, (float)num11, this.x_, this.y_ + 0xa, this.x_, this.y_ + 0x3e8, array5))
+						if (KairoMath.CheckHitLine(num8, num9, num10, num11, this.x_, this.y_ + 0xa, this.x_, this.y_ + 0x3e8, array5))
 						{
 							num8 = (int)array5[0x0];
 							num9 = (int)array5[0x1];
@@ -996,7 +996,7 @@ namespace game
 			MapChip mapChip = map.GetMapChip(x, y);
 			int num = -0x1;
 			int num2 = -0x1;
-			if (mapChip != null && (object)mapChip.building_ is Building && mapChip.building_.GetModel().IsJumpRamp())
+			if (mapChip != null && mapChip.building_ is Building && mapChip.building_.GetModel().IsJumpRamp())
 			{
 				Building building = (Building)(object)mapChip.building_;
 				data.ChipModel model = building.GetModel();

@@ -744,7 +744,7 @@ public partial class HumanCustomer : HumanBase
         if (IsSchoolPlay())
             speed = 150 * (GetInstructorLv() + 1);
 
-        return Graph.Easing(3f, 6f, 800f, (float)speed, 0f);
+        return Graph.Easing(3f, 6f, 800f, speed, 0f);
     }
 
     public float GetAccelSpeed()
@@ -753,7 +753,7 @@ public partial class HumanCustomer : HumanBase
         if (IsSchoolPlay())
             speed = 150 * (GetInstructorLv() + 1);
 
-        return Graph.Easing(0.05f, 0.1f, 999f, (float)speed, 0f);
+        return Graph.Easing(0.05f, 0.1f, 999f, speed, 0f);
     }
 
     /// <summary>

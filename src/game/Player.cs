@@ -229,7 +229,7 @@ namespace game {
 
 			eventFlag_ = new SecureByte[FLAG_LIST.Length];
 			for (int i = 0; i < eventFlag_.Length; i++) {
-				eventFlag_[i] = (SecureByte)(sbyte)1;
+				eventFlag_[i] = (SecureByte)1;
 			}
 
 			money_ = (SecureLong)999999999;
@@ -930,13 +930,13 @@ namespace game {
 			if (!Lib.CheckLength(this.eventFlag_, index)) {
 				return;
 			}
-			this.eventFlag_[index] = (SecureByte)(sbyte)0;
+			this.eventFlag_[index] = (SecureByte)0;
 		}
 		public void EventFlagOff(int index) {
 			if (!Lib.CheckLength(this.eventFlag_, index)) {
 				return;
 			}
-			this.eventFlag_[index] = (SecureByte)(sbyte)1;
+			this.eventFlag_[index] = (SecureByte)1;
 		}
 
 		public void InitMoneyTable(bool month) {
@@ -1063,14 +1063,14 @@ namespace game {
 		}
 
 		public void RegistZsortEffect(int ofx, int ofy) {
-			RegistZsortEffect((MapBase)null, ofx, ofy);
+			RegistZsortEffect(null, ofx, ofy);
 		}
 		public void RegistZsortEffect(MapBase map, int ofx, int ofy) {
 			for (int i = effect_.Size() - 1; 0 <= i; i--) {
 				int[] effect = effect_.ElementAt(i);
 				int type = effect[0];
 				if (type == EFFECT_NORMAL_EFFECT) {
-					apdat_.InsertGameObject(0, 0, 0, int.MaxValue, effect[1], effect[4], effect[2] + ofx, effect[3] + ofy, null, (sbyte)1, null);
+					apdat_.InsertGameObject(0, 0, 0, int.MaxValue, effect[1], effect[4], effect[2] + ofx, effect[3] + ofy, null, 1, null);
 				}
 			}
 		}

@@ -286,7 +286,7 @@ namespace game
 			{
 				Worker worker = workers_[i];
 				int depth = map.GetDepth(worker.x_, worker.y_, null);
-				MapChip chip = map.mapchips_[worker.ay_][worker.ax_] as MapChip;
+				MapChip chip = map.mapchips_[worker.ay_][worker.ax_];
 				// The +2 depth places the worker in front of the chip it stands on.
 				apdat_.InsertGameObject(0, 16, depth + 2, ofsX, ofsY, worker, chip);
 			}
@@ -670,10 +670,10 @@ namespace game
 						int[] imgInfo = imgRsm.img[sprite[1]].GetOptimize(sprite[2] / sprite[4], sprite[3] / sprite[5], 0);
 
 						short[] bounds = seb.GetBoundingRect(model.frame_);
-						int seX = (int)bounds[0];
-						int seY = (int)bounds[1];
-						int seW = (int)bounds[2];
-						int seH = (int)bounds[3];
+						int seX = bounds[0];
+						int seY = bounds[1];
+						int seW = bounds[2];
+						int seH = bounds[3];
 						if (imgInfo != null)
 						{
 							int imgH = imgInfo[2];

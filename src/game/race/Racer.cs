@@ -192,7 +192,7 @@ public class Racer : HumanBase
 
 	public float SpeedMax()
 	{
-		float max = Graph.Easing(5f, 9f, 500f, (float)param_[1], 0f) * (500 + tension_) / 500;
+		float max = Graph.Easing(5f, 9f, 500f, param_[1], 0f) * (500 + tension_) / 500;
 		if (IsBoost()) {
 			max += 3f;
 		}
@@ -358,7 +358,7 @@ public class Racer : HumanBase
 
 	void Glide()
 	{
-		speed_ = Math.Min(SpeedMax(), speed_ + Graph.Easing(0.08f, 0.16f, 500f, (float)param_[1], 0f));
+		speed_ = Math.Min(SpeedMax(), speed_ + Graph.Easing(0.08f, 0.16f, 500f, param_[1], 0f));
 		int max = apdat_.resWear_.seb[seb_].GetMaxFrame();
 		frame_ = Math.Min(LANE_FRAME, max - 1);
 		footprints_.Add(new HumanCustomer.FootPrints(-1, 0, (int)x_, (int)y_, 5));
