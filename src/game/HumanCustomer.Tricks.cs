@@ -78,19 +78,19 @@ namespace game
 					if (0f < this.jumpHeight_)
 					{
 						h.overwriteSeb_ = this.jumpSeb_;
-						int num = ScriptObjectBase.apdat_.resWear_.seb[h.overwriteSeb_].GetMaxFrame();
+						int jumpMaxFrame = ScriptObjectBase.apdat_.resWear_.seb[h.overwriteSeb_].GetMaxFrame();
 						this.frame_++;
-						if (num - 0x1 < this.frame_)
+						if (jumpMaxFrame - 0x1 < this.frame_)
 						{
-							this.frame_ = num - 0x1;
+							this.frame_ = jumpMaxFrame - 0x1;
 						}
 						h.frame_ = this.frame_;
 						this.jumpFrame_++;
 						// Per-frame gravity term grows with the square of air time, so the upward
 						// power drops faster each frame. Example: on the 4th airborne frame it is
 						// 4*4*0.098*0.25 = 0.392.
-						float num2 = this.jumpFrame_ * this.jumpFrame_ * 0.098f * 0.25f;
-						this.jumpPow_ -= num2;
+						float gravity = this.jumpFrame_ * this.jumpFrame_ * 0.098f * 0.25f;
+						this.jumpPow_ -= gravity;
 						this.jumpHeight_ += this.jumpPow_;
 						// Landing: rewards scale with frames spent in the air and with the
 						// elevation rank (plus one, so the lowest rank still counts). Example: 10
@@ -119,13 +119,13 @@ namespace game
 				else if (this.step_ == 0x1)
 				{
 					h.overwriteSeb_ = this.landingSeb_;
-					int num3 = ScriptObjectBase.apdat_.resWear_.seb[h.overwriteSeb_].GetMaxFrame();
+					int landingMaxFrame = ScriptObjectBase.apdat_.resWear_.seb[h.overwriteSeb_].GetMaxFrame();
 					this.frame_++;
 					// Returns true exactly once, when the landing animation has reached its last
 					// frame; the caller can take that as the end of the event.
-					if (num3 - 0x1 < this.frame_)
+					if (landingMaxFrame - 0x1 < this.frame_)
 					{
-						this.frame_ = num3 - 0x1;
+						this.frame_ = landingMaxFrame - 0x1;
 						h.frame_ = this.frame_;
 						return true;
 					}
@@ -200,8 +200,8 @@ namespace game
 
 			public void Draw(kairo.unity.ui.Graphics g, float x, float y)
 			{
-				float num = x;
-				float num2 = y;
+				float originX = x;
+				float originY = y;
 				if (this.lost_)
 				{
 					// A lost multiplier drifts up along a Bezier curve; the parameter is scaled to
@@ -210,43 +210,43 @@ namespace game
 				}
 				ScriptObjectBase.apdat_.resCom_.DrawSeb(g, x, y, 0x57);
 				ScriptObjectBase.apdat_.resGame_.DrawSeb(g, x - 8f, y - 23f, 0x33);
-				int num3 = 0x0;
-				int num4 = (!this.lost_) ? 0x11 : 0x16;
+				int shownValue = 0x0;
+				int seb = (!this.lost_) ? 0x11 : 0x16;
 				if (this.lost_)
 				{
 					// When lost, the shown value eases back down to 100 (1.00x); otherwise it
 					// eases from the old value to the new one.
-					num3 = Graph.Easing(this.value_, 0x64, 0xf, this.frame_, 0x0);
+					shownValue = Graph.Easing(this.value_, 0x64, 0xf, this.frame_, 0x0);
 				}
 				else
 				{
-					num3 = Graph.Easing(this.oldValue_, this.value_, 0xa, this.frame_, 0x0);
+					shownValue = Graph.Easing(this.oldValue_, this.value_, 0xa, this.frame_, 0x0);
 				}
 				// Layout width: 5 pixels per integer digit, 6 for the leading sign, 3 for the
 				// decimal point, and 5 for each of the two decimal digits. Example: 1234 is
 				// "12.34", width 6 + 10 + 3 + 10 = 29.
-				int num5 = ext.util.Lib.GetNumWidth(num3 / 0x64) * 0x5;
-				int num6 = (ext.util.Lib.GetNumWidth(0x64L) - 0x1) * 0x5;
-				int num7 = 0x6 + num5 + 0x3 + num6;
-				float num8 = x - num7 / 0x2;
-				float num9 = y - 14f;
+				int intWidth = ext.util.Lib.GetNumWidth(shownValue / 0x64) * 0x5;
+				int fracWidth = (ext.util.Lib.GetNumWidth(0x64L) - 0x1) * 0x5;
+				int totalWidth = 0x6 + intWidth + 0x3 + fracWidth;
+				float drawX = x - totalWidth / 0x2;
+				float drawY = y - 14f;
 				// The table gives a short bounce on the first six frames; later frames draw at
 				// rest.
 				if (this.frame_ < NUM_ANIME_TABLE.Length)
 				{
-					num9 += NUM_ANIME_TABLE[this.frame_];
+					drawY += NUM_ANIME_TABLE[this.frame_];
 				}
-				ScriptObjectBase.apdat_.resCom_.DrawSeb(g, num8, num9, num4, 0xd);
-				num8 += 6f;
-				ScriptObjectBase.apdat_.DrawNumImage(g, num4, num3 / 0x64, num8, num9, 0x0, 0x1, null, 1f);
-				num8 += num5;
-				ScriptObjectBase.apdat_.resCom_.DrawSeb(g, num8, num9 + 4f, num4, 0xe);
-				num8 += 3f;
+				ScriptObjectBase.apdat_.resCom_.DrawSeb(g, drawX, drawY, seb, 0xd);
+				drawX += 6f;
+				ScriptObjectBase.apdat_.DrawNumImage(g, seb, shownValue / 0x64, drawX, drawY, 0x0, 0x1, null, 1f);
+				drawX += intWidth;
+				ScriptObjectBase.apdat_.resCom_.DrawSeb(g, drawX, drawY + 4f, seb, 0xe);
+				drawX += 3f;
 				// The fraction is zero-padded to two digits, so 105 shows as "1.05", not "1.5".
-				ScriptObjectBase.apdat_.DrawNumImage(g, num4, kairo.unity.util.StringUtil.FormatString(string.Empty + num3 % 0x64, ext.util.Lib.GetNumWidth(0x64L) - 0x1, '0'), num8, num9);
+				ScriptObjectBase.apdat_.DrawNumImage(g, seb, kairo.unity.util.StringUtil.FormatString(string.Empty + shownValue % 0x64, ext.util.Lib.GetNumWidth(0x64L) - 0x1, '0'), drawX, drawY);
 				if (this.lost_)
 				{
-					ScriptObjectBase.apdat_.DrawEffect(g, num, num2, 0x6, this.frame_);
+					ScriptObjectBase.apdat_.DrawEffect(g, originX, originY, 0x6, this.frame_);
 				}
 			}
 
@@ -256,21 +256,21 @@ namespace game
 			/// </summary>
 			public static void DrawCommaNum(kairo.unity.ui.Graphics g, int val, float sx, float sy, int anchor, int seb)
 			{
-				int num = ext.util.Lib.GetNumWidth(val / 0x64) * 0x5;
-				int num2 = (ext.util.Lib.GetNumWidth(0x64L) - 0x1) * 0x5;
-				int num3 = 0x6 + num + 0x3 + num2;
+				int intWidth = ext.util.Lib.GetNumWidth(val / 0x64) * 0x5;
+				int fracWidth = (ext.util.Lib.GetNumWidth(0x64L) - 0x1) * 0x5;
+				int totalWidth = 0x6 + intWidth + 0x3 + fracWidth;
 				if ((anchor & 0x2) != 0)
 				{
-					sx -= num3 / 0x2;
+					sx -= totalWidth / 0x2;
 				}
 				if ((anchor & 0x4) != 0)
 				{
-					sx -= num3;
+					sx -= totalWidth;
 				}
 				ScriptObjectBase.apdat_.resCom_.DrawSeb(g, sx, sy, seb, 0xd);
 				sx += 6f;
 				ScriptObjectBase.apdat_.DrawNumImage(g, seb, val / 0x64, sx, sy, 0x0, 0x1, null, 1f);
-				sx += num;
+				sx += intWidth;
 				ScriptObjectBase.apdat_.resCom_.DrawSeb(g, sx, sy + 4f, seb, 0xe);
 				sx += 3f;
 				ScriptObjectBase.apdat_.DrawNumImage(g, seb, kairo.unity.util.StringUtil.FormatString(string.Empty + val % 0x64, ext.util.Lib.GetNumWidth(0x64L) - 0x1, '0'), sx, sy);
@@ -441,38 +441,38 @@ namespace game
 			public int GetSeb()
 			{
 				data.Trick trick = ScriptObjectBase.apdat_.trickList_[this.trickID_];
-				int num = trick.schussSeb_;
+				int seb = trick.schussSeb_;
 				if (this.curve_ != -1 && this.frame_ != -1)
 				{
-					num = trick.curveSeb_[this.curve_];
+					seb = trick.curveSeb_[this.curve_];
 				}
-				return num;
+				return seb;
 			}
 
 			public int GetFrame(HumanCustomer h)
 			{
-				int num = 0x0;
+				int frame = 0x0;
 				if (this.curve_ != -1 && this.frame_ != -1)
 				{
-					num = this.frame_;
+					frame = this.frame_;
 				}
 				else
 				{
 					// Straight nodes pick their frame from the ski angle in steps of 30, clamped
 					// to the sprite's frame range.
-					int num2 = h.ColSkiAngle(this.x_, this.y_) / 0x1e;
+					int angleFrame = h.ColSkiAngle(this.x_, this.y_) / 0x1e;
 					int maxFrame = ScriptObjectBase.apdat_.resWear_.seb[this.GetSeb()].GetMaxFrame();
-					if (num2 < 0)
+					if (angleFrame < 0)
 					{
-						num2 = 0x0;
+						angleFrame = 0x0;
 					}
-					if (maxFrame - 0x1 < num2)
+					if (maxFrame - 0x1 < angleFrame)
 					{
-						num2 = maxFrame - 0x1;
+						angleFrame = maxFrame - 0x1;
 					}
-					num = num2;
+					frame = angleFrame;
 				}
-				return num;
+				return frame;
 			}
 
 			public void Save(java.io.OutputStream os)
@@ -510,270 +510,270 @@ namespace game
 		private List<HumanCustomer.TrickNode> CreateTrickNode()
 		{
 			int style = this.GetStyle();
-			List<int> list = new List<int>();
+			List<int> pattern = new List<int>();
 			int param = GetParam(0x1);
-			bool flag = this.IsSchoolPlay();
-			if (list.Count <= 0)
+			bool schoolPlay = this.IsSchoolPlay();
+			if (pattern.Count <= 0)
 			{
-				list.Add(0x0);
-				list.Add(0x2);
-				list.Add(0x2);
-				list.Add(0x0);
+				pattern.Add(0x0);
+				pattern.Add(0x2);
+				pattern.Add(0x2);
+				pattern.Add(0x0);
 			}
-			List<int> list2 = new List<int>();
-			int num = ext.util.Lib.Random(list.Count);
-			if (flag)
+			List<int> dirOrder = new List<int>();
+			int offset = ext.util.Lib.Random(pattern.Count);
+			if (schoolPlay)
 			{
-				for (int i = 0x0; i < list.Count; i++)
+				for (int i = 0x0; i < pattern.Count; i++)
 				{
-					list2.Add(list[i]);
+					dirOrder.Add(pattern[i]);
 				}
 			}
 			else if (ext.util.Lib.Random(0x2) == 0x0)
 			{
-				for (int j = 0x0; j < list.Count; j++)
+				for (int j = 0x0; j < pattern.Count; j++)
 				{
-					list2.Add(list[(num + j) % list.Count]);
+					dirOrder.Add(pattern[(offset + j) % pattern.Count]);
 				}
 			}
 			else
 			{
-				for (int k = list.Count - 0x1; 0x0 <= k; k--)
+				for (int k = pattern.Count - 0x1; 0x0 <= k; k--)
 				{
-					list2.Add(list[(num - k + list.Count) % list.Count]);
+					dirOrder.Add(pattern[(offset - k + pattern.Count) % pattern.Count]);
 				}
 			}
-			List<int[]> trickCells = this.GetTrickCells(list2, flag);
+			List<int[]> trickCells = this.GetTrickCells(dirOrder, schoolPlay);
 			if (Config.DEBUG)
 			{
 				this.debugTrickCells_ = trickCells;
 			}
-			List<HumanCustomer.TrickNode> list3 = new List<HumanCustomer.TrickNode>();
+			List<HumanCustomer.TrickNode> nodes = new List<HumanCustomer.TrickNode>();
 			if (trickCells.Count <= 0)
 			{
-				return list3;
+				return nodes;
 			}
-			int num2 = 0x0;
-			List<int> list4 = new List<int>();
+			int trickID = 0x0;
+			List<int> trickPool = new List<int>();
 			// Style 0 picks a trick from skill or instructor level. Style 1 draws at random from a
 			// pool that widens as param grows, and redraws every second cell. Style 2 always uses
 			// trick 8.
 			if (style == 0x0)
 			{
-				if (flag)
+				if (schoolPlay)
 				{
-					num2 = 0x0;
+					trickID = 0x0;
 					int instructorLv = this.GetInstructorLv();
 					if (instructorLv == 0x1)
 					{
-						num2 = 0x2;
+						trickID = 0x2;
 					}
 					if (instructorLv == 0x2)
 					{
-						num2 = 0x1;
+						trickID = 0x1;
 					}
 				}
 				else if (400 <= param)
 				{
-					num2 = 0x1;
+					trickID = 0x1;
 				}
 				else if (200 <= param)
 				{
-					num2 = 0x2;
+					trickID = 0x2;
 				}
 			}
 			else if (style == 0x1)
 			{
-				list4.Add(0x3);
+				trickPool.Add(0x3);
 				if (200 < param)
 				{
-					list4.Add(0x7);
+					trickPool.Add(0x7);
 				}
 				if (300 < param)
 				{
-					list4.Add(0x4);
-					list4.Add(0x5);
+					trickPool.Add(0x4);
+					trickPool.Add(0x5);
 				}
 				if (400 < param)
 				{
-					list4.Add(0x6);
+					trickPool.Add(0x6);
 				}
-				num2 = ext.util.Lib.Random<int>(list4);
+				trickID = ext.util.Lib.Random<int>(trickPool);
 			}
 			else if (style == 0x2)
 			{
-				num2 = 0x8;
+				trickID = 0x8;
 			}
-			data.Trick trick = HumanBase.apdat_.trickList_[num2];
+			data.Trick trick = HumanBase.apdat_.trickList_[trickID];
 			for (int l = 0x0; l < trickCells.Count - 0x1; l++)
 			{
-				if (l % 0x2 == 0x0 && 0x0 < list4.Count)
+				if (l % 0x2 == 0x0 && 0x0 < trickPool.Count)
 				{
-					num2 = ext.util.Lib.Random<int>(list4);
-					trick = HumanBase.apdat_.trickList_[num2];
+					trickID = ext.util.Lib.Random<int>(trickPool);
+					trick = HumanBase.apdat_.trickList_[trickID];
 				}
-				int[] array = trickCells[l];
-				int[] array2 = trickCells[l + 0x1];
+				int[] cell = trickCells[l];
+				int[] nextCell = trickCells[l + 0x1];
 				// Same direction on both cells: a single node a quarter of the way toward the next
 				// cell, pulled onto the customer's vertical line if it would sit above them.
-				if (array[0x2] == array2[0x2])
+				if (cell[0x2] == nextCell[0x2])
 				{
-					int[] playAreaCellCenter = this.map_.GetPlayAreaCellCenter(array[0x0], array[0x1], 0x0, 0x0);
-					int num3 = playAreaCellCenter[0x0];
-					int num4 = playAreaCellCenter[0x1];
-					playAreaCellCenter = this.map_.GetPlayAreaCellCenter(array2[0x0], array2[0x1], 0x0, 0x0);
-					int num5 = playAreaCellCenter[0x0];
-					int num6 = playAreaCellCenter[0x1];
-					num3 += (num5 - num3) / 0x4;
-					num4 += (num6 - num4) / 0x4;
-					if (num4 < this.y_ + 0xa)
+					int[] playAreaCellCenter = this.map_.GetPlayAreaCellCenter(cell[0x0], cell[0x1], 0x0, 0x0);
+					int nodeX = playAreaCellCenter[0x0];
+					int nodeY = playAreaCellCenter[0x1];
+					playAreaCellCenter = this.map_.GetPlayAreaCellCenter(nextCell[0x0], nextCell[0x1], 0x0, 0x0);
+					int nextX = playAreaCellCenter[0x0];
+					int nextY = playAreaCellCenter[0x1];
+					nodeX += (nextX - nodeX) / 0x4;
+					nodeY += (nextY - nodeY) / 0x4;
+					if (nodeY < this.y_ + 0xa)
 					{
-						float[] array3 = new float[0x2];
-						if (KairoMath.CheckHitLine(num3, num4, num5, num6, this.x_, this.y_ + 0xa, this.x_, this.y_ + 0x3e8, array3))
+						float[] hit = new float[0x2];
+						if (KairoMath.CheckHitLine(nodeX, nodeY, nextX, nextY, this.x_, this.y_ + 0xa, this.x_, this.y_ + 0x3e8, hit))
 						{
-							num3 = (int)array3[0x0];
-							num4 = (int)array3[0x1];
+							nodeX = (int)hit[0x0];
+							nodeY = (int)hit[0x1];
 						}
 						else
 						{
-							num3 = num5;
-							num4 = num6;
+							nodeX = nextX;
+							nodeY = nextY;
 						}
 					}
-					list3.Add(new HumanCustomer.TrickNode(array[0x0], array[0x1], array[0x3], num3, num4, num2, array[0x2], -0x1, -0x1));
+					nodes.Add(new HumanCustomer.TrickNode(cell[0x0], cell[0x1], cell[0x3], nodeX, nodeY, trickID, cell[0x2], -0x1, -0x1));
 				}
 				else if (l + 0x2 < trickCells.Count)
 				{
 					// The direction changes here, so this cell and the next two make one curve,
 					// and the extra l++ uses up the middle cell.
-					int num7 = 0;
+					int curveKind = 0;
 					for (int m = 0x0; m < HumanCustomer.TrickNode.CURVES.Length; m++)
 					{
-						if (HumanCustomer.TrickNode.CURVES[m][0x0] == array[0x2] && HumanCustomer.TrickNode.CURVES[m][0x1] == array2[0x2])
+						if (HumanCustomer.TrickNode.CURVES[m][0x0] == cell[0x2] && HumanCustomer.TrickNode.CURVES[m][0x1] == nextCell[0x2])
 						{
-							num7 = m;
+							curveKind = m;
 							break;
 						}
 					}
-					int[] array4 = trickCells[l + 0x2];
-					bool flag2 = false;
+					int[] endCell = trickCells[l + 0x2];
+					bool oneStepOffset = false;
 					// A zigzag that comes back to its starting direction, or a start from the
 					// center, gets only a one-step side offset instead of a random bulge.
-					if (array[0x2] == array4[0x2] && array[0x2] != array2[0x2])
+					if (cell[0x2] == endCell[0x2] && cell[0x2] != nextCell[0x2])
 					{
-						flag2 = true;
+						oneStepOffset = true;
 					}
-					if (array[0x2] == 0x1)
+					if (cell[0x2] == 0x1)
 					{
-						flag2 = true;
+						oneStepOffset = true;
 					}
-					int[] playAreaCellCenter = this.map_.GetPlayAreaCellCenter(array[0x0], array[0x1], 0x0, 0x0);
-					int num8 = playAreaCellCenter[0x0];
-					int num9 = playAreaCellCenter[0x1];
-					if (0x0 < list3.Count)
+					int[] playAreaCellCenter = this.map_.GetPlayAreaCellCenter(cell[0x0], cell[0x1], 0x0, 0x0);
+					int startX = playAreaCellCenter[0x0];
+					int startY = playAreaCellCenter[0x1];
+					if (0x0 < nodes.Count)
 					{
-						HumanCustomer.TrickNode trickNode = list3[list3.Count - 0x1];
-						num8 = trickNode.x_;
-						num9 = trickNode.y_;
+						HumanCustomer.TrickNode trickNode = nodes[nodes.Count - 0x1];
+						startX = trickNode.x_;
+						startY = trickNode.y_;
 					}
-					playAreaCellCenter = this.map_.GetPlayAreaCellCenter(array2[0x0], array2[0x1], 0x0, 0x0);
-					int num10 = playAreaCellCenter[0x0];
-					int num11 = playAreaCellCenter[0x1];
-					if (num9 < this.y_ + 0xa)
+					playAreaCellCenter = this.map_.GetPlayAreaCellCenter(nextCell[0x0], nextCell[0x1], 0x0, 0x0);
+					int controlX = playAreaCellCenter[0x0];
+					int controlY = playAreaCellCenter[0x1];
+					if (startY < this.y_ + 0xa)
 					{
-						float[] array5 = new float[0x2];
-						if (KairoMath.CheckHitLine(num8, num9, num10, num11, this.x_, this.y_ + 0xa, this.x_, this.y_ + 0x3e8, array5))
+						float[] hit = new float[0x2];
+						if (KairoMath.CheckHitLine(startX, startY, controlX, controlY, this.x_, this.y_ + 0xa, this.x_, this.y_ + 0x3e8, hit))
 						{
-							num8 = (int)array5[0x0];
-							num9 = (int)array5[0x1];
+							startX = (int)hit[0x0];
+							startY = (int)hit[0x1];
 						}
 					}
-					if (flag2)
+					if (oneStepOffset)
 					{
-						if (array[0x2] == 0x0)
+						if (cell[0x2] == 0x0)
 						{
-							num10 += Map.STEP_X;
+							controlX += Map.STEP_X;
 						}
-						if (array[0x2] == 0x2)
+						if (cell[0x2] == 0x2)
 						{
-							num10 -= Map.STEP_X;
+							controlX -= Map.STEP_X;
 						}
 					}
 					else
 					{
-						int num12 = ext.util.Lib.Random(trick.curveBulge_.Length);
-						if (flag)
+						int bulgeIndex = ext.util.Lib.Random(trick.curveBulge_.Length);
+						if (schoolPlay)
 						{
-							num12 = trick.curveBulge_.Length - 0x1;
+							bulgeIndex = trick.curveBulge_.Length - 0x1;
 						}
-						if (array[0x2] == 0x0)
+						if (cell[0x2] == 0x0)
 						{
-							num10 -= trick.curveBulge_[num12] * Map.STEP_X;
+							controlX -= trick.curveBulge_[bulgeIndex] * Map.STEP_X;
 						}
-						if (array[0x2] == 0x2)
+						if (cell[0x2] == 0x2)
 						{
-							num10 += trick.curveBulge_[num12] * Map.STEP_X;
+							controlX += trick.curveBulge_[bulgeIndex] * Map.STEP_X;
 						}
 					}
-					playAreaCellCenter = this.map_.GetPlayAreaCellCenter(array4[0x0], array4[0x1], 0x0, 0x0);
-					int num13 = playAreaCellCenter[0x0];
-					int num14 = playAreaCellCenter[0x1];
-					if (array[0x2] == 0x1)
+					playAreaCellCenter = this.map_.GetPlayAreaCellCenter(endCell[0x0], endCell[0x1], 0x0, 0x0);
+					int endX = playAreaCellCenter[0x0];
+					int endY = playAreaCellCenter[0x1];
+					if (cell[0x2] == 0x1)
 					{
-						list3.Add(new HumanCustomer.TrickNode(array[0x0], array[0x1], array[0x3], num8, num9, num2, array[0x2], -0x1, -0x1));
-						list3.Add(new HumanCustomer.TrickNode(array2[0x0], array2[0x1], array2[0x3], num10, num11, num2, array2[0x2], -0x1, -0x1));
-						list3.Add(new HumanCustomer.TrickNode(array4[0x0], array4[0x1], array4[0x3], num13, num14, num2, array4[0x2], -0x1, -0x1));
+						nodes.Add(new HumanCustomer.TrickNode(cell[0x0], cell[0x1], cell[0x3], startX, startY, trickID, cell[0x2], -0x1, -0x1));
+						nodes.Add(new HumanCustomer.TrickNode(nextCell[0x0], nextCell[0x1], nextCell[0x3], controlX, controlY, trickID, nextCell[0x2], -0x1, -0x1));
+						nodes.Add(new HumanCustomer.TrickNode(endCell[0x0], endCell[0x1], endCell[0x3], endX, endY, trickID, endCell[0x2], -0x1, -0x1));
 					}
 					else
 					{
 						// The curve kind is flipped when the control point lies on the other side
 						// of the start, so the sprite faces the way the skier actually turns.
-						int num15 = num7;
-						if (num7 == 0x0)
+						int actualCurve = curveKind;
+						if (curveKind == 0x0)
 						{
-							if (num8 < num10)
+							if (startX < controlX)
 							{
-								num15 = 0x1;
+								actualCurve = 0x1;
 							}
 						}
-						else if (num7 == 0x1 && num10 < num8)
+						else if (curveKind == 0x1 && controlX < startX)
 						{
-							num15 = 0x0;
+							actualCurve = 0x0;
 						}
-						int curveMaxFrame = trick.GetCurveMaxFrame(num15);
+						int curveMaxFrame = trick.GetCurveMaxFrame(actualCurve);
 						for (int n = 0x0; n < curveMaxFrame; n++)
 						{
 							// The Bezier parameter is on a 0..4096 scale; starting at n+1 leaves
 							// out the start point, which the previous node already covers.
-							int num16 = 0x1000 / curveMaxFrame * (n + 0x1);
-							int[] array6 = Graph.Bezier(num8, num9, num10, num11, num13, num14, num16, null);
+							int bezierParam = 0x1000 / curveMaxFrame * (n + 0x1);
+							int[] point = Graph.Bezier(startX, startY, controlX, controlY, endX, endY, bezierParam, null);
 							// Curve points are never placed above 18 units below the customer, so
 							// the route never points back uphill.
-							if (array6[0x1] < this.y_ + 0x12)
+							if (point[0x1] < this.y_ + 0x12)
 							{
-								array6[0x1] = (int)this.y_ + 0x12;
+								point[0x1] = (int)this.y_ + 0x12;
 							}
-							list3.Add(new HumanCustomer.TrickNode(array[0x0], array[0x1], array4[0x3], array6[0x0], array6[0x1], num2, array4[0x2], num15, n));
+							nodes.Add(new HumanCustomer.TrickNode(cell[0x0], cell[0x1], endCell[0x3], point[0x0], point[0x1], trickID, endCell[0x2], actualCurve, n));
 						}
 					}
 					l++;
 				}
 				else
 				{
-					int[] playAreaCellCenter = this.map_.GetPlayAreaCellCenter(array2[0x0], array2[0x1], 0x0, 0x0);
-					int num17 = array[0x3];
-					int aryX = array[0x0];
-					int aryY = array[0x1];
-					if (num17 == -0x1)
+					int[] playAreaCellCenter = this.map_.GetPlayAreaCellCenter(nextCell[0x0], nextCell[0x1], 0x0, 0x0);
+					int chipModelID = cell[0x3];
+					int aryX = cell[0x0];
+					int aryY = cell[0x1];
+					if (chipModelID == -0x1)
 					{
-						num17 = array2[0x3];
-						aryX = array2[0x0];
-						aryY = array2[0x1];
+						chipModelID = nextCell[0x3];
+						aryX = nextCell[0x0];
+						aryY = nextCell[0x1];
 					}
-					list3.Add(new HumanCustomer.TrickNode(aryX, aryY, num17, playAreaCellCenter[0x0], playAreaCellCenter[0x1], num2, array2[0x2], -0x1, -0x1));
+					nodes.Add(new HumanCustomer.TrickNode(aryX, aryY, chipModelID, playAreaCellCenter[0x0], playAreaCellCenter[0x1], trickID, nextCell[0x2], -0x1, -0x1));
 				}
 			}
-			return list3;
+			return nodes;
 		}
 
 		private List<int[]> GetTrickCells(List<int> indexs, bool school)
@@ -787,18 +787,18 @@ namespace game
 		/// </summary>
 		public static List<int[]> GetTrickCells(List<int> indexs, Map map, float x, float y, bool school)
 		{
-			List<int[]> list = _GetTrickCells(indexs, map, x, y, school);
-			int[] array = new int[list.Count];
-			for (int i = 0x0; i < array.Length; i++)
+			List<int[]> cells = _GetTrickCells(indexs, map, x, y, school);
+			int[] chipIDs = new int[cells.Count];
+			for (int i = 0x0; i < chipIDs.Length; i++)
 			{
-				array[i] = list[i][0x3];
+				chipIDs[i] = cells[i][0x3];
 			}
-			list[0x0][0x3] = -0x1;
-			for (int j = 0x0; j < list.Count - 0x1; j++)
+			cells[0x0][0x3] = -0x1;
+			for (int j = 0x0; j < cells.Count - 0x1; j++)
 			{
-				list[j + 0x1][0x3] = array[j];
+				cells[j + 0x1][0x3] = chipIDs[j];
 			}
-			return list;
+			return cells;
 		}
 
 		/// <summary>
@@ -808,179 +808,179 @@ namespace game
 		/// </summary>
 		public static List<int[]> _GetTrickCells(List<int> indexs, Map map, float x, float y, bool school)
 		{
-			List<int[]> list = new List<int[]>();
+			List<int[]> cells = new List<int[]>();
 			int[] playAreaCellLocation = map.GetPlayAreaCellLocation(x, y);
-			int num = playAreaCellLocation[0x0];
-			int num2 = playAreaCellLocation[0x1];
+			int cellX = playAreaCellLocation[0x0];
+			int cellY = playAreaCellLocation[0x1];
 			int[][] dirs = HumanCustomer.TrickNode.DIRS;
-			int num3 = 0x0;
-			bool flag = false;
-			int num4 = 0x0;
-			while (!flag)
+			int orderPos = 0x0;
+			bool done = false;
+			int retryCount = 0x0;
+			while (!done)
 			{
-				int index = indexs[num3];
-				int num5 = num + dirs[index][0x0];
-				int num6 = num2 + dirs[index][0x1];
-				int playAreaState = map.GetPlayAreaState(num5, num6);
-				int[] array = null;
-				bool flag2 = false;
+				int index = indexs[orderPos];
+				int nextX = cellX + dirs[index][0x0];
+				int nextY = cellY + dirs[index][0x1];
+				int playAreaState = map.GetPlayAreaState(nextX, nextY);
+				int[] trickChip = null;
+				bool freeNearby = false;
 				for (int i = 0x0; i < indexs.Count; i++)
 				{
-					int index2 = indexs[(num3 + i) % indexs.Count];
-					int num7 = num + dirs[index2][0x0];
-					int num8 = num2 + dirs[index2][0x1];
-					int playAreaState2 = map.GetPlayAreaState(num7, num8);
+					int index2 = indexs[(orderPos + i) % indexs.Count];
+					int checkX = cellX + dirs[index2][0x0];
+					int checkY = cellY + dirs[index2][0x1];
+					int playAreaState2 = map.GetPlayAreaState(checkX, checkY);
 					if (playAreaState2 == 0x0)
 					{
-						flag2 = true;
+						freeNearby = true;
 						break;
 					}
 				}
 				// Ramps are always taken when no free cell is near, and in school play; otherwise
 				// the chance depends on SCR_LIFT_STATE.
-				if (!flag2 || school || ext.util.Lib.Random(SCR_LIFT_STATE) < 50)
+				if (!freeNearby || school || ext.util.Lib.Random(SCR_LIFT_STATE) < 50)
 				{
-					array = HumanCustomer.GetTrickChip(num, num2, 0x1, map);
-					if (array == null)
+					trickChip = HumanCustomer.GetTrickChip(cellX, cellY, 0x1, map);
+					if (trickChip == null)
 					{
-						array = HumanCustomer.GetTrickChip(num, num2, index, map);
+						trickChip = HumanCustomer.GetTrickChip(cellX, cellY, index, map);
 					}
 				}
-				if (array != null)
+				if (trickChip != null)
 				{
-					index = array[0x0];
-					num5 = num + dirs[index][0x0];
-					num6 = num2 + dirs[index][0x1];
-					list.Add(new int[] { num, num2, index, array[0x1] });
-					list.Add(new int[] { num5, num6, index, array[0x1] });
-					num = num5;
-					num2 = num6;
-					if (map.pisteEndY_ / 0x3 <= num6)
+					index = trickChip[0x0];
+					nextX = cellX + dirs[index][0x0];
+					nextY = cellY + dirs[index][0x1];
+					cells.Add(new int[] { cellX, cellY, index, trickChip[0x1] });
+					cells.Add(new int[] { nextX, nextY, index, trickChip[0x1] });
+					cellX = nextX;
+					cellY = nextY;
+					if (map.pisteEndY_ / 0x3 <= nextY)
 					{
-						return list;
+						return cells;
 					}
 				}
 				else
 				{
 					if (playAreaState == 0x1)
 					{
-						num4++;
-						if (num4 < indexs.Count)
+						retryCount++;
+						if (retryCount < indexs.Count)
 						{
-							num3 = (num3 + 0x1) % indexs.Count;
+							orderPos = (orderPos + 0x1) % indexs.Count;
 							continue;
 						}
 						index = 0x1;
-						num5 = num + dirs[index][0x0];
-						num6 = num2 + dirs[index][0x1];
-						num4 = 0x0;
+						nextX = cellX + dirs[index][0x0];
+						nextY = cellY + dirs[index][0x1];
+						retryCount = 0x0;
 					}
 					else if (playAreaState == 0x0)
 					{
-						num3 = (num3 + 0x1) % indexs.Count;
+						orderPos = (orderPos + 0x1) % indexs.Count;
 					}
 					else
 					{
-						bool flag3 = true;
+						bool noFreeCell = true;
 						for (int j = 0x0; j < indexs.Count; j++)
 						{
-							int num9 = indexs[(num3 + j) % indexs.Count];
-							int num10 = num + dirs[num9][0x0];
-							int num11 = num2 + dirs[num9][0x1];
-							playAreaState = map.GetPlayAreaState(num10, num11);
+							int tryDir = indexs[(orderPos + j) % indexs.Count];
+							int tryX = cellX + dirs[tryDir][0x0];
+							int tryY = cellY + dirs[tryDir][0x1];
+							playAreaState = map.GetPlayAreaState(tryX, tryY);
 							if (playAreaState == 0x0)
 							{
-								num3 = (num3 + j) % indexs.Count;
-								index = num9;
-								num5 = num10;
-								num6 = num11;
-								flag3 = false;
+								orderPos = (orderPos + j) % indexs.Count;
+								index = tryDir;
+								nextX = tryX;
+								nextY = tryY;
+								noFreeCell = false;
 								break;
 							}
 						}
-						if (flag3)
+						if (noFreeCell)
 						{
-							int num12 = 0x7fffffff;
-							int num13 = 0x0;
+							int minScore = 0x7fffffff;
+							int bestDir = 0x0;
 							for (int k = 0x0; k < dirs.Length; k++)
 							{
-								num5 = num + dirs[k][0x0];
-								num6 = num2 + dirs[k][0x1];
-								int num14 = map.GetPlayAreaState(num5, num6) - 0x2;
-								if (0x0 < num14 && num14 < num12)
+								nextX = cellX + dirs[k][0x0];
+								nextY = cellY + dirs[k][0x1];
+								int score = map.GetPlayAreaState(nextX, nextY) - 0x2;
+								if (0x0 < score && score < minScore)
 								{
-									num12 = num14;
-									num13 = k;
+									minScore = score;
+									bestDir = k;
 								}
 							}
-							index = num13;
-							num5 = num + dirs[index][0x0];
-							num6 = num2 + dirs[index][0x1];
+							index = bestDir;
+							nextX = cellX + dirs[index][0x0];
+							nextY = cellY + dirs[index][0x1];
 						}
 						else
 						{
-							num3 = (num3 + 0x1) % indexs.Count;
+							orderPos = (orderPos + 0x1) % indexs.Count;
 						}
 					}
-					num4 = 0x0;
-					if (0x0 < list.Count)
+					retryCount = 0x0;
+					if (0x0 < cells.Count)
 					{
-						int[] array2 = list[list.Count - 0x1];
-						int[] playAreaCellCenter = map.GetPlayAreaCellCenter(array2[0x0], array2[0x1], 0x0, 0x0);
-						int num15 = playAreaCellCenter[0x1];
-						playAreaCellCenter = map.GetPlayAreaCellCenter(num5, num6, 0x0, 0x0);
+						int[] recentCell = cells[cells.Count - 0x1];
+						int[] playAreaCellCenter = map.GetPlayAreaCellCenter(recentCell[0x0], recentCell[0x1], 0x0, 0x0);
+						int lastCenterY = playAreaCellCenter[0x1];
+						playAreaCellCenter = map.GetPlayAreaCellCenter(nextX, nextY, 0x0, 0x0);
 						// Skips a third cell in a row at the same height, which keeps the route
 						// from running sideways for long.
-						if (num15 == playAreaCellCenter[0x1] && 0x1 < list.Count)
+						if (lastCenterY == playAreaCellCenter[0x1] && 0x1 < cells.Count)
 						{
-							array2 = list[list.Count - 0x2];
-							playAreaCellCenter = map.GetPlayAreaCellCenter(array2[0x0], array2[0x1], 0x0, 0x0);
-							if (num15 == playAreaCellCenter[0x1])
+							recentCell = cells[cells.Count - 0x2];
+							playAreaCellCenter = map.GetPlayAreaCellCenter(recentCell[0x0], recentCell[0x1], 0x0, 0x0);
+							if (lastCenterY == playAreaCellCenter[0x1])
 							{
 								continue;
 							}
 						}
-						int num16 = 0x2;
-						int num17 = 0x0;
-						playAreaCellCenter = map.GetPlayAreaCellCenter(num5, num6, 0x0, 0x0);
-						int num18 = playAreaCellCenter[0x0];
-						int num19 = playAreaCellCenter[0x1];
+						int hitLimit = 0x2;
+						int hits = 0x0;
+						playAreaCellCenter = map.GetPlayAreaCellCenter(nextX, nextY, 0x0, 0x0);
+						int nextCenterX = playAreaCellCenter[0x0];
+						int nextCenterY = playAreaCellCenter[0x1];
 						for (int l = 0x0; l < 0x3; l++)
 						{
-							if (list.Count - 0x1 - l < 0x0)
+							if (cells.Count - 0x1 - l < 0x0)
 							{
 								break;
 							}
-							array2 = list[list.Count - l - 0x1];
-							playAreaCellCenter = map.GetPlayAreaCellCenter(array2[0x0], array2[0x1], 0x0, 0x0);
-							if (num18 == playAreaCellCenter[0x0] && num19 == playAreaCellCenter[0x1])
+							recentCell = cells[cells.Count - l - 0x1];
+							playAreaCellCenter = map.GetPlayAreaCellCenter(recentCell[0x0], recentCell[0x1], 0x0, 0x0);
+							if (nextCenterX == playAreaCellCenter[0x0] && nextCenterY == playAreaCellCenter[0x1])
 							{
-								num17 = num16;
+								hits = hitLimit;
 								break;
 							}
-							if (num19 == playAreaCellCenter[0x1])
+							if (nextCenterY == playAreaCellCenter[0x1])
 							{
-								num17++;
+								hits++;
 							}
 						}
 						// Re-entering one of the last three cells, or two same-row hits, throws
 						// the step away and tries again.
-						if (num16 <= num17)
+						if (hitLimit <= hits)
 						{
 							continue;
 						}
 					}
-					list.Add(new int[] { num, num2, index, -0x1 });
-					num = num5;
-					num2 = num6;
-					if (map.pisteEndY_ / 0x3 <= num6)
+					cells.Add(new int[] { cellX, cellY, index, -0x1 });
+					cellX = nextX;
+					cellY = nextY;
+					if (map.pisteEndY_ / 0x3 <= nextY)
 					{
-						flag = true;
+						done = true;
 						break;
 					}
 				}
 			}
-			return list;
+			return cells;
 		}
 
 		/// <summary>
@@ -994,8 +994,8 @@ namespace game
 			int x = (sx + HumanCustomer.TrickNode.DIRS[dir][0x0]) * 0x3;
 			int y = (sy + HumanCustomer.TrickNode.DIRS[dir][0x1]) * 0x3;
 			MapChip mapChip = map.GetMapChip(x, y);
-			int num = -0x1;
-			int num2 = -0x1;
+			int foundDir = -0x1;
+			int chipModelID = -0x1;
 			if (mapChip != null && mapChip.building_ is Building && mapChip.building_.GetModel().IsJumpRamp())
 			{
 				Building building = (Building)(object)mapChip.building_;
@@ -1004,43 +1004,43 @@ namespace game
 				{
 					if (dir == 0x1)
 					{
-						num = dir;
-						num2 = model.id_;
+						foundDir = dir;
+						chipModelID = model.id_;
 					}
 				}
 				else if (model.buildPisteType_ == 0x1)
 				{
-					bool flag = false;
+					bool dirMatches = false;
 					if (dir == 0x2 && building.dir_ == 0x1)
 					{
-						flag = true;
+						dirMatches = true;
 					}
 					if (dir == 0x1 && building.dir_ == 0x2)
 					{
-						flag = true;
+						dirMatches = true;
 					}
 					if (dir == 0x0 && building.dir_ == 0x3)
 					{
-						flag = true;
+						dirMatches = true;
 					}
-					if (flag)
+					if (dirMatches)
 					{
-						num = dir;
-						num2 = model.id_;
+						foundDir = dir;
+						chipModelID = model.id_;
 					}
 				}
 			}
-			if (num < 0x0 || num2 < 0x0)
+			if (foundDir < 0x0 || chipModelID < 0x0)
 			{
 				return null;
 			}
-			return new int[] { num, num2 };
+			return new int[] { foundDir, chipModelID };
 		}
 
 		private static double GetSortValue(object obj)
 		{
-			object[] array = (object[])obj;
-			return (float)array[0x1];
+			object[] entry = (object[])obj;
+			return (float)entry[0x1];
 		}
 	}
 }
