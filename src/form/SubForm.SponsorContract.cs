@@ -66,16 +66,16 @@ namespace form
     			if (0 < this.indexs_.Count) {
     				this.processStep_ = 3;
     			} else if (30 < this.frame_ && touch) {
-    				int num = this.sponsor_.GetFriendPointRatio();
-    				int ratio2 = Lib.GetRatio(this.sponsor_.evaluation_, this.sponsor_.evaluationMax_);
+    				int friendPointRatio = this.sponsor_.GetFriendPointRatio();
+    				int evaluationRatio = Lib.GetRatio(this.sponsor_.evaluation_, this.sponsor_.evaluationMax_);
     				this.effect_ = new List<int[]>();
-    				List<int[]> list = new List<int[]>();
+    				List<int[]> rewardList = new List<int[]>();
     				// Sponsor fee scales donations_ by the evaluation percentage with a floor of
     				// 500; e.g. donations 2000 at 40% gives 800, at 10% gives 200 and is raised to
     				// 500.
-    				int num2 = this.sponsor_.donations_ * ratio2 / 100;
-    				if (num2 < 500) {
-    					num2 = 500;
+    				int sponsorFee = this.sponsor_.donations_ * evaluationRatio / 100;
+    				if (sponsorFee < 500) {
+    					sponsorFee = 500;
     				}
     				// effect_ is rebuilt here as reward rows: [0]=kind (0 fee, 1 resource),
     				// [1]=amount or resource id, [2]=resource count, [3]=start delay,
@@ -83,46 +83,46 @@ namespace form
     				this.effect_.Add(new int[]
     				{
     					0,
-    					num2,
+    					sponsorFee,
     					0,
     					0,
     					0,
     					0
     				});
-    				list.Add(new int[]
+    				rewardList.Add(new int[]
     				{
     					6,
     					0,
-    					num2
+    					sponsorFee
     				});
     				for (int i = 0; i < this.sponsor_.harvest_.Length; i++) {
-    					int num3 = this.sponsor_.harvest_[i][0];
-    					int num4 = this.sponsor_.harvest_[i][1];
-    					int num5 = this.sponsor_.harvest_[i][2];
+    					int threshold = this.sponsor_.harvest_[i][0];
+    					int harvestId = this.sponsor_.harvest_[i][1];
+    					int harvestCount = this.sponsor_.harvest_[i][2];
     					// A resource reward is granted only when the friend-point ratio has
     					// reached its threshold, then scaled by the evaluation percentage; rows
     					// that round to zero are dropped.
-    					if (num >= num3) {
-    						num5 = num5 * ratio2 / 100;
-    						if (num5 > 0) {
+    					if (friendPointRatio >= threshold) {
+    						harvestCount = harvestCount * evaluationRatio / 100;
+    						if (harvestCount > 0) {
     							// Each row gets a start delay ten times its row index, so rows
     							// slide in one after another.
-    							int num6 = this.effect_.Count * 10;
+    							int startDelay = this.effect_.Count * 10;
     							this.effect_.Add(new int[]
     							{
     								1,
-    								num4,
-    								num5,
-    								num6,
+    								harvestId,
+    								harvestCount,
+    								startDelay,
     								0,
     								0
     							});
-    							list.Add(new int[]
+    							rewardList.Add(new int[]
     							{
     								6,
     								1,
-    								num4,
-    								num5
+    								harvestId,
+    								harvestCount
     							});
     						}
     					}
@@ -131,7 +131,7 @@ namespace form
     				this.processStep_ = 4;
     				// processStep_ is set to 4 before pushing the reward form, so the event and
     				// follow-up step runs when control returns here.
-    				return this.Push(SubForm.CreateSponsorReward(list));
+    				return this.Push(SubForm.CreateSponsorReward(rewardList));
     			}
     		} else if (processStep_ == 3) {
     			// An empty queue returns to the meter step, which may queue further unlocks as
@@ -140,29 +140,29 @@ namespace form
     				this.processStep_ = 2;
     			} else {
     				int index = this.indexs_[0];
-    				int[] array = this.effect_[index];
+    				int[] iconState = this.effect_[index];
     				// Clearing inventionOk_ here makes the draw code show the marker as used and
-    				// start the rising icon; array[1] counts that icon's animation frames.
+    				// start the rising icon; iconState[1] counts that icon's animation frames.
     				this.sponsor_.inventionOk_[index] = 0;
-    				array[1]++;
-    				if (30 < array[1]) {
-    					array[0] = 1;
+    				iconState[1]++;
+    				if (30 < iconState[1]) {
+    					iconState[0] = 1;
     					this.indexs_.RemoveAt(0);
-    					// After 30 frames the icon is marked finished (array[0]=1) and the find
+    					// After 30 frames the icon is marked finished (iconState[0]=1) and the find
     					// dialogue for that invention is pushed.
     					return this.Push(SubForm.CreateFindInvention(apdat_.inventionList_[this.sponsor_.invention_[index][1]], 0, 0));
     				}
     			}
     		} else if (processStep_ == 4) {
-    			int num7 = this.sponsor_.GetFriendPointRatio();
+    			int friendPointRatio = this.sponsor_.GetFriendPointRatio();
     			// Each sponsor event fires once: its flag is cleared before StartEvent, so
     			// re-entering this step cannot start it again.
     			for (int j = 0; j < this.sponsor_.event_.Length; j++) {
     				if (this.sponsor_.eventOk_[j] != 0) {
-    					int[] array2 = this.sponsor_.event_[j];
-    					if (num7 >= array2[0]) {
+    					int[] eventRow = this.sponsor_.event_[j];
+    					if (friendPointRatio >= eventRow[0]) {
     						this.sponsor_.eventOk_[j] = 0;
-    						apdat_.StartEvent(array2[1]);
+    						apdat_.StartEvent(eventRow[1]);
     					}
     				}
     			}
@@ -200,97 +200,97 @@ namespace form
     			g.SetColor(AppData.COLOR_FONT_BLACK);
     			g.DrawString(LT("評価"), 18f, 78f);
     			g.PopFont();
-    			int num = 23;
-    			int num2 = 97;
-    			int num3 = 177;
-    			int value = 8;
-    			int num4 = sponsor_.evaluation_;
+    			int meterX = 23;
+    			int meterY = 97;
+    			int meterWidth = 177;
+    			int meterHeight = 8;
+    			int meterValue = sponsor_.evaluation_;
     			if (processStep_ == 1) {
     				// The evaluation meter only animates during step 1, easing from zero; later
     				// steps show the final value.
-    				num4 = Graph.Easing(0, sponsor_.evaluation_, 20, frame_, 80);
+    				meterValue = Graph.Easing(0, sponsor_.evaluation_, 20, frame_, 80);
     			}
-    			DrawSponsorMater(g, num, num2, Lib.GetRatio(num4, sponsor_.evaluationMax_), false);
-    			apdat_.DrawNumImage(g, 17, num4, num + num3 - 2, num2 + 4, 0, 4, null);
+    			DrawSponsorMater(g, meterX, meterY, Lib.GetRatio(meterValue, sponsor_.evaluationMax_), false);
+    			apdat_.DrawNumImage(g, 17, meterValue, meterX + meterWidth - 2, meterY + 4, 0, 4, null);
     			g.PushFont(8);
     			g.SetColor(AppData.COLOR_FONT_BLACK);
     			g.DrawString(LT("友好度"), 18f, 110f);
     			g.PopFont();
-    			num = 23;
-    			num2 = 139;
-    			num3 = 177;
-    			value = 8;
-    			num4 = sponsor_.oldFriendship_;
+    			meterX = 23;
+    			meterY = 139;
+    			meterWidth = 177;
+    			meterHeight = 8;
+    			meterValue = sponsor_.oldFriendship_;
     			if (processStep_ == 2 || processStep_ == 3) {
-    				num4 = Graph.Easing(sponsor_.oldFriendship_, sponsor_.friendship_, 20, frame_, 80);
+    				meterValue = Graph.Easing(sponsor_.oldFriendship_, sponsor_.friendship_, 20, frame_, 80);
     			}
-    			DrawSponsorMater(g, num, num2, Lib.GetRatio(num4, sponsor_.friendshipMax_), true);
-    			apdat_.DrawNumImage(g, 17, num4, num + num3 - 2, num2 + 4, 0, 4, null);
+    			DrawSponsorMater(g, meterX, meterY, Lib.GetRatio(meterValue, sponsor_.friendshipMax_), true);
+    			apdat_.DrawNumImage(g, 17, meterValue, meterX + meterWidth - 2, meterY + 4, 0, 4, null);
     			for (int i = 0; i < sponsor_.invention_.Length; i++) {
     				// Marker x is the threshold percentage of the 175-pixel inner bar width; e.g.
     				// a 40% threshold lands 70 pixels in.
-    				int num5 = (num3 - 2) * sponsor_.invention_[i][0] / 100;
-    				apdat_.resWindow_.DrawSeb(g, num + num5, num2, 47, (sponsor_.inventionOk_[i] == 0) ? 1 : 0);
+    				int markerX = (meterWidth - 2) * sponsor_.invention_[i][0] / 100;
+    				apdat_.resWindow_.DrawSeb(g, meterX + markerX, meterY, 47, (sponsor_.inventionOk_[i] == 0) ? 1 : 0);
     				if (processStep_ == 3 && sponsor_.inventionOk_[i] == 0) {
-    					int[] array2 = effect_[i];
+    					int[] iconState = effect_[i];
     					Invention invention = apdat_.inventionList_[sponsor_.invention_[i][1]];
-    					if (array2[0] != 1) {
-    						// The icon rises along a curve driven by array[1] times 204; it is
-    						// hidden once array[0] is 1.
-    						int num6 = 204 * array2[1];
-    						invention.DrawIcon(g, num + num5 - 14, num2 - 28 - 4 + Lib.Bezier(0L, -40L, 0L, num6));
+    					if (iconState[0] != 1) {
+    						// The icon rises along a curve driven by iconState[1] times 204; it is
+    						// hidden once iconState[0] is 1.
+    						int riseProgress = 204 * iconState[1];
+    						invention.DrawIcon(g, meterX + markerX - 14, meterY - 28 - 4 + Lib.Bezier(0L, -40L, 0L, riseProgress));
     					}
     				}
     			}
     			for (int i = 0; i < sponsor_.event_.Length; i++) {
-    				int num7 = (num3 - 2) * sponsor_.event_[i][0] / 100;
-    				apdat_.resWindow_.DrawSeb(g, num + num7, num2, 47, (sponsor_.eventOk_[i] == 0) ? 1 : 0);
+    				int markerX = (meterWidth - 2) * sponsor_.event_[i][0] / 100;
+    				apdat_.resWindow_.DrawSeb(g, meterX + markerX, meterY, 47, (sponsor_.eventOk_[i] == 0) ? 1 : 0);
     			}
     			if (processStep_ == 2 && 30 < frame_) {
     				apdat_.resCom_.DrawSeb(g, 204f, 165f, 12);
     				return;
     			}
     		} else {
-    			int[] array3 = apdat_.DrawBox(g, 10, 22, 203, 131, false);
+    			int[] boxRect = apdat_.DrawBox(g, 10, 22, 203, 131, false);
     			apdat_.resWindow_.DrawSeb(g, 10f, 23f, 30, 0);
     			g.SetColor(AppData.COLOR_FONT_BLACK);
     			g.DrawString(LT("報酬内容"), 112f, 25f, 2);
     			for (int i = 0; i < effect_.Count; i++) {
-    				int[] array4 = effect_[i];
-    				int num9 = 37 + i * 20 + 10;
-    				int num10 = 0;
-    				int value2 = -20;
+    				int[] rewardRow = effect_[i];
+    				int rowY = 37 + i * 20 + 10;
+    				int slideX = 0;
+    				int numberOffsetX = -20;
     				// A row is drawn only once its start delay effect_[i][3] has counted down to
     				// zero or below.
-    				if (0 >= array4[3]) {
-    					if (array4[5] == 0) {
+    				if (0 >= rewardRow[3]) {
+    					if (rewardRow[5] == 0) {
     						// Rows in state 0 slide in from the left by the box width, easing to
     						// their resting x over 80 frames.
-    						num10 = Graph.Easing(-array3[2], 0, 20, array4[4], 80);
+    						slideX = Graph.Easing(-boxRect[2], 0, 20, rewardRow[4], 80);
     					}
     					// Clipping to the box interior keeps sliding text from being drawn outside
     					// the window.
-    					g.SetClip(array3[0] + 4, array3[1], array3[2] - 8, array3[3]);
-    					if (array4[0] == 0) {
+    					g.SetClip(boxRect[0] + 4, boxRect[1], boxRect[2] - 8, boxRect[3]);
+    					if (rewardRow[0] == 0) {
     						g.SetColor(AppData.COLOR_FONT_BLACK);
-    						g.DrawString(LT("スポンサー料"), array3[0] + 4 + 16 + num10, num9);
-    						Lib.DrawCommaNum(g, array4[1], array3[0] + array3[2] - 5 + num10 + value2, num9, 4, 1, 0);
-    					} else if (array4[0] == 1) {
-    						Harvest harvest = apdat_.harvestList_[array4[1]];
-    						int num11 = array4[2];
+    						g.DrawString(LT("スポンサー料"), boxRect[0] + 4 + 16 + slideX, rowY);
+    						Lib.DrawCommaNum(g, rewardRow[1], boxRect[0] + boxRect[2] - 5 + slideX + numberOffsetX, rowY, 4, 1, 0);
+    					} else if (rewardRow[0] == 1) {
+    						Harvest harvest = apdat_.harvestList_[rewardRow[1]];
+    						int harvestCount = rewardRow[2];
     						g.SetColor(AppData.COLOR_FONT_BLACK);
-    						harvest.DrawIcon(g, array3[0] + 4 + num10, num9 - 2);
-    						g.DrawString(harvest.name_, array3[0] + 4 + 16 + num10, num9);
-    						apdat_.DrawNumImage(g, 57, ":" + num11, array3[0] + array3[2] - 5 + num10 + value2, num9, 0, 4);
+    						harvest.DrawIcon(g, boxRect[0] + 4 + slideX, rowY - 2);
+    						g.DrawString(harvest.name_, boxRect[0] + 4 + 16 + slideX, rowY);
+    						apdat_.DrawNumImage(g, 57, ":" + harvestCount, boxRect[0] + boxRect[2] - 5 + slideX + numberOffsetX, rowY, 0, 4);
     					}
     					g.ClearClip();
-    					if (array4[5] == 1 || array4[5] == 2) {
-    						int x = array3[0] + array3[2] - 10 + 3;
-    						int num12 = num9 + 10;
-    						if (array4[5] == 1) {
-    							apdat_.DrawEffect(g, x, num12 - 6, 5, array4[4]);
+    					if (rewardRow[5] == 1 || rewardRow[5] == 2) {
+    						int x = boxRect[0] + boxRect[2] - 10 + 3;
+    						int markY = rowY + 10;
+    						if (rewardRow[5] == 1) {
+    							apdat_.DrawEffect(g, x, markY - 6, 5, rewardRow[4]);
     						}
-    						apdat_.resCom_.DrawSeb(g, x - 14, num12 - 12, 6);
+    						apdat_.resCom_.DrawSeb(g, x - 14, markY - 12, 6);
     					}
     				}
     			}
@@ -304,19 +304,19 @@ namespace form
     	/// </summary>
     	private int DrawSponsorMater(Graphics g, int x, int y, int ratio, bool friendship)
     	{
-    		int num = x;
-    		int num2 = y;
-    		int num3 = 177;
-    		int num4 = 8;
-    		g.FillRect(num, num2, num3, num4);
-    		Lib.FillGradationRectV(g, num + 1, num2 + 1, num3 - 2, num4 - 2, Lib.GetColorOfRGB(91, 91, 91), Lib.GetColorOfRGB(63, 63, 63), 2);
+    		int left = x;
+    		int top = y;
+    		int width = 177;
+    		int height = 8;
+    		g.FillRect(left, top, width, height);
+    		Lib.FillGradationRectV(g, left + 1, top + 1, width - 2, height - 2, Lib.GetColorOfRGB(91, 91, 91), Lib.GetColorOfRGB(63, 63, 63), 2);
     		// At 0% nothing is filled; a ratio above 100 would run past the frame.
-    		int num5 = (num3 - 2) * ratio / 100;
-    		if (num5 > 0) {
+    		int fillWidth = (width - 2) * ratio / 100;
+    		if (fillWidth > 0) {
     			g.SetColor(friendship ? Graphics.GetColorOfRGB(255, 126, 0) : Graphics.GetColorOfRGB(0, 126, 255));
-    			g.FillRect(num + 1, num2 + 1, num5, num4 - 2);
+    			g.FillRect(left + 1, top + 1, fillWidth, height - 2);
     		}
-    		return num3;
+    		return width;
     	}
     	
     	private static SubForm CreateContractEvent(Sponsor sp)
@@ -344,71 +344,71 @@ namespace form
     		if (resEvent_.seb[0].GetSprite(frame_, 0)[1] == -99) {
     			value1_ = 0;
     		}
-    		bool flag = canvas_.CheckKeyPulse(1048576);
+    		bool touch = canvas_.CheckKeyPulse(1048576);
     		frame_++;
     		// Frame is clamped to the last animation frame; reaching it allows closing. A touch
     		// before the end skips to the last frame without closing on that same touch.
     		if (resEvent_.seb[0].GetMaxFrame() - 1 < frame_) {
     			frame_ = resEvent_.seb[0].GetMaxFrame() - 1;
     			value1_ = 0;
-    		} else if (flag) {
+    		} else if (touch) {
     			frame_ = resEvent_.seb[0].GetMaxFrame() - 1;
     			return true;
     		}
     		// Pops only when closing is allowed and the key was pressed this frame.
-    		return (value1_ != 0 || !flag) || Pop();
+    		return (value1_ != 0 || !touch) || Pop();
     	}
     	
     	private void DrawContractEvent(Graphics g)
     	{
     		DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("イベント"));
-    		int[] array = apdat_.DrawBox(g, 10, 31, 203, 131, false);
+    		int[] boxRect = apdat_.DrawBox(g, 10, 31, 203, 131, false);
     		int[][] sprites = resEvent_.seb[0].GetSprites(frame_);
     		Customer customer = sponsor_.GetCustomer();
     		for (int i = 0; i < sprites.Length; i++) {
-    			int[] array2 = sprites[i];
-    			if (0 <= array2[1]) {
-    				int num = array2[1];
+    			int[] sprite = sprites[i];
+    			if (0 <= sprite[1]) {
+    				int spriteId = sprite[1];
     				Image image = null;
-    				int num2 = 0;
-    				int num3 = 0;
+    				int offsetX = 0;
+    				int offsetY = 0;
     				// Sprite ids 2, 3 and 5 are replaced by the sponsor customer's head, the body
     				// and the secretary jump image; other listed ids come from the event's own
     				// images.
-    				if (num == 0 || num == 1 || num == 4 || num == 6) {
-    					image = resEvent_.img[num];
-    				} else if (num == 2) {
+    				if (spriteId == 0 || spriteId == 1 || spriteId == 4 || spriteId == 6) {
+    					image = resEvent_.img[spriteId];
+    				} else if (spriteId == 2) {
     					image = apdat_.resHead_.img[customer.imgHead_];
-    					customer.GetHeadOffset(ref num2, ref num3, array2[2], array2[4], array2[8]);
-    				} else if (num == 3) {
+    					customer.GetHeadOffset(ref offsetX, ref offsetY, sprite[2], sprite[4], sprite[8]);
+    				} else if (spriteId == 3) {
     					image = apdat_.resBody_.img[customer.GetBodyImgID()];
-    				} else if (num == 5) {
+    				} else if (spriteId == 5) {
     					image = Hisyo.GetHisyo().GetJumpImg();
     				}
     				if (image != null) {
-    					Lib.DrawSprite(g, image, array2, array[0] + num2, array[1] + num3, 1f);
+    					Lib.DrawSprite(g, image, sprite, boxRect[0] + offsetX, boxRect[1] + offsetY, 1f);
     				}
     			}
     		}
     		apdat_.resWindow_.DrawSeb(g, 10f, 100f, 30, 0);
     		g.SetColor(AppData.COLOR_FONT_BLACK);
     		g.DrawString(sponsor_.name_, 112f, 102f, 2);
-    		int num4 = 12;
-    		int num5 = 117;
-    		int num6 = 199;
-    		int num7 = 44;
-    		DrawBoard(g, num4, num5, 1, 199);
+    		int boardX = 12;
+    		int boardY = 117;
+    		int boardWidth = 199;
+    		int boardHeight = 44;
+    		DrawBoard(g, boardX, boardY, 1, 199);
     		// The message window unrolls 3 pixels per frame, reaching its full 44-pixel height
     		// after 15 frames.
-    		int num8 = frame_ * 3;
-    		if (num7 < num8) {
-    			num8 = num7;
+    		int visibleHeight = frame_ * 3;
+    		if (boardHeight < visibleHeight) {
+    			visibleHeight = boardHeight;
     		}
-    		g.SetClip(num4, num5, num6, num8);
+    		g.SetClip(boardX, boardY, boardWidth, visibleHeight);
     		g.SetColor(255, 255, 255);
-    		Lib.DrawString2(g, text_, num4 + num6 / 2, num5 + num7 / 2, 34, 4);
+    		Lib.DrawString2(g, text_, boardX + boardWidth / 2, boardY + boardHeight / 2, 34, 4);
     		if (value1_ == 0) {
-    			apdat_.resCom_.DrawSeb(g, num4 + num6 - 10, num5 + num7 - 10 + 2, 12);
+    			apdat_.resCom_.DrawSeb(g, boardX + boardWidth - 10, boardY + boardHeight - 10 + 2, 12);
     		}
     		g.ClearClip();
     		GameView.AddTouch(4);
@@ -430,17 +430,17 @@ namespace form
     			return buttonArea_;
     		});
     		button_.SetRender(delegate(Graphics g, float x, float y, object obj) {
-    			object[] array = (object[])obj;
-    			Harvest harvest = (Harvest)array[0];
-    			bool flag = (bool)array[1];
-    			if (flag) {
+    			object[] item = (object[])obj;
+    			Harvest harvest = (Harvest)item[0];
+    			bool selected = (bool)item[1];
+    			if (selected) {
     				DrawSelectBox(g, x, y, 34, 34);
     			}
     			int[] pColor = SubForm.COLOR_TABLE[2];
     			// find_ == 0 means discovered here: only discovered resources show their icon and
     			// count, and undiscovered ones get a fixed colour.
     			if (harvest.find_ == 0) {
-    				pColor = (flag ? SubForm.COLOR_TABLE[0] : SubForm.COLOR_TABLE[1]);
+    				pColor = (selected ? SubForm.COLOR_TABLE[0] : SubForm.COLOR_TABLE[1]);
     			}
     			Lib.DrawBox(g, x, y, 34f, 34f, pColor);
     			if (harvest.find_ == 0) {
@@ -449,7 +449,7 @@ namespace form
     				} else {
     					harvest.DrawIcon(g, x + 9f, y + 9f);
     				}
-    				apdat_.DrawNumImage(g, flag ? 14 : 15, harvest.GetNum(), x + 34f, y + 34f - 10f, 0, 4, null);
+    				apdat_.DrawNumImage(g, selected ? 14 : 15, harvest.GetNum(), x + 34f, y + 34f - 10f, 0, 4, null);
     			}
     		});
     	}
@@ -493,14 +493,14 @@ namespace form
     	
     	private void DrawHarvestExplainBox(Graphics g, Harvest h, int height)
     	{
-    		int num = 12;
-    		int num2 = height + 2;
-    		int num3 = 199;
-    		int num4 = 44;
-    		DrawBoard(g, num, num2, 0, 199);
+    		int boxX = 12;
+    		int boxY = height + 2;
+    		int boxWidth = 199;
+    		int boxHeight = 44;
+    		DrawBoard(g, boxX, boxY, 0, 199);
     		g.SetColor(255, 255, 255);
     		g.PushFont(9);
-    		Lib.DrawString2(g, h.explain_, num + (num3 >> 1), num2 + (num4 >> 1), 34, 3);
+    		Lib.DrawString2(g, h.explain_, boxX + (boxWidth >> 1), boxY + (boxHeight >> 1), 34, 3);
     		g.PopFont();
     	}
     	
@@ -539,28 +539,28 @@ namespace form
     	
     	private bool ProFindInvention()
     	{
-    		int[] array = null;
+    		int[] talkIds = null;
     		if (value1_ == 0) {
     			// Finding marks the invention discovered before its talk is queued.
     			inv_.find_ = 0;
     		}
     		if (value1_ == 0) {
-    			array = inv_.findTalk_;
+    			talkIds = inv_.findTalk_;
     		}
     		if (value1_ == 1) {
-    			array = inv_.startTalk_;
+    			talkIds = inv_.startTalk_;
     		}
     		if (value1_ == 2) {
-    			array = inv_.endTalk_;
+    			talkIds = inv_.endTalk_;
     		}
-    		if (array == null) {
+    		if (talkIds == null) {
     			return this.Pop();
     		}
     		// Every talk line is pushed in one frame and this form then pops at once; the pushed
     		// forms carry the dialogue.
-    		for (int i = 0; i < array.Length; i++) {
+    		for (int i = 0; i < talkIds.Length; i++) {
     			int type = -99;
-    			this.Push(MyFormBase.MakeTalkForm(array[i], type, -1, inv_.GetItemName(), null, null));
+    			this.Push(MyFormBase.MakeTalkForm(talkIds[i], type, -1, inv_.GetItemName(), null, null));
     		}
     		if (value1_ == 0) {
     			// An event message replaces the popup only when eventFlag is 0 and an event id is
@@ -614,29 +614,29 @@ namespace form
     				for (int j = 0; j < apdat_.player_.fan_[i].Length; j++) {
     					// Groups already at the 9999 cap get no increase and keep zero.
     					if (9999 > apdat_.player_.fan_[i][j]) {
-    						int num = advert_.effect_ * advert_.age_[i][j] / 10;
+    						int gain = advert_.effect_ * advert_.age_[i][j] / 10;
     						// Gain is advert effect times the group's age weight / 10, randomised
     						// into 80–120% and raised 20% in good weather; e.g. effect 50, weight
     						// 4 gives 20, then 16–24.
-    						num = Lib.GetRatioValue(num, 80, 120);
+    						gain = Lib.GetRatioValue(gain, 80, 120);
     						if (advert_.IsWeatherUp()) {
-    							num = num * 120 / 100;
+    							gain = gain * 120 / 100;
     						}
-    						if (0 < num) {
-    							int num2 = apdat_.player_.fan_[i][j] + num;
+    						if (0 < gain) {
+    							int newCount = apdat_.player_.fan_[i][j] + gain;
     							// Above effectMax_ the gain drops to 0–2, and to zero once even
     							// that would pass 120% of effectMax_.
-    							if (advert_.effectMax_ < num2) {
-    								num = Lib.Random(9) / 3;
-    								if (advert_.effectMax_ * 120 / 100 < apdat_.player_.fan_[i][j] + num) {
-    									num = 0;
+    							if (advert_.effectMax_ < newCount) {
+    								gain = Lib.Random(9) / 3;
+    								if (advert_.effectMax_ * 120 / 100 < apdat_.player_.fan_[i][j] + gain) {
+    									gain = 0;
     								}
     							}
     						}
-    						if (num != 0) {
+    						if (gain != 0) {
     							value1_ = 0;
     						}
-    						qlist1_[i][j] = num;
+    						qlist1_[i][j] = gain;
     					}
     				}
     			}
@@ -657,10 +657,10 @@ namespace form
     	private bool ProAdvertEffect()
     	{
     		if (qlist1_ != null) {
-    			bool flag = canvas_.CheckKeyPulse(1048576);
+    			bool touch = canvas_.CheckKeyPulse(1048576);
     			if (this.processStep_ == 0) {
     				frame_ = frame_ + 1;
-    				if (40 <= frame_ || flag) {
+    				if (40 <= frame_ || touch) {
     					if (value1_ == 0) {
     						apdat_.PlaySe(18);
     					}
@@ -670,40 +670,40 @@ namespace form
     				}
     			} else if (processStep_ == 1) {
     				this.frame_++;
-    				if (20 < frame_ || flag) {
-    					int num = 0;
+    				if (20 < frame_ || touch) {
+    					int totalGain = 0;
     					int num2 = 0;
     					for (int i = 0; i < apdat_.player_.fan_.Length; i++) {
     						for (int j = 0; j < apdat_.player_.fan_[i].Length; j++) {
     							// New counts are clamped to 0–9999, but only positive changes
     							// count toward fever experience.
-    							int num3 = apdat_.player_.fan_[i][j] + qlist1_[i][j];
-    							if (num3 < 0) {
-    								num3 = 0;
+    							int newCount = apdat_.player_.fan_[i][j] + qlist1_[i][j];
+    							if (newCount < 0) {
+    								newCount = 0;
     							}
-    							if (9999 < num3) {
-    								num3 = 9999;
+    							if (9999 < newCount) {
+    								newCount = 9999;
     							}
     							if (0 < qlist1_[i][j]) {
-    								num += qlist1_[i][j];
+    								totalGain += qlist1_[i][j];
     							}
-    							apdat_.player_.fan_[i][j] = num3;
+    							apdat_.player_.fan_[i][j] = newCount;
     						}
     					}
     					// value2_ holds the number of fevers earned; each one starts a fever in
     					// step 3.
-    					value2_ = apdat_.player_.feverExp_.AddExp(num);
+    					value2_ = apdat_.player_.feverExp_.AddExp(totalGain);
     					frame_ = 0;
     					processStep_ = 2;
     					return true;
     				}
     			} else if (processStep_ == 2) {
-    				if (flag) {
+    				if (touch) {
     					if (advert_ != null) {
     						for (int k = 0; k < advert_.event_.Length; k++) {
-    							int[] array = advert_.event_[k];
-    							if (array[0] == advert_.exeNum_) {
-    								apdat_.eventList_[array[1]].ExeEvent(-99, 0, string.Empty);
+    							int[] eventRow = advert_.event_[k];
+    							if (eventRow[0] == advert_.exeNum_) {
+    								apdat_.eventList_[eventRow[1]].ExeEvent(-99, 0, string.Empty);
     							}
     						}
     					}
