@@ -52,16 +52,16 @@ public partial class GameForm : MapFormBase
 					// follows the same order, so the two must stay in step.
 					if (MyFormBase.apdat_.frmGame_.pisteScoreEffect_ != null)
 					{
-						int[] array = MyFormBase.apdat_.frmGame_.pisteScoreEffect_;
+						int[] pisteScoreEffect = MyFormBase.apdat_.frmGame_.pisteScoreEffect_;
 						// Phases 0 and 1 each last 41 frames, because the counter is reset only
 						// once it exceeds 40. Any other phase ends the effect.
-						if (array[0] == 0 || array[0] == 1)
+						if (pisteScoreEffect[0] == 0 || pisteScoreEffect[0] == 1)
 						{
-							array[1]++;
-							if (40 < array[1])
+							pisteScoreEffect[1]++;
+							if (40 < pisteScoreEffect[1])
 							{
-								array[1] = 0;
-								array[0]++;
+								pisteScoreEffect[1] = 0;
+								pisteScoreEffect[0]++;
 							}
 						}
 						else
@@ -75,17 +75,17 @@ public partial class GameForm : MapFormBase
 					}
 					else if (0 < MyFormBase.apdat_.player_.achievePopup_.Count)
 					{
-						int[] array2 = MyFormBase.apdat_.player_.achievePopup_[0];
+						int[] achievePopup = MyFormBase.apdat_.player_.achievePopup_[0];
 						// Each achievement banner runs phases 0 and 1 for 61 frames each and is
-						// removed in phase 2. _draw scrolls by 18 pixels per phase from array2[1]
-						// and array2[2].
-						if (array2[1] < 2)
+						// removed in phase 2. _draw scrolls by 18 pixels per phase from achievePopup[1]
+						// and achievePopup[2].
+						if (achievePopup[1] < 2)
 						{
-							array2[2]++;
-							if (60 < array2[2])
+							achievePopup[2]++;
+							if (60 < achievePopup[2])
 							{
-								array2[2] = 0;
-								array2[1]++;
+								achievePopup[2] = 0;
+								achievePopup[1]++;
 							}
 						}
 						else
@@ -140,9 +140,9 @@ public partial class GameForm : MapFormBase
 				}
 			}
 			Lib.EndSample();
-			int opt_ = 19;
+			int addTime = 19;
 			Lib.BeginSample("progress");
-			this.ProgressTime(opt_, frameCount);
+			this.ProgressTime(addTime, frameCount);
 			Lib.EndSample();
 			// Processing events or advancing time may push another form. In that case input is
 			// skipped for this frame.
@@ -156,21 +156,21 @@ public partial class GameForm : MapFormBase
 			this.buildEffectWait_--;
 		}
 		// Key() is called only on the frameCount 0 pass. Its result is never read.
-		bool flag = true;
+		bool keyResult = true;
 		if (frameCount == 0)
 		{
-			flag = this.Key();
+			keyResult = this.Key();
 			this.SetStateSoftLabel();
 		}
 		return true;
 	}
 	public bool Key()
 	{
-		long num = JSystem.CurrentTimeMillis();
+		long currentTime = JSystem.CurrentTimeMillis();
 		// The time between key handling calls is clamped to between 0 and 1000 ms. A long pause,
 		// or a clock that steps backwards, then gives at most 1 second.
-		this.diffKeyTime_ = AppData.Clamp(num - this.lastKeyTime_, 0L, 1000L);
-		this.lastKeyTime_ = num;
+		this.diffKeyTime_ = AppData.Clamp(currentTime - this.lastKeyTime_, 0L, 1000L);
+		this.lastKeyTime_ = currentTime;
 		// Key pulse 2 or 4 switches between state 0 and state 9. Any other main state goes to 0.
 		if (this.IsMainState() && (this.canvas_.CheckKeyPulse(2) || this.canvas_.CheckKeyPulse(4)))
 		{
@@ -189,9 +189,9 @@ public partial class GameForm : MapFormBase
 		else if (this.state_ == 0)
 		{
 			int[] drugPos = this.GetDrugPos();
-			int num2 = drugPos[0];
-			int num3 = drugPos[1];
-			bool flag = this.canvas_.CheckKeyPulse(1048576);
+			int dragX = drugPos[0];
+			int dragY = drugPos[1];
+			bool tapped = this.canvas_.CheckKeyPulse(1048576);
 			// Moving the cursor by hand cancels any follow target and puts the camera back in
 			// normal mode.
 			if (this.MoveCursor())
@@ -201,16 +201,16 @@ public partial class GameForm : MapFormBase
 			}
 			if (this.buildCommand_ != null)
 			{
-				object opt_ = null;
+				object target = null;
 				if (this.focus_ != null)
 				{
-					opt_ = this.focus_;
+					target = this.focus_;
 				}
 				else
 				{
-					opt_ = (MapChip)this.GetCursorChip();
+					target = (MapChip)this.GetCursorChip();
 				}
-				if (this.buildCommand_.Update(opt_))
+				if (this.buildCommand_.Update(target))
 				{
 					// Click type 6 keeps the command open and only resets its click type. Any
 					// other handled click closes the command.
@@ -225,7 +225,7 @@ public partial class GameForm : MapFormBase
 			// Focus checks and picking run only when no drag is in progress or just finished.
 			if (this.drugPos_ == null && this.drugEndPos_ == null)
 			{
-				bool flag2 = false;
+				bool focusFound = false;
 				// A focused lift, or a focused human, is kept only while it still belongs to a
 				// lift set or a human list. Otherwise the camera stops following a removed object.
 				if (this.focus_ is LiftSet.Lift)
@@ -236,7 +236,7 @@ public partial class GameForm : MapFormBase
 						LiftSet liftSet = map.liftSet_[i];
 						if (liftSet.lift_.Contains((LiftSet.Lift)this.focus_))
 						{
-							flag2 = true;
+							focusFound = true;
 							break;
 						}
 					}
@@ -247,12 +247,12 @@ public partial class GameForm : MapFormBase
 					{
 						if (MyFormBase.apdat_.humans_[j].IndexOf(this.focus_) != -1)
 						{
-							flag2 = true;
+							focusFound = true;
 							break;
 						}
 					}
 				}
-				if (!flag2)
+				if (!focusFound)
 				{
 					this.focus_ = null;
 					this.cameraMode_ = CAMERA_MODE_NORMAL;
@@ -262,20 +262,20 @@ public partial class GameForm : MapFormBase
 				// lifts, and the first match wins.
 				if (this.focus_ == null && 0 < this.cursorHideWait_)
 				{
-					int num4 = 20;
-					int num5 = 30;
+					int hitWidth = 20;
+					int hitHeight = 30;
 					for (int k = 0; k < MyFormBase.apdat_.humans_.Length; k++)
 					{
 						for (int l = 0; l < MyFormBase.apdat_.humans_[k].Size(); l++)
 						{
 							HumanBase humanBase = MyFormBase.apdat_.humans_[k].ElementAt(l);
 							int[] drawPos = humanBase.GetDrawPos();
-							int num6 = drawPos[0] - num4 / 2;
-							int num7 = drawPos[1] - humanBase.GetHeight()[0] - num5;
+							int hitX = drawPos[0] - hitWidth / 2;
+							int hitY = drawPos[1] - humanBase.GetHeight()[0] - hitHeight;
 							// Uses strict comparisons, so a point exactly on the edge of the box
 							// does not hit.
-							bool flag3 = num6 < num2 && num2 < num6 + num4 && num7 < num3 && num3 < num7 + num5;
-							if (flag3 && humanBase.FocusLock())
+							bool hit = hitX < dragX && dragX < hitX + hitWidth && hitY < dragY && dragY < hitY + hitHeight;
+							if (hit && humanBase.FocusLock())
 							{
 								this.focus_ = humanBase;
 								break;
@@ -288,17 +288,17 @@ public partial class GameForm : MapFormBase
 					}
 					if (this.focus_ == null)
 					{
-						Map map2 = (Map)MyFormBase.apdat_.player_.GetCurrentMap();
-						for (int m = 0; m < map2.liftSet_.Count; m++)
+						Map map = (Map)MyFormBase.apdat_.player_.GetCurrentMap();
+						for (int m = 0; m < map.liftSet_.Count; m++)
 						{
-							LiftSet liftSet2 = map2.liftSet_[m];
-							for (int n = 0; n < liftSet2.lift_.Count; n++)
+							LiftSet liftSet = map.liftSet_[m];
+							for (int n = 0; n < liftSet.lift_.Count; n++)
 							{
-								LiftSet.Lift lift = liftSet2.lift_[n];
-								int[] drawPos2 = lift.GetDrawPos();
-								int num8 = drawPos2[0] - num4 / 2;
-								int num9 = drawPos2[1] - lift.GetHeight()[0] - num5;
-								if (num8 < num2 && num2 < num8 + num4 && num9 < num3 && num3 < num9 + num5)
+								LiftSet.Lift lift = liftSet.lift_[n];
+								int[] liftDrawPos = lift.GetDrawPos();
+								int hitX = liftDrawPos[0] - hitWidth / 2;
+								int hitY = liftDrawPos[1] - lift.GetHeight()[0] - hitHeight;
+								if (hitX < dragX && dragX < hitX + hitWidth && hitY < dragY && dragY < hitY + hitHeight)
 								{
 									this.focus_ = lift;
 									break;
@@ -315,25 +315,25 @@ public partial class GameForm : MapFormBase
 				{
 					if (this.focus_ != null)
 					{
-						if (!flag)
+						if (!tapped)
 						{
-							int[] array = this.GetDrugPos();
-							int[] drawPos3 = this.focus_.GetDrawPos();
-							int num10 = drawPos3[0] - array[0];
-							int num11 = drawPos3[1] - this.focus_.GetHeight()[0] - array[1];
-							int num12 = num10 * num10 + num11 * num11;
+							int[] dragPoint = this.GetDrugPos();
+							int[] focusDrawPos = this.focus_.GetDrawPos();
+							int dx = focusDrawPos[0] - dragPoint[0];
+							int dy = focusDrawPos[1] - this.focus_.GetHeight()[0] - dragPoint[1];
+							int distSq = dx * dx + dy * dy;
 							// If the cursor is more than 8 pixels from the target, it moves half
 							// the distance each frame. Otherwise it snaps onto the target.
-							if (8 * 8 < num12)
+							if (8 * 8 < distSq)
 							{
-								this.DirectSetCursor(array[0] + num10 / 2, array[1] + num11 / 2);
+								this.DirectSetCursor(dragPoint[0] + dx / 2, dragPoint[1] + dy / 2);
 							}
 							else
 							{
-								this.DirectSetCursor(drawPos3[0], drawPos3[1] - this.focus_.GetHeight()[0]);
+								this.DirectSetCursor(focusDrawPos[0], focusDrawPos[1] - this.focus_.GetHeight()[0]);
 							}
-							array = this.GetDrugPos();
-							this.SetCursor(array[0], array[1]);
+							dragPoint = this.GetDrugPos();
+							this.SetCursor(dragPoint[0], dragPoint[1]);
 						}
 					}
 					else
@@ -342,7 +342,7 @@ public partial class GameForm : MapFormBase
 					}
 				}
 			}
-			if (flag)
+			if (tapped)
 			{
 				// The first tap on a focused object starts following it. A second tap while
 				// following opens customer details, but only for customers whose school_ is null.
@@ -351,8 +351,8 @@ public partial class GameForm : MapFormBase
 					if (this.cameraMode_ == CAMERA_MODE_NORMAL)
 					{
 						this.cameraMode_ = CAMERA_MODE_PURSUIT;
-						int[] drawPos4 = this.focus_.GetDrawPos();
-						this.AddCommandCamera(drawPos4[0], drawPos4[1], 5, true);
+						int[] focusDrawPos = this.focus_.GetDrawPos();
+						this.AddCommandCamera(focusDrawPos[0], focusDrawPos[1], 5, true);
 					}
 					else if (this.cameraMode_ == CAMERA_MODE_PURSUIT)
 					{
@@ -382,9 +382,9 @@ public partial class GameForm : MapFormBase
 						if (firstHarvest != null)
 						{
 							MyFormBase.apdat_.harvestList_[firstHarvest[0]].Add(firstHarvest[2]);
-							int opt_ = building.areaChips_[0][0].x_ + Map.STEP_X - 4;
-							int opt_2 = building.areaChips_[0][0].y_ + Map.STEP_Y - 20 - 16 - 4 - 4;
-							MyFormBase.apdat_.AddHarvestGetEffect(opt_, opt_2, firstHarvest[0], firstHarvest[2]);
+							int effectX = building.areaChips_[0][0].x_ + Map.STEP_X - 4;
+							int effectY = building.areaChips_[0][0].y_ + Map.STEP_Y - 20 - 16 - 4 - 4;
+							MyFormBase.apdat_.AddHarvestGetEffect(effectX, effectY, firstHarvest[0], firstHarvest[2]);
 							firstHarvest[2] = 0;
 							MyFormBase.apdat_.AddPopup(MyFormBase.LT("施設から資源を回収しました"), null);
 							return true;
@@ -451,24 +451,24 @@ public partial class GameForm : MapFormBase
 	{
 		Lib.DrawWide(g, MyFormBase.apdat_.resGame_, 2, 0, 0, MyFormBase.view_.GetGameWidth());
 		MyFormBase.apdat_.resCom_.DrawSeb(g, 2f, 4f, 41, MyFormBase.apdat_.GetSeason(MyFormBase.apdat_.save_.ints[2]));
-		int num = 10;
-		MyFormBase.apdat_.DrawNumImage(g, 59, MyFormBase.apdat_.save_.ints[1], 34 + num, 5f, 0, 4, null, 1f);
-		MyFormBase.apdat_.resCom_.DrawSeb(g, 36 + num, 7f, 59, 10);
-		MyFormBase.apdat_.DrawNumImage(g, 59, MyFormBase.apdat_.save_.ints[2], 68 + num, 5f, 0, 4, null, 1f);
-		MyFormBase.apdat_.resCom_.DrawSeb(g, 70 + num, 7f, 59, 11);
+		int dateOffsetX = 10;
+		MyFormBase.apdat_.DrawNumImage(g, 59, MyFormBase.apdat_.save_.ints[1], 34 + dateOffsetX, 5f, 0, 4, null, 1f);
+		MyFormBase.apdat_.resCom_.DrawSeb(g, 36 + dateOffsetX, 7f, 59, 10);
+		MyFormBase.apdat_.DrawNumImage(g, 59, MyFormBase.apdat_.save_.ints[2], 68 + dateOffsetX, 5f, 0, 4, null, 1f);
+		MyFormBase.apdat_.resCom_.DrawSeb(g, 70 + dateOffsetX, 7f, 59, 11);
 		// save_.ints[3] is a count of seconds. Hours are shown along with minutes rounded down to
 		// 10. For example, 4500 becomes 1 and 10.
-		int num2 = MyFormBase.apdat_.save_.ints[3] / 3600;
-		int num3 = MyFormBase.apdat_.save_.ints[3] % 3600 / 60;
-		num3 = num3 / 10 * 10;
-		int num4 = 2;
-		num4--;
-		MyFormBase.apdat_.DrawNumImage(g, 58, num2, 104 + num4 + 1, 8f, -1, 4, null, 1f);
-		MyFormBase.apdat_.resCom_.DrawSeb(g, 104 + num4 + 2, 9f, 58, 10);
-		MyFormBase.apdat_.DrawNumImage(g, 58, StringUtil.FormatString(string.Concat(num3), 2, '0'), 124 + num4 + 2, 8f, -1, 4);
-		int num5 = MyFormBase.view_.GetGameWidth() - 240;
+		int hours = MyFormBase.apdat_.save_.ints[3] / 3600;
+		int minutes = MyFormBase.apdat_.save_.ints[3] % 3600 / 60;
+		minutes = minutes / 10 * 10;
+		int timeOffsetX = 2;
+		timeOffsetX--;
+		MyFormBase.apdat_.DrawNumImage(g, 58, hours, 104 + timeOffsetX + 1, 8f, -1, 4, null, 1f);
+		MyFormBase.apdat_.resCom_.DrawSeb(g, 104 + timeOffsetX + 2, 9f, 58, 10);
+		MyFormBase.apdat_.DrawNumImage(g, 58, StringUtil.FormatString(string.Concat(minutes), 2, '0'), 124 + timeOffsetX + 2, 8f, -1, 4);
+		int extraWidth = MyFormBase.view_.GetGameWidth() - 240;
 		g.SetColor((MyFormBase.apdat_.player_.GetMoney() < 0L) ? Graphics.GetColorOfRGB(255, 0, 0) : AppData.COLOR_FONT_BLACK);
-		g.DrawString(MyFormBase.LT("<0>Ｇ", AppData.CommaSeparate(MyFormBase.apdat_.player_.GetMoney())), 233 + num5, 7f, 4);
+		g.DrawString(MyFormBase.LT("<0>Ｇ", AppData.CommaSeparate(MyFormBase.apdat_.player_.GetMoney())), 233 + extraWidth, 7f, 4);
 	}
 	public int[][] UpdateOffscreen()
 	{
@@ -510,20 +510,20 @@ public partial class GameForm : MapFormBase
 		}
 		if (this.fadeType_ != GameForm.FADE_NONE)
 		{
-			int num = 0;
+			int alpha = 0;
 			// Fade out darkens from alpha 0 to 255 over FADE_MAX_FRAME frames, and fade in does
 			// the reverse. At alpha 0 nothing is drawn.
 			if (this.fadeType_ == GameForm.FADE_OUT)
 			{
-				num = Graph.Easing(0, 255, GameForm.FADE_MAX_FRAME, this.fadeFrame_, 0);
+				alpha = Graph.Easing(0, 255, GameForm.FADE_MAX_FRAME, this.fadeFrame_, 0);
 			}
 			else
 			{
-				num = Graph.Easing(255, 0, GameForm.FADE_MAX_FRAME, this.fadeFrame_, 0);
+				alpha = Graph.Easing(255, 0, GameForm.FADE_MAX_FRAME, this.fadeFrame_, 0);
 			}
-			if (num != 0)
+			if (alpha != 0)
 			{
-				g.SetRenderMode(1, num, 255 - num);
+				g.SetRenderMode(1, alpha, 255 - alpha);
 				g.SetColor(0, 0, 0);
 				g.FillRect(0f, 0f, MyFormBase.view_.GetGameWidth(), MyFormBase.view_.GetGameHeight());
 				g.SetRenderMode();
@@ -551,20 +551,20 @@ public partial class GameForm : MapFormBase
 		}
 		if (MyFormBase.apdat_.IsTopForm(this) && this.IsMainState())
 		{
-			int num = 2;
-			int num2 = 1;
-			bool flag = true;
-			if (flag)
+			int leftTouchId = 2;
+			int rightTouchId = 1;
+			bool showMapButtons = true;
+			if (showMapButtons)
 			{
 				// The top bar is split into a left and a right half. They take touch IDs 2 and 1,
 				// which are the map change buttons.
-				GameView.AddTouch(g, 30, MapFormBase.VIEW_X, 0, MapFormBase.VIEW_W / 2, MapFormBase.VIEW_Y, num);
-				GameView.AddTouch(g, 30, MapFormBase.VIEW_X + MapFormBase.VIEW_W / 2, 0, MapFormBase.VIEW_W / 2, MapFormBase.VIEW_Y, num2);
+				GameView.AddTouch(g, 30, MapFormBase.VIEW_X, 0, MapFormBase.VIEW_W / 2, MapFormBase.VIEW_Y, leftTouchId);
+				GameView.AddTouch(g, 30, MapFormBase.VIEW_X + MapFormBase.VIEW_W / 2, 0, MapFormBase.VIEW_W / 2, MapFormBase.VIEW_Y, rightTouchId);
 				for (int i = 0; i < 2; i++)
 				{
-					int num3 = MapFormBase.VIEW_W / 4 - 35 + i * (MapFormBase.VIEW_W * 2 / 4) + MapFormBase.VIEW_X;
-					int num4 = this.showAllMapButtonFrame_;
-					this.DrawMapChangeButton(g, num3, 2, i, (i == 0) ? num : num2, this.state_ == 0, num4);
+					int buttonX = MapFormBase.VIEW_W / 4 - 35 + i * (MapFormBase.VIEW_W * 2 / 4) + MapFormBase.VIEW_X;
+					int buttonFrame = this.showAllMapButtonFrame_;
+					this.DrawMapChangeButton(g, buttonX, 2, i, (i == 0) ? leftTouchId : rightTouchId, this.state_ == 0, buttonFrame);
 				}
 			}
 		}
@@ -577,17 +577,17 @@ public partial class GameForm : MapFormBase
 		if (MyFormBase.apdat_.IsTopForm(this))
 		{
 			MapChip mapChip = (MapChip)this.GetCursorChip();
-			int num5 = 0;
-			int num7 = 0;
+			int popupOffsetY = 0;
+			int bannerOffsetY = 0;
 			if (this.state_ != 11)
 			{
-				MyFormBase.apdat_.DrawPopup(g, 0, MyFormBase.view_.GetGameHeight() - num5 - 28, true);
+				MyFormBase.apdat_.DrawPopup(g, 0, MyFormBase.view_.GetGameHeight() - popupOffsetY - 28, true);
 			}
 			// An open command panel raises the achievement banner by 36 pixels, so the banner does
 			// not overlap the panel.
 			if (this.buildCommand_ != null && ((this.buildCommand_.obj_ is MapChip && ((MapChip)this.buildCommand_.obj_).GetDevelopArea() == null) || this.buildCommand_.obj_ is HumanCustomer))
 			{
-				num7 = -36;
+				bannerOffsetY = -36;
 			}
 			if (this.IsMainState())
 			{
@@ -603,30 +603,30 @@ public partial class GameForm : MapFormBase
 					}
 					else if (0 < MyFormBase.apdat_.player_.achievePopup_.Count)
 					{
-						int[] array2 = MyFormBase.apdat_.player_.achievePopup_[0];
-						int num10 = MyFormBase.apdat_.resCom_.seb[79].GetBoundingRect()[2];
-						int num11 = MyFormBase.view_.GetGameWidth() - num10;
-						int num12 = MyFormBase.view_.GetGameHeight() - 40 - 13;
-						int num13 = -Graph.Easing(18 * array2[1], 18 * (array2[1] + 1), 10, array2[2], 80);
+						int[] achievePopup = MyFormBase.apdat_.player_.achievePopup_[0];
+						int bannerWidth = MyFormBase.apdat_.resCom_.seb[79].GetBoundingRect()[2];
+						int bannerX = MyFormBase.view_.GetGameWidth() - bannerWidth;
+						int bannerY = MyFormBase.view_.GetGameHeight() - 40 - 13;
+						int scrollY = -Graph.Easing(18 * achievePopup[1], 18 * (achievePopup[1] + 1), 10, achievePopup[2], 80);
 						// The clip shows two 18-pixel rows. Scrolling the pair by 18 per phase
 						// makes each row slide in and then out.
-						g.PushClip(num11, num12 - 36 - 2 + num7, num10, 36f);
+						g.PushClip(bannerX, bannerY - 36 - 2 + bannerOffsetY, bannerWidth, 36f);
 						g.PushFont(10);
 						for (int j = 0; j < 2; j++)
 						{
-							int num14 = num11;
-							int num15 = num12 + num13 + j * 18 + num7;
-							MyFormBase.apdat_.resCom_.DrawSeb(g, num14, num15, 79);
-							MyFormBase.apdat_.resWindow_.DrawSeb(g, num14 + 2, num15 - 1, 52, 0);
+							int rowX = bannerX;
+							int rowY = bannerY + scrollY + j * 18 + bannerOffsetY;
+							MyFormBase.apdat_.resCom_.DrawSeb(g, rowX, rowY, 79);
+							MyFormBase.apdat_.resWindow_.DrawSeb(g, rowX + 2, rowY - 1, 52, 0);
 							g.SetColor(AppData.COLOR_FONT_BLACK);
 							if (j == 0)
 							{
-								g.DrawString(MyFormBase.LT("実績が達成されました"), num14 + 15, num15 + 1);
+								g.DrawString(MyFormBase.LT("実績が達成されました"), rowX + 15, rowY + 1);
 							}
 							else
 							{
-								string str = MyFormBase.apdat_.achieveList_[array2[0]].GetName();
-								g.DrawString(str, num14 + 19, num15 + 1);
+								string str = MyFormBase.apdat_.achieveList_[achievePopup[0]].GetName();
+								g.DrawString(str, rowX + 19, rowY + 1);
 							}
 						}
 						g.PopFont();
@@ -636,10 +636,10 @@ public partial class GameForm : MapFormBase
 					{
 						int gameWidth = MyFormBase.view_.GetGameWidth();
 						int gameHeight = MapFormBase.VIEW_Y;
-						int num16 = MyFormBase.apdat_.resGame_.seb[49].GetSprite(0, 0)[4];
-						int num8 = MyFormBase.apdat_.resGame_.seb[49].GetSprite(0, 0)[5];
-						int num17 = num8;
-						int num18 = 0;
+						int warningWidth = MyFormBase.apdat_.resGame_.seb[49].GetSprite(0, 0)[4];
+						int warningHeight = MyFormBase.apdat_.resGame_.seb[49].GetSprite(0, 0)[5];
+						int rowHeight = warningHeight;
+						int warningCount = 0;
 						// Up to three warning rows stack downward. The research point, fever and
 						// worker displays appear only when no warning is shown.
 						for (int k = 0; k < 3; k++)
@@ -657,56 +657,56 @@ public partial class GameForm : MapFormBase
 							{
 								text = MyFormBase.LT("ランクアップ可能です");
 							}
-							int num19 = gameWidth;
-							int num20 = gameHeight + num18 * num17;
+							int warningX = gameWidth;
+							int warningY = gameHeight + warningCount * rowHeight;
 							if (0 < text.Length)
 							{
-								MyFormBase.apdat_.resGame_.DrawSeb(g, num19, num20, 49, k);
+								MyFormBase.apdat_.resGame_.DrawSeb(g, warningX, warningY, 49, k);
 								g.PushFont(10);
 								g.SetColor(AppData.COLOR_FONT_BLACK);
-								g.DrawString(text, num19 + 15 - num16 + 8, num20 + 3);
+								g.DrawString(text, warningX + 15 - warningWidth + 8, warningY + 3);
 								g.PopFont();
-								num18++;
+								warningCount++;
 							}
 						}
-						if (num18 == 0)
+						if (warningCount == 0)
 						{
 							Lib.DrawNumAnime(g, MyFormBase.apdat_.player_.GetResearchPoint(), gameWidth - 3, gameHeight + 4, 4, 38, -1, BuildCommand.NUM_ANIME_TABLE, MyFormBase.apdat_.player_.researchPointAnimeFrame_[0], 1);
 							MyFormBase.apdat_.player_.DrawResearchIcon(g, gameWidth - 44, gameHeight + 1);
 							if (MyFormBase.apdat_.player_.IsFever())
 							{
-								int num21 = gameWidth - 99;
-								int num22 = gameHeight + 2;
+								int feverX = gameWidth - 99;
+								int feverY = gameHeight + 2;
 								int[] boundingRect = MyFormBase.apdat_.resGame_.seb[53].GetBoundingRect();
 								// state_[8] is measured in units of 64800. The meter shows the
 								// remainder, and the count of full units is drawn as a multiplier
 								// of the count plus 1.
-								Lib.DrawMater(g, MyFormBase.apdat_.resGame_, 53, num21, num22, Lib.GetRatio((int)MyFormBase.apdat_.player_.state_[8] % 64800, 64800L), null);
-								int num23 = (int)MyFormBase.apdat_.player_.state_[8] / 64800;
+								Lib.DrawMater(g, MyFormBase.apdat_.resGame_, 53, feverX, feverY, Lib.GetRatio((int)MyFormBase.apdat_.player_.state_[8] % 64800, 64800L), null);
+								int feverUnits = (int)MyFormBase.apdat_.player_.state_[8] / 64800;
 								g.SetColor(111, 0, 0);
 								g.PushFont(12);
-								g.DrawStringBold((0 < num23) ? MyFormBase.LF("11,,-1") : null, "fever", num21 + boundingRect[2] / 2 + ((0 < num23) ? -10 : 0), num22 + boundingRect[3] / 2, Graphics.GetColorOfRGB(255, 255, 255), 34);
+								g.DrawStringBold((0 < feverUnits) ? MyFormBase.LF("11,,-1") : null, "fever", feverX + boundingRect[2] / 2 + ((0 < feverUnits) ? -10 : 0), feverY + boundingRect[3] / 2, Graphics.GetColorOfRGB(255, 255, 255), 34);
 								g.PopFont();
-								if (0 < num23)
+								if (0 < feverUnits)
 								{
-									Lib.DrawSignNum(g, num23 + 1, num21 + 36 - 6 + 2, num22 + 4, 1, 14, 13);
+									Lib.DrawSignNum(g, feverUnits + 1, feverX + 36 - 6 + 2, feverY + 4, 1, 14, 13);
 								}
-								MyFormBase.apdat_.resGame_.DrawSeb(g, num21, num22, 54);
+								MyFormBase.apdat_.resGame_.DrawSeb(g, feverX, feverY, 54);
 							}
-							int num24 = (int)MyFormBase.apdat_.player_.state_[7];
+							int staffNum = (int)MyFormBase.apdat_.player_.state_[7];
 							// Worker rows move down 20 pixels when the spare worker count is shown
 							// above them.
-							int num25 = num24 - MyFormBase.apdat_.player_.workers_.Count;
-							if (0 < num25 && MyFormBase.apdat_.player_.CheckEventFlag(7))
+							int spareStaff = staffNum - MyFormBase.apdat_.player_.workers_.Count;
+							if (0 < spareStaff && MyFormBase.apdat_.player_.CheckEventFlag(7))
 							{
-								int num26 = MyFormBase.view_.GetGameWidth() - 40;
-								int num27 = MapFormBase.VIEW_Y + 34 + 2;
-								MyFormBase.apdat_.resGame_.DrawSeb(g, num26, num27, 34);
-								num26 += 3;
-								num27 -= 14;
-								MyFormBase.apdat_.DrawNumImage(g, 14, num25, num26 + 20, num27, 0, 4, null, 1f);
-								MyFormBase.apdat_.resCom_.DrawSeb(g, num26 + 20, num27, 14, 16);
-								MyFormBase.apdat_.DrawNumImage(g, 14, num24, num26 + 20 + 7 + 7 + 2, num27, 0, 4, null, 1f);
+								int spareX = MyFormBase.view_.GetGameWidth() - 40;
+								int spareY = MapFormBase.VIEW_Y + 34 + 2;
+								MyFormBase.apdat_.resGame_.DrawSeb(g, spareX, spareY, 34);
+								spareX += 3;
+								spareY -= 14;
+								MyFormBase.apdat_.DrawNumImage(g, 14, spareStaff, spareX + 20, spareY, 0, 4, null, 1f);
+								MyFormBase.apdat_.resCom_.DrawSeb(g, spareX + 20, spareY, 14, 16);
+								MyFormBase.apdat_.DrawNumImage(g, 14, staffNum, spareX + 20 + 7 + 7 + 2, spareY, 0, 4, null, 1f);
 							}
 							for (int l = 0; l < MyFormBase.apdat_.player_.workers_.Count; l++)
 							{
@@ -715,31 +715,31 @@ public partial class GameForm : MapFormBase
 								for (int m = 0; m < MyFormBase.apdat_.player_.workers_[l].workers_.Count; m++)
 								{
 									WorkerManager.Worker worker = MyFormBase.apdat_.player_.workers_[l].workers_[m];
-									int num28 = MyFormBase.view_.GetGameWidth() - 40;
-									int num29 = MapFormBase.VIEW_Y + 34 + l * 20 + ((0 < num25) ? 20 : 0) + 2;
+									int workerX = MyFormBase.view_.GetGameWidth() - 40;
+									int workerY = MapFormBase.VIEW_Y + 34 + l * 20 + ((0 < spareStaff) ? 20 : 0) + 2;
 									// The meter shows the used share of the worker's life as a
 									// percentage.
-									int num30 = 100 - Lib.GetRatio(worker.life_, worker.GetChipModel().GetLife());
-									Lib.DrawMater(g, 95, num28 - 2, num29 - 4, num30, null);
-									num28 += 3;
-									num29 -= 15;
-									MyFormBase.apdat_.DrawNumImage(g, 14, devChipNum, num28 + 20, num29, 0, 4, null, 1f);
-									MyFormBase.apdat_.resCom_.DrawSeb(g, num28 + 20, num29, 14, 16);
-									MyFormBase.apdat_.DrawNumImage(g, 14, devChipMaxNum, num28 + 20 + 7 + 7 + 2, num29, 0, 4, null, 1f);
+									int usedLife = 100 - Lib.GetRatio(worker.life_, worker.GetChipModel().GetLife());
+									Lib.DrawMater(g, 95, workerX - 2, workerY - 4, usedLife, null);
+									workerX += 3;
+									workerY -= 15;
+									MyFormBase.apdat_.DrawNumImage(g, 14, devChipNum, workerX + 20, workerY, 0, 4, null, 1f);
+									MyFormBase.apdat_.resCom_.DrawSeb(g, workerX + 20, workerY, 14, 16);
+									MyFormBase.apdat_.DrawNumImage(g, 14, devChipMaxNum, workerX + 20 + 7 + 7 + 2, workerY, 0, 4, null, 1f);
 									g.PushFont(10);
 									if (MyFormBase.Jp())
 									{
 										g.SetColor(AppData.COLOR_FONT_BLACK);
-										g.DrawString(MyFormBase.LT("開拓中"), num28 - 19 + 1, num29 + 1);
+										g.DrawString(MyFormBase.LT("開拓中"), workerX - 19 + 1, workerY + 1);
 										g.SetColor(255, 255, 255);
-										g.DrawString(MyFormBase.LT("開拓中"), num28 - 19, num29);
+										g.DrawString(MyFormBase.LT("開拓中"), workerX - 19, workerY);
 									}
 									else
 									{
 										g.SetColor(AppData.COLOR_FONT_BLACK);
-										g.DrawString(MyFormBase.LT("開拓中"), num28 - 19 + 1 + 24, num29 + 1 - 2, 4);
+										g.DrawString(MyFormBase.LT("開拓中"), workerX - 19 + 1 + 24, workerY + 1 - 2, 4);
 										g.SetColor(255, 255, 255);
-										g.DrawString(MyFormBase.LT("開拓中"), num28 - 19 + 24, num29 - 2, 4);
+										g.DrawString(MyFormBase.LT("開拓中"), workerX - 19 + 24, workerY - 2, 4);
 									}
 									g.PopFont();
 								}
@@ -755,49 +755,49 @@ public partial class GameForm : MapFormBase
 			if (this.buildCommand_ != null)
 			{
 				object obj = this.buildCommand_.obj_;
-				bool flag2 = false;
+				bool showCommand = false;
 				if (obj is MapChip)
 				{
-					flag2 = (((MapChip)obj).GetDevelopArea() == null);
+					showCommand = (((MapChip)obj).GetDevelopArea() == null);
 				}
 				else if (obj is HumanCustomer)
 				{
-					flag2 = true;
+					showCommand = true;
 				}
-				if (flag2)
+				if (showCommand)
 				{
 					this.buildCommand_.Draw(g, MyFormBase.view_.GetGameWidth(), MyFormBase.view_.GetGameHeight() - 4);
 				}
 			}
-			int num31 = 4;
-			int num9 = MapFormBase.VIEW_Y + 10 - 6;
+			int weatherX = 4;
+			int weatherY = MapFormBase.VIEW_Y + 10 - 6;
 			// For the first 30 weather frames, the current and next icons scroll up 22 pixels
 			// inside a 22x22 clip.
 			if (MyFormBase.apdat_.player_.weatherFrame_ < 30)
 			{
-				int num32 = Graph.Easing(0, -22, 30, MyFormBase.apdat_.player_.weatherFrame_, 80);
-				g.PushClip(num31, num9, 22f, 22f);
+				int weatherScroll = Graph.Easing(0, -22, 30, MyFormBase.apdat_.player_.weatherFrame_, 80);
+				g.PushClip(weatherX, weatherY, 22f, 22f);
 				for (int n = 0; n < 2; n++)
 				{
-					MyFormBase.apdat_.resCom_.DrawSeb(g, num31, num9 + n * 22 + num32, 71, (n == 0) ? MyFormBase.apdat_.player_.weather_ : MyFormBase.apdat_.player_.weatherNext_);
+					MyFormBase.apdat_.resCom_.DrawSeb(g, weatherX, weatherY + n * 22 + weatherScroll, 71, (n == 0) ? MyFormBase.apdat_.player_.weather_ : MyFormBase.apdat_.player_.weatherNext_);
 				}
 				g.PopClip();
 			}
 			else
 			{
-				MyFormBase.apdat_.resCom_.DrawSeb(g, num31, num9, 71, MyFormBase.apdat_.player_.weather_);
+				MyFormBase.apdat_.resCom_.DrawSeb(g, weatherX, weatherY, 71, MyFormBase.apdat_.player_.weather_);
 			}
 			if (this.state_ == 11 && !this.captured_)
 			{
 				int[] sprite = MyFormBase.apdat_.resWindow_.seb[15].GetSprite(0, 0);
-				int num33 = sprite[4];
-				int num34 = sprite[5];
-				int x = (MyFormBase.view_.GetGameWidth() - num33) / 2;
-				int num35 = MyFormBase.view_.GetGameHeight() - num34 - 12;
-				MyFormBase.apdat_.resWindow_.DrawSeb(g, x, num35, 15, 1);
+				int buttonWidth = sprite[4];
+				int buttonHeight = sprite[5];
+				int x = (MyFormBase.view_.GetGameWidth() - buttonWidth) / 2;
+				int y = MyFormBase.view_.GetGameHeight() - buttonHeight - 12;
+				MyFormBase.apdat_.resWindow_.DrawSeb(g, x, y, 15, 1);
 				g.SetColor(20, 20, 255);
-				g.DrawString(MyFormBase.LT("撮影"), x + num33 / 2, num35 + num34 / 2 - (MyFormBase.En() ? 1 : 0), 34);
-				this.AddTouch(g, x, num35, num33, num34, MyFormBase.Click(0, 0, 1));
+				g.DrawString(MyFormBase.LT("撮影"), x + buttonWidth / 2, y + buttonHeight / 2 - (MyFormBase.En() ? 1 : 0), 34);
+				this.AddTouch(g, x, y, buttonWidth, buttonHeight, MyFormBase.Click(0, 0, 1));
 			}
 		}
 	}
