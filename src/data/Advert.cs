@@ -72,21 +72,21 @@ namespace data
 		/// </summary>
 		public bool AddFan ()
 		{
-			int num = 0;
-			int num2 = 0;
+			int fanTotal = 0;
+			int cellCount = 0;
 			for (int i = 0; i < BaseData.apdat_.player_.fan_.Length; i++) {
 				for (int j = 0; j < BaseData.apdat_.player_.fan_ [i].Length; j++) {
 					if (0 < this.age_ [i] [j]) {
-						num2++;
-						num += AppData.ClampMax (BaseData.apdat_.player_.fan_ [i] [j], this.effectMax_);
+						cellCount++;
+						fanTotal += AppData.ClampMax (BaseData.apdat_.player_.fan_ [i] [j], this.effectMax_);
 					}
 				}
 			}
 			// age_ must cover fan_'s shape. With no positive age_ cell, or effectMax_ 0, this
 			// divides by zero.
-			int num3 = num * 100 / (this.effectMax_ * num2);
-			num3 /= 2;
-			return Lib.Random (101) < num3;
+			int chance = fanTotal * 100 / (this.effectMax_ * cellCount);
+			chance /= 2;
+			return Lib.Random (101) < chance;
 		}
 
 		public override void Save (java.io.OutputStream os)

@@ -643,7 +643,7 @@ namespace form
 				int[] element = miniMapInfo_[i];
 				int headerOfsY = 4 + i * 13 - 1;
 				string title = string.Empty;
-				long num = element[0];
+				long value = element[0];
 				int dispType = 0;
 				int anmJ = 14;
 				if (i == 1) {
@@ -654,7 +654,7 @@ namespace form
 					dispType = 0;
 					// A negative profit switches to number style 13, the same style used for
 					// falls.
-					if (num < 0) anmJ = 13;
+					if (value < 0) anmJ = 13;
 				} else if (i == 2) {
 					title = MyFormBase.LT("転んだ回数");
 					dispType = 1;
@@ -666,10 +666,10 @@ namespace form
 				int drawX = headerL;
 				int drawW = 240;
 				if (dispType == 1) {
-					int[] pos = Lib.DrawNumAnime(g, num, drawX + drawW - 4 - 20 + 4, headerOfsY + 1, 4/*keta*/, anmJ, -1, BuildCommand.NUM_ANIME_TABLE, element[1]);
+					int[] pos = Lib.DrawNumAnime(g, value, drawX + drawW - 4 - 20 + 4, headerOfsY + 1, 4/*keta*/, anmJ, -1, BuildCommand.NUM_ANIME_TABLE, element[1]);
 					MyFormBase.apdat_.resCom_.DrawSeb(g, pos[0] + pos[2] + 2, pos[1] + 1, anmJ, 21);
 				} else if (dispType == 0) {
-					int[] pos = Lib.DrawNumAnime(g, num, drawX + drawW - 4 - 20 + 2 + 4 - 2, headerOfsY + 1, 4/*keta*/, anmJ, -1, BuildCommand.NUM_ANIME_TABLE, element[1]);
+					int[] pos = Lib.DrawNumAnime(g, value, drawX + drawW - 4 - 20 + 2 + 4 - 2, headerOfsY + 1, 4/*keta*/, anmJ, -1, BuildCommand.NUM_ANIME_TABLE, element[1]);
 					MyFormBase.apdat_.resCom_.DrawSeb(g, pos[0] + pos[2] + 2, pos[1], anmJ, 10);
 				}
 			}

@@ -269,7 +269,7 @@ namespace form {
                 if ((this.value1_ == 8)) {
                     MyFormBase.apdat_.resWindow_.DrawSeb(g, 18f, 58f, 67);
                 }
-                int[] ary = new int[2] {
+                int[] paramItemIds = new int[2] {
                         0,
                         1};
                 for (int i = 0; (i < 2); i++) {
@@ -287,12 +287,12 @@ namespace form {
                     g.PopFont();
                     MyFormBase.apdat_.DrawNumImage(g, 15, this.human_.GetParam(paramNo), 98, by, 0, 4);
                     this.AddTouch(g, ((x + 4) 
-                                    - 2), (by - 2), 84, 16, MyFormBase.Drug((917504 | ary[i]), ((sbyte)((this.value1_ == ary[i]) ? 0 : 1)), 1));
-                    if ((this.value1_ == ary[i])) {
+                                    - 2), (by - 2), 84, 16, MyFormBase.Drug((917504 | paramItemIds[i]), ((sbyte)((this.value1_ == paramItemIds[i]) ? 0 : 1)), 1));
+                    if ((this.value1_ == paramItemIds[i])) {
                         MyFormBase.apdat_.resWindow_.DrawSeb(g, (x - 12), by, 67);
                     }
                 }
-                int[] ary2 = new int[4] {
+                int[] stateItemIds = new int[4] {
                         2,
                         3,
                         4,
@@ -347,13 +347,13 @@ namespace form {
                     else if ((iconType == 12)) {
                         ext.util.Lib.DrawMater(g, 44, (((float)(x)) + 16 + 2 + 4 + 22 + 6), (((float)(by)) + 1), this.human_.GetWaterRatio());
                     }
-                    this.AddTouch(g, (x - 1), (by - 2), 102, 16, MyFormBase.Drug((917504 | ary2[i]), ((sbyte)((this.value1_ == ary2[i]) ? 0 : 1)), 1));
-                    if ((this.value1_ == ary2[i])) {
+                    this.AddTouch(g, (x - 1), (by - 2), 102, 16, MyFormBase.Drug((917504 | stateItemIds[i]), ((sbyte)((this.value1_ == stateItemIds[i]) ? 0 : 1)), 1));
+                    if ((this.value1_ == stateItemIds[i])) {
                         MyFormBase.apdat_.resWindow_.DrawSeb(g, ((x - 12)
                                             - 1), by, 67);
                     }
                 }
-                int[] aryX = new int[2] {
+                int[] meterItemIds = new int[2] {
                         6,
                         7};
                 for (int i = 0; (i < 2); i++) {
@@ -368,8 +368,8 @@ namespace form {
                     data.Customer.DrawMater(g, (x 
                                     + 24 + 24), y, ratio, 142, color, true);
                     this.AddTouch(g, ((x - 1) 
-                                    - 2), (y - 2), 196, 16, MyFormBase.Drug((917504 | aryX[i]), ((sbyte)((this.value1_ == aryX[i]) ? 0 : 1)), 1));
-                    if ((this.value1_ == aryX[i])) {
+                                    - 2), (y - 2), 196, 16, MyFormBase.Drug((917504 | meterItemIds[i]), ((sbyte)((this.value1_ == meterItemIds[i]) ? 0 : 1)), 1));
+                    if ((this.value1_ == meterItemIds[i])) {
                         MyFormBase.apdat_.resWindow_.DrawSeb(g, (((x - 12)
                                             - 1) - 2), y, 67);
                     }
@@ -432,10 +432,10 @@ namespace form {
             int spare = (wBar - 170);
             // Centres a 170-pixel-wide row inside the bar. For example, a bar 320 wide leaves 150
             // spare, so the row starts at 75, with items 60 pixels apart.
-            int bx2 = (spare / 2);
+            int rowStartX = (spare / 2);
             int topY = -2;
             for (int i = 0; (i < data.Ski.PARAM_LIST.Length); i++) {
-                int x = (bx2 + (i * 60));
+                int x = (rowStartX + (i * 60));
                 int y = (topY + 2 + 4);
                 data.Customer.DrawParamIcon(g, i, x, y);
                 MyFormBase.apdat_.resCom_.DrawSeb(g, (x + 16), (y + 4), 73);
@@ -454,16 +454,16 @@ namespace form {
                 g.FillRect(hx, hy, hw, hh);
                 // Experience bar width is a percentage of 45 pixels; for example, 50% gives 22.
                 // Nothing is filled at 0.
-                int hw2 = (hw * customer.lvo_[i].GetNextExpRatio() / 100);
-                if ((0 < hw2)) {
+                int expBarWidth = (hw * customer.lvo_[i].GetNextExpRatio() / 100);
+                if ((0 < expBarWidth)) {
                     g.SetColor(0, 255, 0);
-                    g.FillRect(hx, hy, hw2, hh);
+                    g.FillRect(hx, hy, expBarWidth, hh);
                 }
             }
             g.PopOrigin();
         }
         
-        private void DrawUnderBarText(kairo.unity.ui.Graphics g, string text, string text2 = null) {
+        private void DrawUnderBarText(kairo.unity.ui.Graphics g, string text, string rightText = null) {
             g.PushOrigin(MyFormBase.view_.GetSideSoftWidth(false),
                             ((MyFormBase.view_.GetGameHeight() - 26)));
             int wBar = (MyFormBase.view_.GetGameWidth() - (MyFormBase.view_.GetSideSoftWidth(false) * 2));
@@ -471,12 +471,12 @@ namespace form {
             g.SetColor(main.AppData.COLOR_FONT_BLACK);
             // With a single text it is drawn centred. With two, the first is left-aligned and the
             // second right-aligned, 12 pixels from each edge.
-            if ((text2 == null)) {
+            if ((rightText == null)) {
                 g.DrawString(text, (wBar / 2), 13f, 34);
             }
             else {
                 g.DrawString(text, 12f, 13f, 33);
-                g.DrawString(text2, (wBar - 12), 13f, 36);
+                g.DrawString(rightText, (wBar - 12), 13f, 36);
             }
             g.PopOrigin();
         }
@@ -531,19 +531,19 @@ namespace form {
             int[][] sprites = this.resEvent_.seb[0].GetSprites(this.frame_);
             for (int i = 0; (i < sprites.GetLength(0)); i++) {
                 sprCut = sprites[i];
-                int type2 = sprCut[1];
+                int imageId = sprCut[1];
                 kairo.unity.ui.Image img = null;
-                if ((type2 < 0)) {
+                if ((imageId < 0)) {
                     continue;
                 }
-                if ((type2 == 0)) {
+                if ((imageId == 0)) {
                     img = this.resEvent_.img[0];
                 }
-                else if ((type2 == 1)) {
+                else if ((imageId == 1)) {
                     img = this.resEvent_.img[1];
                 }
                 else {
-                    if ((type2 == 2)) {
+                    if ((imageId == 2)) {
                         // Found guests are drawn 20 pixels apart and centred; for example, 3
                         // guests are offset by -40, -20 and 0.
                         int cOfs = (20 * (this.findCustomer_.Count - 1));
@@ -558,7 +558,7 @@ namespace form {
                         }
                         continue;
                     }
-                    else if ((type2 == 3)) {
+                    else if ((imageId == 3)) {
                         int cOfs = (20 * (this.findCustomer_.Count - 1));
                         for (int j = 0; (j < this.findCustomer_.Count); j++) {
                             data.Customer cus = this.findCustomer_[j];
@@ -567,7 +567,7 @@ namespace form {
                         }
                         continue;
                     }
-                    else if ((type2 == 4)) {
+                    else if ((imageId == 4)) {
                         // The speech balloon is drawn only for a 5 by 5 marker sprite. Other sizes
                         // are skipped.
                         if (((sprCut[4] != 5) 
@@ -580,10 +580,10 @@ namespace form {
                                             + sprCut[7]) + sprCut[5]), false);
                         continue;
                     }
-                    else if ((type2 == 5)) {
+                    else if ((imageId == 5)) {
                         img = data.Hisyo.GetHisyo().GetJumpImg();
                     }
-                    else if ((type2 == 6)) {
+                    else if ((imageId == 6)) {
                         img = this.resEvent_.img[6];
                     }
                 }

@@ -22,12 +22,12 @@ namespace form
 		private void DrawPumpkin( Graphics g )
 		{
 			if( processStep_ != 1 ) return;
-			object[] array = (object[])list_[focus_];
-			int[] ary1_ = (int[])array[0];
-			int type = ary1_[0];
-			int price = ary1_[1];
+			object[] lineup = (object[])list_[focus_];
+			int[] lineupData = (int[])lineup[0];
+			int type = lineupData[0];
+			int price = lineupData[1];
 			int[] spot = null;
-			string str = (string)array[1];
+			string str = (string)lineup[1];
 			// Halves the price on a half-price day, using integer division, so an odd price rounds
 			// down (for example 155 becomes 77).
 			if( IsHalfDay() ) price /= 2;
@@ -37,33 +37,33 @@ namespace form
 			string imageName = String.Empty;
 			if( type == 0 )
 			{
-				spot = game.Get.Harvest( ary1_[2], ary1_[3] );
-				itemName = LT( "<0>×<1>", apdat_.harvestList_[ary1_[2]].name_ + "\t" + ary1_[3] );
-				imageName = apdat_.harvestList_[ary1_[2]].name_ + "\t" + ary1_[3];
+				spot = game.Get.Harvest( lineupData[2], lineupData[3] );
+				itemName = LT( "<0>×<1>", apdat_.harvestList_[lineupData[2]].name_ + "\t" + lineupData[3] );
+				imageName = apdat_.harvestList_[lineupData[2]].name_ + "\t" + lineupData[3];
 			}
 			else if( type == 1 )
 			{
-				spot = game.Get.RallyItem( ary1_[2], ary1_[3] );
-				itemName = LT( "<0>×<1>", apdat_.rallyItemList_[ary1_[2]].name_ + "\t" + ary1_[3] );
-				imageName = apdat_.rallyItemList_[ary1_[2]].name_ + "\t" + ary1_[3];
+				spot = game.Get.RallyItem( lineupData[2], lineupData[3] );
+				itemName = LT( "<0>×<1>", apdat_.rallyItemList_[lineupData[2]].name_ + "\t" + lineupData[3] );
+				imageName = apdat_.rallyItemList_[lineupData[2]].name_ + "\t" + lineupData[3];
 			}
 			else if( type == 2 )
 			{
-				spot = game.Get.MapChip( ary1_[2], ary1_[3] );
-				itemName = LT( "<0>×<1>", apdat_.chipModelList_[ary1_[2]].name_ + "\t" + ary1_[3] );
-				imageName = apdat_.chipModelList_[ary1_[2]].name_ + "\t" + ary1_[3];
+				spot = game.Get.MapChip( lineupData[2], lineupData[3] );
+				itemName = LT( "<0>×<1>", apdat_.chipModelList_[lineupData[2]].name_ + "\t" + lineupData[3] );
+				imageName = apdat_.chipModelList_[lineupData[2]].name_ + "\t" + lineupData[3];
 			}
 			else if( type == 3 )
 			{
-				spot = game.Get.Equip( ary1_[2] );
-				itemName = apdat_.skiList_[ary1_[2]].name_;
-				imageName = apdat_.skiList_[ary1_[2]].name_ + "\t" + 1;
+				spot = game.Get.Equip( lineupData[2] );
+				itemName = apdat_.skiList_[lineupData[2]].name_;
+				imageName = apdat_.skiList_[lineupData[2]].name_ + "\t" + 1;
 			}
 			else if( type == 4 )
 			{
-				spot = game.Get.Spot( ary1_[2] );
-				itemName = apdat_.spotList_[ary1_[2]].name_;
-				imageName = apdat_.spotList_[ary1_[2]].name_;
+				spot = game.Get.Spot( lineupData[2] );
+				itemName = apdat_.spotList_[lineupData[2]].name_;
+				imageName = apdat_.spotList_[lineupData[2]].name_;
 				imageName = Lib.GetEraseTagStr( imageName, String.Empty );
 			}
 			// The display name is merged into the message string. For type 4 the tags are removed
@@ -86,9 +86,9 @@ namespace form
 			if( drawColor != 0 ) g.PushBlendMode( 2, drawColor );
 			apdat_.resWindow_.DrawSeb( g, x, y, 22 );
 			if( drawColor != 0 ) g.PopBlendMode();
-			int num = -1;
+			int ownedCount = -1;
 			// For types 0 and 1, spot[0] picks the list the icon comes from: 1 is the harvest list
-			// and 2 is the rally item list. num stays at -1 for any other value, so no owned count
+			// and 2 is the rally item list. ownedCount stays at -1 for any other value, so no owned count
 			// is drawn.
 			if( type == 0 || type == 1 )
 			{
@@ -100,12 +100,12 @@ namespace form
 				if( spot[0] == 1 )
 				{
 					apdat_.harvestList_[spot[1]].DrawIcon( g, db_x, db_y );
-					num = apdat_.harvestList_[spot[1]].GetNum();
+					ownedCount = apdat_.harvestList_[spot[1]].GetNum();
 				}
 				else if( spot[0] == 2 )
 				{
 					apdat_.rallyItemList_[spot[1]].DrawIcon( g, db_x, db_y );
-					num = apdat_.rallyItemList_[spot[1]].GetNum();
+					ownedCount = apdat_.rallyItemList_[spot[1]].GetNum();
 				}
 				g.PopMatrix();
 			}
@@ -113,19 +113,19 @@ namespace form
 			{
 				ChipModel cModel = apdat_.chipModelList_[spot[1]];
 				// A chip model's owned count is shown only when noNumLimit_ is non-zero. Otherwise
-				// num stays at -1.
-				if( cModel.noNumLimit_ != 0 ) num = cModel.GetNum();
-				int v0 = cModel.GetSebID( 1 );
+				// ownedCount stays at -1.
+				if( cModel.noNumLimit_ != 0 ) ownedCount = cModel.GetNum();
+				int sebId = cModel.GetSebID( 1 );
 				ResourceManager res = cModel.GetResource();
-				int[] bRect = res.seb[v0].GetBoundingRect();
-				int x0 = bRect[0],y0 = bRect[1],w0 = bRect[2],h0 = bRect[3];
+				int[] bRect = res.seb[sebId].GetBoundingRect();
+				int spriteX = bRect[0],spriteY = bRect[1],spriteW = bRect[2],spriteH = bRect[3];
 				g.SetClip( x + 1, y + 1, w - 2, h - 2 );
 				// A sprite that is taller than wide and taller than the frame is drawn
 				// bottom-aligned on the chip height so its base shows. Any other sprite is
 				// centred.
-				if( w0 < h0 && h < h0 )
+				if( spriteW < spriteH && h < spriteH )
 				{
-					res.DrawSeb( g, x - x0 + ( w - w0 ) / 2, y + h0 - Map.CHIP_H, v0 );
+					res.DrawSeb( g, x - spriteX + ( w - spriteW ) / 2, y + spriteH - Map.CHIP_H, sebId );
 				}
 				else
 				{
@@ -162,12 +162,12 @@ namespace form
 				price = -price;
 			}
 			Lib.DrawCommaNum( g, price, 100, 108+ofsY, 4, 1, 0, 1 );
-			if( 0 <= num )
+			if( 0 <= ownedCount )
 			{
 				g.SetColor( 28, 48, 170 );
 				g.DrawString( LF( "10,-10" ), LT( "所有" ), 143, 108+ofsY );
 				g.DrawString( LT( "個" ), 198, 108+ofsY );
-				apdat_.DrawNumImage( g, 38, num, 194, 108+ofsY, 0, 4 );
+				apdat_.DrawNumImage( g, 38, ownedCount, 194, 108+ofsY, 0, 4 );
 			}
 			int[] rect = DrawBoard( g, 12, 117, 0, 199 );
 			g.SetColor( 255, 255, 255 );
@@ -221,7 +221,7 @@ namespace form
 		/// </summary>
 		private bool ProFoodAddExp( )
 		{
-			java.util.Vector<object> v0 = qary1_[page_];
+			java.util.Vector<object> pageItems = qary1_[page_];
 			// value1_ keeps counting up and drives the 8-frame blink. Taking it modulo
 			// int.MaxValue keeps it non-negative when it would otherwise overflow.
 			value1_ = ( value1_+1 ) % int.MaxValue;
@@ -238,9 +238,9 @@ namespace form
 				{
 					// Pressing decide skips the slide-in: the offset is set to 0 and the ease is
 					// moved to its end frame, 8.
-					for( int i = 0; i < v0.Size(); i++ )
+					for( int i = 0; i < pageItems.Size(); i++ )
 					{
-						object[] elem= (object[])v0.ElementAt( i );
+						object[] elem= (object[])pageItems.ElementAt( i );
 						int[] arr = (int[])elem[0];
 						arr[2] = 0;
 						arr[4] = 8;
@@ -248,9 +248,9 @@ namespace form
 				}
 				else
 				{
-					for( int i = 0; i < v0.Size(); i++ )
+					for( int i = 0; i < pageItems.Size(); i++ )
 					{
-						object[] elem= (object[])v0.ElementAt( i );
+						object[] elem= (object[])pageItems.ElementAt( i );
 						int[] arr = (int[])elem[0];
 						arr[3]--;
 						if( arr[3] < 0 )
@@ -261,9 +261,9 @@ namespace form
 					}
 				}
 				bool isNext = true;
-				for( int i = 0; i < v0.Size(); i++ )
+				for( int i = 0; i < pageItems.Size(); i++ )
 				{
-					object[] elem= (object[])v0.ElementAt( i );
+					object[] elem= (object[])pageItems.ElementAt( i );
 					int[] arr = (int[])elem[0];
 					if( arr[2] != 0 ) isNext = false;
 				}
@@ -287,10 +287,10 @@ namespace form
 					if( isDecide ) repeat = 20 - frame_;
 					for( int k = 0; k < repeat; k++ )
 					{
-						for( int i = 0; i < v0.Size(); i++ )
+						for( int i = 0; i < pageItems.Size(); i++ )
 						{
 							if( frame_ <= 0 ) continue;
-							object[] elem= (object[])v0.ElementAt( i );
+							object[] elem= (object[])pageItems.ElementAt( i );
 							int[] arr = (int[])elem[0];
 							Food food = (Food)elem[1];
 							int current_exp = Graph.Easing( 0, arr[5], 20, frame_-1, 0 );
@@ -316,9 +316,9 @@ namespace form
 						ary2_ = new java.util.Vector();
 						frame_ = 0;
 						focus_ = 0;
-						for( int i = 0; i < v0.Size(); i++ )
+						for( int i = 0; i < pageItems.Size(); i++ )
 						{
-							object[] elem= (object[])v0.ElementAt( i );
+							object[] elem= (object[])pageItems.ElementAt( i );
 							int[] arr = (int[])elem[0];
 							if( 0 < arr[6] ) ary2_.Add( elem );
 						}
@@ -350,17 +350,17 @@ namespace form
 				frame_ = (frame_+1) % int.MaxValue;
 				blink_ = ( 20 < frame_ );
 				if( 20 < frame_ && isDecide ) {
-					java.util.Vector v1 = null;
+					java.util.Vector currentList = null;
 					if( processStep_ == 4 ) {
-						v1 = ary1_;
+						currentList = ary1_;
 					} else if( processStep_ == 6 ) {
-						v1 = ary2_;
+						currentList = ary2_;
 					}
 					focus_++;
 					frame_ = 0;
 					// After the last entry in the current list, the machine goes on to the
 					// level-up list if it has entries, and otherwise to step 7.
-					if( v1.Size()-1 < focus_ ) {
+					if( currentList.Size()-1 < focus_ ) {
 						focus_ = 0;
 						if( processStep_ == 4 ) {
 							if( 0 < ary2_.Size() ) {
@@ -400,7 +400,7 @@ namespace form
 
 		private void DrawFoodAddExp( Graphics g )
 		{
-			java.util.Vector<object> v0 = qary1_[page_];
+			java.util.Vector<object> pageItems = qary1_[page_];
 			GameView.AddTouch( 4 );
 			string text = LT( "経験値<0>ゲット!", main.AppData.CommaSeparate( value2_ ) );
 			// The page counter is shown only when the foods span more than one page.
@@ -410,9 +410,9 @@ namespace form
 			} else if( processStep_ == 1 || processStep_ == 2 || processStep_ == 3 || processStep_ == 4 || processStep_ == 5 || processStep_ == 6 || processStep_ == 7 ) {
 				int[] rect = DrawMoveWindow( g, text, 0, 190, 187, false );
 				g.SetOrigin( rect[0], rect[1] );
-				for( int i = 0; i < v0.Size(); i++ )
+				for( int i = 0; i < pageItems.Size(); i++ )
 				{
-					object[] elem= (object[])v0.ElementAt( i );
+					object[] elem= (object[])pageItems.ElementAt( i );
 					int[] pos = (int[])elem[0];
 					Food food = (Food)elem[1];
 					g.SetClip( pos[0]+10, pos[1]+20, 30, 30 );
@@ -456,37 +456,37 @@ namespace form
 					}
 				}
 				g.SetOrigin( 0, 0 );
-				java.util.Vector v1 = null;
-				int w3 = 0;
+				java.util.Vector currentList = null;
+				int windowPos = 0;
 				if( processStep_ == 3 || processStep_ == 4 ) {
-					w3 = 1;
-					v1 = ary1_;
+					windowPos = 1;
+					currentList = ary1_;
 				} else if( processStep_ == 5 || processStep_ == 6 ) {
-					w3 = 0;
-					v1 = ary2_;
+					windowPos = 0;
+					currentList = ary2_;
 				}
 				if( processStep_ == 5 || processStep_ == 3 ) {
-					object[] elem= (object[])v1.ElementAt( focus_ );
+					object[] elem= (object[])currentList.ElementAt( focus_ );
 					int[] elem0= (int[])elem[0];
 					Food food = (Food)elem[1];
-					DrawMoveWindow( g, food.name_, 0, 190, 89, frame_, 6, false, w3 );
+					DrawMoveWindow( g, food.name_, 0, 190, 89, frame_, 6, false, windowPos );
 				} else if( processStep_ == 6 || processStep_ == 4 ) {
-					object[] elem= (object[])v1.ElementAt( focus_ );
+					object[] elem= (object[])currentList.ElementAt( focus_ );
 					int[] elem0= (int[])elem[0];
 					Food food = (Food)elem[1];
 					int[] param = (int[])elem[2];
-					rect = DrawMoveWindow( g, food.name_, 0, 190, 89, false, w3 );
+					rect = DrawMoveWindow( g, food.name_, 0, 190, 89, false, windowPos );
 					g.SetOrigin( rect[0], rect[1] );
 					g.SetColor( 255,255,255 );
-					string text2 = String.Empty;
+					string message = String.Empty;
 					if( processStep_ == 4 ) {
-						text2 = Language.TranslateText( "パラメータがアップした", true );
+						message = Language.TranslateText( "パラメータがアップした", true );
 					} else if( processStep_ == 6 ) {
 						// The old level is worked out as the current level minus the levels
 						// gained. For example, level 5 after gaining 2 reads "LV 3 → 5".
-						text2 = LT( "LV <0> → <1>になった", (food.lv_-elem0[6])+"\t"+food.lv_ );
+						message = LT( "LV <0> → <1>になった", (food.lv_-elem0[6])+"\t"+food.lv_ );
 					}
-					g.DrawString( text2, 95, 19, Graphics.HCENTER );
+					g.DrawString( message, 95, 19, Graphics.HCENTER );
 					for( int j = 0; j < Food.PARAM_LIST.Length; j++ )
 					{
 						int x = 40;
@@ -537,22 +537,22 @@ namespace form
 			}
 			Lib.SortJudge judge = delegate( object a, object b )
 			{
-				Building a0 = (Building)a;
-				Building b0 = (Building)b;
+				Building buildA = (Building)a;
+				Building buildB = (Building)b;
 				if( type == 0 ) {
-					return a0.monthlyProfit_ < b0.monthlyProfit_;
+					return buildA.monthlyProfit_ < buildB.monthlyProfit_;
 				}
 				else if( type == 1 ) {
-					return a0.GetGuestNum() < b0.GetGuestNum();
+					return buildA.GetGuestNum() < buildB.GetGuestNum();
 				}
 				else if( type == 2 ) {
-					return a0.buildCombo_.Count+a0.buildSpot_.Count < b0.buildCombo_.Count+b0.buildSpot_.Count;
+					return buildA.buildCombo_.Count+buildA.buildSpot_.Count < buildB.buildCombo_.Count+buildB.buildSpot_.Count;
 				}
 				else if( type == 3 ) {
-					return a0.GetPopular() < b0.GetPopular();
+					return buildA.GetPopular() < buildB.GetPopular();
 				}
 				else if( type == 4 ) {
-					return a0.GetEnvironment() < b0.GetEnvironment();
+					return buildA.GetEnvironment() < buildB.GetEnvironment();
 				}
 				return false;
 			};
@@ -620,7 +620,7 @@ namespace form
 		{
 			Building building = (Building)obj;
 			ChipModel model = building.GetModel();
-			int w0 = 199, h0 = 16;
+			int rowWidth = 199, rowHeight = 16;
 			// The building this screen was opened for is highlighted with a reference comparison,
 			// so it stays marked after sorting.
 			if(building == build_) {
@@ -630,12 +630,12 @@ namespace form
 			if( select )
 			{
 				g.SetColor( AppData.COLOR_COMMAND_BG );
-				g.FillRect( x, y, w0, h0 );
+				g.FillRect( x, y, rowWidth, rowHeight );
 			}
 			g.SetColor( AppData.COLOR_FONT_BLACK );
 			g.DrawString( LT( "<0>位 <1>", ( index+1 ) + "\t" + model.GetName() ), x+6, y+1+3 );
 			int type = page_;
-			int num_x = x+w0-8, num_y = y+1+3;
+			int num_x = x+rowWidth-8, num_y = y+1+3;
 			// Buildings that are not interest chips show placeholder marks instead of a value on
 			// the link, popularity and environment pages. Profit and guests are always shown.
 			if( !model.IsInterestChip( false ) && type != 0 && type != 1 )
@@ -666,8 +666,8 @@ namespace form
 				apdat_.DrawNumImage( g, 14, building.GetEnvironment(), num_x-8, num_y );
 			}
 			g.SetColor( 62, 67, 75 );
-			g.FillRect( x, y+h0+1, w0, 1 );
-			return new int[]{ w0, h0 };
+			g.FillRect( x, y+rowHeight+1, rowWidth, 1 );
+			return new int[]{ rowWidth, rowHeight };
 		}
 
 		private static SubForm CreateLiftDetail( int modelID )

@@ -68,14 +68,14 @@ namespace form
 				LvupObject lvo = (LvupObject)ws[i][1];
 				int vm = (int)ws[i][2];
 				int y = wp[1] + 6 + i * 13 - 2;
-				int x2 = wp[0] + 4 + 4;
+				int iconX = wp[0] + 4 + 4;
 				if (i == 0)
 				{
-					apdat_.resCom_.DrawSeb(g, x2, y, 40);
+					apdat_.resCom_.DrawSeb(g, iconX, y, 40);
 				}
 				else if (i == 1)
 				{
-					apdat_.DrawManageIcon(g, x2, y - 2, 0, false);
+					apdat_.DrawManageIcon(g, iconX, y - 2, 0, false);
 				}
 
 				g.SetColor(255, 255, 255);
@@ -337,8 +337,8 @@ namespace form
 				}
 				var px = boxX + (boxW - 32) / 2;
 				var py = boxY + (boxH - 32) / 2;
-				int[] get2 = list1_[0] == 1 ? game.Get.Harvest(list1_[1], list1_[2]) : game.Get.RallyItem(list1_[1], list1_[2]);
-				game.Get.Draw(g, px + vx, py, 2, get2, false, false, true, scale);
+				int[] iconGet = list1_[0] == 1 ? game.Get.Harvest(list1_[1], list1_[2]) : game.Get.RallyItem(list1_[1], list1_[2]);
+				game.Get.Draw(g, px + vx, py, 2, iconGet, false, false, true, scale);
 				g.PopMatrix();
 			}
 			else if (list1_[0] == 3)
@@ -663,15 +663,15 @@ namespace form
 				for (int k = 0; k < list.Count; k++)
 				{
 					var os = (object[])list[k];
-					ChipModel m0 = (ChipModel)os[0];
+					ChipModel rowModel = (ChipModel)os[0];
 					int[] p = (int[])os[1];
 					LiftModel l = (LiftModel)os[2];
 					// Buildings that share a model are merged into one row. p[0] counts them and
 					// p[1] adds up their running cost.
-					if (model == m0)
+					if (model == rowModel)
 					{
 						p[0]++;
-						p[1] += m0.GetRunningCost();
+						p[1] += rowModel.GetRunningCost();
 						judge = false;
 						break;
 					}
@@ -690,7 +690,7 @@ namespace form
 					for (int i = 0; i < list.Count; i++)
 					{
 						var os = (object[])list[i];
-						ChipModel m0 = (ChipModel)os[0];
+						ChipModel rowModel = (ChipModel)os[0];
 						int[] p = (int[])os[1];
 						LiftModel l = (LiftModel)os[2];
 						if (set.GetModel() == l)
@@ -709,19 +709,19 @@ namespace form
 			}
 			Lib.Sort(false, list, (o, t) =>
 			{
-				var o0 = (object[])o;
-				var o1 = (object[])t;
-				ChipModel m0 = (ChipModel)o0[0];
-				int[] p0 = (int[])o0[1];
-				LiftModel l0 = (LiftModel)o0[2];
-				ChipModel m1 = (ChipModel)o1[0];
-				int[] p1 = (int[])o1[1];
-				LiftModel l1 = (LiftModel)o1[2];
+				var rowA = (object[])o;
+				var rowB = (object[])t;
+				ChipModel modelA = (ChipModel)rowA[0];
+				int[] countsA = (int[])rowA[1];
+				LiftModel liftA = (LiftModel)rowA[2];
+				ChipModel modelB = (ChipModel)rowB[0];
+				int[] countsB = (int[])rowB[1];
+				LiftModel liftB = (LiftModel)rowB[2];
 				// Chip models sort by their id relative to the offset. Lifts get 1000 plus type
 				// times EXT plus id, so they come after the chips. This ordering holds only while
 				// relative chip ids stay below 1000.
-				var ms = m0 != null ? m0.id_ - apdat_.chipModelIdOffset_ : 1000 + (l0.typeId_ * LiftModel.EXT) + l0.id_;
-				var mt = m1 != null ? m1.id_ - apdat_.chipModelIdOffset_ : 1000 + (l1.typeId_ * LiftModel.EXT) + l1.id_;
+				var ms = modelA != null ? modelA.id_ - apdat_.chipModelIdOffset_ : 1000 + (liftA.typeId_ * LiftModel.EXT) + liftA.id_;
+				var mt = modelB != null ? modelB.id_ - apdat_.chipModelIdOffset_ : 1000 + (liftB.typeId_ * LiftModel.EXT) + liftB.id_;
 				return ms - mt;
 			});
 			scrollList_ = new ScrollList(list, 6, 18);
@@ -759,7 +759,7 @@ namespace form
 					return Pop();
 				}
 			}
-			int v2 = page_;
+			int oldPage = page_;
 			if (canvas_.CheckKeyRepeat(65536) == true)
 			{
 				//  上
@@ -770,7 +770,7 @@ namespace form
 				//  下
 				page_ = (page_ + 1 + BUILD_LIST_PAGE.Length) % BUILD_LIST_PAGE.Length;
 			}
-			if (v2 != page_)
+			if (oldPage != page_)
 			{
 				ChangeBuildList(page_);
 			}
@@ -778,10 +778,10 @@ namespace form
 			if (canvas_.CheckKeyPulse(1048576) == true)
 			{
 				var os = scrollList_.GetSelectItem<object[]>();
-				ChipModel m0 = (ChipModel)os[0];
+				ChipModel chipModel = (ChipModel)os[0];
 				int[] p = (int[])os[1];
 				LiftModel l = (LiftModel)os[2];
-				dialog_ = CreateBuildListPage2(m0 != null ? m0 : l);
+				dialog_ = CreateBuildListPage2(chipModel != null ? chipModel : l);
 				return Push(dialog_);
 			}
 			if (apdat_.IsPushSoftLabel(3) == true)
@@ -815,7 +815,7 @@ namespace form
 			for (int i = 0; i < scrollList_.list_.Count; i++)
 			{
 				var os = (object[])scrollList_.list_[i];
-				ChipModel m0 = (ChipModel)os[0];
+				ChipModel chipModel = (ChipModel)os[0];
 				int[] p = (int[])os[1];
 				v += p[1];
 			}

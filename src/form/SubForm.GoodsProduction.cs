@@ -55,8 +55,8 @@ namespace form
                 if (apdat_.IsPushSoftLabel(71))
                 {
                     List<data.Harvest> harvesture_ = new List<data.Harvest>();
-                    object[] obj = scrollList_.GetSelectItem<object[]>();
-                    Food food = (Food)obj[0];
+                    object[] selected = scrollList_.GetSelectItem<object[]>();
+                    Food food = (Food)selected[0];
                     data.ChipModel chipModel = (data.ChipModel)list_[page_];
                     for (int i = 0; i < food.script_.Length; i++)
                     {
@@ -90,8 +90,8 @@ namespace form
             scrollList_.Update();
             if (canvas_.CheckKeyPulse(1048576))
             {
-                object[] obj = scrollList_.GetSelectItem<object[]>();
-                Food food = (Food)obj[0];
+                object[] selected = scrollList_.GetSelectItem<object[]>();
+                Food food = (Food)selected[0];
                 data.ChipModel chipModel = (data.ChipModel)list_[page_];
                 // チェック
                 if (chipModel.CheckFoodFind(food))
@@ -103,12 +103,12 @@ namespace form
                 for (int i = 0; i < food.script_.Length; i++)
                 {
                     data.Harvest harvest = apdat_.harvestList_[food.script_[i][0]];
-                    int num = food.script_[i][1] - chipModel.GetUseHarvestNum(harvest);
-                    if (0 < num)
+                    int needed = food.script_[i][1] - chipModel.GetUseHarvestNum(harvest);
+                    if (0 < needed)
                     {
-                        list.Add(new object[] { harvest, new int[] { num } });
-                        cost += num * harvest.GetCost(chipModel);
-                        if (harvest.GetNum() < num)
+                        list.Add(new object[] { harvest, new int[] { needed } });
+                        cost += needed * harvest.GetCost(chipModel);
+                        if (harvest.GetNum() < needed)
                         {
                             return true;
                         }
@@ -120,10 +120,10 @@ namespace form
                 }
                 for (int i = 0; i < list.Count; i++)
                 {
-                    object[] obj1 = (object[])list[i];
-                    data.Harvest harvest = (data.Harvest)obj1[0];
-                    int num = ((int[])obj1[1])[0];
-                    harvest.Add(-num);
+                    object[] entry = (object[])list[i];
+                    data.Harvest harvest = (data.Harvest)entry[0];
+                    int needed = ((int[])entry[1])[0];
+                    harvest.Add(-needed);
                 }
                 apdat_.player_.AddMoney((int)AppData.MoneyType.StampItem, -cost);
                 value1_ = 0;
@@ -162,8 +162,8 @@ namespace form
             int find_ = 0;
             for (int i = 0; i < scrollList_.list_.Count; i++)
             {
-                object[] obj1 = (object[])scrollList_.list_[i];
-                Food food = (Food)obj1[0];
+                object[] entry = (object[])scrollList_.list_[i];
+                Food food = (Food)entry[0];
                 if(food.IsFind())
                 {
                     find_++;
@@ -176,58 +176,58 @@ namespace form
             scrollList_.DrawList(g, box[0] + 2, box[1] + 1 + 16, box[0] - 20, box[1] + 1 + 16,
                 box[2] + 14, box[3] - 2 - 34 - 4 - 16,
                 new ext.ui.ScrollList.DrawItem(DrawGoodsListBox), false, true, true);
-            object[] obj = scrollList_.GetSelectItem<object[]>();
-            Food food1 = (Food)obj[0];
+            object[] selected = scrollList_.GetSelectItem<object[]>();
+            Food selectedFood = (Food)selected[0];
             int miniBoardX = 12;
             int miniBoardW = 132;
             int[] pos = DrawMiniBoard(g, miniBoardX, miniBoardW, 203 - 4);
-            bool found = chipModel.CheckFoodFind(food1);
+            bool found = chipModel.CheckFoodFind(selectedFood);
             if (found)
             {
                 g.PushFont(10);
                 g.SetColor(255, 255, 255);
-                g.DrawString(food1.explain_, 112, pos[1] + 12 - 7, 2);
+                g.DrawString(selectedFood.explain_, 112, pos[1] + 12 - 7, 2);
                 DrawFoodExpInfo(g, 0, pos[1] + 12 + 14 - 7,
-                    224, chipModel, food1, false);
+                    224, chipModel, selectedFood, false);
                 g.PopFont();
                 DrawDecideButton(g, LT("開発済"), 224 / 2, 182 - 7, false, false, true, null);
             }
             else
             {
                 g.PushFont(10);
-                for (int j = 0; j < food1.script_.Length; j++)
+                for (int j = 0; j < selectedFood.script_.Length; j++)
                 {
                     int px = pos[1] + 5 + j * 15;
                     int add_xx = Jp() ? 0 : -8;
                     int add_2xx = Jp() ? 0 : 20;
-                    data.Harvest harvest = apdat_.harvestList_[food1.script_[j][0]];
-                    int num = food1.script_[j][1];
+                    data.Harvest harvest = apdat_.harvestList_[selectedFood.script_[j][0]];
+                    int required = selectedFood.script_[j][1];
                     int word_w_offset = 12;
                     g.SetColor(harvest.find_ == 1 ? kairo.unity.ui.Graphics.GetColorOfRGB(200, 200, 200) :
                         kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
                     g.DrawString(LT("資源<0>: <1>",
                         (j + 1) + "\t" + harvest.name_), 32 + add_xx, px);
                     word_w_offset = 10;
-                    if (harvest.GetNum() < num)
+                    if (harvest.GetNum() < required)
                     {
                         if(Jp())
                         {
-                            g.DrawString2("(　   × <co=255,122,0>" + harvest.GetNum() + "/" + num + "</co> )", 118 + word_w_offset + add_2xx, px);
+                            g.DrawString2("(　   × <co=255,122,0>" + harvest.GetNum() + "/" + required + "</co> )", 118 + word_w_offset + add_2xx, px);
                         }
                         else
                         {
-                            g.DrawString2("(　    <co=255,122,0>" + harvest.GetNum() + "/" + num + "</co> )", 118 + word_w_offset + add_2xx, px);
+                            g.DrawString2("(　    <co=255,122,0>" + harvest.GetNum() + "/" + required + "</co> )", 118 + word_w_offset + add_2xx, px);
                         }
                     }
                     else
                     {
                         if (Jp())
                         {
-                            g.DrawString2("(　   × " + harvest.GetNum() + "/" + num + " )", 118 + word_w_offset + add_2xx, px);
+                            g.DrawString2("(　   × " + harvest.GetNum() + "/" + required + " )", 118 + word_w_offset + add_2xx, px);
                         }
                         else
                         {
-                            g.DrawString2("(　    " + harvest.GetNum() + "/" + num + " )", 118 + word_w_offset + add_2xx, px);
+                            g.DrawString2("(　    " + harvest.GetNum() + "/" + required + " )", 118 + word_w_offset + add_2xx, px);
                         }
                     }
                     harvest.DrawIcon(g, 123 + word_w_offset + add_2xx, px - 4, 1f, false);
@@ -238,7 +238,7 @@ namespace form
                 }
                 g.PopFont();
                 int cost = 0;
-                int check = food1.CheckCreate(chipModel, ref cost);
+                int check = selectedFood.CheckCreate(chipModel, ref cost);
                 string costStr = ext.util.Lib.CommaMoney(cost);
                 bool check_ok = check == 0;
                 if (check == 1)
@@ -250,11 +250,11 @@ namespace form
         }
         int[] DrawGoodsListBox(kairo.unity.ui.Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
         {
-            object[] obj1 = (object[])obj;
+            object[] entry = (object[])obj;
             int ADV_Y = 2;
-            data.Food food = (Food)obj1[0];
-            data.ChipModel chipModel = (data.ChipModel)obj1[1];
-            Building building = (Building)obj1[2];
+            data.Food food = (Food)entry[0];
+            data.ChipModel chipModel = (data.ChipModel)entry[1];
+            Building building = (Building)entry[2];
             if (select)
             {
                 g.SetColor(AppData.COLOR_COMMAND_BG);
@@ -630,14 +630,14 @@ namespace form
                 for (int i = 0; i < harvest.create_.Length; i++)
                 {
                     int id = harvest.create_[i][0];
-                    int num = harvest.create_[i][1]
+                    int required = harvest.create_[i][1]
                         * (value1_ < 1 ? 1 : value1_);
                     data.Harvest hv = apdat_.harvestList_[id];
                     hv.DrawIcon(g, 16, 53 + i * 21, 1f, false);
                     g.SetColor(AppData.COLOR_FONT_BLACK);
                     g.DrawString(hv.name_, 36, 56 + i * 21);
-                    string str = hv.GetNum() + "/" + num;
-                    if (hv.GetNum() < num)
+                    string str = hv.GetNum() + "/" + required;
+                    if (hv.GetNum() < required)
                     {
                         str = "<co=255,0,0>" + str + "</co>";
                     }
@@ -704,9 +704,9 @@ namespace form
                 List<data.ChipModel> chipModels = new List<data.ChipModel>();
                 for (int j = 0; j < scrollList_.list_.Count; j++)
                 {
-                    object[] obj1 = (object[])scrollList_.list_[j];
-                    data.ChipModel chipModel1 = (data.ChipModel)obj1[0];
-                    chipModels.Add(chipModel1);
+                    object[] entry = (object[])scrollList_.list_[j];
+                    data.ChipModel chipModel = (data.ChipModel)entry[0];
+                    chipModels.Add(chipModel);
                 }
                 dialog_ = SubForm.CreateGoodsList(chipModels, scrollList_.select_);
                 return Push(dialog_);

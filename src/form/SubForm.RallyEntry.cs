@@ -128,7 +128,7 @@ namespace form {
         // one past the parameter count.
         for (int i = 0; i < 1 + Ski.PARAM_LIST.Length; ++i) {
           var txt = i == 0 ? LT("加速回数") : Ski.PARAM_LIST[i - 1];
-          var num = i == 0 ? c.GetBoostPoint() : c.GetParam(i - 1);
+          var paramValue = i == 0 ? c.GetBoostPoint() : c.GetParam(i - 1);
           if (i == 0) {
             apdat_.resWindow_.DrawSeb(g, 114, 59 + i * 12, 34);
           }
@@ -138,7 +138,7 @@ namespace form {
           g.SetColor(AppData.COLOR_FONT_BLACK);
           g.DrawString(txt, 132, 63 + i * 12 - 1);
 
-          apdat_.DrawNumImage(g, i == 0 ? 38 : 15, num, 200, 62 + i * 12, 0, 4);
+          apdat_.DrawNumImage(g, i == 0 ? 38 : 15, paramValue, 200, 62 + i * 12, 0, 4);
         }
         g.PopFont();
 
@@ -390,13 +390,13 @@ namespace form {
         button_.Draw(g, 36 + i * 59, 124, Drug(917504 | (2 + i)), new int[] { 1, i });
       }
 
-      var text2 = LT("出発！");
+      var buttonLabel = LT("出発！");
       var isCan = true;
       if (rally_.CheckRank() == false) {
-        text2 = LT("ランク<0>以上", rally_.rank_ + 1);
+        buttonLabel = LT("ランク<0>以上", rally_.rank_ + 1);
         isCan = false;
       }
-      DrawDecideButton(g, text2, 112, 175, isCan, isCan, true, Drug(917504 | 5)); 
+      DrawDecideButton(g, buttonLabel, 112, 175, isCan, isCan, true, Drug(917504 | 5)); 
     }
 
     #region ////////////////////////////////////////////////////////////////////////////////
@@ -605,12 +605,12 @@ namespace form {
       );
 
       //選択してるスキー
-      var ski2 = scrollList_.GetSelectItem<Ski>();
+      var selectedSki = scrollList_.GetSelectItem<Ski>();
       g.SetColor(AppData.COLOR_FONT_BLACK);
       g.PushFont(10);
-      g.DrawString(ski2 != null ? ski2.name_ : LT("はずす"), tb[0] + 4, 36 + yOffset + 3);
+      g.DrawString(selectedSki != null ? selectedSki.name_ : LT("はずす"), tb[0] + 4, 36 + yOffset + 3);
 
-      DrawEquipSponsor(g, ski2, tb[0] + tb[2] - 4, 36 + yOffset + 1);
+      DrawEquipSponsor(g, selectedSki, tb[0] + tb[2] - 4, 36 + yOffset + 1);
       g.PopFont();
       var equip = customer_.GetEquip(customer_.GetEquipType(value1_));
 
@@ -619,55 +619,55 @@ namespace form {
       for (int i = 0; i < Ski.PARAM_LIST.Length + 1; ++i) {
         if (0 == i) {
           //ポイント
-          var pt1 = 0;
-          var pt2 = 0;
+          var wornBoost = 0;
+          var candidateBoost = 0;
           if (equip != null) {
-            pt1 = equip.GetBoostPoint();
+            wornBoost = equip.GetBoostPoint();
           }
-          if (ski2 != null) {
-            pt2 = ski2.GetBoostPoint();
+          if (selectedSki != null) {
+            candidateBoost = selectedSki.GetBoostPoint();
           }
           // The difference is new minus current, so a positive number is a gain. For example,
           // current 3 and candidate 5 gives +2.
-          var pt3 = pt2 - pt1;
+          var boostDiff = candidateBoost - wornBoost;
 
           apdat_.resWindow_.DrawSeb(g, x, y, 34);
           apdat_.DrawNumImage(g, 38, customer_.GetBoostPoint(), x + 13, y + 2, 0, 1);
-          if (0 != pt3) {
-            Lib.DrawMiniNum(g, pt3, x + 36, y + 4);
+          if (0 != boostDiff) {
+            Lib.DrawMiniNum(g, boostDiff, x + 36, y + 4);
           }
           x += 39;
         }
         else {
           var j = i - 1;
 
-          var param1 = 0;
-          var param2 = 0;
+          var wornParam = 0;
+          var candidateParam = 0;
           if (equip != null) {
-            param1 = equip.GetParam(j);
+            wornParam = equip.GetParam(j);
           }
-          if (ski2 != null) {
-            param2 = ski2.GetParam(j);
+          if (selectedSki != null) {
+            candidateParam = selectedSki.GetParam(j);
           }
-          var d = param2 - param1;
+          var d = candidateParam - wornParam;
 
           var drawX = x + 15;
           Customer.DrawParamIcon(g, j, x, y);
 
-          var num = customer_.GetEquipParam(j, null);
+          var paramTotal = customer_.GetEquipParam(j, null);
           var paramFmt = 15;
           var textX = 0;
           var textY = 0;
           if (d != 0) {
             // When the total and the difference together reach five digits, a smaller number style
             // is used and nudged so both fit.
-            if (5 <= Lib.GetNumWidth(num) + Lib.GetNumWidth(d)) {
+            if (5 <= Lib.GetNumWidth(paramTotal) + Lib.GetNumWidth(d)) {
               paramFmt = 17;
               textX = -2;
               textY = 2;
             }
           }
-          apdat_.DrawNumImage(g, paramFmt, num, drawX + 2 + textX, y + 2 + textY, 0, 1);
+          apdat_.DrawNumImage(g, paramFmt, paramTotal, drawX + 2 + textX, y + 2 + textY, 0, 1);
           if (0 != d) {
             Lib.DrawMiniNum(g, d, x + 51 + 5, y + 4);
           }
@@ -678,38 +678,38 @@ namespace form {
       var damageValue = rally_.GetColdDamage(customer_.GetSkillValue(5));
       var coldGuard = customer_.GetColdGuard();
       var coldRes = 100;
-      var coldRes2 = 100;
+      var previewColdRes = 100;
       if (0 < damageValue) {
         coldRes = Lib.GetRatio(coldGuard, damageValue);
       }
-      var pt4 = 0;
-      var pt5 = 0;
+      var wornGuard = 0;
+      var candidateGuard = 0;
       if (equip != null) {
-        pt4 = equip.GetParam(0);
+        wornGuard = equip.GetParam(0);
       }
-      if (ski2 != null) {
-        pt5 = ski2.GetParam(0);
+      if (selectedSki != null) {
+        candidateGuard = selectedSki.GetParam(0);
       }
       // The previewed cold ratio adds the difference in parameter 0 between the candidate and the
       // worn item to the current guard.
-      var pt6 = pt5 - pt4;
+      var guardDiff = candidateGuard - wornGuard;
       if (0 < damageValue) {
-        coldRes2 = Lib.GetRatio(coldGuard + pt6, damageValue);
+        previewColdRes = Lib.GetRatio(coldGuard + guardDiff, damageValue);
       }
 
       g.SetColor(20, 20, 255);
-      g.DrawStringBold(LT("防寒対策:<0>", COLD_COMMENT[coldRes2 / 20]), 0, 37 * 5 - 6, Graphics.GetColorOfRGB(255, 255, 255));
+      g.DrawStringBold(LT("防寒対策:<0>", COLD_COMMENT[previewColdRes / 20]), 0, 37 * 5 - 6, Graphics.GetColorOfRGB(255, 255, 255));
 
       var wq = 98;
       Customer.DrawMater(g, 224 - wq, 180, 0, wq, 0);
       // Draw order gives the layering: for a gain, the blue preview is drawn under the orange
       // current bar; for a loss, blue is drawn on top so the shortfall shows.
-      if (0 < pt6) {
-        Customer.DrawMater(g, 224 - wq, 180, coldRes2, wq, Graphics.GetColorOfRGB(0, 126, 255), false);
+      if (0 < guardDiff) {
+        Customer.DrawMater(g, 224 - wq, 180, previewColdRes, wq, Graphics.GetColorOfRGB(0, 126, 255), false);
       }
       Customer.DrawMater(g, 224 - wq, 180, coldRes, wq, Graphics.GetColorOfRGB(255, 126, 0), false);
-      if (pt6 < 0) {
-        Customer.DrawMater(g, 224 - wq, 180, coldRes2, wq, Graphics.GetColorOfRGB(0, 126, 255), false);
+      if (guardDiff < 0) {
+        Customer.DrawMater(g, 224 - wq, 180, previewColdRes, wq, Graphics.GetColorOfRGB(0, 126, 255), false);
       }
     }
     /// <summary>

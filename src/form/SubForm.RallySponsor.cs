@@ -70,13 +70,13 @@ namespace form {
 
 						// Copies already in slots are subtracted, so the badge shows how many are
 						// still free.
-						int num = 0;
+						int usedCount = 0;
 						for(int i = 0; i < apdat_.player_.rallyItem_.Length; i++) {
 							if(apdat_.player_.rallyItem_[i] == item.id_) {
-								num++;
+								usedCount++;
 							}
 						}
-						apdat_.DrawNumImage(g , 57, ":" + (item.GetNum() - num), x + 34f - 2f, y + 2f, 0, 4);
+						apdat_.DrawNumImage(g , 57, ":" + (item.GetNum() - usedCount), x + 34f - 2f, y + 2f, 0, 4);
 					} else {
 						apdat_.resCom_.DrawSeb(g, x + 6f, y + 6f, 45);
 					}
@@ -122,13 +122,13 @@ namespace form {
 					return true;
 				}
 				//アイテムがかぶっていないかチェック
-				int num = 1;
+				int requiredCount = 1;
 				for(int i = 0; i < MyFormBase.apdat_.player_.rallyItem_.Length; i++){
 					if(MyFormBase.apdat_.player_.rallyItem_[i] == item.id_){
-						num++;
+						requiredCount++;
 					}
 				}
-				if(item.GetNum() < num){
+				if(item.GetNum() < requiredCount){
 					return true;
 				}
 				MyFormBase.apdat_.player_.rallyItem_[value1_] = item.id_;
@@ -275,14 +275,14 @@ namespace form {
 				} else if(index == 3) {
 					img = imgs[rally_.ceremonyPodium_];
 				} else if(4 <= i && i <= 6) {
-					int num = i - 4;
-					Racer racer = racer_[num];
+					int placeIndex = i - 4;
+					Racer racer = racer_[placeIndex];
 					int ox = x + dat[6];
 					int oy = y + dat[7];
 					int actFrame = 10;
 					int bwFrame = 0;
-					if(processStep_ == 1 && value1_ == num && 20 < frame_) {
-						if(num == 0) {
+					if(processStep_ == 1 && value1_ == placeIndex && 20 < frame_) {
+						if(placeIndex == 0) {
 							actFrame = 34;
 							bwFrame = value4_ % apdat_.resWear_.seb[actFrame].GetMaxFrame();
 						} else {
@@ -299,10 +299,10 @@ namespace form {
 					}
 					if(racer.IsPlayer()) {
 						img = imgs[rally_.ceremonyTrophy_];
-						if(num == 1) {
+						if(placeIndex == 1) {
 							img = imgs[3];
 						}
-						if(num == 2) {
+						if(placeIndex == 2) {
 							img = imgs[2];
 						}
 						int w = img.GetWidth();
@@ -311,7 +311,7 @@ namespace form {
 						int ty = y - h + dat[7] - 50;
 						if(value2_ == 0) {
 							g.DrawImage(img, tx, ty);
-						} else if(processStep_ == 1 && value1_ == num) {
+						} else if(processStep_ == 1 && value1_ == placeIndex) {
 							if(frame_ < 20) {
 								// Before the delay ends, the player's trophy is hidden during its
 								// own announcement.
@@ -370,21 +370,21 @@ namespace form {
 					text = LT("3位");
 				}
 				text = text + " " + racer_[value1_].GetName();
-				int num2 = g.StringWidth(text);
-				int x2 = px + (WIDTH - num2) / 2;
-				int y2 = py + 24;
+				int textWidth = g.StringWidth(text);
+				int captionX = px + (WIDTH - textWidth) / 2;
+				int captionY = py + 24;
 				if(processStep_ == 1) {
 					// In step 1 the caption types out over 20 frames, one share of characters at a
 					// time.
-					int num3 = Graph.Easing(0, text.Length, 20, frame_, 0);
-					text = text.Substring(0, num3);
+					int shownLength = Graph.Easing(0, text.Length, 20, frame_, 0);
+					text = text.Substring(0, shownLength);
 				}
 				if(racer_[value1_].IsPlayer()) {
 					g.SetColor(255, 126, 0);
-					g.DrawStringBold(text, x2, y2, kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
+					g.DrawStringBold(text, captionX, captionY, kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
 				} else {
 					g.SetColor(255, 255, 255);
-					g.DrawString(text, x2, y2);
+					g.DrawString(text, captionX, captionY);
 				}
 				// The "next" marker blinks, switching every 12 loop ticks.
 				if(processStep_ == 2 && (int) (loopCounter_ / 12f) % 2 == 0) {
@@ -480,19 +480,19 @@ namespace form {
 					Push(MakeTalkForm(sponsor.contractTalk_, 2, sponsor.eventChar_, sponsor.name_, null, null));
 					Push(CreateContractEvent(sponsor));
 					if(MyFormBase.apdat_.player_.CheckEventFlag(4) && MyFormBase.apdat_.IsWinter()) {
-						bool flag2 = false;
+						bool giftEventShown = false;
 						// Samples are walked from last to first, pushing each get-event on top.
-						for(int num = sponsor.sample_.Length - 1; 0 <= num; num--) {
-							int[] gain = sponsor.sample_[num];
+						for(int sampleIndex = sponsor.sample_.Length - 1; 0 <= sampleIndex; sampleIndex--) {
+							int[] gain = sponsor.sample_[sampleIndex];
 							int[] bean = null;
 							if(gain[0] == 0) {
 								// For type 0, every listed ski not yet found becomes found, but
 								// only the first becomes a get-event.
-								for(int num2 = 1; num2 < gain.Length; num2++) {
-									if(MyFormBase.apdat_.skiList_[gain[num2]].find_ != 0) {
-										MyFormBase.apdat_.skiList_[gain[num2]].find_ = 0;
+								for(int gainIndex = 1; gainIndex < gain.Length; gainIndex++) {
+									if(MyFormBase.apdat_.skiList_[gain[gainIndex]].find_ != 0) {
+										MyFormBase.apdat_.skiList_[gain[gainIndex]].find_ = 0;
 										if(bean == null) {
-											bean = global::game.Get.Equip(gain[num2]);
+											bean = global::game.Get.Equip(gain[gainIndex]);
 										}
 									}
 								}
@@ -506,8 +506,8 @@ namespace form {
 							}
 							// The sponsor's gift event runs once, before the first reward, and
 							// only if some reward was made.
-							if(!flag2) {
-								flag2 = true;
+							if(!giftEventShown) {
+								giftEventShown = true;
 								MyFormBase.apdat_.eventList_[3].ExeEvent(2, sponsor.eventChar_, sponsor.name_);
 							}
 							Push(CreateGetEvent(bean));
@@ -572,20 +572,20 @@ namespace form {
 				Lib.FillGradationRectV(g, x + 1, y + 1, w - 2, h - 2, Lib.GetColorOfRGB(91, 91, 91), Lib.GetColorOfRGB(63, 63, 63), 2);
 				// Bar width is the friend point percentage of the inner width: 50 percent of 175
 				// gives 87.
-				int w2 = (w - 2) * sponsor.GetFriendPointRatio() / 100;
-				if(0 < w2) {
+				int barWidth = (w - 2) * sponsor.GetFriendPointRatio() / 100;
+				if(0 < barWidth) {
 					g.SetColor(255, 241, 0);
-					g.FillRect(x + 1, y + 1, w2, h - 2);
+					g.FillRect(x + 1, y + 1, barWidth, h - 2);
 				}
 				for(int i = 0; i < sponsor.invention_.Length; i++) {
 					// Invention and event markers sit at their required percentage on the same
 					// scale.
-					int num = (w - 2) * sponsor.invention_[i][0] / 100;
-					apdat_.resWindow_.DrawSeb(g, x + num, y, 47, (sponsor.inventionOk_[i] == 0) ? 1 : 0);
+					int markX = (w - 2) * sponsor.invention_[i][0] / 100;
+					apdat_.resWindow_.DrawSeb(g, x + markX, y, 47, (sponsor.inventionOk_[i] == 0) ? 1 : 0);
 				}
 				for(int j = 0; j < sponsor.event_.Length; j++) {
-					int num = (w - 2) * sponsor.event_[j][0] / 100;
-					apdat_.resWindow_.DrawSeb(g, x + num, y, 47 , (sponsor.eventOk_[j] == 0) ? 1 : 0);
+					int markX = (w - 2) * sponsor.event_[j][0] / 100;
+					apdat_.resWindow_.DrawSeb(g, x + markX, y, 47 , (sponsor.eventOk_[j] == 0) ? 1 : 0);
 				}
 				g.PopFont();
 				DrawBoard(g, 12, 109, 0, 199);
@@ -632,17 +632,17 @@ namespace form {
 
 
 		void InitContractEnd(){
-			int num = 0;
+			int goodwill = 0;
 			// Goodwill earned: 5 per contract guest, 20 per building visit, 5 per rental of each
 			// sponsor ski. For example, 10 guests, 2 visits and 4 rentals give 50 + 40 + 20 = 110.
 			// Friendship is uncapped; evaluation is capped at evaluationMax_.
-			num = num + sponsor_.contractGuestNum_ * 5;
-			num += sponsor_.contractBuildVisit_ * 20;
+			goodwill = goodwill + sponsor_.contractGuestNum_ * 5;
+			goodwill += sponsor_.contractBuildVisit_ * 20;
 			for(int i = 0; i < sponsor_.skiList_.Count; i++) {
-				num = num + sponsor_.skiList_[i].rentCount_ * 5;
+				goodwill = goodwill + sponsor_.skiList_[i].rentCount_ * 5;
 			}
-			sponsor_.friendship_ += num;
-			sponsor_.evaluation_ += num;
+			sponsor_.friendship_ += goodwill;
+			sponsor_.evaluation_ += goodwill;
 			if(sponsor_.evaluationMax_ < sponsor_.evaluation_) {
 				sponsor_.evaluation_ = sponsor_.evaluationMax_;
 			}
@@ -653,9 +653,9 @@ namespace form {
 			for(int i = 0; i < sponsor_.invention_.Length; i++) {
 				int num2 = 0;
 				int num3 = 0;
-				int num4 = sponsor_.inventionOk_[i];
-				int num5 = 1;
-				effect_.Add(new int[] {num2, num3, num4, num5});
+				int oldInventionOk = sponsor_.inventionOk_[i];
+				int notQueued = 1;
+				effect_.Add(new int[] {num2, num3, oldInventionOk, notQueued});
 			}
 		}
 	}

@@ -25,15 +25,15 @@ namespace form
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("実績一覧"), page, pageMax);
 			int[] box = apdat_.DrawBox(g, 10, 37, 203, 131, false);
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
-			int num = 0;
+			int achievedCount = 0;
 			for (int i = 0; i < this.scrollList_.list_.Count; i++) {
 				Achieve achieve = (Achieve)this.scrollList_.list_[i];
 				if (achieve.clear_ == 0) {
-					num++;
+					achievedCount++;
 				}
 			}
 			g.PushFont(10);
-			g.DrawString(LT("<0>/<1>達成", num + "\t" + this.scrollList_.list_.Count), box[0] + box[2], box[1] - 14, 4);
+			g.DrawString(LT("<0>/<1>達成", achievedCount + "\t" + this.scrollList_.list_.Count), box[0] + box[2], box[1] - 14, 4);
 			g.PopFont();
 			this.scrollList_.DrawScrollBar(g, 215, 37, 130, true, true);
 			this.scrollList_.DrawList(g, 12, 39, 1, 39, 221, 129, new ScrollList.DrawItem(this.DrawListBox), false, false, true);
@@ -46,10 +46,10 @@ namespace form
 				return;
 			}
 			g.SetOrigin(MyFormBase.view_.GetSideSoftWidth(false), MyFormBase.view_.GetGameHeight() - 26);
-			int num2 = MyFormBase.view_.GetGameWidth() - MyFormBase.view_.GetSideSoftWidth(false) * 2;
-			Lib.DrawWide(g, apdat_.resGame_, 14, 0, 0, num2);
+			int width = MyFormBase.view_.GetGameWidth() - MyFormBase.view_.GetSideSoftWidth(false) * 2;
+			Lib.DrawWide(g, apdat_.resGame_, 14, 0, 0, width);
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
-			g.DrawString(selectItem.explain_, num2 / 2, 12 - 5, 2);
+			g.DrawString(selectItem.explain_, width / 2, 12 - 5, 2);
 		}
 		private void InitBuildList()
 		{
@@ -77,26 +77,26 @@ namespace form
 		private void DrawBuildList(kairo.unity.ui.Graphics g)
 		{
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT("施設一覧"));
-			int num = 4;
+			int offsetY = 4;
 			g.SetColor(128, 128, 128);
 			g.DrawString(LT("名前"), 6 + 8, 6 + 19);
 			g.DrawString(LT("人気"), 6 + 8 + 95, 6 + 19);
 			g.DrawString(LT("環境"), 6 + 8 + 125, 6 + 19);
 			g.DrawString(LT("客数"), 6 + 8 + 163, 6 + 19);
-			int[] box = apdat_.DrawBox(g, 10, 35 + num, 203, 113, false);
+			int[] box = apdat_.DrawBox(g, 10, 35 + offsetY, 203, 113, false);
 			this.scrollList_.DrawScrollBar(g, box[0] + box[2], box[1], box[3], true, true);
-			this.scrollList_.DrawList(g, 12, 37 + num, 1, 37 + num, 221, 111, new ScrollList.DrawItem(this.DrawListBox), true, false, true);
+			this.scrollList_.DrawList(g, 12, 37 + offsetY, 1, 37 + offsetY, 221, 111, new ScrollList.DrawItem(this.DrawListBox), true, false, true);
 			game.map.Building selectItem = this.scrollList_.GetSelectItem<game.map.Building>();
 			data.ChipModel model = selectItem.GetModel();
-			int num2 = 0;
+			int sameModelCount = 0;
 			for (int i = 0; i < this.scrollList_.list_.Count; i++) {
 				if (((game.map.Building)this.scrollList_.list_[i]).GetModel().id_ == model.id_) {
-					num2++;
+					sameModelCount++;
 				}
 			}
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
 			g.DrawString(LT("<0>の総数", model.name_), 6 + 6, 6 + 151);
-			g.DrawString(LT("", num2), box[0] + box[2], 6 + 151, 4);
+			g.DrawString(LT("", sameModelCount), box[0] + box[2], 6 + 151, 4);
 		}
 		private void InitRankUp()
 		{
@@ -162,18 +162,18 @@ namespace form
 			g.DrawString(LT("次ランク"), 25, 50);
 			for (int j = 0; j < rank.GetTermNum(); j++) {
 				int termValue = rank.GetTermValue(j);
-				bool flag = rank.CheckTerm(j);
-				int num2 = 25;
-				int num3 = 72 + j * 22;
+				bool termCleared = rank.CheckTerm(j);
+				int termX = 25;
+				int termY = 72 + j * 22;
 				g.SetColor(24, 33, 140);
-				g.DrawString(rank.GetTerm(j), num2, num3);
+				g.DrawString(rank.GetTerm(j), termX, termY);
 				g.SetColor(main.AppData.COLOR_FONT_BLACK);
-				g.DrawString(kairo.unity.util.StringUtil.Replace(rank.GetTermFooter(j), AppData.CommaSeparate(termValue)), num2 + 142, num3, 4);
+				g.DrawString(kairo.unity.util.StringUtil.Replace(rank.GetTermFooter(j), AppData.CommaSeparate(termValue)), termX + 142, termY, 4);
 				g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(135, 139, 145));
-				g.DrawRect(num2 + 155, num3 - 4, 19f, 19f);
+				g.DrawRect(termX + 155, termY - 4, 19f, 19f);
 				g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255));
-				g.FillRect(num2 + 155 + 1, num3 - 4 + 1, 18f, 18f);
-				apdat_.resWindow_.DrawSeb(g, num2 + 155 + 3, num3 - 4 + 3, 55, (!flag) ? 1 : 0);
+				g.FillRect(termX + 155 + 1, termY - 4 + 1, 18f, 18f);
+				apdat_.resWindow_.DrawSeb(g, termX + 155 + 3, termY - 4 + 3, 55, (!termCleared) ? 1 : 0);
 			}
 			apdat_.DrawBox(g, 9, 6 + 136, 209, 24, false);
 			apdat_.resWindow_.DrawSeb(g, 25f, 6 + 139, 61, 1);
@@ -184,8 +184,8 @@ namespace form
 				oldCost = -oldCost;
 			}
 			Lib.DrawCommaNum(g, oldCost, 201f, 149, 4, 1, 0, 1);
-			bool flag3 = rank.CheckAll();
-			base.DrawDecideButton(g, LT("ランクアップ"), 112, 175, flag3, flag3, true, MyFormBase.Click(20, 1, 1));
+			bool canRankUp = rank.CheckAll();
+			base.DrawDecideButton(g, LT("ランクアップ"), 112, 175, canRankUp, canRankUp, true, MyFormBase.Click(20, 1, 1));
 		}
 		private void InitGameFormEvent()
 		{
@@ -218,12 +218,12 @@ namespace form
 		{
 			this.list_ = new List<object>();
 			for (int i = 0; i < this.linkGet_.Count; i++) {
-				int num = this.list_.Count * 10;
-				int[] array = this.EventToGet(this.linkGet_[i]);
-				if (array[0] == 8) {
-					data.WallDoor wallDoor = apdat_.wallDoorList_[array[1]];
+				int delay = this.list_.Count * 10;
+				int[] get = this.EventToGet(this.linkGet_[i]);
+				if (get[0] == 8) {
+					data.WallDoor wallDoor = apdat_.wallDoorList_[get[1]];
 					if (wallDoor.type_ != 0) {
-						Get.Add(array);
+						Get.Add(get);
 						continue;
 					}
 				}
@@ -231,9 +231,9 @@ namespace form
 					new int[] {
 						0,
 						0,
-						num
+						delay
 					},
-					array
+					get
 				});
 			}
 			this.scrollList_ = new ScrollList(new java.util.Vector(), 4, 32, 1, 0);
@@ -263,49 +263,49 @@ namespace form
 		private bool ProLinkGet()
 		{
 			if (this.processStep_ == 0) {
-				bool flag = canvas_.CheckKeyPulse(1048576);
+				bool skipAll = canvas_.CheckKeyPulse(1048576);
 				while (true) {
 					for (int i = this.list_.Count - 1; 0 <= i; i--) {
-						int[][] array = (int[][])this.list_[i];
-						int[] array2 = array[0];
-						array2[2]--;
-						if (0 < array2[2]) {
+						int[][] entry = (int[][])this.list_[i];
+						int[] state = entry[0];
+						state[2]--;
+						if (0 < state[2]) {
 							continue;
 						}
-						this.scrollList_.list_.Add(array);
+						this.scrollList_.list_.Add(entry);
 						this.scrollList_.select_ = this.scrollList_.list_.Count - 1;
 						this.scrollList_.ResetCamera();
 						this.list_.RemoveAt(i);
 					}
-					bool flag2 = this.list_.Count == 0;
+					bool allDone = this.list_.Count == 0;
 					for (int i = 0; i < this.scrollList_.list_.Count; i++) {
-						int[][] array = (int[][])this.scrollList_.list_[i];
-						int[] array2 = array[0];
-						if (array2[0] != 2) {
-							flag2 = false;
+						int[][] entry = (int[][])this.scrollList_.list_[i];
+						int[] state = entry[0];
+						if (state[0] != 2) {
+							allDone = false;
 						}
-						if (array2[0] == 0) {
-							array2[1]++;
-							if (20 < array2[1]) {
-								array2[1] = 0;
-								array2[0] = 1;
+						if (state[0] == 0) {
+							state[1]++;
+							if (20 < state[1]) {
+								state[1] = 0;
+								state[0] = 1;
 							}
-						} else if (array2[0] == 1) {
-							if (array2[1] == 0) {
+						} else if (state[0] == 1) {
+							if (state[1] == 0) {
 								apdat_.PlaySe(19);
 							}
-							array2[1]++;
-							if (apdat_.GetEffectMaxFrame(5) - 1 < array2[1]) {
-								array2[1] = 0;
-								array2[0] = 2;
+							state[1]++;
+							if (apdat_.GetEffectMaxFrame(5) - 1 < state[1]) {
+								state[1] = 0;
+								state[0] = 2;
 							}
 						}
 					}
-					if (flag2) {
+					if (allDone) {
 						this.processStep_ = 1;
 						return true;
 					}
-					if (!flag) {
+					if (!skipAll) {
 						break;
 					}
 				}
@@ -314,8 +314,8 @@ namespace form
 				this.scrollList_.Update();
 				if (canvas_.CheckKeyPulse(1048576)) {
 					for (int i = 0; i < this.scrollList_.list_.Count; i++) {
-						int[][] array = (int[][])this.scrollList_.list_[i];
-						int[] get = array[1];
+						int[][] entry = (int[][])this.scrollList_.list_[i];
+						int[] get = entry[1];
 						Get.Add(get);
 					}
 					return Pop();
@@ -343,22 +343,22 @@ namespace form
 		}
 		private int[] DrawLinkGetList(kairo.unity.ui.Graphics g, int x, int y, object obj, bool select, int index, int touchType = -1, int touchValue = -1)
 		{
-			int[][] array = (int[][])obj;
-			int[] array2 = array[0];
-			int[] scr = array[1];
+			int[][] entry = (int[][])obj;
+			int[] state = entry[0];
+			int[] scr = entry[1];
 			if (select && this.processStep_ == 1) {
 				g.SetColor(main.AppData.COLOR_COMMAND_BG);
 				g.FillRect(x, y, 199f, 30f);
 			}
-			if (array2[0] == 0) {
-				x += kairo.unity.graph.Graph.Easing(-199, 0, 20, array2[1], 80);
+			if (state[0] == 0) {
+				x += kairo.unity.graph.Graph.Easing(-199, 0, 20, state[1], 80);
 			}
-			else if (array2[0] == 1 || array2[0] == 2) {
-				int num = x + 10 + 173;
-				int num2 = y + 2 + 14;
-				apdat_.resCom_.DrawSeb(g, num - 14, num2 - 6, 6);
-				if (array2[0] == 1) {
-					apdat_.DrawEffect(g, num, num2, 5, array2[1]);
+			else if (state[0] == 1 || state[0] == 2) {
+				int effectX = x + 10 + 173;
+				int effectY = y + 2 + 14;
+				apdat_.resCom_.DrawSeb(g, effectX - 14, effectY - 6, 6);
+				if (state[0] == 1) {
+					apdat_.DrawEffect(g, effectX, effectY, 5, state[1]);
 				}
 			}
 			string str = Get.DrawIcon(g, x + 10 - 4, y + 2, scr, true);
@@ -391,17 +391,17 @@ namespace form
 				return apdat_.resWindow_.seb[6].GetBoundingRect();
 			});
 			this.button_.SetRender(delegate(kairo.unity.ui.Graphics g, float x, float y, object obj) {
-				int num = ((int[])obj)[0];
-				apdat_.resWindow_.DrawSeb(g, x, y, 6, (this.tab_ != num) ? 0 : 1);
-				int num2 = 45;
-				int num3 = 24;
-				bool flag = num == apdat_.GetSeason();
-				g.SetColor((this.tab_ != num) ? kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255) : main.AppData.COLOR_FONT_BLACK);
+				int season = ((int[])obj)[0];
+				apdat_.resWindow_.DrawSeb(g, x, y, 6, (this.tab_ != season) ? 0 : 1);
+				int buttonWidth = 45;
+				int buttonHeight = 24;
+				bool isCurrentSeason = season == apdat_.GetSeason();
+				g.SetColor((this.tab_ != season) ? kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255) : main.AppData.COLOR_FONT_BLACK);
 				g.PushFont(11);
-				g.DrawString2(main.AppData.SEASON_LIST[num], x + num2 / 2 + ((!flag) ? 0 : 10), y + num3 / 2 - 2f, 34);
+				g.DrawString2(main.AppData.SEASON_LIST[season], x + buttonWidth / 2 + ((!isCurrentSeason) ? 0 : 10), y + buttonHeight / 2 - 2f, 34);
 				g.PopFont();
-				if (flag) {
-					apdat_.resCom_.DrawSeb(g, x + 2f, y + 2f, 41, num);
+				if (isCurrentSeason) {
+					apdat_.resCom_.DrawSeb(g, x + 2f, y + 2f, 41, season);
 				}
 			});
 		}
@@ -473,45 +473,45 @@ namespace form
 		}
 		private int[] DrawHarvestInfoBox(kairo.unity.ui.Graphics g, int x, int y, object obj, bool select, int index, int touchType, int touchValue)
 		{
-			int num = 145;
-			int num2 = 20;
+			int width = 145;
+			int height = 20;
 			if (obj is int) {
 				data.Harvest harvest = apdat_.harvestList_[(int)obj];
 				harvest.DrawIcon(g, x, y);
 				g.SetColor(main.AppData.COLOR_FONT_BLACK);
-				g.DrawString(harvest.name_, x + num2, y + 4);
+				g.DrawString(harvest.name_, x + height, y + 4);
 				g.SetColor((harvest.find_ != 1) ? main.AppData.COLOR_FONT_BLACK : kairo.unity.ui.Graphics.GetColorOfRGB(128, 128, 128));
-				g.DrawString((harvest.find_ != 1) ? LT("<0>個", harvest.GetNum()) : LT("未取得"), x + num - 8, y + 4, 4);
+				g.DrawString((harvest.find_ != 1) ? LT("<0>個", harvest.GetNum()) : LT("未取得"), x + width - 8, y + 4, 4);
 			}
 			else if (obj is int[]) {
-				num = 203;
-				int[] array = (int[])obj;
-				int num3 = array[0];
-				int num4 = array[1];
-				if ((num4 & main.AppData.SEASON_FLAG[apdat_.GetSeason()]) != 0) {
+				width = 203;
+				int[] harvestEntry = (int[])obj;
+				int harvestId = harvestEntry[0];
+				int seasonFlags = harvestEntry[1];
+				if ((seasonFlags & main.AppData.SEASON_FLAG[apdat_.GetSeason()]) != 0) {
 					g.SetColor(200, 255, 200);
-					g.FillRect(x + 2 - 2, y + 2 - 2 - 1 + 1, num - 12 + 4, num2 - 3 + 2 + 1 - 2);
+					g.FillRect(x + 2 - 2, y + 2 - 2 - 1 + 1, width - 12 + 4, height - 3 + 2 + 1 - 2);
 				}
-				data.Harvest harvest = apdat_.harvestList_[num3];
+				data.Harvest harvest = apdat_.harvestList_[harvestId];
 				harvest.DrawIcon(g, x, y);
 				g.SetColor(main.AppData.COLOR_FONT_BLACK);
-				g.DrawString(harvest.name_, x + num2, y + 4 - 1);
+				g.DrawString(harvest.name_, x + height, y + 4 - 1);
 				g.SetColor((harvest.find_ != 1) ? main.AppData.COLOR_FONT_BLACK : kairo.unity.ui.Graphics.GetColorOfRGB(128, 128, 128));
-				g.DrawString((harvest.find_ != 1) ? LT("<0>個", harvest.GetNum()) : LT("未取得"), x + num - 8 - 60, y + 4 - 1, 4);
+				g.DrawString((harvest.find_ != 1) ? LT("<0>個", harvest.GetNum()) : LT("未取得"), x + width - 8 - 60, y + 4 - 1, 4);
 				string str = string.Empty;
 				for (int i = 0; i < main.AppData.SEASON_LIST.Length; i++) {
-					if ((num4 & main.AppData.SEASON_FLAG[i]) != 0) {
+					if ((seasonFlags & main.AppData.SEASON_FLAG[i]) != 0) {
 						str += main.AppData.SEASON_LIST[i];
 					} else {
 						str += "　";
 					}
 				}
 				g.SetColor(main.AppData.COLOR_FONT_BLACK);
-				g.DrawString2(str, x + num - 8, y + 4 - 1, 4);
+				g.DrawString2(str, x + width - 8, y + 4 - 1, 4);
 			}
 			return new int[] {
-				num,
-				num2
+				width,
+				height
 			};
 		}
 		private void InitPumpkin()
@@ -553,33 +553,33 @@ namespace form
 					this.focus_ = (this.focus_ + 1 + this.list_.Count) % this.list_.Count;
 				}
 				if (canvas_.CheckKeyPulse(1048576)) {
-					object[] array = (object[])this.list_[this.focus_];
-					int[] array2 = (int[])array[0];
-					int num = array2[0];
-					int num2 = array2[1];
+					object[] lineup = (object[])this.list_[this.focus_];
+					int[] lineupData = (int[])lineup[0];
+					int itemType = lineupData[0];
+					int price = lineupData[1];
 					if (this.IsHalfDay()) {
-						num2 /= 2;
+						price /= 2;
 					}
 					// ムギ払えない
-					if (MyFormBase.apdat_.player_.GetMoney() < num2) {
+					if (MyFormBase.apdat_.player_.GetMoney() < price) {
 						return Push(game.Player.CreateLowMoneyDialog(0));
 					}
-					MyFormBase.apdat_.player_.AddMoney(6, -num2);
+					MyFormBase.apdat_.player_.AddMoney(6, -price);
 					int[] get = null;
-					if (num == 0) {
-						get = Get.Harvest(array2[2], array2[3]);
+					if (itemType == 0) {
+						get = Get.Harvest(lineupData[2], lineupData[3]);
 					}
-					else if (num == 1) {
-						get = Get.RallyItem(array2[2], array2[3]);
+					else if (itemType == 1) {
+						get = Get.RallyItem(lineupData[2], lineupData[3]);
 					}
-					else if (num == 2) {
-						get = Get.MapChip(array2[2], array2[3]);
+					else if (itemType == 2) {
+						get = Get.MapChip(lineupData[2], lineupData[3]);
 					}
-					else if (num == 3) {
-						get = Get.Equip(array2[2]);
+					else if (itemType == 3) {
+						get = Get.Equip(lineupData[2]);
 					}
-					else if (num == 4) {
-						get = Get.Spot(array2[2]);
+					else if (itemType == 4) {
+						get = Get.Spot(lineupData[2]);
 					}
 					if (get != null) {
 						Get.Add(get);

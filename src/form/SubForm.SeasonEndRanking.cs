@@ -9,15 +9,15 @@ namespace form {
 		private void DrawLiftDetail(kairo.unity.ui.Graphics g) {
 			data.LiftModel lift = MyFormBase.apdat_.liftModelList_[value1_];
 			DrawWindow(g, 224, 173, 0, WINDOW_OFFSET_Y, LT ("施設情報"));
-			int[] @base = MyFormBase.apdat_.DrawBox (g, 10, 36, 203, 119, false);
+			int[] detailBox = MyFormBase.apdat_.DrawBox (g, 10, 36, 203, 119, false);
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
-			g.DrawString (lift.name_, @base [0] + 4, @base [1] - 14 + 1);
+			g.DrawString (lift.name_, detailBox [0] + 4, detailBox [1] - 14 + 1);
 			// 維持費
 			g.SetColor(main.AppData.COLOR_FONT_BLUE);
-			g.DrawString(MyFormBase.LT("維持費"), @base[0] + @base[2] - 4 - 56, @base[1] - 14 + 1, 4);
-			ext.util.Lib.DrawMoney(g, lift.buildRunningCost_, @base[0] + @base[2] - 4, @base[1] - 14 + 1, 4, 1);
+			g.DrawString(MyFormBase.LT("維持費"), detailBox[0] + detailBox[2] - 4 - 56, detailBox[1] - 14 + 1, 4);
+			ext.util.Lib.DrawMoney(g, lift.buildRunningCost_, detailBox[0] + detailBox[2] - 4, detailBox[1] - 14 + 1, 4, 1);
 			// リフト外見
-			int lx = @base [0] + (@base [2] - 90) / 2, ly = @base [1] + 4;
+			int lx = detailBox [0] + (detailBox [2] - 90) / 2, ly = detailBox [1] + 4;
 			MyFormBase.apdat_.resWindow_.DrawSeb (g, lx, ly, 22);
 			lift.Draw (g, lx + 2, ly + 2);
 			// 説明
@@ -71,21 +71,21 @@ namespace form {
 					// spot.chips_ row, null where no invention is needed or none can be listed, so
 					// invList[n] lines up with chips_[n].
 					invList = new System.Collections.Generic.List<data.Invention>();
-					for (int n2 = 0; n2 < spot.chips_.Length; n2++) {
-						data.ChipModel cm = MyFormBase.apdat_.chipModelList_[spot.chips_[n2] [0]];
+					for (int chipIndex = 0; chipIndex < spot.chips_.Length; chipIndex++) {
+						data.ChipModel cm = MyFormBase.apdat_.chipModelList_[spot.chips_[chipIndex] [0]];
 						data.Invention inv = null;
 						if (cm.find_ == 1) {
 							// One required chip with find_ == 1 makes the spot unbuildable even if
 							// an invention for it is found.
 							usable = false;
 							// 発明できるか
-							for (int n3 = 0; n3 < MyFormBase.apdat_.inventionList_.Length; n3++) {
-								data.Invention inv2 = MyFormBase.apdat_.inventionList_[n3];
-								if (!inv2.IsListup()) {
+							for (int invIndex = 0; invIndex < MyFormBase.apdat_.inventionList_.Length; invIndex++) {
+								data.Invention candidateInv = MyFormBase.apdat_.inventionList_[invIndex];
+								if (!candidateInv.IsListup()) {
 									continue;
 								}
-								if (inv2.CheckCreateChip(cm)) {
-									inv = inv2;
+								if (candidateInv.CheckCreateChip(cm)) {
+									inv = candidateInv;
 									break;
 								}
 							}
@@ -170,36 +170,36 @@ namespace form {
 			g.DrawString(usable ? MyFormBase.LT("建築可能") : MyFormBase.LT("建築不可"), 206, 25, 4);
 			g.PopFont();
 			// 必要な建築物
-			int[] @base = MyFormBase.apdat_.DrawBox (g, 10, 36, 203, 131, false);
-			int num = 0;
+			int[] chipBox = MyFormBase.apdat_.DrawBox (g, 10, 36, 203, 131, false);
+			int slotIndex = 0;
 			for (int n = 0; n < spot.chips_.Length; n++) {
 				int cipID = spot.chips_ [n] [0];
 				int cipNum = spot.chips_ [n] [1];
-				// One slot is drawn per required count, but num advances only per chip row, so
+				// One slot is drawn per required count, but slotIndex advances only per chip row, so
 				// repeated copies of the same chip share one position and one touch area.
 				for (int i = 0; i < cipNum; i++) {
 					data.ChipModel cm = MyFormBase.apdat_.chipModelList_ [cipID];
-					int from_x = 14 + num * 66, from_y = 60;
+					int from_x = 14 + slotIndex * 66, from_y = 60;
 					// 名前
 					g.SetColor(cm.find_ == 0 ? main.AppData.COLOR_FONT_BLACK : main.AppData.COLOR_FONT_GRAY);
 					g.PushFont(9);
 					g.DrawString(cm.name_, from_x + 64 / 2, from_y - 17 + 1, 2);
 					g.PopFont();
-					int[] boundingRect3 = MyFormBase.apdat_.resWindow_.seb [66] .GetSprite (0, 0);
-					int width3 = boundingRect3 [4], height3 = boundingRect3 [5];
+					int[] slotRect = MyFormBase.apdat_.resWindow_.seb [66] .GetSprite (0, 0);
+					int slotWidth = slotRect [4], slotHeight = slotRect [5];
 					MyFormBase.apdat_.resWindow_.DrawSeb (g, from_x, from_y, 66);
-					int[] boundingRect4 = cm.GetBoundingRect (1);
+					int[] chipRect = cm.GetBoundingRect (1);
 					// The bounding rectangle is halved to match the 0.5 scale pushed before
 					// cm.Draw, so centering is computed in scaled units.
-					for (int k = 0; k < boundingRect4.Length; k++) {
-						boundingRect4 [k] /= 2;
+					for (int k = 0; k < chipRect.Length; k++) {
+						chipRect [k] /= 2;
 					}
-					int posX = from_x - boundingRect4 [0] + (64 - boundingRect4 [2]) / 2;
-					int posY = from_y - boundingRect4 [1] + (52 - boundingRect4 [3]) / 2;
+					int posX = from_x - chipRect [0] + (64 - chipRect [2]) / 2;
+					int posY = from_y - chipRect [1] + (52 - chipRect [3]) / 2;
 					// 施設描画
-					float scale2 = 0.5f;
-					g.PushMatrix (kairo.unity.ui.Matrix.Scale (scale2, scale2, 0, 0));
-					cm.Draw (g, posX, posY, 1, 0, 0, -1, -1, scale2);
+					float scale = 0.5f;
+					g.PushMatrix (kairo.unity.ui.Matrix.Scale (scale, scale, 0, 0));
+					cm.Draw (g, posX, posY, 1, 0, 0, -1, -1, scale);
 					g.PopMatrix ();
 					// invList is null for an active spot, so the research label appears only for
 					// inactive spots with a listed invention for that row.
@@ -208,48 +208,48 @@ namespace form {
 						g.DrawStringBold(MyFormBase.LT("研究"), from_x + 64 / 2, from_y + 4, kairo.unity.ui.Graphics.GetColorOfRGB(255, 255, 255), 2);
 					}
 					// タッチ
-					if (ext.util.Lib.CheckLength((object[])SPOT_BUTTON, num)) {
-						AddTouch(g, from_x, from_y, 64, 52, MyFormBase.Click(SPOT_BUTTON [num] [1], 1, 1));
+					if (ext.util.Lib.CheckLength((object[])SPOT_BUTTON, slotIndex)) {
+						AddTouch(g, from_x, from_y, 64, 52, MyFormBase.Click(SPOT_BUTTON [slotIndex] [1], 1, 1));
 					}
 				}
-				num++;
+				slotIndex++;
 			}
 			// ボード部分
 			int[] box = DrawBoard (g, 12, 120, 0, 199);
 			// 必要なスコアリスト
-			for (int n2 = 0; n2 < spot.effect_.Length; n2++) {
-				int[] @base2 = spot.effect_ [n2];
+			for (int effectIndex = 0; effectIndex < spot.effect_.Length; effectIndex++) {
+				int[] effect = spot.effect_ [effectIndex];
 				// Effects are laid out in two columns across the board width after a fixed left
 				// margin; a third entry would run past the second column.
-				int x9 = box [0] + 32 + n2 * ((box [2] - 32) / 2) - 6;
-				int y8 = box [1] + 8;
+				int drawX = box [0] + 32 + effectIndex * ((box [2] - 32) / 2) - 6;
+				int drawY = box [1] + 8;
 				// Kind 0 is shown as a plain comma number, every other kind with a sign and the
 				// manage icon.
-				if (@base2 [0] == 0) {
-					MyFormBase.apdat_.resCom_.DrawSeb(g, x9, y8, 40);
-					x9 += 18;
+				if (effect [0] == 0) {
+					MyFormBase.apdat_.resCom_.DrawSeb(g, drawX, drawY, 40);
+					drawX += 18;
 					g.SetColor(255, 255, 255);
-					g.DrawString(data.Spot.SCR_LIST [@base2 [0]], x9, y8);
-					x9 += g.StringWidth(data.Spot.SCR_LIST [@base2 [0]]) + 2;
-					ext.util.Lib.DrawCommaNum(g, @base2[1], x9, y8 + 1, 1, 0, 0);
+					g.DrawString(data.Spot.SCR_LIST [effect [0]], drawX, drawY);
+					drawX += g.StringWidth(data.Spot.SCR_LIST [effect [0]]) + 2;
+					ext.util.Lib.DrawCommaNum(g, effect[1], drawX, drawY + 1, 1, 0, 0);
 				} else {
-					MyFormBase.apdat_.DrawManageIcon(g, x9, y8 - 3, 1, false);
-					x9 += 18;
+					MyFormBase.apdat_.DrawManageIcon(g, drawX, drawY - 3, 1, false);
+					drawX += 18;
 					g.SetColor(255, 255, 255);
-					g.DrawString(data.Spot.SCR_LIST [@base2 [0]], x9, y8);
-					x9 += g.StringWidth(data.Spot.SCR_LIST [@base2 [0]]) + 2;
-					ext.util.Lib.DrawSignNum(g, @base2 [1], x9, y8 + 1, 1, 15, 14);
+					g.DrawString(data.Spot.SCR_LIST [effect [0]], drawX, drawY);
+					drawX += g.StringWidth(data.Spot.SCR_LIST [effect [0]]) + 2;
+					ext.util.Lib.DrawSignNum(g, effect [1], drawX, drawY + 1, 1, 15, 14);
 				}
 			}
 			// 保持確認
 			if (spot.active_) {
 				g.SetColor(240, 240, 0);
 				System.String word = MyFormBase.LT("ホテル内に存在します");
-				int width4 = g.StringWidth(word);
+				int wordWidth = g.StringWidth(word);
 				g.DrawString(word, box [0] + box [2] / 2, box [1] + 24, 2);
-				int posX = box [0] + (box [2] - width4) / 2;
+				int posX = box [0] + (box [2] - wordWidth) / 2;
 				MyFormBase.apdat_.DrawManageIcon(g, posX - 16 - 2, box [1] + 24 - 1, 2, false);
-				MyFormBase.apdat_.DrawManageIcon(g, posX + width4, box [1] + 24 - 1, 2, false);
+				MyFormBase.apdat_.DrawManageIcon(g, posX + wordWidth, box [1] + 24 - 1, 2, false);
 			} else {
 				g.SetColor(255, 255, 255);
 				g.DrawString(MyFormBase.LT("ホテル内に存在しません"), box [0] + box [2] / 2, box [1] + 24, 2);
@@ -275,30 +275,30 @@ namespace form {
 			// Step 0 types out text; step 1 waits value2_ frames between talk entries before
 			// drawing the next one.
 			if (processStep_ == 0) {
-				data.Talk.Obj obj = talkList_[value1_];
-				obj.textLay_.Frame();
+				data.Talk.Obj talk = talkList_[value1_];
+				talk.textLay_.Frame();
 				if (canvas_.CheckKeyPulse(1048576) || kairo.common.cfg.Config.DEBUG_CMD && canvas_.CheckKeyState(64)) {
 					// The first press on unfinished text only flushes it; a press on finished text
 					// moves to the next page or entry.
-					if (obj.textLay_.IsEnd()) {
-						obj.textIdx_++;
-						if (obj.textIdx_ < obj.textAry_.Length) {
-							obj.textLay_.SetText(obj.textAry_ [obj.textIdx_]);
+					if (talk.textLay_.IsEnd()) {
+						talk.textIdx_++;
+						if (talk.textIdx_ < talk.textAry_.Length) {
+							talk.textLay_.SetText(talk.textAry_ [talk.textIdx_]);
 						} else {
 							// value1_ may now equal talkList_.Count; DrawNewTalk is skipped during
 							// step 1 so the out-of-range index is never read there.
 							value1_++;
 							value2_ = 0;
-							if (0 < obj.wait_) {
+							if (0 < talk.wait_) {
 								// A zero or negative wait still leaves value2_ at 0, which yields
 								// one frame in step 1 before value2_ turns negative.
-								value2_ = obj.wait_;
+								value2_ = talk.wait_;
 							}
 							processStep_ = 1;
 							return false;
 						}
 					} else {
-						obj.textLay_.Flush();
+						talk.textLay_.Flush();
 					}
 				}
 			} else if (processStep_ == 1) {
@@ -322,27 +322,27 @@ namespace form {
 			}
 			// ウィンドウ
 			int ww = 224, wh = 137;
-			data.Talk.Obj obj = talkList_[value1_];
+			data.Talk.Obj talk = talkList_[value1_];
 			// Assigns the global window mode as a side effect of drawing, so it follows the talk
 			// type of the entry on screen.
-			bool icient = main.AppData.wairoWindowMode_ = (obj.talkType_ == 5);
+			bool icient = main.AppData.wairoWindowMode_ = (talk.talkType_ == 5);
 			MyFormBase.apdat_.DrawWindow(g, ww, wh, 0, WINDOW_OFFSET_Y, MyFormBase.LT("会話ウィンドウ"), true, true, true);
 			// アイコン
 			if (MyFormBase.apdat_.IsWairoWindowMode() || icient) {
 				MyFormBase.apdat_.resWindow_.DrawSeb(g, 7, 22, 89);
 			} else {
-				MyFormBase.apdat_.resWindow_.DrawSeb(g, 7, 22, 24, obj.boxFrame);
+				MyFormBase.apdat_.resWindow_.DrawSeb(g, 7, 22, 24, talk.boxFrame);
 			}
 			// テキスト
-			obj.textLay_.Draw(g, 19, 31);
-			if (obj.textLay_.IsEnd()) {
+			talk.textLay_.Draw(g, 19, 31);
+			if (talk.textLay_.IsEnd()) {
 				MyFormBase.apdat_.resCom_.seb [12].Frame();
 				MyFormBase.apdat_.resCom_.DrawSeb(g, 212, 124, 12);
 			}
 			// 名前
 			g.SetColor(kairo.unity.ui.Graphics.GetColorOfRGB(7, 7, 7));
 			System.String name = System.String.Empty;
-			obj.DrawChar(g, 200, 130, ref name);
+			talk.DrawChar(g, 200, 130, ref name);
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
 			g.DrawString(name, ww / 2, 115, 2);
 			// 真っ白
@@ -449,18 +449,18 @@ namespace form {
 			data.Ranking.DrawIcon(g, value1_, (ww - size) / 2 + size + 8, 21);
 			g.PopFont();
 			// ランキングボックス
-			int[] @base = MyFormBase.apdat_.DrawBox (g, 10, 38, 203, 130, false);
+			int[] listBox = MyFormBase.apdat_.DrawBox (g, 10, 38, 203, 130, false);
 
 			// スクロールバー
-			scrollList_.DrawScrollBar (g, @base[0] + @base[2] + 2, @base[1], @base[3], true);
+			scrollList_.DrawScrollBar (g, listBox[0] + listBox[2] + 2, listBox[1], listBox[3], true);
 
-			scrollList_.DrawList (g, @base [0] + 2, @base [1] + 2, @base [0], @base [1], @base [2], @base [3] - 20, new ext.ui.ScrollList.DrawItem (DrawRankingBox));
+			scrollList_.DrawList (g, listBox [0] + 2, listBox [1] + 2, listBox [0], listBox [1], listBox [2], listBox [3] - 20, new ext.ui.ScrollList.DrawItem (DrawRankingBox));
 
 			int miy = 1;
 			g.SetColor(main.AppData.COLOR_FONT_BLACK);
-			g.FillRect (@base [0] + 1, @base [1] + @base [3] - 20 + 2, @base [2] - 2, 1);
+			g.FillRect (listBox [0] + 1, listBox [1] + listBox [3] - 20 + 2, listBox [2] - 2, 1);
 			g.SetColor(main.AppData.COLOR_COMMAND_BG);
-			g.FillRect (@base [0] + 1, @base [1] + @base [3] - 20 + 1 + 3 + miy, @base [2] - 2, 12);
+			g.FillRect (listBox [0] + 1, listBox [1] + listBox [3] - 20 + 1 + 3 + miy, listBox [2] - 2, 12);
 
 			// 自分
 			int myIndex = -1;
@@ -480,12 +480,12 @@ namespace form {
 				mySeasonInfo += "G";
 			}
 			if (MyFormBase.Jp()) {
-				g.DrawString(myIndex < 0 ? MyFormBase.LT("圏外") : MyFormBase.LT("<0>位", (long)(myIndex + 1)), @base[0] + 2 + 23, wh - 22 + 2 + miy, 4);
+				g.DrawString(myIndex < 0 ? MyFormBase.LT("圏外") : MyFormBase.LT("<0>位", (long)(myIndex + 1)), listBox[0] + 2 + 23, wh - 22 + 2 + miy, 4);
 			} else {
-				g.DrawString(myIndex < 0 ? "--" : System.String.Empty + (myIndex + 1), @base[0] + 2 + 23 - 8, wh - 22 + 2 + miy, 4);
+				g.DrawString(myIndex < 0 ? "--" : System.String.Empty + (myIndex + 1), listBox[0] + 2 + 23 - 8, wh - 22 + 2 + miy, 4);
 			}
-			g.DrawString(MyFormBase.apdat_.player_.saveName_, @base[0] + 2 + 105 + 3 + 6, wh - 22 + 2 + miy, 4);
-			g.DrawString(mySeasonInfo, @base[0] + 2 + @base[2] - 6 - 4, wh - 22 + 2 + miy, 4);
+			g.DrawString(MyFormBase.apdat_.player_.saveName_, listBox[0] + 2 + 105 + 3 + 6, wh - 22 + 2 + miy, 4);
+			g.DrawString(mySeasonInfo, listBox[0] + 2 + listBox[2] - 6 - 4, wh - 22 + 2 + miy, 4);
 			g.PopFont();
 			// 注意
 			g.SetOrigin(view_.GetSideSoftWidth(false), view_.GetGameHeight() - 240);
@@ -726,7 +726,7 @@ namespace form {
 			int anime = scr[2];
 			g.SetColor(255, 255, 255);
 			g.DrawStringBold(data.Ranking.TYPE_SHORT_LIST [rnkInd], x + 24, y + 7, kairo.unity.ui.Graphics.GetColorOfRGB(123, 37, 37), 2);
-			System.String num = "??";
+			System.String rankText = "??";
 			int xx = x + 66, yy = y + 14;
 			int rank = MyFormBase.apdat_.player_.seasonInfo.GetRanking(rnkInd);
 			// A rank at or past the ranking list length counts as out of rank and shows as "--" or
@@ -735,12 +735,12 @@ namespace form {
 				rank = -1;
 			}
 			if (state == 1) {
-				num = rank < 0 ? "--" : System.String.Empty + (rank + 1);
+				rankText = rank < 0 ? "--" : System.String.Empty + (rank + 1);
 				if (anime < game.BuildCommand.NUM_ANIME_TABLE.Length) {
 					yy += game.BuildCommand.NUM_ANIME_TABLE [anime];
 				}
 			} else if (1 < state) {
-				num = rank < 0 ? "--" : System.String.Empty + (rank + 1);
+				rankText = rank < 0 ? "--" : System.String.Empty + (rank + 1);
 				int oldRank = MyFormBase.apdat_.player_.GetSubOldRank(rnkInd);
 				if (0 <= oldRank) {
 					MyFormBase.apdat_.resWindow_.DrawSeb(g, x + 20, y + 25, 69, oldRank);
@@ -749,11 +749,11 @@ namespace form {
 			if (1 <= state && rank < 0) {
 				DrawSeasonString(g, MyFormBase.LT("圏外"), xx + 4, yy + 4, 2, 14, LF("12,-10,+6"));
 			} else if (MyFormBase.Jp()) {
-				DrawSeasonString(g, num, xx, yy, 2, 14, null);
+				DrawSeasonString(g, rankText, xx, yy, 2, 14, null);
 				DrawSeasonString(g, MyFormBase.LT("位"), x + 77 + 4, y + 23, 2, 14, null);
 			} else {
 				DrawSeasonString(g, MyFormBase.LT("位"), x + 77 + 4 - 20 + 2, y + 14 - 4, 2, 8, null);
-				DrawSeasonString(g, num, xx + 12 + 2 + 4, yy + 10 - 4, 2, 14, null);
+				DrawSeasonString(g, rankText, xx + 12 + 2 + 4, yy + 10 - 4, 2, 14, null);
 			}
 			// シーズン報酬
 			g.PushFont(13);

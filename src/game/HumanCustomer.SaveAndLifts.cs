@@ -565,20 +565,20 @@ public partial class HumanCustomer : HumanBase
             x *= 3;
             z *= 3;
             int[] ret = null;
-            int[] table2 = Lib.GetRandTable(9);
-            for (int j = 0; j < table2.Length; ++j)
+            int[] chipOrder = Lib.GetRandTable(9);
+            for (int j = 0; j < chipOrder.Length; ++j)
             {
-                int ax = x + table2[j] % 3;
-                int ay = z + table2[j] / 3;
+                int ax = x + chipOrder[j] % 3;
+                int ay = z + chipOrder[j] / 3;
                 MapChip mc = map_.GetMapChip(ax, ay);
                 // Developed chips and chips with no slope are skipped; null is returned when
                 // nothing qualifies.
                 if (mc == null || mc.develop_ != null) continue;
                 List<object[]> slopes = SearchSlope(mc.ax_, mc.ay_);
                 if (slopes.Count <= 0) continue;
-                object[] ary = slopes[Lib.Random(slopes.Count)];
-                MapChip slopeChip = (MapChip)ary[0];
-                int angle = (int)ary[1];
+                object[] slope = slopes[Lib.Random(slopes.Count)];
+                MapChip slopeChip = (MapChip)slope[0];
+                int angle = (int)slope[1];
                 int[] mcCenter = slopeChip.GetCellCenter();
                 return new int[] { mcCenter[0], mcCenter[1], angle };
             }

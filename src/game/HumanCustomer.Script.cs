@@ -1238,11 +1238,11 @@ internal override bool Script( int thisIndex )
 										// and gender. If none is taken, the first shuffled room is
 										// used.
 										for( int i = 0; i < table.Length * 100; i++ ) {
-											Building build2 = rooms[ table[ i % rooms.Count ] ];
-											int interest = build2.interest_[ res.age_ ][ res.gender_ ];
+											Building room = rooms[ table[ i % rooms.Count ] ];
+											int interest = room.interest_[ res.age_ ][ res.gender_ ];
 
 											if( ext.util.Lib.Random( SCR_LIFT_STATE ) < interest ) {
-												moveNext = build2;
+												moveNext = room;
 												break;
 											}
 										}
@@ -1326,11 +1326,11 @@ internal override bool Script( int thisIndex )
 									Building moveNext = null;
 									var res = GetModel();
 									for( int i = 0; i < table.Length * 100; i++ ) {
-										Building build2 = rooms[ table[ i % rooms.Count ] ];
-										int interest = build2.interest_[ res.age_ ][ res.gender_ ];
+										Building room = rooms[ table[ i % rooms.Count ] ];
+										int interest = room.interest_[ res.age_ ][ res.gender_ ];
 
 										if( ext.util.Lib.Random( SCR_LIFT_STATE ) < interest ) {
-											moveNext = build2;
+											moveNext = room;
 											break;
 										}
 									}
@@ -1730,39 +1730,39 @@ internal override bool Script( int thisIndex )
 						//射撃施設
 						int seb = build.GetVisitSeb( visitBuildIndex_ );
 						int max = build.GetVisitSebMaxFrame( visitBuildIndex_ );
-						Building.Shooting sp1 = build.shooting_[ 0 ];
-						Building.Shooting sp2 = build.shooting_[ 1 ];
+						Building.Shooting gun = build.shooting_[ 0 ];
+						Building.Shooting target = build.shooting_[ 1 ];
 
 						// Shooting runs six timed stages. Targets up, gun raise, 10 ticks
 						// shooting, targets down, 20 ticks then charge, 20 more ticks then leave.
 						if( script[ 8 ] == 0 ) {
-							sp1.Reset();
-							sp2.Reset();
+							gun.Reset();
+							target.Reset();
 							dir_ = ( build.reverse_ ) ? 2 : 1;
 							script[ 8 ] = 1;
 							continue;
 						}
 						else
 						if( script[ 8 ] == 1 ) {
-							sp2.seb_ = 308;
-							int sebMax = ScriptObjectBase.apdat_.resChip_.seb[ sp2.seb_ ].GetMaxFrame();
-							sp2.frame_++;
-							sp2.balloon_ = 198;
-							if( sebMax - 1 < sp2.frame_ ) {
-								sp2.frame_ = sebMax - 1;
+							target.seb_ = 308;
+							int sebMax = ScriptObjectBase.apdat_.resChip_.seb[ target.seb_ ].GetMaxFrame();
+							target.frame_++;
+							target.balloon_ = 198;
+							if( sebMax - 1 < target.frame_ ) {
+								target.frame_ = sebMax - 1;
 
-								sp2.balloon_ = -1;
+								target.balloon_ = -1;
 								script[ 8 ] = 2;	//開始
 							}
 						}
 						else
 						if( script[ 8 ] == 2 ) {
-							sp1.seb_ = 302;
-							int sebMax = ScriptObjectBase.apdat_.resChip_.seb[ sp1.seb_ ].GetMaxFrame();
-							sp1.frame_++;
-							if( sebMax - 1 < sp1.frame_ ) {
-								sp1.seb_ = 304;	//打ち中に
-								sp1.frame_ = ext.util.Lib.Random( ScriptObjectBase.apdat_.resChip_.seb[ sp1.seb_ ].GetMaxFrame() );
+							gun.seb_ = 302;
+							int sebMax = ScriptObjectBase.apdat_.resChip_.seb[ gun.seb_ ].GetMaxFrame();
+							gun.frame_++;
+							if( sebMax - 1 < gun.frame_ ) {
+								gun.seb_ = 304;	//打ち中に
+								gun.frame_ = ext.util.Lib.Random( ScriptObjectBase.apdat_.resChip_.seb[ gun.seb_ ].GetMaxFrame() );
 								this.overwriteSeb_ = seb;
 								this.frame_ = 0;
 								this.SetFukidashiRnd( model.moveBalloon_, 50 );
@@ -1780,9 +1780,9 @@ internal override bool Script( int thisIndex )
 							script[ 3 ]++;
 							if( 10 < script[ 3 ] ) {
 								script[ 3 ] = 0;
-								sp2.seb_ = 310;
-								sp2.frame_ = 0;
-								sp2.balloon_ = 199;
+								target.seb_ = 310;
+								target.frame_ = 0;
+								target.balloon_ = 199;
 								script[ 8 ] = 4;	//終了
 
 								// Ending the frame here lets the target change show before the
@@ -1795,12 +1795,12 @@ internal override bool Script( int thisIndex )
 							this.overwriteSeb_ = seb;
 							this.frame_ = 0;
 
-							sp2.seb_ = 310;
-							int sebMax = ScriptObjectBase.apdat_.resChip_.seb[ sp2.seb_ ].GetMaxFrame();
-							sp2.frame_++;
-							if( sebMax - 1 < sp2.frame_ ) {
-								sp2.balloon_ = -1;
-								sp2.frame_ = sebMax - 1;
+							target.seb_ = 310;
+							int sebMax = ScriptObjectBase.apdat_.resChip_.seb[ target.seb_ ].GetMaxFrame();
+							target.frame_++;
+							if( sebMax - 1 < target.frame_ ) {
+								target.balloon_ = -1;
+								target.frame_ = sebMax - 1;
 								script[ 8 ] = 5;	//終了
 							}
 						}
@@ -1822,8 +1822,8 @@ internal override bool Script( int thisIndex )
 							script[ 3 ]++;
 							if( 20 < script[ 3 ] ) {
 								script[ 3 ] = 0;
-								sp1.Reset();
-								sp2.Reset();
+								gun.Reset();
+								target.Reset();
 								script[ 1 ] = 4;	//滞在終了
 
 								InsertCommandAddInterest( -1, build.GetInterest( this ) );
@@ -2092,8 +2092,8 @@ internal override bool Script( int thisIndex )
 								return true;
 							}
 
-							int rand0 = ext.util.Lib.Random( goods_.Count );
-							data.Food food = ScriptObjectBase.apdat_.foodList_[ goods_[ rand0 ] ];
+							int goodsIndex = ext.util.Lib.Random( goods_.Count );
+							data.Food food = ScriptObjectBase.apdat_.foodList_[ goods_[ goodsIndex ] ];
 							script[ 8 ] = 2;
 							// Half the time a start balloon is shown, with a 20-tick pause before
 							// paying.
@@ -3128,7 +3128,7 @@ internal override bool Script( int thisIndex )
 			overwriteSeb_ = 6 + dir_;
 			this.frame_ = ( this.frame_ + 1 ) % ScriptObjectBase.apdat_.resWear_.seb[ this.overwriteSeb_ ].GetMaxFrame();
 
-			int num = 0;
+			int presentCount = 0;
 			for( int i = 0; i < school_.visitHuman_.Length; i++ ) {  
 				if( school_.visitHuman_[ i ] == null ) continue;
 				HumanCustomer human = school_.visitHuman_[ i ];
@@ -3150,17 +3150,17 @@ internal override bool Script( int thisIndex )
 				// present.
 				if( fs != null && fs[ 1 ] != 2 ) continue;
 
-				num ++;
+				presentCount ++;
 			}
 
-			if( num <= 0 ) {
+			if( presentCount <= 0 ) {
 				return true;
 			}
 
 			//全員揃うか時間切れまで待つ
 			script[ 1 ] ++;
 			// The lesson waits until everyone is present or script[1] reaches 2000 ticks.
-			if( num < school_.visitHuman_.Length &&
+			if( presentCount < school_.visitHuman_.Length &&
 				script[ 1 ] < 2000 ) {
 				return true;
 			}
@@ -3494,9 +3494,9 @@ internal override bool Script( int thisIndex )
 					// Common items stop at the first successful roll.
 					for( int i = 0; i < harvestInfo.Count; i++ ) {
 						int item = harvestInfo[ i ][ 0 ];
-						int base1 = harvestInfo[ i ][ 1 ];
+						int chance = harvestInfo[ i ][ 1 ];
 
-						if( ext.util.Lib.Random( SCR_LIFT_STATE ) < base1 ) {
+						if( ext.util.Lib.Random( SCR_LIFT_STATE ) < chance ) {
 							select = item;
 							break;
 						}

@@ -167,14 +167,14 @@ public partial class AppData {
 		humans_ = new Vector<HumanBase>[] { new Vector<HumanBase>(), new Vector<HumanBase>() };
 		player_ = new Player();
 		player_.Load(ism);
-		int num = StreamUtil.ReadInt(ism);
-		for (int i = 0; i < num; i++) {
+		int customerCount = StreamUtil.ReadInt(ism);
+		for (int i = 0; i < customerCount; i++) {
 			HumanCustomer h = new HumanCustomer();
 			h.Load(ism);
 			humans_[0].AddElement(h);
 		}
 		player_.LoadFinal();
-		for (int i = 0; i < num; i++) {
+		for (int i = 0; i < customerCount; i++) {
 			humans_[0].ElementAt(i).DeserializeFinal();
 		}
 		LoadSeason(GetSeason());
@@ -741,13 +741,13 @@ public partial class AppData {
 		DrawNumImage(g, resCom_, seb, str, x, y, layer, anchor, paint, scale);
 	}
 
-	public void DrawNumImage(Graphics g, int seb, long num, float x, float y, int layer = 0, int anchor = 0, DelayPaintSeb paint = null, float scale = 1f) {
-		DrawNumImage(g, resCom_, seb, "" + num, x, y, layer, anchor, paint, scale);
+	public void DrawNumImage(Graphics g, int seb, long value, float x, float y, int layer = 0, int anchor = 0, DelayPaintSeb paint = null, float scale = 1f) {
+		DrawNumImage(g, resCom_, seb, "" + value, x, y, layer, anchor, paint, scale);
 	}
 
-	/// <summary>head + num + tail.</summary>
-	public void DrawNumImage(Graphics g, int seb, string head, long num, string tail, float x, float y, int layer = 0, int anchor = 0, DelayPaintSeb paint = null, float scale = 1f) {
-		DrawNumImage(g, resCom_, seb, head + num + tail, x, y, layer, anchor, paint, scale);
+	/// <summary>head + value + tail.</summary>
+	public void DrawNumImage(Graphics g, int seb, string head, long value, string tail, float x, float y, int layer = 0, int anchor = 0, DelayPaintSeb paint = null, float scale = 1f) {
+		DrawNumImage(g, resCom_, seb, head + value + tail, x, y, layer, anchor, paint, scale);
 	}
 
 	public void DrawEffect(Graphics g, float x, float y, int id, int frame) {
@@ -830,8 +830,8 @@ public partial class AppData {
 		mainEffect_.Add(new int[] { 0, x, y, money, 0, 0 });
 	}
 
-	public void AddHarvestGetEffect(int x, int y, int harvest, int num) {
-		mainEffect_.Add(new int[] { 1, x, y, num, 0, harvest });
+	public void AddHarvestGetEffect(int x, int y, int harvest, int count) {
+		mainEffect_.Add(new int[] { 1, x, y, count, 0, harvest });
 	}
 
 	public void UpdataEffect() {
