@@ -571,7 +571,7 @@ namespace data
 					// 来客
 					} else if (num == EVENT_TYPE_PUMPKIN_VISIT) {
 						if ( alreadyPumpkinOk_) {
-							return new SubForm(EV_FIRST_OPEN_RESEARCH);
+							return new SubForm(SubForm.TYPE_PUMPKIN);
 						}
 					// 商品ゲット
 					} else if (num == EVENT_TYPE_PUMPKIN_ITEM) {
@@ -659,13 +659,13 @@ namespace data
 						apdat_.frmGame_.AddCommandResetScale(10);
 						apdat_.frmGame_.AddCommandCamera(cen[0],cen[1],10,true);
 						apdat_.frmGame_.AddCommandWait(10);
-						return new SubForm(EV_FIRST_PROCESS_MATERIAL_ADD);
+						return new SubForm(SubForm.TYPE_GAME_FORM_EVENT);
 					// 終了
 					} else if (num == EVENT_TYPE_ENDING) {
-						return new SubForm(69);
+						return new SubForm(SubForm.TYPE_CLEAR_POINT);
 					// ランクアップウインドウ開く
 					} else if (num == EVENT_TYPE_SHOW_RANKUP) {
-						return new SubForm(45);
+						return new SubForm(SubForm.TYPE_RANK_UP);
 					// リサーチ発見
 					} else if (num == EVENT_TYPE_RESEARCH_ADD) {
 						apdat_.player_.state_[10]++;

@@ -141,7 +141,7 @@ public partial class GameForm : MapFormBase
         this.liftEdit_ = set;
 
         int[] lastXY = map.GetCellCenter(lastNode.ax_, lastNode.ay_);
-        this.Push(SubForm.CreateMoveCamera(lastXY[0], lastXY[1], GameForm.STATE_DEVELOP_RESERVE));
+        this.Push(SubForm.CreateMoveCamera(lastXY[0], lastXY[1], 10));
 
         apdat_.player_.UpdataMapInfo(new game.Player.BuildLiftInfo(this.editLift_, this.liftReverse_ , this.liftEnd_), false);
     }

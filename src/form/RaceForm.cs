@@ -1304,7 +1304,7 @@ public class RaceForm : MapFormBase {
 				g.DrawString(s[i][0], x2+4-px+16, y2-6);
 				data.Customer.DrawParamIcon(g, i-3, x2+4-px, y2-6);
 				LvupObject skl = customer_.lvo_[i-3];
-				int cx = x2+4-px+16+ACTION_BOX_H+6-32;
+				int cx = x2+4-px+16+48+6-32;
 				int cy = y2-6-2;
 				apdat_.resCom_.DrawSeb(g, cx+16, cy+4, 73);
 				apdat_.DrawNumImage(g, 15, skl.lv_, cx+16+16+12+4, cy+2, 0, 4);

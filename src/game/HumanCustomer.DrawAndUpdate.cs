@@ -829,7 +829,7 @@ namespace game
 
 		private bool IsFewMoney()
 		{
-			return ( money_ <= CONGESTION_COUNT && !( map_.hotelBuildTypes_[8].Count > 0 ) );
+			return ( money_ <= 1000 && !( map_.hotelBuildTypes_[8].Count > 0 ) );
 		}
 
 		private void SelectBuild()
@@ -870,7 +870,7 @@ namespace game
 
             //お金が少ない＋初めてスキー場のお店の興味があり訪れる→安く泊まれない
             //→ゲレンデでさぼることだけして終わるが、一つだけ安いお店は認知できる.
-            if (money_ <= CONGESTION_COUNT && playSkiInterest_)
+            if (money_ <= 1000 && playSkiInterest_)
             {
                 System.Collections.Generic.List<game.map.Building> build_list = map_.hotelBuildTypes_[8];
                 if (0 < build_list.Count)

@@ -516,7 +516,7 @@ public partial class HumanCustomer : HumanBase
                     //並び場所が取得できたら変わる
                     int[] cent = map_.GetCellCenter(mc.ax_, mc.ay_);
                     // The third value is a side, 2 or 1, chosen with roughly even odds.
-                    pos = new int[] { cent[0], cent[1], ((Lib.Random(SCR_LIFT_STATE) < 50) ? 2 : 1) };
+                    pos = new int[] { cent[0], cent[1], ((Lib.Random(101) < 50) ? 2 : 1) };
                 }
                 if (pos != null) AddCommandSchoolMeeting(pos);
                 else ForceGoHome(0);

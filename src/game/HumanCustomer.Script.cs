@@ -1033,10 +1033,10 @@ internal override bool Script( int thisIndex )
 				// script[2] counts waiting ticks. A balloon shows at tick 250, and the
 				// guest gives up and leaves after CONGESTION_COUNT ticks.
 				if( script[ 2 ] == 250 ) {
-					this.SetFukidashi( SCR_GET_EXP, 20 );
+					this.SetFukidashi( 120, 20 );
 				}
 				if( CONGESTION_COUNT < script[ 2 ] ) {
-					this.SetFukidashi( SCR_SKI_END, 20 );
+					this.SetFukidashi( 121, 20 );
 					this.ForceGoHome( 1 );
 					return true;
 				}
@@ -1113,7 +1113,7 @@ internal override bool Script( int thisIndex )
 							active++;
 					}
 					if( 2 <= active )
-						SetFukidashi( SCR_ADD_INTEREST, 20 );
+						SetFukidashi( 119, 20 );
 				}
 
 				if( build.guestNum_ != null ) {
@@ -1196,10 +1196,10 @@ internal override bool Script( int thisIndex )
 								if( ScriptObjectBase.apdat_.player_.BedRoomNoVacancy() && work == 0 && script[2] == 1 ) {
 									script[ 6 ]++;
 									if( script[ 6 ] == 500 ) {
-										SetFukidashi( SCR_GET_EXP, 20 );
+										SetFukidashi( 120, 20 );
 									}
 									if( CONGESTION_COUNT < script[ 6 ] ) {
-										this.SetFukidashi( SCR_SKI_END, 20 );
+										this.SetFukidashi( 121, 20 );
 										this.ForceGoHome( 1 );
 										return true;
 									}
@@ -1241,7 +1241,7 @@ internal override bool Script( int thisIndex )
 											Building room = rooms[ table[ i % rooms.Count ] ];
 											int interest = room.interest_[ res.age_ ][ res.gender_ ];
 
-											if( ext.util.Lib.Random( SCR_LIFT_STATE ) < interest ) {
+											if( ext.util.Lib.Random( 101 ) < interest ) {
 												moveNext = room;
 												break;
 											}
@@ -1295,10 +1295,10 @@ internal override bool Script( int thisIndex )
 								if( work == 0 ) {
 									script[ 6 ]++;
 									if( script[ 6 ] == 500 ) {
-										SetFukidashi( SCR_GET_EXP, 20 );
+										SetFukidashi( 120, 20 );
 									}
 									if( CONGESTION_COUNT < script[ 6 ] ) {
-										this.SetFukidashi( SCR_SKI_END, 20 );
+										this.SetFukidashi( 121, 20 );
 										this.ForceGoHome( 1 );
 										return true;
 									}
@@ -1329,7 +1329,7 @@ internal override bool Script( int thisIndex )
 										Building room = rooms[ table[ i % rooms.Count ] ];
 										int interest = room.interest_[ res.age_ ][ res.gender_ ];
 
-										if( ext.util.Lib.Random( SCR_LIFT_STATE ) < interest ) {
+										if( ext.util.Lib.Random( 101 ) < interest ) {
 											moveNext = room;
 											break;
 										}
@@ -1389,7 +1389,7 @@ internal override bool Script( int thisIndex )
 									else {
 										MapChip lr = GetLockerChip();
 										if( lr != null ) {
-											int rand = ext.util.Lib.Random( SCR_LIFT_STATE );
+											int rand = ext.util.Lib.Random( 101 );
 											if( rand < 25 ) {
 												if( CheckPlaySki() ) {
 													AddCommandPlaySkiPreparation();
@@ -1397,7 +1397,7 @@ internal override bool Script( int thisIndex )
 											}
 											else {
 												int param = 1;
-												if( ext.util.Lib.Random( SCR_LIFT_STATE ) < 50 ) {
+												if( ext.util.Lib.Random( 101 ) < 50 ) {
 													hikingCount_ = 1;
 													param |= LOCKER_RUCK_EQUIP;
 												}
@@ -1954,7 +1954,7 @@ internal override bool Script( int thisIndex )
 									HumanCustomer hu = humans[ i ];
 									hu.ClearScript();
 									if( i == 0 )
-										this.SetFukidashi( SCR_EQUIP_RUCK, 20 );
+										this.SetFukidashi( 131, 20 );
 									hu.AddCommandWait( 20 );
 									hu.AddCommandEquipDress();
 									if( i != 0 )
@@ -1987,7 +1987,7 @@ internal override bool Script( int thisIndex )
 										hu.ClearScript();
 
 									if( hu == this )
-										hu.AddCommandFukidashi( SCR_EQUIP_RUCK, 20 );
+										hu.AddCommandFukidashi( 131, 20 );
 									hu.AddCommandWait( 20 );
 									hu.AddCommandEquipRuck();
 									if( hu != this )
@@ -2097,7 +2097,7 @@ internal override bool Script( int thisIndex )
 							script[ 8 ] = 2;
 							// Half the time a start balloon is shown, with a 20-tick pause before
 							// paying.
-							if( ext.util.Lib.Random( SCR_LIFT_STATE ) < 50 ) {
+							if( ext.util.Lib.Random( 101 ) < 50 ) {
 								if( 0 < food.startBalloon_.Length ) {
 									script[ 8 ] = 1;
 									this.SetFukidashi( ext.util.Lib.Random( food.startBalloon_ ), 20 );
@@ -2269,7 +2269,7 @@ internal override bool Script( int thisIndex )
 									script[ 8 ] = 2;
 								}
 								else {
-									if( ext.util.Lib.Random( SCR_LIFT_STATE ) < 50 &&
+									if( ext.util.Lib.Random( 101 ) < 50 &&
 										0 < food.endBalloon_.Length ) {
 										this.SetFukidashi( ext.util.Lib.Random( food.endBalloon_ ), 20 );
 										script[ 8 ] = 4;
@@ -2400,7 +2400,7 @@ internal override bool Script( int thisIndex )
 								if( script[ 3 ] == 0 &&
 									this.frame_ == 0 &&
 									0 < model.moveBalloon_.Length &&
-									ext.util.Lib.Random( SCR_LIFT_STATE ) < 50 ) {
+									ext.util.Lib.Random( 101 ) < 50 ) {
 									int rand = ext.util.Lib.Random( model.moveBalloon_.Length );
 									this.SetFukidashi( model.moveBalloon_[ rand ], 20 );
 								}
@@ -2531,7 +2531,7 @@ internal override bool Script( int thisIndex )
 									script[ 8 ] = 1;
 								}
 								else {
-									if( ext.util.Lib.Random( SCR_LIFT_STATE ) < 50 &&
+									if( ext.util.Lib.Random( 101 ) < 50 &&
 										0 < food.endBalloon_.Length ) {
 										this.SetFukidashi( ext.util.Lib.Random( food.endBalloon_ ), 20 );
 										script[ 8 ] = 3;
@@ -2783,7 +2783,7 @@ internal override bool Script( int thisIndex )
 					AddCommandGoLobby( false );
 				}
 				else if( script[ 1 ] == 5 )	{
-					this.SetFukidashiRnd( SCR_SKI_END, 50 );
+					this.SetFukidashiRnd( 121, 50 );
 					GoHome();
 				}
 				script_.RemoveElementAt( 0 );
@@ -3094,8 +3094,8 @@ internal override bool Script( int thisIndex )
 				}
 
 				if( CheckPlaySki() ) {			
-					if( ext.util.Lib.Random( SCR_LIFT_STATE ) < 50 ) {
-						SetFukidashi( SCR_SCHOOL_WAIT, 20 );
+					if( ext.util.Lib.Random( 101 ) < 50 ) {
+						SetFukidashi( 125, 20 );
 					}
 					// playSkiCount_ drops by one for each lift trip started here.
 					playSkiCount_ --;
@@ -3165,7 +3165,7 @@ internal override bool Script( int thisIndex )
 				return true;
 			}
 
-			int[] ss = { SCR_EQUIP_RUCK, 132, 133 };
+			int[] ss = { 131, 132, 133 };
 			this.SetFukidashi( ext.util.Lib.Random( ss ), 20 );
 
 			AddCommandWait( 40 );
@@ -3496,7 +3496,7 @@ internal override bool Script( int thisIndex )
 						int item = harvestInfo[ i ][ 0 ];
 						int chance = harvestInfo[ i ][ 1 ];
 
-						if( ext.util.Lib.Random( SCR_LIFT_STATE ) < chance ) {
+						if( ext.util.Lib.Random( 101 ) < chance ) {
 							select = item;
 							break;
 						}

@@ -837,8 +837,8 @@ namespace game
 					}
 				}
 				// Ramps are always taken when no free cell is near, and in school play; otherwise
-				// the chance depends on SCR_LIFT_STATE.
-				if (!freeNearby || school || ext.util.Lib.Random(SCR_LIFT_STATE) < 50)
+				// they are taken about half the time.
+				if (!freeNearby || school || ext.util.Lib.Random(101) < 50)
 				{
 					trickChip = HumanCustomer.GetTrickChip(cellX, cellY, 0x1, map);
 					if (trickChip == null)

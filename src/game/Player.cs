@@ -151,9 +151,9 @@ namespace game {
 		public const int LOW_COST_MONEY = 0;
 		public const int LOW_COST_RESOURCES = 1;
 
-		public static string GetPointName(int type = LOW_COST_MONEY) {
+		public static string GetPointName(int type = POINT_RESOURCES) {
 			string name = string.Empty;
-			if (type == LOW_COST_MONEY) {
+			if (type == POINT_RESOURCES) {
 				name = Language.LT("ﾁｭｰﾝﾎﾟｲﾝﾄ");
 			}
 			return name;
@@ -165,7 +165,7 @@ namespace game {
 				name = Language.LT("お金");
 			}
 			if (type == LOW_COST_RESOURCES) {
-				name = GetPointName(0);
+				name = GetPointName(POINT_RESOURCES);
 			}
 			return Language.LT("足りません", name);
 		}
@@ -975,7 +975,7 @@ namespace game {
 			if (!Lib.CheckLength(moneyTable_, type)) {
 				return;
 			}
-			int num = val < 0 ? MONEY_MONTH : MONEY_YEAR;
+			int num = val < 0 ? 1 : 0;
 			moneyTable_[type][MONEY_YEAR][num] += java.lang.JMath.Abs(val);
 			moneyTable_[type][MONEY_MONTH][num] += java.lang.JMath.Abs(val);
 		}
@@ -984,8 +984,8 @@ namespace game {
 			long plus = 0;
 			long minus = 0;
 			for (int i = 0; i < this.moneyTable_.Length; i++) {
-				plus += this.moneyTable_[i][MONEY_MONTH][MONEY_YEAR];
-				minus += this.moneyTable_[i][MONEY_MONTH][MONEY_MONTH];
+				plus += this.moneyTable_[i][MONEY_MONTH][0];
+				minus += this.moneyTable_[i][MONEY_MONTH][1];
 			}
 			return plus - minus;
 		}
