@@ -151,7 +151,7 @@ namespace form
 			int offsetX = MapFormBase.VIEW_X - this.camX_;
 			int offsetY = MapFormBase.VIEW_Y - this.camY_;
 			g.DrawScaledImage(this.offScreen_.Image, MapFormBase.VIEW_X, MapFormBase.VIEW_Y, MapFormBase.VIEW_W, MapFormBase.VIEW_H, MapFormBase.VIEW_X, MapFormBase.VIEW_Y, base.GetGameWidth(), base.GetGameHeight());
-			if (this.state_ == 1 && MyFormBase.apdat_.chipModelList_[this.buildNo_].buildCostHarvest_ != null)
+			if (this.state_ == STATE_BUILD && MyFormBase.apdat_.chipModelList_[this.buildNo_].buildCostHarvest_ != null)
 			{
 				MyFormBase.apdat_.DrawHarvestCostBar(g, MyFormBase.view_.GetGameWidth(), MapFormBase.VIEW_Y, MyFormBase.apdat_.chipModelList_[this.buildNo_].buildCostHarvest_, this.buildFrame_);
 			}
@@ -162,7 +162,7 @@ namespace form
 				if (this.buildCommand_ != null)
 				{
 					g.PushClip(MapFormBase.VIEW_X, MapFormBase.VIEW_Y, MapFormBase.VIEW_W, MapFormBase.VIEW_H);
-					if (this.state_ == 7)
+					if (this.state_ == STATE_SET_LIFT)
 					{
 						if (cursorMapChip != null)
 						{
@@ -174,7 +174,7 @@ namespace form
 							this.buildCommand_.Draw(g, cellCenter[0], cellCenter[1]);
 						}
 					}
-					else if (this.state_ == 1 || this.state_ == 4)
+					else if (this.state_ == STATE_BUILD || this.state_ == STATE_REPLACE)
 					{
 						this.buildCommand_.Draw(g, MyFormBase.view_.GetGameWidth(), MyFormBase.view_.GetGameHeight() - 4 - 2);
 						this.buildCommand_.DrawOverwriteInfo(g, offsetX, offsetY, this.GetScale());
@@ -236,7 +236,7 @@ namespace form
 						MyFormBase.apdat_.resGame_.DrawSeb(g, MapFormBase.VIEW_X, MapFormBase.VIEW_Y + areaH / 2, 5, 3);
 					}
 				}
-				if (MyFormBase.apdat_.IsTopForm(this) && this.state_ != 11)
+				if (MyFormBase.apdat_.IsTopForm(this) && this.state_ != STATE_CAPTURE)
 				{
 					if (this.focus_ != null)
 					{
@@ -245,15 +245,15 @@ namespace form
 					else if (cursorChip is MapChip)
 					{
 						MapChip chip = (MapChip)cursorChip;
-						if (this.state_ == 1)
+						if (this.state_ == STATE_BUILD)
 						{
 							this.DrawBuildInfoBar(g, map, chip);
 						}
-						else if (this.state_ == 4 || this.state_ == 3 || this.state_ == 2 || this.state_ == 5 || this.state_ == 7)
+						else if (this.state_ == STATE_REPLACE || this.state_ == STATE_CANCEL || this.state_ == STATE_DECONSTRUCTION || this.state_ == 5 || this.state_ == STATE_SET_LIFT)
 						{
 							string message = string.Empty;
 							int price = 0;
-							if (this.state_ == 4)
+							if (this.state_ == STATE_REPLACE)
 							{
 								if (this.replaceX_ == -1)
 								{
@@ -271,7 +271,7 @@ namespace form
 									message = MyFormBase.LT("移動<co=255,0,0>先</co>を選択してください");
 								}
 							}
-							else if (this.state_ == 3)
+							else if (this.state_ == STATE_CANCEL)
 							{
 								message = MyFormBase.LT("どこから<0>を敷きますか", MyFormBase.apdat_.chipModelList_[this.buildNo_].name_);
 								if (this.buildRoadStartX_ != -1)
@@ -280,7 +280,7 @@ namespace form
 								}
 								price = this.GetBuildRoadPrice();
 							}
-							else if (this.state_ == 2)
+							else if (this.state_ == STATE_DECONSTRUCTION)
 							{
 								if (this.buildRoadStartX_ != -1)
 								{
@@ -310,7 +310,7 @@ namespace form
 							{
 								message = ((this.buildRoadStartX_ == -1) ? MyFormBase.LT("始点を選択してください") : MyFormBase.LT("終点を選択してください"));
 							}
-							else if (this.state_ == 7)
+							else if (this.state_ == STATE_SET_LIFT)
 							{
 								message = MyFormBase.LT("<0>の建築", this.liftModel_.name_);
 								price = this.GetLiftBuildCost();
@@ -568,7 +568,7 @@ namespace form
 				string name = string.Empty;
 				int cost = 0;
 				int[][] harvestCost = null;
-				if (this.state_ == 1)
+				if (this.state_ == STATE_BUILD)
 				{
 					ChipModel chipModel = MyFormBase.apdat_.chipModelList_[this.buildNo_];
 					name = chipModel.name_;
@@ -689,7 +689,7 @@ namespace form
 			{
 				int leftLabel = labels[0];
 				int rightLabel = labels[1];
-				if (state != 1 && state != 0 && this.state_ != 4 && this.state_ == 7)
+				if (state != 1 && state != 0 && this.state_ != STATE_REPLACE && this.state_ == STATE_SET_LIFT)
 				{
 					leftLabel = 0;
 				}

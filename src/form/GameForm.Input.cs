@@ -768,7 +768,7 @@ namespace form
                                 }
                             }
                         }
-                        else if (state_ == 6 || state_ == STATE_DEVELOP_RESERVE)
+                        else if (state_ == STATE_DEVELOP || state_ == STATE_DEVELOP_RESERVE)
                         {
                             DirectSetCursor(tx, ty);
                             touchCursorRevision_ = true;
@@ -816,7 +816,7 @@ namespace form
 
                                 // For a road with no start yet, the touched cell is confirmed with
                                 // a select key click.
-                                if (state_ == 3 && buildRoadStartX_ == -1)
+                                if (state_ == STATE_CANCEL && buildRoadStartX_ == -1)
                                 {
                                     //開始座標が決まっていないので、指の位置にあるセルをデータに入れる
                                     touchCameraPoint_.AddElement(new int[2]);
@@ -963,7 +963,7 @@ namespace form
                                     canvas_.KeyClick(1048576);
                                 }
                             }
-                            else if (state_ == 6 || state_ == STATE_DEVELOP_RESERVE)
+                            else if (state_ == STATE_DEVELOP || state_ == STATE_DEVELOP_RESERVE)
                             {
                                 canvas_.KeyClick(1048576);
                             }
@@ -983,7 +983,7 @@ namespace form
                             {
                                 //ドラッグしていて離したのなら、セットする
                                 canvas_.KeyClick(1048576);
-                                if (state_ == 1)
+                                if (state_ == STATE_BUILD)
                                 {
                                     int[] cu = GetCurCellLocation();
                                     TouchEffect me = view_.AddEffect(TouchEffect.ID_MAPCHIP, 0, 0, -1, null);
@@ -1223,8 +1223,8 @@ namespace form
         }
         public ChipModel GetBuildModel()
         {
-            if ((state_ == 1 && buildNo_ != -1) ||
-                (state_ == 4 && this.replaceModel_ != null))
+            if ((state_ == STATE_BUILD && buildNo_ != -1) ||
+                (state_ == STATE_REPLACE && this.replaceModel_ != null))
             {
                 return apdat_.chipModelList_[state_ == 1 ? buildNo_ : replaceModel_.id_];
             }
@@ -1235,15 +1235,15 @@ namespace form
             MapChip cb = (MapChip)GetCursorChip();
             Map m = (Map)GetCurrentMap();
 
-            if ((state_ == 1 && buildNo_ != -1) ||
-                (state_ == 4 && this.replaceModel_ != null))
+            if ((state_ == STATE_BUILD && buildNo_ != -1) ||
+                (state_ == STATE_REPLACE && this.replaceModel_ != null))
             {
                 if (cb != null)
                 {
                     ChipModel model = apdat_.chipModelList_[state_ == 1 ? buildNo_ : replaceModel_.id_];
 
                     MapChip now = null;
-                    if (state_ == 4
+                    if (state_ == STATE_REPLACE
                         && this.replaceY_ != -1 && this.replaceX_ != -1)
                     {
                         now = m.mapchips_[replaceY_][replaceX_];

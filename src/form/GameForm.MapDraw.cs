@@ -228,7 +228,7 @@ namespace form {
 				for (int i = 0; i < map.liftSet_.Count; i++) {
 					// In state 7 the lift being edited is skipped here and drawn separately after
 					// the clip is popped.
-					if (state_ == 7) {
+					if (state_ == STATE_SET_LIFT) {
 						if (map.liftSet_[i] == liftEdit_) {
 							continue;
 						}
@@ -245,7 +245,7 @@ namespace form {
 
 			g.PopImageClip();
 
-			if (state_ == 7) {
+			if (state_ == STATE_SET_LIFT) {
 				MeshManager mm = g.GetMeshManager();
 				for (int i = 0; i < editLift_.node_.Count; i++) {
 					// Each edited node gets its own depth above the sorted scene, in node order.
@@ -303,13 +303,13 @@ namespace form {
 			List<MapChip> noWay = apdat_.player_.buildNoWay_;
 			List<MapChip> entPosList = null;
 
-			if (state_ == 4
+			if (state_ == STATE_REPLACE
 					&& replaceModel_ != null && replaceModel_.type_ == 6) {
 				entPosList = map.GetEntranceBuildPos(replaceModel_, buildRotate_);
-			} else if (state_ == 1
+			} else if (state_ == STATE_BUILD
 					&& (apdat_.chipModelList_[buildNo_].type_ == 6)) {
 				entPosList = map.GetEntranceBuildPos(apdat_.chipModelList_[buildNo_], buildRotate_);
-			} else if (state_ == 7 && 0 < editLift_.node_.Count) {
+			} else if (state_ == STATE_SET_LIFT && 0 < editLift_.node_.Count) {
 				entPosList = GetLiftSetPos(map, curChip, editLift_, liftReverse_, liftEnd_, false);
 				if (1 < editLift_.node_.Count) {
 					// Iterates backwards so that RemoveAt(i) does not shift entries still to be
@@ -343,8 +343,8 @@ namespace form {
 			}
 
 			// 橋をつなぐときの効果
-			if (state_ == 3 ||
-					(state_ == 2 && buildRoadStartX_ != -1)) {
+			if (state_ == STATE_CANCEL ||
+					(state_ == STATE_DECONSTRUCTION && buildRoadStartX_ != -1)) {
 				java.util.Vector prevRoadList = GetBuildRoadList();
 				for (int i = 0; i < prevRoadList.Size(); i++) {
 					int[] ch = (int[])prevRoadList.ElementAt(i);
@@ -357,7 +357,7 @@ namespace form {
 			}
 
 			// 開発の予約
-			if (state_ == 6) {
+			if (state_ == STATE_DEVELOP) {
 				for (int i = 0; i < developArea_.Count; i++) {
 					DrawChipFrame(g, developArea_[i], ofsX, ofsY, true);
 				}
@@ -387,10 +387,10 @@ namespace form {
 				if (state_ == 0 || IsBuildState()) {
 					if (curChip != null) {
 						bool release = false;
-						if (state_ == 2) {
+						if (state_ == STATE_DECONSTRUCTION) {
 							// In state 2 the frame blinks with an 8-frame period.
 							release = loopCounter_ / 8 % 2 == 0;
-						} else if (state_ == 4) {
+						} else if (state_ == STATE_REPLACE) {
 							release = true;
 						} else {
 							// タッチコントロールの機能が入った設定で切り分け
@@ -402,11 +402,11 @@ namespace form {
 							if (release) {
 								DrawChipFrame(g, curChip, ofsX, ofsY, true);
 							}
-						} else if (state_ == 1
-								|| state_ == 3
-								|| state_ == 4
-								|| state_ == 7
-								|| state_ == 2) {
+						} else if (state_ == STATE_BUILD
+								|| state_ == STATE_CANCEL
+								|| state_ == STATE_REPLACE
+								|| state_ == STATE_SET_LIFT
+								|| state_ == STATE_DECONSTRUCTION) {
 							// xy 位置 
 							int pix = curChip.ax_;
 							int piy = curChip.ay_;
@@ -423,11 +423,11 @@ namespace form {
 								ph = r[4];
 							}
 
-							bool line = state_ != 2;
+							bool line = state_ != STATE_DECONSTRUCTION;
 							DrawChipFrame(g, pix, piy, pw, ph,
 									ofsX, ofsY, line, true, !line);
 
-							if (state_ == 1) {
+							if (state_ == STATE_BUILD) {
 								ChipModel model = apdat_.chipModelList_[buildNo_];
 								if (model.noNumLimit_ == 1) {
 									apdat_.DrawNumImage(g, 57, ":", model.GetNum(),
@@ -435,7 +435,7 @@ namespace form {
 											2, 4, null, 1f);
 								}
 							}
-							else if (state_ == 2) {
+							else if (state_ == STATE_DECONSTRUCTION) {
 								apdat_.resGame_.DrawSeb(g,
 										curChip.x_ + ofsX,
 										curChip.y_ + ofsY,
@@ -462,19 +462,19 @@ namespace form {
 					if (!trackingFocus_) {
 						if (focus_ == null || (focus_ != null && cameraMode_ == GameForm.CAMERA_MODE_NORMAL)) {
 							int frame = 0;
-							if (state_ == 1 || state_ == 2
-									|| state_ == 4) {
+							if (state_ == STATE_BUILD || state_ == STATE_DECONSTRUCTION
+									|| state_ == STATE_REPLACE) {
 								// In state 4 with no replacement model, frame stays 0.
-								if (state_ == 4 && replaceModel_ == null) {
+								if (state_ == STATE_REPLACE && replaceModel_ == null) {
 									// 差し替え
 								} else if (curChip == null) {
 									frame = 1;
-								} else if (state_ == 1 || state_ == 4) {
+								} else if (state_ == STATE_BUILD || state_ == STATE_REPLACE) {
 									// When state_ is 1 the replacement model is not consulted, so
 									// replaceModel_ may be null there.
-									if (state_ == 1 || replaceModel_ is ChipModel) {
+									if (state_ == STATE_BUILD || replaceModel_ is ChipModel) {
 										ChipModel model = apdat_.chipModelList_[
-											state_ == 4 ? replaceModel_.id_ : buildNo_];
+											state_ == STATE_REPLACE ? replaceModel_.id_ : buildNo_];
 										// For type 6, the cursor is valid only on one of the
 										// listed entrance positions.
 										if (model.type_ == 6) {
@@ -488,11 +488,11 @@ namespace form {
 											frame = 1;
 										}
 									}
-								} else if (state_ == 2
+								} else if (state_ == STATE_DECONSTRUCTION
 										&& !curChip.IsDestruct(false)) {
 									frame = 1;
 								}
-							} else if (state_ == 7) {
+							} else if (state_ == STATE_SET_LIFT) {
 								if (curChip == null) {
 									frame = 1;
 								} else if (editLift_.node_.Count <= 0) {
@@ -540,7 +540,7 @@ namespace form {
 			DrawBuildEffect(g, map, curChip, ofsX, ofsY);
 
 			// リフトを編集
-			if (state_ == 7) {
+			if (state_ == STATE_SET_LIFT) {
 				List<LiftSet> liftSetList = null;
 				bool reverse = false;
 				// With no nodes yet, candidate links go to the get-off nodes of other lifts, so
@@ -717,9 +717,9 @@ namespace form {
 				if (chip.building_ != null) {
 					model = chip.building_.GetModel();
 				}
-			} else if (state_ == 1 && buildNo_ != -1) {
+			} else if (state_ == STATE_BUILD && buildNo_ != -1) {
 				model = apdat_.chipModelList_[buildNo_];
-			} else if (state_ == 4 && replaceModel_ != null) {
+			} else if (state_ == STATE_REPLACE && replaceModel_ != null) {
 				model = apdat_.chipModelList_[replaceModel_.id_];
 			}
 

@@ -70,9 +70,9 @@ namespace form
 			if (buildPush_ != null) by += BUILD_PUSH[buildPush_[0]];
 			// State 1 places a new model and state 4 replaces one with replaceModel_. State 3
 			// draws a structure replacement and state 7 edits a lift.
-			if ((state_ == 1 && buildNo_ != -1) ||
-			    (state_ == 4 && replaceModel_ != null)) {
-				ChipModel chipModel = MyFormBase.apdat_.chipModelList_[(state_ == 1)? buildNo_ : replaceModel_.id_];
+			if ((state_ == STATE_BUILD && buildNo_ != -1) ||
+			    (state_ == STATE_REPLACE && replaceModel_ != null)) {
+				ChipModel chipModel = MyFormBase.apdat_.chipModelList_[(state_ == STATE_BUILD)? buildNo_ : replaceModel_.id_];
 				// A non-empty BuildArea result draws the preview at alpha 128. The alpha is
 				// cleared right after the model so the wait info is not dimmed.
 				bool fAlpha = (0 < map.BuildArea(chipModel, curChip.ax_, curChip.ay_, buildRotate_).Count);
@@ -99,7 +99,7 @@ namespace form
 				}
 					
 				//詰みキャラ Draw
-				if (state_ == 1) {
+				if (state_ == STATE_BUILD) {
 					int waitNum = 0;
 					if (chipModel.type_ == 7 && chipModel.buildHotelType_ == 5) {
 						//ビジネス宿プレビューは、部屋積みを表示
@@ -112,11 +112,11 @@ namespace form
 						MyFormBase.apdat_.player_.DrawWaitInfo(g, waitNum, bx + 5, by - 16);
 					}
 				}
-			} else if (state_ == 3) {
+			} else if (state_ == STATE_CANCEL) {
 				//Struct Replace
 				ChipModel chipModel = MyFormBase.apdat_.chipModelList_[buildNo_];
 				chipModel.Draw(g, bx, by, buildRotate_);
-			} else if (state_ == 7) {
+			} else if (state_ == STATE_SET_LIFT) {
 				//エスカレーター編集.
 				if (editLift_.node_.Count <= 0) {
 					// With no nodes yet, the preview shows the starting landing. When

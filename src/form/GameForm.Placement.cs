@@ -51,7 +51,7 @@ public partial class GameForm : MapFormBase
 
         if (0 < esArea.Count)
         {
-            this.ChangeState(6);
+            this.ChangeState(STATE_DEVELOP);
             this.developArea_ = esArea;
 
             //開拓地以外の時は開拓する場所までカメラを移動する。

@@ -39,7 +39,7 @@ public partial class GameForm : MapFormBase
 		if (frameCount == 0)
 		{
 			MyFormBase.apdat_.eventList_[0].ExeEvent(-99, 0, string.Empty);
-			if (this.state_ != 11)
+			if (this.state_ != STATE_CAPTURE)
 			{
 				MyFormBase.apdat_.UpdataPopup(true);
 			}
@@ -423,7 +423,7 @@ public partial class GameForm : MapFormBase
 				}
 			}
 		}
-		else if (this.state_ == 1 || this.state_ == 3 || this.state_ == 2 || this.state_ == 4 || this.state_ == 6 || this.state_ == 7 || this.state_ == 10)
+		else if (this.state_ == STATE_BUILD || this.state_ == STATE_CANCEL || this.state_ == STATE_DECONSTRUCTION || this.state_ == STATE_REPLACE || this.state_ == STATE_DEVELOP || this.state_ == STATE_SET_LIFT || this.state_ == STATE_DEVELOP_RESERVE)
 		{
 			this.ProcessBuild();
 		}
@@ -431,7 +431,7 @@ public partial class GameForm : MapFormBase
 		{
 			this.MoveCursor();
 		}
-		else if (this.state_ == 11)
+		else if (this.state_ == STATE_CAPTURE)
 		{
 			this.ProCapture();
 		}
@@ -536,7 +536,7 @@ public partial class GameForm : MapFormBase
 		MapFormBase.VIEW_W = MyFormBase.view_.GetGameWidth() - MapFormBase.VIEW_X;
 		MapFormBase.VIEW_H = MyFormBase.view_.GetGameHeight() - MapFormBase.VIEW_Y;
 		this.UpdateOffscreenTopBar(g, false);
-		if (MyFormBase.apdat_.IsTopForm(this) && (this.IsMainState() || this.state_ == 6 || this.IsBuildState() || this.state_ == 10 || this.state_ == 11))
+		if (MyFormBase.apdat_.IsTopForm(this) && (this.IsMainState() || this.state_ == STATE_DEVELOP || this.IsBuildState() || this.state_ == STATE_DEVELOP_RESERVE || this.state_ == STATE_CAPTURE))
 		{
 			// On the first touch the drag area covers a 2000x2000 region starting at -1000,-1000.
 			// After that, drags are limited to the view below the top bar.
@@ -579,7 +579,7 @@ public partial class GameForm : MapFormBase
 			MapChip mapChip = (MapChip)this.GetCursorChip();
 			int popupOffsetY = 0;
 			int bannerOffsetY = 0;
-			if (this.state_ != 11)
+			if (this.state_ != STATE_CAPTURE)
 			{
 				MyFormBase.apdat_.DrawPopup(g, 0, MyFormBase.view_.GetGameHeight() - popupOffsetY - 28, true);
 			}
@@ -787,7 +787,7 @@ public partial class GameForm : MapFormBase
 			{
 				MyFormBase.apdat_.resCom_.DrawSeb(g, weatherX, weatherY, 71, MyFormBase.apdat_.player_.weather_);
 			}
-			if (this.state_ == 11 && !this.captured_)
+			if (this.state_ == STATE_CAPTURE && !this.captured_)
 			{
 				int[] sprite = MyFormBase.apdat_.resWindow_.seb[15].GetSprite(0, 0);
 				int buttonWidth = sprite[4];
