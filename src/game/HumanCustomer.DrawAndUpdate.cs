@@ -118,7 +118,7 @@ namespace game
 			int sy = dp[1] + (int)ofY;
 
 			int[] script = GetFirstScript();
-			if (script != null && script[0] == 119)
+			if (script != null && script[0] == SCR_ADD_INTEREST)
 			{
 				Customer customer = GetModel();
 
@@ -140,7 +140,7 @@ namespace game
 				}
 				Lib.DrawCommaNum(g, num, sx + 30, y, 4, 0, 1);
 			}
-			else if (script != null && script[0] == 120)
+			else if (script != null && script[0] == SCR_GET_EXP)
 			{
 				int w = 52;
 				int x = sx - w / 2;
@@ -159,7 +159,7 @@ namespace game
 				}
 				Lib.DrawCommaNum(g, num, x + w, y - 2, 4, 0, 1);
 			}
-			else if (script != null && (script[0] == 129 && script[1] == 1))
+			else if (script != null && (script[0] == SCR_LETS_HIKING && script[1] == 1))
 			{
 				if (script[4] == 1)
 				{
@@ -524,7 +524,7 @@ namespace game
 			if (apdat_.IsWinter() && wearEquip_ == 0)
 			{
 				int firstScr = GetFirstScriptID();
-				if (firstScr == 104 && apdat_.IsWinter())
+				if (firstScr == SCR_SKI_TRICK && apdat_.IsWinter())
 				{
 					// Cold damage grows with elevation, scaled up by weather: snow x1.25, blizzard
 					// x1.5, heavy blizzard x2.5. Example: elevation 40 in a blizzard becomes 60.
@@ -622,7 +622,7 @@ namespace game
 
 				// Scripts 104 and 126 keep the skier from being moved by ski physics; speeds below
 				// 0.1 are treated as stopped.
-				if ((firstScr != 104) && (firstScr != 126) && (0.1f <= skiSpeed_))
+				if ((firstScr != SCR_SKI_TRICK) && (firstScr != SCR_BREAK) && (0.1f <= skiSpeed_))
 				{
 					float moveSpeed = skiSpeed_;
 
@@ -769,7 +769,7 @@ namespace game
 
 		public override bool FocusLock()
 		{
-			return base.FocusLock() || liftState_ == 3;
+			return base.FocusLock() || liftState_ == LIFT_STATE_RIDE;
 		}
 
 		public kairo.unity.ui.ResourceManager GetResource()
@@ -792,7 +792,7 @@ namespace game
 		public override void Control(int index)
 		{
 			//リフト中イベント後.
-			if (GetFirstScriptID() == 100)
+			if (GetFirstScriptID() == SCR_LIFTS_QUEUE)
 			{
 				wearEquip_ = 0;
 			}
@@ -804,12 +804,12 @@ namespace game
 			}
 
 			//リフト利用中処理.
-			if (liftState_ != 0)
+			if (liftState_ != LIFT_STATE_NONE)
 			{
 				// A guest on a lift that can no longer be operated is sent home.
 				if (GetQueueLifts() == null)//操作できないリフトの場合.
 				{
-					ForceGoHome(0);
+					ForceGoHome(GO_HOME_TYPE_NORMAL);
 				}
 				return;
 			}
@@ -1198,7 +1198,7 @@ namespace game
 
 			float speed = (float)0.1f;
 			int firstScr = GetFirstScriptID();
-			if (firstScr != 0)
+			if (firstScr != SCR_MOVE)
 			{
 				return (float)0.0f;
 			}

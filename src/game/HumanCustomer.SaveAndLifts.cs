@@ -270,7 +270,7 @@ public partial class HumanCustomer : HumanBase
         goods_ = null;
         food_ = null;
         hide_ = 1;
-        ChangeState(0);
+        ChangeState(STATE_NORMAL);
         // Bit 4 removes worn equipment, bit 8 stores belongings in the locker; both may be set
         // together.
         int takeoffWearFlag = 0;
@@ -360,7 +360,7 @@ public partial class HumanCustomer : HumanBase
 
         // Queue index -1 means not yet in a queue; state 1 marks heading to the lift.
         liftQueueIndex_ = -1;
-        liftState_ = 1;
+        liftState_ = LIFT_STATE_QUEUE;
         // 乗る予定のリフトに行く
         MapChip[][] areaChips = liftSet.parent_.building_.areaChips_;
         MapChip targetMc = null;
@@ -488,7 +488,7 @@ public partial class HumanCustomer : HumanBase
         // Goes home when the lift just ridden can no longer be found.
         if (liftSet == null)
         {
-            ForceGoHome(0);
+            ForceGoHome(GO_HOME_TYPE_NORMAL);
             return;
         }
         //リフトが終点か始点かおかしい時があるので
@@ -519,7 +519,7 @@ public partial class HumanCustomer : HumanBase
                     pos = new int[] { cent[0], cent[1], ((Lib.Random(101) < 50) ? 2 : 1) };
                 }
                 if (pos != null) AddCommandSchoolMeeting(pos);
-                else ForceGoHome(0);
+                else ForceGoHome(GO_HOME_TYPE_NORMAL);
             }
             return;
         }
@@ -541,7 +541,7 @@ public partial class HumanCustomer : HumanBase
             }
             else
             {
-                ForceGoHome(0);
+                ForceGoHome(GO_HOME_TYPE_NORMAL);
             }
         }
     }

@@ -52,13 +52,13 @@ internal override bool Script( int thisIndex )
 		int scriptID = script[ 0 ];
 		switch( scriptID ) {
 		//リフトに並ぶ
-		case 100 :
+		case SCR_LIFTS_QUEUE :
 		{
 			// A missing queue lift sends the guest home, because every later step needs a queue
 			// position.
 			LiftSet queueLifts = this.GetQueueLifts();
 			if( queueLifts == null ) {
-				this.ForceGoHome( 0 );
+				this.ForceGoHome( GO_HOME_TYPE_NORMAL );
 				return true;
 			}
 			// script[1] is the phase: 0 picks a queue slot and starts moving, 1 waits for the
@@ -70,7 +70,7 @@ internal override bool Script( int thisIndex )
 				// (no room in the line), and then the guest leaves.
 				int[] pos = this.GetLiftsQueuePosition( this.liftQueueIndex_ );
 				if( pos == null ) {
-					this.ForceGoHome( 0 );
+					this.ForceGoHome( GO_HOME_TYPE_NORMAL );
 					return true;
 				}
 
@@ -100,13 +100,13 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//リフト状態変更
-		case 101 :
+		case SCR_LIFT_STATE :
 			// Only records the lift state from the command, then continues immediately.
 			this.liftState_ = script[ 1 ];
 			this.script_.RemoveElementAt( 0 );
 			continue;
 		//滑走開始
-		case 102 :
+		case SCR_GET_OFF_LIFT :
 		{
 			// A negative script[2] marks the up direction. It also flips and doubles the Bezier
 			// control point below and picks a faster get-off animation.
@@ -225,13 +225,13 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//滑走トリック
-		case 103 :
+		case SCR_SKI_START :
 			// Passes the current ski angle along with the trick parameter and finishes at once.
 			AddCommandSkiTrick( this.skiAngle_, script[ 2 ] );
 			script_.RemoveElementAt( 0 );
 			continue;
 		//滑走
-		case 104 :
+		case SCR_SKI_TRICK :
 		{
 			// script[6] indexes the trick list and must be in range. script[] is also used as a
 			// wide scratch area: 9/10 fall pose and angle, 11 falls, 12..14 and 25 experience,
@@ -941,7 +941,7 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//スキー準備
-		case 106 :
+		case SCR_PLAY_SKI_PREPARATION :
 		{
 			// Only missing items are queued: ticket, rental and locker, in that order, ahead of
 			// heading for the lifts.
@@ -969,12 +969,12 @@ internal override bool Script( int thisIndex )
 			continue;
 		}
 		//ビルドに移動
-		case 107 :
+		case SCR_GO_SKI_PREPARATION_BUILD :
 		{
 			// script[2] is the room type. With none built, the guest leaves.
 			List<Building> list = map_.GetRoomBuild( script[ 2 ] );
 			if( list.Count <= 0 ) {
-				this.ForceGoHome( 0 );
+				this.ForceGoHome( GO_HOME_TYPE_NORMAL );
 				return true;
 			}
 
@@ -990,7 +990,7 @@ internal override bool Script( int thisIndex )
 							locker = build.parent_;
 						}
 						else {
-							this.ForceGoHome( 0 );
+							this.ForceGoHome( GO_HOME_TYPE_NORMAL );
 							return true;
 						}
 					}
@@ -1007,7 +1007,7 @@ internal override bool Script( int thisIndex )
 			continue;
 		}
 		//ビルドの待ち列に並ぶ
-		case 108 :
+		case SCR_VISIT_BUILD_QUEUE :
 		{
 			//入っていいか確認
 			MapChip chip = GetVisitBuildChip();
@@ -1037,7 +1037,7 @@ internal override bool Script( int thisIndex )
 				}
 				if( CONGESTION_COUNT < script[ 2 ] ) {
 					this.SetFukidashi( 121, 20 );
-					this.ForceGoHome( 1 );
+					this.ForceGoHome( GO_HOME_TYPE_CONGESTION );
 					return true;
 				}
 				//移動
@@ -1087,7 +1087,7 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//店の中に入る
-		case 109 :
+		case SCR_VISIT_BUILD :
 		{
 			MapChip chip = GetVisitBuildChip();
 			if( chip == null ) {
@@ -1200,7 +1200,7 @@ internal override bool Script( int thisIndex )
 									}
 									if( CONGESTION_COUNT < script[ 6 ] ) {
 										this.SetFukidashi( 121, 20 );
-										this.ForceGoHome( 1 );
+										this.ForceGoHome( GO_HOME_TYPE_CONGESTION );
 										return true;
 									}
 
@@ -1299,7 +1299,7 @@ internal override bool Script( int thisIndex )
 									}
 									if( CONGESTION_COUNT < script[ 6 ] ) {
 										this.SetFukidashi( 121, 20 );
-										this.ForceGoHome( 1 );
+										this.ForceGoHome( GO_HOME_TYPE_CONGESTION );
 										return true;
 									}
 									if( ScriptObjectBase.apdat_.player_.LockerNoVacancy() ) {
@@ -1476,7 +1476,7 @@ internal override bool Script( int thisIndex )
 								// A negative rental price means the gear could not be rented, so
 								// the guest leaves and the clerk is reset.
 								if( price < 0 ) {
-									ForceGoHome( 0 );
+									ForceGoHome( GO_HOME_TYPE_NORMAL );
 									clerk.seb_ = 0;
 									clerk.frame_ = 0;
 									return true;
@@ -2627,11 +2627,11 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//部屋に戻る
-		case 110 :
+		case SCR_CHECK_IN :
 		{
 			MapChip chip = GetRoomChip();
 			if( chip == null ) {
-				this.ForceGoHome( 0 );
+				this.ForceGoHome( GO_HOME_TYPE_NORMAL );
 				return true;
 			}
 
@@ -2792,11 +2792,11 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//休憩所に向かう
-		case 113 :
+		case SCR_GO_LOBBY :
 		{
 			List< Building > build = map_.GetRoomBuild( 0 );
 			if( build.Count <= 0 ) {
-				this.ForceGoHome( 0 );
+				this.ForceGoHome( GO_HOME_TYPE_NORMAL );
 				return true;
 			}
 
@@ -2806,7 +2806,7 @@ internal override bool Script( int thisIndex )
 			continue;
 		}
 		//サブスクリプトの実行
-		case 114 :
+		case SCR_SUB_SCRIPT :
 		{
 			int ret = this.SubScript();
 			if( ret == 2 ) {
@@ -2820,7 +2820,7 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//スキー準備施設に向かう
-		case 115 :
+		case SCR_TAKE_OFF_WEAR :
 		{
 			if( wearEquip_ == 0 || kairo.unity.util.BitUtil.Check( script[ 2 ], 8 ) ) {
 				MapChip chip = this.GetUnderChip();
@@ -2836,7 +2836,7 @@ internal override bool Script( int thisIndex )
 			continue;
 		}
 		//施設の前まで移動する
-		case 116 :
+		case SCR_GO_BUILD :
 		{
 			int ax = script[ 1 ];
 			int ay = script[ 2 ];
@@ -2913,12 +2913,12 @@ internal override bool Script( int thisIndex )
 			continue;
 		}
 		//リフトに乗る
-		case 117 :
+		case SCR_LIFT_RIDE :
 		{
 			LiftSet queueLifts = this.GetQueueLifts();
 			if( queueLifts == null ) {
 				this.liftRideSpeed_ = false;
-				this.ForceGoHome( 0 );
+				this.ForceGoHome( GO_HOME_TYPE_NORMAL );
 				return true;
 			}
 
@@ -2940,7 +2940,7 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//来場登録
-		case 118 :
+		case SCR_VISITING :
 		{
 			// Season guests are counted only during ski season. The three player counters increase
 			// on every arrival.
@@ -2963,7 +2963,7 @@ internal override bool Script( int thisIndex )
 			continue;
 		}
 		//満足度・興味の変化
-		case 119 :
+		case SCR_ADD_INTEREST :
 		{
 			var cus = GetModel();
 			if( script[ 1 ] != -1 ) {
@@ -3032,7 +3032,7 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//スキー経験アップ
-		case 120 :
+		case SCR_GET_EXP :
 		{
 			var cus = GetModel();
 			if( ext.util.Lib.CheckLength( script, 5 ) && 0 <= script[ 5 ] ) {
@@ -3073,9 +3073,9 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//滑走に向かう
-		case 121 :
+		case SCR_SKI_END :
 		{
-			ChangeState( 0 );
+			ChangeState( STATE_NORMAL );
 			// School pupils walk to the instructor's spot. Other guests ski if allowed, or go
 			// change clothes.
 			if( school_ != null ) {
@@ -3109,7 +3109,7 @@ internal override bool Script( int thisIndex )
 			continue;
 		}
 		//集合
-		case 122 :
+		case SCR_INSTRUCTOR_WAIT :
 		{
 			// A command with no counter disbands the school group and clears every pupil.
 			if( ext.util.Lib.CheckLength( script, 1 ) == false ) {
@@ -3139,7 +3139,7 @@ internal override bool Script( int thisIndex )
 				if( fs != null &&
 					fs[ 0 ] == SCR_SCHOOL_WAIT ) {
 					human.ClearVisitBuild();
-					human.ForceGoHome( 0 );
+					human.ForceGoHome( GO_HOME_TYPE_NORMAL );
 					continue;
 				}
 
@@ -3208,7 +3208,7 @@ internal override bool Script( int thisIndex )
 			continue;
 		}
 		//服を着替える
-		case 123 :
+		case SCR_EQUIP_DRESS :
 		{
 			script[ 1 ] ++;
 			if( script[ 1 ] % 2 == 0 ) {
@@ -3223,7 +3223,7 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//全員で滑走開始
-		case 124 :
+		case SCR_SCHOOL_MEETING :
 		{
 			if( script[ 1 ] == 0 ) {
 				script[ 1 ] = 1;
@@ -3265,11 +3265,11 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//スクールの集合
-		case 125 :
+		case SCR_SCHOOL_WAIT :
 		{
 			var instructer = this.GetInstructor();
 			if( instructer == null ) { 
-				this.ForceGoHome( 0 );
+				this.ForceGoHome( GO_HOME_TYPE_NORMAL );
 				return true;
 			}
 
@@ -3287,7 +3287,7 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//休憩地点で休む
-		case 126 :
+		case SCR_BREAK :
 		{
 			if( script[ 1 ] == 0 ) {
 				int[] talks = { 50, 51 };
@@ -3403,7 +3403,7 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//登山装備
-		case 127 :
+		case SCR_HIKING_PREPARATION :
 		{
 			int param = 0;
 			// A guest with a rucksack stores it first; the hiking wait is queued after that.
@@ -3411,7 +3411,7 @@ internal override bool Script( int thisIndex )
 				//リュックをロッカーに置きに行く
 				var rooms = map_.GetRoomBuild( 3 );
 				if( rooms.Count <= 0 ) {
-					ForceGoHome( 0 );
+					ForceGoHome( GO_HOME_TYPE_NORMAL );
 					return true;
 				}
 
@@ -3432,7 +3432,7 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//登山先の決定
-		case 128 :
+		case SCR_GO_HIKING_WAIT :
 		{
 			ClearHiking();
 
@@ -3465,7 +3465,7 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//登山素材ゲット
-		case 129 :
+		case SCR_LETS_HIKING :
 		{
 			if( script[ 1 ] == 0 ) {
 				//素材情報取得
@@ -3550,7 +3550,7 @@ internal override bool Script( int thisIndex )
 			break;
 		}
 		//素材獲得完了
-		case 130 :
+		case SCR_GET_CUSTOMER_HARVEST :
 		{
 			if( this.hikingGetHarvest_ != null ) {
 				for( int i = 0; i < this.hikingGetHarvest_.Count; i++ ) {
@@ -3564,7 +3564,7 @@ internal override bool Script( int thisIndex )
 			continue;
 		}
 		//リュックをおろす
-		case 131 :
+		case SCR_EQUIP_RUCK :
 		{
 			script[ 1 ]++;
 			if( script[ 1 ] % 2 == 0 ) {

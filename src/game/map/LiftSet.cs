@@ -879,7 +879,7 @@ namespace game.map
 					if (root[3] == Lift.TIMING_RIDE) {
 						for (int i = 0; i < humans_.Count; i++) {
 							HumanCustomer human = humans_[i];
-							if (human.liftState_ != 2) {
+							if (human.liftState_ != HumanCustomer.LIFT_STATE_RIDE_WAIT) {
 								return false;
 							}
 						}
@@ -920,7 +920,7 @@ namespace game.map
 					drawY_ = (int)y_ + model.height_ * 2 / 3;
 					for (int i = 0; i < humans_.Count; i++) {
 						HumanCustomer human = humans_[i];
-						if (human.liftState_ == 3) {
+						if (human.liftState_ == HumanCustomer.LIFT_STATE_RIDE) {
 							// Seated riders (state 3) move with the cabin.
 							human.x_ += vx_;
 							human.y_ += vy_;
@@ -970,14 +970,14 @@ namespace game.map
 						HumanCustomer human = humans_[i];
 						// A false return holds the cabin at this point until every boarding
 						// customer has arrived.
-						if (human.liftState_ != 2) {
+						if (human.liftState_ != HumanCustomer.LIFT_STATE_RIDE_WAIT) {
 							return false;
 						}
 					}
 					for (int i = 0; i < humans_.Count; i++) {
 						HumanCustomer human = humans_[i];
 						human.hide_ = 0;
-						human.liftState_ = 3;
+						human.liftState_ = HumanCustomer.LIFT_STATE_RIDE;
 						human.SetPosition(GetRidePos(i), human.dir_);
 					}
 					
@@ -1007,7 +1007,7 @@ namespace game.map
 					if (human.liftAx_ != pack.liftAx_) continue;
 					if (human.liftAy_ != pack.liftAy_) continue;
 					if (human.liftID_ != pack.liftID_) continue;
-					if (human.GetFirstScriptID() != 100) continue;
+					if (human.GetFirstScriptID() != HumanCustomer.SCR_LIFTS_QUEUE) continue;
 					if (human.liftQueueIndex_ == -1) continue;
 					set.Add(human);
 				}
@@ -1066,7 +1066,7 @@ namespace game.map
 				for (int i = 0; i < apdat_.humans_[0].Size(); i++) {
 					HumanCustomer human = (HumanCustomer)apdat_.humans_[0].ElementAt(i);
 					if (human.GetQueueLifts() != parent_) continue;
-					if (human.GetFirstScriptID() != 100) continue;
+					if (human.GetFirstScriptID() != HumanCustomer.SCR_LIFTS_QUEUE) continue;
 					int[] script = human.GetFirstScript();
 					if (script[1] == 2) {
 						ret.Add(human);
@@ -1206,7 +1206,7 @@ namespace game.map
 						if (obj[1] == -9 && model.type_ == 0) {
 							if (obj[2] < humans_.Count) {
 								HumanCustomer human = humans_[obj[2]];
-								if (human.liftState_ == 3) {
+								if (human.liftState_ == HumanCustomer.LIFT_STATE_RIDE) {
 									int nextIndex = (index_ + 1) % parent_.liftRoot_.Count;
 									int[] nextRoot = parent_.liftRoot_[nextIndex];
 									
