@@ -729,7 +729,7 @@ namespace form {
 					return;
 				}
 
-				bool etenas = model.type_ == 7 && model.buildHotelType_ == 10;
+				bool etenas = model.type_ == ChipModel.TYPE_HOTEL_BUILD && model.buildHotelType_ == ChipModel.HOTEL_ESTE;
 				// Odd rotations swap width and height; the footprint ends at the cursor chip or,
 				// in state 0, at the building's chip.
 				int height = (buildRotate_ % 2 == 0 ? model.height_ : model.width_);

@@ -101,10 +101,10 @@ namespace form
 				//詰みキャラ Draw
 				if (state_ == STATE_BUILD) {
 					int waitNum = 0;
-					if (chipModel.type_ == 7 && chipModel.buildHotelType_ == 5) {
+					if (chipModel.type_ == ChipModel.TYPE_HOTEL_BUILD && chipModel.buildHotelType_ == ChipModel.HOTEL_ROOM) {
 						//ビジネス宿プレビューは、部屋積みを表示
 						waitNum = MyFormBase.apdat_.player_.GetRoomWaitNum();
-					} else if (chipModel.type_ == 7 && chipModel.buildHotelType_ == 3) {
+					} else if (chipModel.type_ == ChipModel.TYPE_HOTEL_BUILD && chipModel.buildHotelType_ == ChipModel.HOTEL_LOCKER) {
 						//ビジネス宿プレビューは、ロッカー積みを表示
 						waitNum = MyFormBase.apdat_.player_.GetLockerWaitNum();
 					}
@@ -409,9 +409,9 @@ namespace form
 					if (mapchip.building_ != null) {
 						ChipModel model = mapchip.building_.GetModel();
 						if (mapchip.building_ is Building) {
-							if (model.type_ == 7) {
+							if (model.type_ == ChipModel.TYPE_HOTEL_BUILD) {
 								seb = 3;		//壁
-							} else if (model.type_ == 8) {
+							} else if (model.type_ == ChipModel.TYPE_PISTE_BUILD) {
 								seb = 6;		//小物.
 							}
 						} else if (mapchip.building_ is LiftSet.Node) {
@@ -467,7 +467,7 @@ namespace form
 					// it once.
 					if (mapchip != null && mapchip.building_ != null && mapchip.building_ is Building && mapchip.IsBuildParent()) {
 						ChipModel model = mapchip.building_.GetModel();
-						if (model.type_ == 8 && model.buildPisteType_ == 8) {
+						if (model.type_ == ChipModel.TYPE_PISTE_BUILD && model.buildPisteType_ == 8) {
 							MyFormBase.apdat_.resMiniMap_.DrawSeb(g, x, y, 0, 7);	//窓ガラス.
 						}
 					}

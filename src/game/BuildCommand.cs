@@ -165,7 +165,7 @@ namespace game {
 				}
 			} else if (obj is ChipModel) {
 				ChipModel chipModel = (ChipModel)obj;
-				if (chipModel.type_ == 8 && chipModel.pisteLight_ == 0) {
+				if (chipModel.type_ == ChipModel.TYPE_PISTE_BUILD && chipModel.pisteLight_ == 0) {
 					command_.Add(new Command(TYPE_MODE_CHANGE, command_.Count, () => {
 						parent_.buildLightColor_ = (parent_.buildLightColor_ + 1) % game.map.Building.LAMP_COLOR.Length;
 					}));
@@ -223,7 +223,7 @@ namespace game {
 						}));
 						return true;
 					}
-					if (model.type_ == 7) {
+					if (model.type_ == ChipModel.TYPE_HOTEL_BUILD) {
 						int eventId = -1;
 						int charaType = -99;
 						int charaId = -1;
@@ -231,7 +231,7 @@ namespace game {
 							eventId = 15;
 						} else if (model.buildHotelType_ == 2) {
 							eventId = 16;
-						} else if (model.buildHotelType_ == 15) {
+						} else if (model.buildHotelType_ == ChipModel.HOTEL_SHOP) {
 							eventId = 17;
 						} else if (model.buildHotelType_ == ChipModel.HOTEL_RESTAURANT) {
 							eventId = 18;
@@ -248,7 +248,7 @@ namespace game {
 							apdat_.frmGame_.AddCommandEvent(eventId, charaType, charaId, model.name_);
 						}
 					}
-					if (model.type_ == 7) {
+					if (model.type_ == ChipModel.TYPE_HOTEL_BUILD) {
 						if (model.buildHotelType_ == ChipModel.HOTEL_FRONT) {
 							AddBuildInfo(Language.LT("全体来客数"), UNIT_NINN, () => {
 								return apdat_.player_.count_[1];
@@ -280,12 +280,12 @@ namespace game {
 							});
 						}
 					}
-					if (model.type_ == 8 && model.pisteLight_ == 0) {
+					if (model.type_ == ChipModel.TYPE_PISTE_BUILD && model.pisteLight_ == 0) {
 						AddCommand(TYPE_MODE_CHANGE, new Command.Func(() => {
 							build.lampColor_ = (build.lampColor_ + 1) % game.map.Building.LAMP_COLOR.Length;
 						}));
 					}
-					if (model.type_ == 7 && model.buildHotelType_ == 4) {
+					if (model.type_ == ChipModel.TYPE_HOTEL_BUILD && model.buildHotelType_ == 4) {
 						AddCommand(TYPE_TUNE, new Command.Func(() => {
 							parent_.Push(new SubForm(41));
 						}));
@@ -412,7 +412,7 @@ namespace game {
 		}
 
 		private void AddBuildCommand(ChipModel model) {
-			if (model.type_ == 8 && model.pisteLight_ == 0) {
+			if (model.type_ == ChipModel.TYPE_PISTE_BUILD && model.pisteLight_ == 0) {
 				AddCommand(TYPE_MODE_CHANGE, new Command.Func(() => {
 					parent_.buildLightColor_ = (parent_.buildLightColor_ + 1) % game.map.Building.LAMP_COLOR.Length;
 				}));
@@ -694,7 +694,7 @@ namespace game {
 				return;
 			}
 			ChipModel model = ((game.map.Building)chip.building_).GetModel();
-			if (model.type_ != 7) {
+			if (model.type_ != ChipModel.TYPE_HOTEL_BUILD) {
 				return;
 			}
 			if (buildInfo_.Count == 0) {

@@ -598,7 +598,7 @@ namespace game
 				{
 					ClearScript();
 					AddCommandGetCustomerHarvest();
-					AddCommandGoSkiPreparationBuild(3, LOCKER_RUCK_OUT);
+					AddCommandGoSkiPreparationBuild(ChipModel.HOTEL_LOCKER, LOCKER_RUCK_OUT);
 				}
 			}
 
@@ -829,7 +829,7 @@ namespace game
 
 		private bool IsFewMoney()
 		{
-			return ( money_ <= 1000 && !( map_.hotelBuildTypes_[8].Count > 0 ) );
+			return ( money_ <= 1000 && !( map_.hotelBuildTypes_[ChipModel.HOTEL_ARCADE].Count > 0 ) );
 		}
 
 		private void SelectBuild()
@@ -850,7 +850,7 @@ namespace game
 			if (equipRuck_ == 0)
 			{
 				//滑走準備に向かう.
-				AddCommandGoSkiPreparationBuild(3, 32);
+				AddCommandGoSkiPreparationBuild(ChipModel.HOTEL_LOCKER, LOCKER_RUCK_OUT);
 				return;
 			}
 			//リュックを背負っている場合
@@ -872,7 +872,7 @@ namespace game
             //→ゲレンデでさぼることだけして終わるが、一つだけ安いお店は認知できる.
             if (money_ <= 1000 && playSkiInterest_)
             {
-                System.Collections.Generic.List<game.map.Building> build_list = map_.hotelBuildTypes_[8];
+                System.Collections.Generic.List<game.map.Building> build_list = map_.hotelBuildTypes_[ChipModel.HOTEL_ARCADE];
                 if (0 < build_list.Count)
                 {
                     Building build = ext.util.Lib.Random(build_list);
@@ -1213,7 +1213,7 @@ namespace game
 				data.ChipModel model = chip.building_.GetModel();
 				// Only lodgings slow the guest down; every other building lets them pass at full
 				// speed.
-				if (model.type_ != 7)//宿以外なら減速しなくていい...
+				if (model.type_ != ChipModel.TYPE_HOTEL_BUILD)//宿以外なら減速しなくていい...
 				{
 					return (float)0.0f;
 				}

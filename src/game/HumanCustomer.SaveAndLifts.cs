@@ -274,9 +274,9 @@ public partial class HumanCustomer : HumanBase
         // Bit 4 removes worn equipment, bit 8 stores belongings in the locker; both may be set
         // together.
         int takeoffWearFlag = 0;
-        if (wearEquip_ == 0) takeoffWearFlag |= 4;//服を脱がす
+        if (wearEquip_ == 0) takeoffWearFlag |= LOCKER_TAKE_OFF;//服を脱がす
         // Only for non-lodging guests without a bag and with a locker available.
-        if (!lodging_ && bag_ == -1 && GetLockerChip() != null) takeoffWearFlag |= 8;//ロッカーに預ける
+        if (!lodging_ && bag_ == -1 && GetLockerChip() != null) takeoffWearFlag |= LOCKER_BAG_OUT;//ロッカーに預ける
         if (takeoffWearFlag != 0)
         {
             AddCommandTakeOffWear(takeoffWearFlag);

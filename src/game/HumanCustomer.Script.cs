@@ -85,15 +85,15 @@ internal override bool Script( int thisIndex )
 				int ret = this.SubScript();
 				// SubScript returns 2 when the move is done, 1 to move on to the next command this
 				// frame, and 0 to wait.
-				if( ret == 2 ) {	//移動完了
+				if( ret == SUB_SCRIPT_END ) {	//移動完了
 					script[ 1 ] = 2;
 				}
 				else
-				if( ret == 1 ) {
+				if( ret == SUB_SCRIPT_CONTINUE ) {
 					continue;	//次のスクリプトへ
 				}
 				else
-				if( ret == 0 ) {	//スクリプト終了
+				if( ret == SUB_SCRIPT_RETURN ) {	//スクリプト終了
 					return true;	//スクリプト終了待機
 				}
 			}
@@ -216,7 +216,7 @@ internal override bool Script( int thisIndex )
 					if( this.frame_ <= 1 ) {
 						this.skiAngle_ = 225;
 					}
-					this.ChangeState( 1 );	//スキー開始
+					this.ChangeState( STATE_PLAY_SKI );	//スキー開始
 					this.AddCommandSkiStart( this.GetTrickID() );
 					this.script_.RemoveElementAt( 0 );
 					continue;
@@ -335,7 +335,7 @@ internal override bool Script( int thisIndex )
 						else
 						if( under.building_ is Building ) {
 							var build = under.building_.GetModel();
-							if( build.type_ == 8 ) {
+							if( build.type_ == ChipModel.TYPE_PISTE_BUILD ) {
 								if( build.buildPisteType_ == 4 ) {	//レール処理
 									isRail = true;
 								}
@@ -401,7 +401,7 @@ internal override bool Script( int thisIndex )
 						// Bump terrain: script[16] is the index of the current bump point, and
 						// script[17] is its phase. 0 finds the next point, 1 builds the hop path,
 						// 2 follows it.
-						if( jump.buildPisteType_ == 3 ) { //ポコ地形
+						if( jump.buildPisteType_ == ChipModel.PISTE_POKO ) { //ポコ地形
 							if( script[ 16 ] < data.ChipModel.pokoPoint_.Count ) {
 								if( script[ 17 ] == 0 ||
 									script[ 17 ] == 1 ) {
@@ -536,7 +536,7 @@ internal override bool Script( int thisIndex )
 							}
 						}
 						else
-						if( jump.buildPisteType_ == 1 ) {	//ジャンプ台
+						if( jump.buildPisteType_ == ChipModel.PISTE_JUMP ) {	//ジャンプ台
 							Building build = ( Building )under.building_;
 
 							// Ramp waypoints come from the model, chosen by the building
@@ -698,7 +698,7 @@ internal override bool Script( int thisIndex )
 								if( mc == null ) continue;
 								if( !( mc.building_ is Building ) ) continue;
 								data.ChipModel chipModel = mc.building_.GetModel();
-								if( chipModel.type_ != 8 ) continue;
+								if( chipModel.type_ != ChipModel.TYPE_PISTE_BUILD ) continue;
 								if( chipModel.buildPisteType_ == 7 ) continue;
 								if( chipModel.pisteMood_ <= 0 ) continue;
 								bool absence = true;
@@ -955,13 +955,13 @@ internal override bool Script( int thisIndex )
 			// Locker bits: 1 when not lodging, 2 when currently wearing equipment. With neither,
 			// the locker is skipped.
 			if( this.lodging_ == false ) {  //ロッカー
-				param |= 1;
+				param |= LOCKER_BAG_IN;
 			}
 			if( this.wearEquip_ == 1 ) {
-				param |= 2;
+				param |= LOCKER_DRESS;
 			}
 			if( param != 0 ) {              //ロッカーの処理
-				AddCommandGoSkiPreparationBuild( 3 , param );
+				AddCommandGoSkiPreparationBuild( ChipModel.HOTEL_LOCKER , param );
 			}
 			//リフトに向かって移動
 			this.GoLifts( -1 );
@@ -985,7 +985,7 @@ internal override bool Script( int thisIndex )
 				// LOCKER_RUCK_OUT. Otherwise they leave. Lodgers always use the chosen building.
 				if( !lodging_ ) {
 					if( locker == null ) {
-						if( kairo.unity.util.BitUtil.Check( script[ 3 ], 4 ) ||
+						if( kairo.unity.util.BitUtil.Check( script[ 3 ], LOCKER_TAKE_OFF ) ||
 							kairo.unity.util.BitUtil.Check( script[ 3 ], LOCKER_RUCK_OUT ) ) {
 							locker = build.parent_;
 						}
@@ -1105,8 +1105,8 @@ internal override bool Script( int thisIndex )
 				}
 
 				// Hotel type 18 shows a balloon once at least two visitor slots are occupied.
-				if( model.type_ == 7 &&
-					model.buildHotelType_ == 18 ) {
+				if( model.type_ == ChipModel.TYPE_HOTEL_BUILD &&
+					model.buildHotelType_ == ChipModel.HOTEL_MEETING ) {
 					int active = 0;
 					for( int i = 0; i < build.visitHuman_.Length; i++ ) {
 						if( build.visitHuman_[ i ] != null )
@@ -1120,9 +1120,9 @@ internal override bool Script( int thisIndex )
 					bool work = true;
 					// For type 3, the guest is counted only when depositing (bit 1) and holding a
 					// locker.
-					if( model.type_ == 7 &&
-						model.buildHotelType_ == 3 ) {
-						work = kairo.unity.util.BitUtil.Check( script[ 7 ], 1 ) && GetLockerChip() != null;
+					if( model.type_ == ChipModel.TYPE_HOTEL_BUILD &&
+						model.buildHotelType_ == ChipModel.HOTEL_LOCKER ) {
+						work = kairo.unity.util.BitUtil.Check( script[ 7 ], LOCKER_BAG_IN ) && GetLockerChip() != null;
 					}
 					if( work ) {
 						data.Customer cus = GetModel();
@@ -1159,7 +1159,7 @@ internal override bool Script( int thisIndex )
 			else
 			if( script[ 1 ] == 1 ) {	//利用位置まで移動
 				int subRet = SubScript();
-				if( subRet == 2 ) {
+				if( subRet == SUB_SCRIPT_END ) {
 					this.dir_ = build.GetVisitDir( this.visitBuildIndex_ );
 					this.frame_ = 0;
 					script[ 3 ] = 0;
@@ -1167,11 +1167,11 @@ internal override bool Script( int thisIndex )
 					continue;
 				}
 				else
-				if( subRet == 0 ) {
+				if( subRet == SUB_SCRIPT_RETURN ) {
 					return true;
 				}
 				else
-				if( subRet == 1 ) {
+				if( subRet == SUB_SCRIPT_CONTINUE ) {
 					continue;
 				}
 			}
@@ -1180,7 +1180,7 @@ internal override bool Script( int thisIndex )
 				if( model.IsRequiredRoomType() ) { //部屋が必要なタイプかどうか
 					bool isEnd = false;
 
-					if( model.buildHotelType_ == 0 ) {	//宿泊受付
+					if( model.buildHotelType_ == ChipModel.HOTEL_FRONT ) {	//宿泊受付
 						// The front desk uses clerk 0 for slot 0 (check-in) and clerk 2 otherwise
 						// (check-out).
 						Building.Clerk clerk = build.clerks_[ ( visitBuildIndex_ == 0 ) ? 0 : 2 ];
@@ -1218,8 +1218,8 @@ internal override bool Script( int thisIndex )
 									if( script[ 2 ] == 1 ) {
 										//空室のある部屋を集める
 										List< Building > rooms = new List< Building >();
-										for( int i = 0; i < map_.hotelBuildTypes_[ 5 ].Count; i++ ) {
-											var lb = map_.hotelBuildTypes_[ 5 ][ i ];
+										for( int i = 0; i < map_.hotelBuildTypes_[ ChipModel.HOTEL_ROOM ].Count; i++ ) {
+											var lb = map_.hotelBuildTypes_[ ChipModel.HOTEL_ROOM ][ i ];
 											if( 0 < lb.GetVisitEmptyNum() ) {
 												rooms.Add( lb );
 											}
@@ -1310,8 +1310,8 @@ internal override bool Script( int thisIndex )
 									//空きロッカーがあるかチェック
 									List< Building > rooms = new List< Building >();
 
-									for( int i = 0; i < map_.hotelBuildTypes_[ 3 ].Count; i++ ) {
-										var lb = map_.hotelBuildTypes_[ 3 ][ i ];
+									for( int i = 0; i < map_.hotelBuildTypes_[ ChipModel.HOTEL_LOCKER ].Count; i++ ) {
+										var lb = map_.hotelBuildTypes_[ ChipModel.HOTEL_LOCKER ][ i ];
 										if( 0 < lb.GetLockerEmptyNum() ) {
 											rooms.Add( lb );
 										}
@@ -1396,7 +1396,7 @@ internal override bool Script( int thisIndex )
 												}
 											}
 											else {
-												int param = 1;
+												int param = LOCKER_BAG_IN;
 												if( ext.util.Lib.Random( 101 ) < 50 ) {
 													hikingCount_ = 1;
 													param |= LOCKER_RUCK_EQUIP;
@@ -1502,7 +1502,7 @@ internal override bool Script( int thisIndex )
 							isEnd = true;
 						}
 					}
-					else if( model.buildHotelType_ == 3 ) {	//ロッカー
+					else if( model.buildHotelType_ == ChipModel.HOTEL_LOCKER ) {	//ロッカー
 						MapChip lr = GetLockerChip();
 						// Lockers run steps 0..5 in script[8]. Each step runs only if its bit is
 						// set in script[7]: 1 deposit, 2 undress, 4 dress, 8 retrieve, then
@@ -1511,7 +1511,7 @@ internal override bool Script( int thisIndex )
 
 						if( script[ 8 ] == 0 ) {
 							//荷物を預ける
-							if( kairo.unity.util.BitUtil.Check( script[ 7 ], 1 ) && lr != null ) {
+							if( kairo.unity.util.BitUtil.Check( script[ 7 ], LOCKER_BAG_IN ) && lr != null ) {
 								var parentBuild = (Building)( lr.building_ );
 								var setBuilds = parentBuild.GetModel();
 								// The locker index must exist in the building, or the deposit step
@@ -1549,7 +1549,7 @@ internal override bool Script( int thisIndex )
 						else
 						if( script[ 8 ] == 1 ) {
 							//着替え（脱ぐ）
-							if( kairo.unity.util.BitUtil.Check( script[ 7 ], 2 ) && wearEquip_ == 1 ) {
+							if( kairo.unity.util.BitUtil.Check( script[ 7 ], LOCKER_DRESS ) && wearEquip_ == 1 ) {
 								script[ 2 ]++;
 								if( script[ 2 ] % 2 == 0 ) {
 									// Changing clothes spins the guest one direction every two
@@ -1569,7 +1569,7 @@ internal override bool Script( int thisIndex )
 						else
 						if( script[ 8 ] == 2 ) {
 							//着替え（着る）
-							if( kairo.unity.util.BitUtil.Check( script[ 7 ], 4 ) && wearEquip_ == 0 ) {
+							if( kairo.unity.util.BitUtil.Check( script[ 7 ], LOCKER_TAKE_OFF ) && wearEquip_ == 0 ) {
 								script[ 2 ]++;
 								if( script[ 2 ] % 2 == 0 ) {
 									dir_ = ( dir_ + 1 ) % ext.util.Lib.DIR_LIST.Length;
@@ -1586,7 +1586,7 @@ internal override bool Script( int thisIndex )
 						else
 						if( script[ 8 ] == 3 ) {
 							//荷物を取り出す
-							if( kairo.unity.util.BitUtil.Check( script[ 7 ], 8 ) && lr != null ) {
+							if( kairo.unity.util.BitUtil.Check( script[ 7 ], LOCKER_BAG_OUT ) && lr != null ) {
 								var parentBuild = (Building)( lr.building_ );
 
 								var setBuilds = parentBuild.GetModel();
@@ -1669,7 +1669,7 @@ internal override bool Script( int thisIndex )
 						continue;
 					}
 				}
-				else if( model.type_ == 7 ) {
+				else if( model.type_ == ChipModel.TYPE_HOTEL_BUILD ) {
 					if( model.IsEste() ) {
 						Building.EsteBed bed = build.esteBed_[ 0 ];
 						Building.Clerk clerk = build.clerks_[ 0 ];
@@ -1831,7 +1831,7 @@ internal override bool Script( int thisIndex )
 							}
 						}
 					}
-					else if( model.buildHotelType_ == 8 ) {
+					else if( model.buildHotelType_ == ChipModel.HOTEL_ARCADE ) {
 						//アーケードゲームコーナー
 						int seb = build.GetVisitSeb( visitBuildIndex_ );
 						int max = build.GetVisitSebMaxFrame( visitBuildIndex_ );
@@ -1867,7 +1867,7 @@ internal override bool Script( int thisIndex )
 							}
 						}
 					}
-					else if( model.buildHotelType_ == 9 ) {
+					else if( model.buildHotelType_ == ChipModel.HOTEL_WAITING ) {
 						int seb = build.GetVisitSeb( visitBuildIndex_ );
 						int max = build.GetVisitSebMaxFrame( visitBuildIndex_ );
 
@@ -1876,7 +1876,7 @@ internal override bool Script( int thisIndex )
 							this.frame_ = ( this.frame_ + 1 ) % max;
 						}
 					}
-					else if( model.buildHotelType_ == 18 ) {
+					else if( model.buildHotelType_ == ChipModel.HOTEL_MEETING ) {
 						//集合して出発
 						int seb = build.GetVisitSeb( visitBuildIndex_ );
 						int max = build.GetVisitSebMaxFrame( visitBuildIndex_ );
@@ -2031,7 +2031,7 @@ internal override bool Script( int thisIndex )
 							continue;
 						}
 					}
-					else if( model.buildHotelType_ == 15 ) {
+					else if( model.buildHotelType_ == ChipModel.HOTEL_SHOP ) {
 						//売店
 						Building.Clerk clerk = ( build.clerks_ != null && 0 < build.clerks_.Count ) ?
 												build.clerks_[ 0 ] : null;
@@ -2144,7 +2144,7 @@ internal override bool Script( int thisIndex )
 							}
 						}
 					}
-					else if( model.buildHotelType_ == 12 ) {
+					else if( model.buildHotelType_ == ChipModel.HOTEL_RESTAURANT ) {
 						//レストラン
 						Building.Clerk clerk = ( build.clerks_ != null && 0 < build.clerks_.Count ) ?
 												build.clerks_[ 0 ] : null;
@@ -2348,7 +2348,7 @@ internal override bool Script( int thisIndex )
 							}
 						}
 					}
-					else if( model.buildHotelType_ == 14 ) //トランポリン
+					else if( model.buildHotelType_ == ChipModel.HOTEL_TRAMPOLINE ) //トランポリン
 					{
 						Building.Running runing = build.running_[ visitBuildIndex_ ];
 
@@ -2448,7 +2448,7 @@ internal override bool Script( int thisIndex )
 							}
 						}
 					}
-					else if( model.buildHotelType_ == 16 )
+					else if( model.buildHotelType_ == ChipModel.HOTEL_LOUNGE )
 					{
 						//座って食べる
 						if( script[ 8 ] == 0 )
@@ -2613,7 +2613,7 @@ internal override bool Script( int thisIndex )
 				//入口まで戻る
 				build.AddBuildInMove( this, ( int )x_, ( int )y_, script[ 4 ] , script[ 5 ] );
 				if( model.IsRequiredRoomType() &&
-					model.buildHotelType_ == 3 ) {
+					model.buildHotelType_ == ChipModel.HOTEL_LOCKER ) {
 					//ロッカーは利用前の位置に戻らない
 				}
 				else {
@@ -2662,18 +2662,18 @@ internal override bool Script( int thisIndex )
 			else
 			if( script[ 1 ] == 1 ) {
 				int subRet = SubScript();
-				if( subRet == 2 ) {
+				if( subRet == SUB_SCRIPT_END ) {
 					this.dir_ = build.GetVisitDir( this.roomBedIndex_ );
 					this.frame_ = 0;
 					script[ 1 ] = 2;
 					continue;
 				}
 				else
-				if( subRet == 0 ) {
+				if( subRet == SUB_SCRIPT_RETURN ) {
 					return true;
 				}
 				else
-				if( subRet == 1 ) {
+				if( subRet == SUB_SCRIPT_CONTINUE ) {
 					continue;
 				}
 			}
@@ -2688,7 +2688,7 @@ internal override bool Script( int thisIndex )
 						this.bedRoomInterest_ = build.GetInterest( this );
 
 						// Only type-5 rooms store the bag, and only in an empty slot (-1).
-						if( model.buildHotelType_ == 5 &&
+						if( model.buildHotelType_ == ChipModel.HOTEL_ROOM &&
 							ext.util.Lib.CheckLength( build.bedRoomBag_, roomBedIndex_ ) &&
 							build.bedRoomBag_[ roomBedIndex_ ] == -1 ) {
 
@@ -2809,12 +2809,12 @@ internal override bool Script( int thisIndex )
 		case SCR_SUB_SCRIPT :
 		{
 			int ret = this.SubScript();
-			if( ret == 2 ) {
+			if( ret == SUB_SCRIPT_END ) {
 				this.script_.RemoveElementAt( 0 );
 				return true;
 			}
 			else
-			if( ret == 1 ) {
+			if( ret == SUB_SCRIPT_CONTINUE ) {
 				continue;
 			}
 			break;
@@ -2822,7 +2822,7 @@ internal override bool Script( int thisIndex )
 		//スキー準備施設に向かう
 		case SCR_TAKE_OFF_WEAR :
 		{
-			if( wearEquip_ == 0 || kairo.unity.util.BitUtil.Check( script[ 2 ], 8 ) ) {
+			if( wearEquip_ == 0 || kairo.unity.util.BitUtil.Check( script[ 2 ], LOCKER_BAG_OUT ) ) {
 				MapChip chip = this.GetUnderChip();
 				if( chip != null && chip.baseType_ == 3 ) {
 					int[] cl = this.GetCellLocation();
@@ -2830,7 +2830,7 @@ internal override bool Script( int thisIndex )
 					this.AddCommandMoveRoute( nt.GetCellCenter() );
 				}
 
-				AddCommandGoSkiPreparationBuild( 3, script[ 2 ] );
+				AddCommandGoSkiPreparationBuild( ChipModel.HOTEL_LOCKER, script[ 2 ] );
 			}
 			this.script_.RemoveElementAt( 0 );
 			continue;
@@ -3102,7 +3102,7 @@ internal override bool Script( int thisIndex )
 					GoLifts( -1 );
 				}
 				else {
-					AddCommandTakeOffWear( 4 );
+					AddCommandTakeOffWear( LOCKER_TAKE_OFF );
 				}
 			}
 			script_.RemoveElementAt( 0 );
@@ -3409,7 +3409,7 @@ internal override bool Script( int thisIndex )
 			// A guest with a rucksack stores it first; the hiking wait is queued after that.
 			if( equipRuck_ == 1 ) {
 				//リュックをロッカーに置きに行く
-				var rooms = map_.GetRoomBuild( 3 );
+				var rooms = map_.GetRoomBuild( ChipModel.HOTEL_LOCKER );
 				if( rooms.Count <= 0 ) {
 					ForceGoHome( GO_HOME_TYPE_NORMAL );
 					return true;

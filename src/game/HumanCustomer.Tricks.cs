@@ -1000,7 +1000,7 @@ namespace game
 			{
 				Building building = (Building)(object)mapChip.building_;
 				data.ChipModel model = building.GetModel();
-				if (model.buildPisteType_ == 0x3)
+				if (model.buildPisteType_ == data.ChipModel.PISTE_POKO)
 				{
 					if (dir == 0x1)
 					{
@@ -1008,7 +1008,7 @@ namespace game
 						chipModelID = model.id_;
 					}
 				}
-				else if (model.buildPisteType_ == 0x1)
+				else if (model.buildPisteType_ == data.ChipModel.PISTE_JUMP)
 				{
 					bool dirMatches = false;
 					if (dir == 0x2 && building.dir_ == 0x1)

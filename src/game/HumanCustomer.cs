@@ -364,7 +364,7 @@ public partial class HumanCustomer : HumanBase
         AddCommandGetCustomerHarvest();
 
         // 準備解除
-        AddCommandGoSkiPreparationBuild(3, LOCKER_RUCK_OUT);
+        AddCommandGoSkiPreparationBuild(ChipModel.HOTEL_LOCKER, LOCKER_RUCK_OUT);
     }
 
     /// <summary>
@@ -665,7 +665,7 @@ public partial class HumanCustomer : HumanBase
 
         var isChair = false;
 
-        if (model.type_ == 7 && model.buildHotelType_ == 16)
+        if (model.type_ == ChipModel.TYPE_HOTEL_BUILD && model.buildHotelType_ == ChipModel.HOTEL_LOUNGE)
             isChair = true;
 
         Heal(food.param_, isChair);
@@ -947,7 +947,7 @@ public partial class HumanCustomer : HumanBase
                 continue;
             if (last < human.buildQueueIndex_)
             {
-                if(model != null && model.type_ == 7 && model.buildHotelType_ == 0)
+                if(model != null && model.type_ == ChipModel.TYPE_HOTEL_BUILD && model.buildHotelType_ == ChipModel.HOTEL_FRONT)
                 {
                     if (human.IsLodging() != IsLodging())
                         continue;
@@ -969,7 +969,7 @@ public partial class HumanCustomer : HumanBase
     {
         var ax = c.ax_;
         var ay = c.ay_;
-        if(c.building_ is Building && ((Building)c.building_).GetModel().type_ == 7)
+        if(c.building_ is Building && ((Building)c.building_).GetModel().type_ == ChipModel.TYPE_HOTEL_BUILD)
         {
             var build = (Building)c.building_;
             var arrive = build.GetArriveMap();

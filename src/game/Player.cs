@@ -776,8 +776,8 @@ namespace game {
 			int num = reserveHumanNum_ - (guestRoomMax_ - guestRoomNum_);
 			for (int j = 0; j < map_.buildPos_.Count; j++) {
 				ChipModel model = map_.buildPos_[j].GetModel();
-				if (model.type_ == 7) {
-					if (model.buildHotelType_ == 5) {
+				if (model.type_ == ChipModel.TYPE_HOTEL_BUILD) {
+					if (model.buildHotelType_ == ChipModel.HOTEL_ROOM) {
 						num -= map_.buildPos_[j].visitHuman_.Length;
 					}
 				}
@@ -792,8 +792,8 @@ namespace game {
 			for (int j = 0; j < map_.buildPos_.Count; j++) {
 				Building build = map_.buildPos_[j];
 				ChipModel model = build.GetModel();
-				if (model.type_ == 7) {
-					if (model.buildHotelType_ == 3) {
+				if (model.type_ == ChipModel.TYPE_HOTEL_BUILD) {
+					if (model.buildHotelType_ == ChipModel.HOTEL_LOCKER) {
 						num -= build.locker_.Count;
 					}
 				}
@@ -870,7 +870,7 @@ namespace game {
 			apdat_.frmGame_.SetCursor(0, 0);
 			for (int i = 0; i < map_.hotelBuild_.Count; i++) {
 				Building b = map_.hotelBuild_[i];
-				if (b.GetModel().buildHotelType_ == 0) {
+				if (b.GetModel().buildHotelType_ == ChipModel.HOTEL_FRONT) {
 					apdat_.frmGame_.SetCursor(b.parent_.x_, b.parent_.y_);
 				}
 			}
@@ -1460,8 +1460,8 @@ namespace game {
 			guestRoomMax_ = 0;
 			guestRoomNum_ = 0;
 			if (map_.hotelBuildTypes_ != null) {
-				for (int j2 = 0; j2 < map_.hotelBuildTypes_[5].Count; j2++) {
-					Building build = map_.hotelBuildTypes_[5][j2];
+				for (int j2 = 0; j2 < map_.hotelBuildTypes_[ChipModel.HOTEL_ROOM].Count; j2++) {
+					Building build = map_.hotelBuildTypes_[ChipModel.HOTEL_ROOM][j2];
 					guestRoomMax_ += build.visitHuman_.Length;
 					for (int i = 0; i < build.visitHuman_.Length; i++) {
 						if (build.visitHuman_[i] != null) {
@@ -1472,8 +1472,8 @@ namespace game {
 			}
 			lockerNow_ = 0;
 			lockerMax_ = 0;
-			for (int j2 = 0; j2 < map_.hotelBuildTypes_[3].Count; j2++) {
-				Building build = map_.hotelBuildTypes_[3][j2];
+			for (int j2 = 0; j2 < map_.hotelBuildTypes_[ChipModel.HOTEL_LOCKER].Count; j2++) {
+				Building build = map_.hotelBuildTypes_[ChipModel.HOTEL_LOCKER][j2];
 				lockerMax_ += build.locker_.Count;
 				for (int i = 0; i < build.locker_.Count; i++) {
 					if (build.locker_[i][1] == 0) {
@@ -1497,10 +1497,10 @@ namespace game {
 					continue;
 				}
 				ChipModel bModel = onChip.building_.GetModel();
-				if (bModel.type_ != 7) {
+				if (bModel.type_ != ChipModel.TYPE_HOTEL_BUILD) {
 					continue;
 				}
-				if (bModel.buildHotelType_ != 0) {
+				if (bModel.buildHotelType_ != ChipModel.HOTEL_FRONT) {
 					continue;
 				}
 				if (evTable[0] == 108 || evTable[0] == 109) {
@@ -1547,8 +1547,8 @@ namespace game {
 				}
 				ChipModel model = info.building_.GetModel();
 				Building build = (Building)info.building_;
-				if (model.type_ == 7) {
-					if (model.buildHotelType_ == 5) {
+				if (model.type_ == ChipModel.TYPE_HOTEL_BUILD) {
+					if (model.buildHotelType_ == ChipModel.HOTEL_ROOM) {
 						bool sleepFlag = false;
 						for (int j = 0; j < build.visitHuman_.Length; j++) {
 							HumanCustomer human = build.visitHuman_[j];
