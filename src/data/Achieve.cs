@@ -180,7 +180,7 @@ namespace data
 			else if(type == TERM_DEVELOP_NUM){
 				// The target is the one for the map in save_.ints[13]: map 0 reads term_[1].
 				int num_ = term_[1+BaseData.apdat_.save_.ints[13]];
-				return num_ <= apdat_.player_.count_[0];
+				return num_ <= apdat_.player_.count_[game.Player.COUNT_DEVELOP];
 			}
 			else if(type == TERM_DEVELOP_ALL){
 				// The develop ratio is compared as a percentage, so 100 means fully developed.
@@ -197,7 +197,7 @@ namespace data
 				return EventData.alreadyCustomerFindAll_;
 			}
 			else if(type == TERM_VISITOR_YEAR){
-				return term_[1] <= apdat_.player_.count_[2];
+				return term_[1] <= apdat_.player_.count_[game.Player.COUNT_YEAR_GUEST];
 			}
 			else if(type == TERM_MONEY){
 				return term_[1] <= apdat_.player_.GetMoney();

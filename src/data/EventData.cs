@@ -538,8 +538,8 @@ namespace data
 						return SubForm.CreateGetEvent(e);
 					// ランクアップウインドウ開く
 					} else if (num == EVENT_TYPE_OPEN_RANKUP) {
-						apdat_.player_.EventFlagOn(2);
-						apdat_.player_.AddMenuOpen(5);
+						apdat_.player_.EventFlagOn(Player.FLAG_OPEN_RANK);
+						apdat_.player_.AddMenuOpen(Player.MENU_OPEN_RANKUP);
 					// 扉
 					} else if (num == EVENT_TYPE_WALL_DOOR) {
 						return SubForm.CreateGetEvent(Get.WallDoor(scr[1]));
@@ -559,7 +559,7 @@ namespace data
 						apdat_.advertList_[scr[1]].find_ = 0;
 					// 契約数 + 1
 					} else if (num == EVENT_TYPE_ADD_CONTRACT) {
-						apdat_.player_.state_[0]++;
+						apdat_.player_.state_[Player.STATE_CONTRACT]++;
 					// スポンサーサポート
 					} else if (num == EVENT_TYPE_SPONSOR_SUPPORT) {
 						apdat_.player_.AddSponsorSupport(scr[1], GetScriptToGet(scr, 1));
@@ -581,7 +581,7 @@ namespace data
 						}
 					// リフト建築数
 					} else if (num == EVENT_TYPE_BUILD_LIFT_NUM) {
-						apdat_.player_.state_[6]++;
+						apdat_.player_.state_[Player.STATE_LIFT_NUM]++;
 					// 発明発見
 					} else if (num == EVENT_TYPE_FIND_INVENTION_2) {
 						apdat_.inventionList_[scr[1]].find_ = 0;
@@ -592,8 +592,8 @@ namespace data
 						return SubForm.MakeEvent(apdat_.evMessageList_[20], repP);
 					// 開発メニューOK
 					} else if (num == EVENT_TYPE_OPEN_DEVELOP) {
-						apdat_.player_.EventFlagOn(7);
-						apdat_.player_.AddMenuOpen(7);
+						apdat_.player_.EventFlagOn(Player.FLAG_OPEN_DEVELOP);
+						apdat_.player_.AddMenuOpen(Player.MENU_OPEN_DEVELOP);
 					// 複数発見
 					} else if (num == EVENT_TYPE_MULTI_FIND_INVENTION) {
 						return SubForm.CreateMultiFindInvention(scr[1], scr[2]);
@@ -618,11 +618,11 @@ namespace data
 						apdat_.frmGame_.AddCommandMoveToDevelopArea(scr[1 + statRatio], scr[2 + statRatio]);
 					// 店舗開放
 					} else if (num == EVENT_TYPE_OPEN_SHOP_UPDATE) {
-						apdat_.player_.EventFlagOn(9);
-						apdat_.player_.AddMenuOpen(2);
+						apdat_.player_.EventFlagOn(Player.FLAG_OPEN_SHOP_UPDATE);
+						apdat_.player_.AddMenuOpen(Player.MENU_OPEN_SHOP_UPDATE);
 					// 夜開放
 					} else if (num == EVENT_TYPE_OPEN_NIGHT) {
-						apdat_.player_.EventFlagOn(11);
+						apdat_.player_.EventFlagOn(Player.FLAG_OPEN_NIGHT);
 					// リフト乗り場に移動
 					} else if (num == EVENT_TYPE_MOVE_TO_PISTE_TYPE) {
 						Map m = (Map)apdat_.player_.GetCurrentMap();
@@ -668,12 +668,12 @@ namespace data
 						return new SubForm(SubForm.TYPE_RANK_UP);
 					// リサーチ発見
 					} else if (num == EVENT_TYPE_RESEARCH_ADD) {
-						apdat_.player_.state_[10]++;
+						apdat_.player_.state_[Player.STATE_RESEARCH]++;
 					// フィーバー開始
 					} else if (num == EVENT_TYPE_FEVER_ONLY) {
 						apdat_.player_.StartFever();
 					} else if (num == EVENT_TYPE_CAPTURE) {
-						apdat_.player_.EventFlagOn(14);
+						apdat_.player_.EventFlagOn(Player.FLAG_CAPTURE);
 						apdat_.frmGame_.CaptureMode();
 					}
 				}

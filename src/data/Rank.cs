@@ -87,7 +87,7 @@ namespace data
 			case TERM_FAN:
 				return apdat_.player_.GetFanNum();
 			case TERM_VISITOR:
-				return apdat_.player_.count_[2];
+				return apdat_.player_.count_[game.Player.COUNT_YEAR_GUEST];
 			case TERM_DEVELOP:
 				return map.GetDevelopRatio();
 			case TERM_ACHIEVE:

@@ -180,7 +180,7 @@ namespace form
 
 			if (chip.GetDevelopArea() != null) {
 				//未開拓地.
-				if (!MyFormBase.apdat_.player_.CheckEventFlag(7)) return;
+				if (!MyFormBase.apdat_.player_.CheckEventFlag(Player.FLAG_OPEN_DEVELOP)) return;
 				green = true;
 				ax = chip.GetDevelopAx() + 2;
 				ay = chip.GetDevelopAy() + 2;
@@ -707,9 +707,9 @@ namespace form
 
 		private void CreateMiniMapInfo() {
 			miniMapInfo_ = java.util.JTool.MakeArray<int[][]>(3, 2);
-			miniMapInfo_[0][0] = MyFormBase.apdat_.player_.count_[1];
+			miniMapInfo_[0][0] = MyFormBase.apdat_.player_.count_[Player.COUNT_MONTH_GUEST];
 			miniMapInfo_[1][0] = (int)(MyFormBase.apdat_.player_.GetMonthProfit());
-			miniMapInfo_[2][0] = MyFormBase.apdat_.player_.count_[6];
+			miniMapInfo_[2][0] = MyFormBase.apdat_.player_.count_[Player.COUNT_FALL_DOWN];
 		}
 
 		private void UpdateMiniMapInfo() {
@@ -718,8 +718,8 @@ namespace form
 				int[] element = miniMapInfo_[i];
 				int val = 0;
 				if (i == 0) val = (MyFormBase.apdat_.IsSkiSeason())? (int)MyFormBase.apdat_.player_.seasonInfo.GetValue(0) : (int)MyFormBase.apdat_.player_.GetMonthProfit();
-				if (i == 1) val = MyFormBase.apdat_.player_.count_[1];
-				if (i == 2) val = MyFormBase.apdat_.player_.count_[6];
+				if (i == 1) val = MyFormBase.apdat_.player_.count_[Player.COUNT_MONTH_GUEST];
+				if (i == 2) val = MyFormBase.apdat_.player_.count_[Player.COUNT_FALL_DOWN];
 
 				// element[1] counts the updates since the value last changed and drives the number
 				// animation. A new value restarts it at 0.

@@ -76,9 +76,9 @@ public partial class GameForm : MapFormBase
             int sy = developArea_[minLenIndex].y_ + Map.STEP_Y * 2;
             // Until event 44 has run, the move is queued as that event's command; after that the
             // camera just moves.
-            if (!apdat_.eventList_[44].CheckEvent())
+            if (!apdat_.eventList_[EventData.EV_FIRST_DEVELOP].CheckEvent())
             {
-                AddCommandToObject(new int[] {sx, sy}, 44, string.Empty);
+                AddCommandToObject(new int[] {sx, sy}, EventData.EV_FIRST_DEVELOP, string.Empty);
             }
             else
             {

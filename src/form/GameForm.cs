@@ -38,7 +38,7 @@ public partial class GameForm : MapFormBase
 		// so several calls in one display frame do not speed them up.
 		if (frameCount == 0)
 		{
-			MyFormBase.apdat_.eventList_[0].ExeEvent(-99, 0, string.Empty);
+			MyFormBase.apdat_.eventList_[data.EventData.EV_FIRST_TALK].ExeEvent(-99, 0, string.Empty);
 			if (this.state_ != STATE_CAPTURE)
 			{
 				MyFormBase.apdat_.UpdataPopup(true);
@@ -681,8 +681,8 @@ public partial class GameForm : MapFormBase
 								// state_[8] is measured in units of 64800. The meter shows the
 								// remainder, and the count of full units is drawn as a multiplier
 								// of the count plus 1.
-								Lib.DrawMater(g, MyFormBase.apdat_.resGame_, 53, feverX, feverY, Lib.GetRatio((int)MyFormBase.apdat_.player_.state_[8] % 64800, 64800L), null);
-								int feverUnits = (int)MyFormBase.apdat_.player_.state_[8] / 64800;
+								Lib.DrawMater(g, MyFormBase.apdat_.resGame_, 53, feverX, feverY, Lib.GetRatio((int)MyFormBase.apdat_.player_.state_[Player.STATE_FEVER] % 64800, 64800L), null);
+								int feverUnits = (int)MyFormBase.apdat_.player_.state_[Player.STATE_FEVER] / 64800;
 								g.SetColor(111, 0, 0);
 								g.PushFont(12);
 								g.DrawStringBold((0 < feverUnits) ? MyFormBase.LF("11,,-1") : null, "fever", feverX + boundingRect[2] / 2 + ((0 < feverUnits) ? -10 : 0), feverY + boundingRect[3] / 2, Graphics.GetColorOfRGB(255, 255, 255), 34);
@@ -693,11 +693,11 @@ public partial class GameForm : MapFormBase
 								}
 								MyFormBase.apdat_.resGame_.DrawSeb(g, feverX, feverY, 54);
 							}
-							int staffNum = (int)MyFormBase.apdat_.player_.state_[7];
+							int staffNum = (int)MyFormBase.apdat_.player_.state_[Player.STATE_WORKER_NUM];
 							// Worker rows move down 20 pixels when the spare worker count is shown
 							// above them.
 							int spareStaff = staffNum - MyFormBase.apdat_.player_.workers_.Count;
-							if (0 < spareStaff && MyFormBase.apdat_.player_.CheckEventFlag(7))
+							if (0 < spareStaff && MyFormBase.apdat_.player_.CheckEventFlag(Player.FLAG_OPEN_DEVELOP))
 							{
 								int spareX = MyFormBase.view_.GetGameWidth() - 40;
 								int spareY = MapFormBase.VIEW_Y + 34 + 2;

@@ -582,7 +582,7 @@ public class RaceForm : MapFormBase {
 					for ( int i = 0; i < 4; i++ ) {
 						startEffect_.Add(new StartEffect(i));
 					}
-					if ( apdat_.eventList_[36].ExeEvent(-99, 0, "") ) {
+					if ( apdat_.eventList_[data.EventData.EV_FIRST_RALLY_START].ExeEvent(-99, 0, "") ) {
 						return true;
 					}
 					frame_ = 0;
@@ -815,7 +815,7 @@ public class RaceForm : MapFormBase {
 						return Push(SubForm.CreateRallyCeremony(rally_, ranks_));
 					} else {
 						formMan_.ChangeCurrentForm(apdat_.frmGame_);
-						apdat_.StartEvent(27);
+						apdat_.StartEvent(data.EventData.EV_RALLY_LOSE);
 					}
 				}
 			}

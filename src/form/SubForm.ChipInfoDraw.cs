@@ -74,7 +74,7 @@ namespace form
 						else
 						{
 							chip.DrawThumbnail(g, box[0] + 4, box[1] + 4, 0, 0, 0);
-							if (apdat_.player_.CheckEventFlag(9))
+							if (apdat_.player_.CheckEventFlag(game.Player.FLAG_OPEN_SHOP_UPDATE))
 							{
 								chip.DrawBonusLv(g, box[0] + 4 + 4, box[1] + 4 + 63 + 4, 45);
 							}
@@ -299,7 +299,7 @@ namespace form
 						g.DrawString2(LT("<co=20,20,255><0></co>で装備を強化できます", apdat_.chipModelList_[ChipModel.TUNE_SHOP_ID].name_), 112, 158, Graphics.HCENTER);
 					}
 
-					if (mode_ == 0 && apdat_.player_.CheckEventFlag(9)
+					if (mode_ == 0 && apdat_.player_.CheckEventFlag(game.Player.FLAG_OPEN_SHOP_UPDATE)
 						&& chip.IsInterestChip(false))
 					{
 						DrawDecideButton(g, chip.IsRestaurant() ? LT("強化・商品開発") : LT("資源で強化"), 112, 175, true, true, true);

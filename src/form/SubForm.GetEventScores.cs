@@ -381,7 +381,7 @@ namespace form
 			// Each line adds a weighted score: rank x10000, visitors x1, research, products and
 			// customers found x100 each, and rallies won x2000.
 			AddClearCommand(LT("ランク"), apdat_.player_.rankNum_ * 10000, "" + apdat_.player_.rankNum_);
-			AddClearCommand(LT("総来客数"), apdat_.player_.count_[3] * 1, LT("<0>人", apdat_.player_.count_[3]));
+			AddClearCommand(LT("総来客数"), apdat_.player_.count_[game.Player.COUNT_TOTAL_GUEST] * 1, LT("<0>人", apdat_.player_.count_[game.Player.COUNT_TOTAL_GUEST]));
 			AddClearCommand(LT("研究数"), EventData.alreadyInventionNum_ * 100, LT("<0>回", EventData.alreadyInventionNum_));
 			AddClearCommand(LT("商品開発数"), EventData.alreadyFoodFindNum_ * 100, LT("<0>回", EventData.alreadyFoodFindNum_));
 			AddClearCommand(LT("客発見数"), EventData.alreadyCustomerFindNum_ * 100, LT("<0>人", EventData.alreadyCustomerFindNum_));
@@ -420,7 +420,7 @@ namespace form
 			if (processStep_ == 0)
 			{
 				processStep_ = 1;
-				apdat_.eventList_[50].ExeEvent(-99, 0, "");
+				apdat_.eventList_[EventData.EV_ENDING_TALK].ExeEvent(-99, 0, "");
 			}
 			else if (processStep_ == 1)
 			{
@@ -469,15 +469,15 @@ namespace form
 					{
 						apdat_.sysSave_.lngs[0] = totalPoint_;
 						apdat_.sysSave_.strs[0] = apdat_.player_.saveName_;
-						apdat_.eventList_[51].ExeEvent(-99, 0, main.AppData.CommaSeparate(totalPoint_) + "P");
+						apdat_.eventList_[EventData.EV_ENDING_HIGH_SCORE].ExeEvent(-99, 0, main.AppData.CommaSeparate(totalPoint_) + "P");
 					}
 					else
 					{
-						apdat_.eventList_[52].ExeEvent(-99, 0, main.AppData.CommaSeparate(totalPoint_) + "P");
+						apdat_.eventList_[EventData.EV_ENDING_LOW_SCORE].ExeEvent(-99, 0, main.AppData.CommaSeparate(totalPoint_) + "P");
 					}
 					// The flag, the ticket and SaveNextGame run on both paths before the form
 					// closes.
-					apdat_.player_.EventFlagOn(3);
+					apdat_.player_.EventFlagOn(game.Player.FLAG_ENDING);
 					apdat_.player_.GetWairoTicket(100);
 					apdat_.SaveNextGame();
 					return Pop();

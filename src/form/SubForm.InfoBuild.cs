@@ -264,20 +264,20 @@ namespace form
 			}
 			rankNo++;
 			this.AddInfo(LT("ランク"), rankNo, -1);
-			this.AddInfo(LT("総来客数"), MyFormBase.apdat_.player_.count_[3], 21);
-			this.AddInfo(LT("月間来客数"), MyFormBase.apdat_.player_.count_[1], 21);
-			this.AddInfo(LT("年間来客数"), MyFormBase.apdat_.player_.count_[2], 21);
+			this.AddInfo(LT("総来客数"), MyFormBase.apdat_.player_.count_[Player.COUNT_TOTAL_GUEST], 21);
+			this.AddInfo(LT("月間来客数"), MyFormBase.apdat_.player_.count_[Player.COUNT_MONTH_GUEST], 21);
+			this.AddInfo(LT("年間来客数"), MyFormBase.apdat_.player_.count_[Player.COUNT_YEAR_GUEST], 21);
 			this.AddInfo(AppData.MANAGE_LIST[0][0], map.popular_, -1);
 			this.AddInfo(AppData.MANAGE_LIST[2][0], map.mood_, -1);
 			this.AddInfo(AppData.MANAGE_LIST[3][0], map.GetDevelopRatio(), 24);
-			this.AddInfo(LT("ｽﾎﾟﾝｻｰ同時契約数"), (int)MyFormBase.apdat_.player_.state_[0], -1);
-			this.AddInfo(LT("開拓員数"), (int)MyFormBase.apdat_.player_.state_[7], -1);
-			this.AddInfo(LT("リフト建築上限"), (int)MyFormBase.apdat_.player_.state_[6], -1);
+			this.AddInfo(LT("ｽﾎﾟﾝｻｰ同時契約数"), (int)MyFormBase.apdat_.player_.state_[Player.STATE_CONTRACT], -1);
+			this.AddInfo(LT("開拓員数"), (int)MyFormBase.apdat_.player_.state_[Player.STATE_WORKER_NUM], -1);
+			this.AddInfo(LT("リフト建築上限"), (int)MyFormBase.apdat_.player_.state_[Player.STATE_LIFT_NUM], -1);
 			this.AddInfo(LT("研究数"), EventData.alreadyInventionNum_, -1);
 			this.AddInfo(LT("商品開発数"), EventData.alreadyFoodFindNum_, -1);
 			this.AddInfo(LT("客発見数"), EventData.alreadyCustomerFindNum_, -1);
 			this.AddInfo(LT("大会優勝数"), EventData.alreadyRallyClearNum_, -1);
-            int customerMulDif = MyFormBase.apdat_.player_.count_[7];
+            int customerMulDif = MyFormBase.apdat_.player_.count_[Player.COUNT_MAX_EXP_MUL];
             // The displayed multiplier is never below 100.
             if (customerMulDif < 100)
                 customerMulDif = 100;
@@ -362,7 +362,7 @@ namespace form
 				int hours = playSeconds / 60 / 60;
 				int minutes = (playSeconds - hours * 60 * 60) / 60;
 				g.DrawString(hours + ":" + StringUtil.FormatString(string.Empty + minutes, 2, '0') + ":" + StringUtil.FormatString(string.Empty + playSeconds % 60, 2, '0'), 12 + 98, 23, 4);
-				g.DrawString2(WairoTicket.MODE_LIST[(MyFormBase.apdat_.player_.CheckEventFlag(12) ? 1 : 0)], 214, 23, 4);
+				g.DrawString2(WairoTicket.MODE_LIST[(MyFormBase.apdat_.player_.CheckEventFlag(Player.FLAG_HARD) ? 1 : 0)], 214, 23, 4);
 				int[] box = MyFormBase.apdat_.DrawBox(g, 11, 38, 12 + 191, 40 + 87, false);
 				this.scrollList_.DrawScrollBar(g, box[0] + box[2] + 2, box[1], box[3], true, true);
 				this.scrollList_.DrawList(g, box[0] + 2, box[1] + 2, box[0] + 2 - 20, box[1] + 2, box[2] - 4 + 20, box[3] - 4, new ScrollList.DrawItem(this.DrawAllInfoBox), false, false, true);
@@ -620,7 +620,7 @@ namespace form
 			{
 				-1
 			});
-			if (MyFormBase.apdat_.player_.CheckEventFlag(7))
+			if (MyFormBase.apdat_.player_.CheckEventFlag(Player.FLAG_OPEN_DEVELOP))
 			{
 				// Inserting at index 0 shifts later entries. The -4 entry therefore goes to index
 				// 5 or 6 depending on event 33.
@@ -630,7 +630,7 @@ namespace form
 				});
 			}
 			int index = 5;
-			if (!MyFormBase.apdat_.eventList_[33].CheckEvent())
+			if (!MyFormBase.apdat_.eventList_[EventData.EV_FIRST_OPEN_BUILD].CheckEvent())
 			{
 				index = 6;
 			}
@@ -670,7 +670,7 @@ namespace form
 		}
 		private bool ProBuild2()
 		{
-			if (MyFormBase.apdat_.eventList_[33].ExeEvent(-99, 0, string.Empty))
+			if (MyFormBase.apdat_.eventList_[EventData.EV_FIRST_OPEN_BUILD].ExeEvent(-99, 0, string.Empty))
 			{
 				return true;
 			}
@@ -793,7 +793,7 @@ namespace form
 						}
 						MyFormBase.apdat_.frmGame_.BuildLiftMode((LiftModel)selectItem);
 						this.formMan_.ChangeCurrentForm(MyFormBase.apdat_.frmGame_, false);
-						MyFormBase.apdat_.eventList_[42].ExeEvent(-99, 0, string.Empty);
+						MyFormBase.apdat_.eventList_[EventData.EV_FIRST_BUILD_LIFT].ExeEvent(-99, 0, string.Empty);
 					}
 				}
 			}

@@ -337,18 +337,18 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 				break;
 
 			case 6:
-				apdat_.player_.EventFlagOn(0);
+				apdat_.player_.EventFlagOn(Player.FLAG_CHAIN_SAW);
 				textStep = LT("木の伐採が早くなり<br>開拓が早くなりました");
 				break;
 			
 			case 8:
-				apdat_.player_.EventFlagOn(1);
+				apdat_.player_.EventFlagOn(Player.FLAG_ROCK_DRILL);
 				textStep = LT("岩の撤去が早くなり<br>開拓が早くなりました");
 				break;
 
 			case 9:
 				textStep = LT("開拓員が増え<br>一度に開拓できる場所が増えました");
-				apdat_.player_.state_[7]++;
+				apdat_.player_.state_[Player.STATE_WORKER_NUM]++;
 				break;
 			}
 		}
@@ -538,7 +538,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	bool ProAdvert() {
 		// While the event runs it takes every frame and the list does not take input.
-		if(apdat_.eventList_[14].ExeEvent(-99, 0, string.Empty)) {
+		if(apdat_.eventList_[EventData.EV_ADVERT_OPEN].ExeEvent(-99, 0, string.Empty)) {
 			return true;
 		}
 

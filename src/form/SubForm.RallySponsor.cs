@@ -438,7 +438,7 @@ namespace form {
 				//戻る
 				return Pop();
 			}
-			if(apdat_.eventList_[13].ExeEvent(-99, 0, string.Empty)) {
+			if(apdat_.eventList_[EventData.EV_SPONSOR_OPEN].ExeEvent(-99, 0, string.Empty)) {
 				return true;
 			}
 			if(processStep_ == 0) {
@@ -479,7 +479,7 @@ namespace form {
 					// the item-get events pushed later sit above both.
 					Push(MakeTalkForm(sponsor.contractTalk_, 2, sponsor.eventChar_, sponsor.name_, null, null));
 					Push(CreateContractEvent(sponsor));
-					if(MyFormBase.apdat_.player_.CheckEventFlag(4) && MyFormBase.apdat_.IsWinter()) {
+					if(MyFormBase.apdat_.player_.CheckEventFlag(Player.FLAG_CHECK_OPEN_RALLY) && MyFormBase.apdat_.IsWinter()) {
 						bool giftEventShown = false;
 						// Samples are walked from last to first, pushing each get-event on top.
 						for(int sampleIndex = sponsor.sample_.Length - 1; 0 <= sampleIndex; sampleIndex--) {
@@ -508,7 +508,7 @@ namespace form {
 							// only if some reward was made.
 							if(!giftEventShown) {
 								giftEventShown = true;
-								MyFormBase.apdat_.eventList_[3].ExeEvent(2, sponsor.eventChar_, sponsor.name_);
+								MyFormBase.apdat_.eventList_[EventData.EV_PRESENT_SAMPLE].ExeEvent(2, sponsor.eventChar_, sponsor.name_);
 							}
 							Push(CreateGetEvent(bean));
 						}

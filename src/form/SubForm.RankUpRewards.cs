@@ -100,7 +100,7 @@ namespace form
 		}
 		private void InitRankUp()
 		{
-			apdat_.player_.EventFlagOn(10);
+			apdat_.player_.EventFlagOn(Player.FLAG_RANK_PAGE_OPEN);
 		}
 		private bool ProRankUp()
 		{
@@ -527,17 +527,17 @@ namespace form
 		}
 		private bool IsHalfDay()
 		{
-			return (int)MyFormBase.apdat_.player_.state_[4] == 0;
+			return (int)MyFormBase.apdat_.player_.state_[Player.STATE_PUMPKIN_HALF] == 0;
 		}
 		private bool ProPumpkin()
 		{
 			if (this.processStep_ == 0) {
 				this.processStep_ = 1;
 				if (this.IsHalfDay()) {
-					MyFormBase.apdat_.eventList_[39].ExeEvent(-99, 0, string.Empty);
+					MyFormBase.apdat_.eventList_[EventData.EV_PUMPKIN_SPECIAL_GREETING].ExeEvent(-99, 0, string.Empty);
 				}
 				else {
-					MyFormBase.apdat_.eventList_[38].ExeEvent(-99, 0, string.Empty);
+					MyFormBase.apdat_.eventList_[EventData.EV_PUMPKIN_GREETING].ExeEvent(-99, 0, string.Empty);
 				}
 				return true;
 			}
@@ -592,13 +592,13 @@ namespace form
 					if (5 <= this.value1_ || this.list_.Count <= 0) {
 						this.processStep_ = 2;
 					}
-					MyFormBase.apdat_.eventList_[40].ExeEvent(-99, 0, string.Empty);
+					MyFormBase.apdat_.eventList_[EventData.EV_PUMPKIN_BUY].ExeEvent(-99, 0, string.Empty);
 				} else if (apdat_.IsPushSoftLabel(3)) {
 					this.processStep_ = 2;
 				}
 			}
 			else if (this.processStep_ == 2) {
-				MyFormBase.apdat_.eventList_[41].ExeEvent(-99, 0, string.Empty);
+				MyFormBase.apdat_.eventList_[EventData.EV_PUMPKIN_END].ExeEvent(-99, 0, string.Empty);
 				return Pop();
 			}
 			return true;

@@ -31,7 +31,7 @@ namespace form
     		bool touch = canvas_.CheckKeyPulse(1048576);
     		if (processStep_ == 0) {
     			processStep_ = 1;
-    			apdat_.eventList_[2].ExeEvent(2, sponsor_.eventChar_, sponsor_.name_);
+    			apdat_.eventList_[EventData.EV_CONTRACT_END].ExeEvent(2, sponsor_.eventChar_, sponsor_.name_);
     		} else if (processStep_ == 1) {
     			frame_ = frame_ + 1;
     			if (30 < frame_ || touch) {
@@ -167,8 +167,8 @@ namespace form
     				}
     			}
     			// The second event only runs when the first one reports it did not execute.
-    			if (!apdat_.eventList_[31].ExeEvent(-99, 0, string.Empty)) {
-    				apdat_.eventList_[37].ExeEvent(-99, 0, string.Empty);
+    			if (!apdat_.eventList_[EventData.EV_NEXT_SPONSOR].ExeEvent(-99, 0, string.Empty)) {
+    				apdat_.eventList_[EventData.EV_NEXT_SPONSOR_2].ExeEvent(-99, 0, string.Empty);
     			}
     			// The next form is pushed before this one pops itself.
     			this.Push(new SubForm(26));

@@ -356,13 +356,13 @@ namespace form
 
             // While event 12 is still pending, input is ignored; after 10
             // frames the event is run once so the menu can start.
-            if (!apdat_.eventList_[12].CheckEvent())
+            if (!apdat_.eventList_[EventData.EV_MENU_OPEN].CheckEvent())
             {
                 value1_++;
 
                 if (10 < value1_)
                 {
-                    apdat_.eventList_[12].ExeEvent(-99, 0, string.Empty);
+                    apdat_.eventList_[EventData.EV_MENU_OPEN].ExeEvent(-99, 0, string.Empty);
                 }
 
                 return true;
@@ -687,19 +687,19 @@ namespace form
                         int sponX = x + menuWidth + 2;
                         int sponY = y;
                         int wideWidth = 240 - sponX;
-                        int kind = (int)apdat_.player_.state_[0] < 3 ? 59 : 60;
+                        int kind = (int)apdat_.player_.state_[game.Player.STATE_CONTRACT] < 3 ? 59 : 60;
                         Lib.DrawWide(g, apdat_.resWindow_, kind, sponX, sponY, wideWidth);
                         g.PushFont(10);
 
                         // One row per contract slot from state_[0]; slots beyond the signed
                         // sponsors show as not contracted.
-                        for (int contractLoop = 0; contractLoop < (int)apdat_.player_.state_[0]; contractLoop++)
+                        for (int contractLoop = 0; contractLoop < (int)apdat_.player_.state_[game.Player.STATE_CONTRACT]; contractLoop++)
                         {
                             int contractY = sponY + contractLoop * 16 + 12 + 4;
 
                             // With a single slot the row is moved down 8 to center it in the
                             // smaller panel.
-                            if ((int)apdat_.player_.state_[0] == 1)
+                            if ((int)apdat_.player_.state_[game.Player.STATE_CONTRACT] == 1)
                             {
                                 contractY += 8;
                             }

@@ -72,7 +72,7 @@ namespace game {
 					if (type == TYPE_DEVELOP) {
 						g.PushRenderMode(0, 255, 0);
 						int workerNum = apdat_.player_.GetWorkerNum();
-						int staffNum = (int)apdat_.player_.state_[7];
+						int staffNum = (int)apdat_.player_.state_[Player.STATE_WORKER_NUM];
 						int width = Lib.GetNumWidth(workerNum) * 8 + 1 + 7 + 1 + Lib.GetNumWidth(staffNum) * 8 + 1 + 9 + 4;
 						if (!Language.Japanese()) {
 							width = width - 9;
@@ -202,9 +202,9 @@ namespace game {
 						List<WallDoor> outWalls = WallDoor.GetList(2);
 						if (1 < doors.Count) {
 							AddCommand(TYPE_MODE_CHANGE, new Command.Func(() => {
-								ChangeWall(doors, ref apdat_.player_.state_[5]);
-								ChangeWall(inWalls, ref apdat_.player_.state_[2]);
-								ChangeWall(outWalls, ref apdat_.player_.state_[3]);
+								ChangeWall(doors, ref apdat_.player_.state_[Player.STATE_DOOR]);
+								ChangeWall(inWalls, ref apdat_.player_.state_[Player.STATE_IN_WALL]);
+								ChangeWall(outWalls, ref apdat_.player_.state_[Player.STATE_OUT_WALL]);
 							}), null);
 							return true;
 						} else {
@@ -212,7 +212,7 @@ namespace game {
 						}
 					}
 					if (model.IsShopBuild() && !build.IsShopStockOk()) {
-						if (apdat_.player_.CheckEventFlag(9)) {
+						if (apdat_.player_.CheckEventFlag(Player.FLAG_OPEN_SHOP_UPDATE)) {
 							AddCommand(TYPE_UPDATE, new Command.Func(() => {
 								parent_.Push(SubForm.CreateChipAddResource((game.map.MapChip)obj_));
 							}));
@@ -251,7 +251,7 @@ namespace game {
 					if (model.type_ == ChipModel.TYPE_HOTEL_BUILD) {
 						if (model.buildHotelType_ == ChipModel.HOTEL_FRONT) {
 							AddBuildInfo(Language.LT("全体来客数"), UNIT_NINN, () => {
-								return apdat_.player_.count_[1];
+								return apdat_.player_.count_[Player.COUNT_MONTH_GUEST];
 							});
 							AddBuildInfo(Language.LT("全体利益"), UNIT_PLUS_G, () => {
 								return (int)apdat_.player_.GetMonthProfit();
@@ -290,7 +290,7 @@ namespace game {
 							parent_.Push(new SubForm(41));
 						}));
 					}
-					if (model.IsInterestChip(false) && apdat_.player_.CheckEventFlag(9)) {
+					if (model.IsInterestChip(false) && apdat_.player_.CheckEventFlag(Player.FLAG_OPEN_SHOP_UPDATE)) {
 						AddCommand(TYPE_UPDATE, new Command.Func(() => {
 							parent_.Push(SubForm.CreateChipAddResource((game.map.MapChip)obj_));
 						}));
@@ -321,7 +321,7 @@ namespace game {
 						parent_.Push(SubForm.CreateLiftInfo((game.map.MapChip)obj_));
 					}));
 					AddCommand(TYPE_EDIT, new Command.Func(() => {
-						apdat_.eventList_[42].ExeEvent(-99, 0, string.Empty);
+						apdat_.eventList_[EventData.EV_FIRST_BUILD_LIFT].ExeEvent(-99, 0, string.Empty);
 						parent_.EditLiftMode(node);
 					}));
 					AddCommand(TYPE_DESTRUCT, new Command.Func(() => {
@@ -332,7 +332,7 @@ namespace game {
 						}
 					}));
 				} else if (mapChip.GetDevelopArea() != null) {
-					if (!apdat_.player_.CheckEventFlag(7)) {
+					if (!apdat_.player_.CheckEventFlag(Player.FLAG_OPEN_DEVELOP)) {
 						return false;
 					}
 					if (mapChip.baseType_ == 7) {

@@ -882,7 +882,7 @@ namespace game
                 else
                 {
                     //宿がない場合 = 値段が高くて入れない, 一つだけ入って様子を見ようチュートリ
-                    if (!apdat_.eventList_[34].CheckEvent())
+                    if (!apdat_.eventList_[EventData.EV_GET_ATM].CheckEvent())
                     {
                         // Each guest counts once toward the event threshold.
                         if (!apdat_.player_.fewMoneyCustomer_.Contains(id_))
@@ -892,7 +892,7 @@ namespace game
                         }
                         if (20 < apdat_.player_.fewMoneyCustomer_.Count)
                         {
-                            apdat_.eventList_[34].ExeEvent(-99, 0, string.Empty);
+                            apdat_.eventList_[EventData.EV_GET_ATM].ExeEvent(-99, 0, string.Empty);
                         }
                     }
                 }
@@ -1160,7 +1160,7 @@ namespace game
 				return false;
 			}
 
-			if (!apdat_.player_.CheckEventFlag(11))
+			if (!apdat_.player_.CheckEventFlag(Player.FLAG_OPEN_NIGHT))
 			{
 				int time_zone = apdat_.GetTimeZone();
 				//19時は強制で帰宅条件.

@@ -615,7 +615,7 @@ internal override bool Script( int thisIndex )
 					else
 					if( IsPhysicalZero() || IsHitNet( under, inted ) || script[ 15 ] == 2 || isRail ) {
 						script[ 11 ]++;//転倒回数
-						ScriptObjectBase.apdat_.player_.count_[ 6 ]++;
+						ScriptObjectBase.apdat_.player_.count_[ Player.COUNT_FALL_DOWN ]++;
 						AddExpMul( script, 25, 0, true );
 						script[ 10 ] = this.ColSkiAngle( inted.x_, inted.y_ );
 						// The fall pose depends on whether the next node lies to the left.
@@ -848,8 +848,8 @@ internal override bool Script( int thisIndex )
 
 						this.passingPiste_.Clear();
 						ScriptObjectBase.apdat_.player_.CheckAchiveExpMul( script[ 25 ] );
-						if( ScriptObjectBase.apdat_.player_.count_[ 7 ] < script[ 25 ] )
-							ScriptObjectBase.apdat_.player_.count_[ 7 ] = script[ 25 ];
+						if( ScriptObjectBase.apdat_.player_.count_[ Player.COUNT_MAX_EXP_MUL ] < script[ 25 ] )
+							ScriptObjectBase.apdat_.player_.count_[ Player.COUNT_MAX_EXP_MUL ] = script[ 25 ];
 
 						if( school_ == null ) {//スクール参加じゃなければ
 							// Accumulated experience is scaled by script[25] and divided by 10000.
@@ -875,8 +875,8 @@ internal override bool Script( int thisIndex )
 				if( max - 1 < frame_ ) {
 					// Once the player's fall counter reaches 15, command 10 is sent to the game
 					// each tick the fall pose sits on its last frame.
-					if( 15 <= ScriptObjectBase.apdat_.player_.count_[ 6 ] ) {
-						ScriptObjectBase.apdat_.frmGame_.AddCommandToObject( this, 10, string.Empty );
+					if( 15 <= ScriptObjectBase.apdat_.player_.count_[ Player.COUNT_FALL_DOWN ] ) {
+						ScriptObjectBase.apdat_.frmGame_.AddCommandToObject( this, EventData.EV_FIRST_FALL_DOWN, string.Empty );
 					}
 					frame_ = max - 1;
 				}
@@ -2947,15 +2947,15 @@ internal override bool Script( int thisIndex )
 			if( ScriptObjectBase.apdat_.IsSkiSeason() ) {
 				ScriptObjectBase.apdat_.player_.seasonInfo.guest_++;
 			}
-			ScriptObjectBase.apdat_.player_.count_[ 1 ] ++;
-			ScriptObjectBase.apdat_.player_.count_[ 2 ] ++;
-			ScriptObjectBase.apdat_.player_.count_[ 3 ] ++;
+			ScriptObjectBase.apdat_.player_.count_[ Player.COUNT_MONTH_GUEST ] ++;
+			ScriptObjectBase.apdat_.player_.count_[ Player.COUNT_YEAR_GUEST ] ++;
+			ScriptObjectBase.apdat_.player_.count_[ Player.COUNT_TOTAL_GUEST ] ++;
 
 			var cus = GetModel();
-			ScriptObjectBase.apdat_.frmGame_.AddCommandToObject( this, 9, string.Empty );
+			ScriptObjectBase.apdat_.frmGame_.AddCommandToObject( this, EventData.EV_FIRST_GUEST, string.Empty );
 
 			if( !this.playSkiInterest_ ) {
-				ScriptObjectBase.apdat_.frmGame_.AddCommandToObject( this, 4, string.Empty );
+				ScriptObjectBase.apdat_.frmGame_.AddCommandToObject( this, EventData.EV_NOT_INTEREST_GUEST, string.Empty );
 			}
 
 			ScriptObjectBase.apdat_.player_.AddContractSponsorGuestNum();
@@ -3012,7 +3012,7 @@ internal override bool Script( int thisIndex )
 							// maximum.
 							if( ( ext.util.Lib.GetRatio(cus.interest_, cus.maxInterest_) < 50 ) &&
 								 50 <= ext.util.Lib.GetRatio(cus.interest_ + interests, cus.maxInterest_) ) {
-								ScriptObjectBase.apdat_.frmGame_.AddCommandToObject( this, 5, string.Empty );
+								ScriptObjectBase.apdat_.frmGame_.AddCommandToObject( this, EventData.EV_INTEREST_50_OVER, string.Empty );
 							}
 							cus.interest_ += interests;
 

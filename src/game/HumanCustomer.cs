@@ -1175,7 +1175,7 @@ public partial class HumanCustomer : HumanBase
     public void ForceGoHome(int type = GO_HOME_TYPE_NORMAL)
     {
         if(type == GO_HOME_TYPE_CONGESTION)
-            apdat_.player_.count_[4]++;
+            apdat_.player_.count_[Player.COUNT_CONGESTION]++;
 
         reserve_ = false;
         ClearLiftState();

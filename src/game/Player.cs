@@ -243,7 +243,7 @@ namespace game {
 			for (int i = 0; i < state_.Length; i++) {
 				state_[i] = (SecureInt)0;
 			}
-			state_[0] = (SecureInt)1;
+			state_[STATE_CONTRACT] = (SecureInt)1;
 			state_[STATE_WORKER] = (SecureInt)1;
 			state_[STATE_IN_WALL] = (SecureInt)(-1);
 			state_[STATE_OUT_WALL] = (SecureInt)(-1);
@@ -1246,12 +1246,12 @@ namespace game {
 
 		public void Process(FormBase form, int hour, bool progressHour, bool progressMonth) {
 			if (progressHour) {
-				if (!apdat_.eventList_[48].CheckEvent() && apdat_.GetTimeZone() == 3) {
+				if (!apdat_.eventList_[EventData.EV_OPEN_NIGHT].CheckEvent() && apdat_.GetTimeZone() == 3) {
 					for (int i = 0; i < map_.pisteBuild_.Count; i++) {
 						Building b = map_.pisteBuild_[i];
 						ChipModel m = b.GetModel();
 						if (m.buildPisteType_ == 0) {
-							apdat_.eventList_[48].ExeEvent(-99, 0, string.Empty);
+							apdat_.eventList_[EventData.EV_OPEN_NIGHT].ExeEvent(-99, 0, string.Empty);
 							break;
 						}
 					}
@@ -1568,8 +1568,8 @@ namespace game {
 						if (!isCheckStockFlag) {
 							if (info.roomDark_) {
 								isCheckStockFlag = true;
-								if (!apdat_.eventList_[43].CheckEvent()) {
-									apdat_.StartEvent(43);
+								if (!apdat_.eventList_[EventData.EV_FIRST_SOLD_OUT].CheckEvent()) {
+									apdat_.StartEvent(EventData.EV_FIRST_SOLD_OUT);
 								}
 							}
 						}
@@ -1686,9 +1686,9 @@ namespace game {
 					apdat_.frmGame_.AddCommandWait(20);
 				}
 				if (moi == 1 && WairoTicket.IsAllNoUse()) {
-					apdat_.StartEvent(61);
+					apdat_.StartEvent(EventData.EV_FIRST_GET_WAIRO_TICKET);
 				} else {
-					apdat_.StartEvent(62);
+					apdat_.StartEvent(EventData.EV_GET_WAIRO_TICKET);
 				}
 				return true;
             }

@@ -86,7 +86,7 @@ namespace game
 				reserve_.Add(new int[] { list[i].ax_, list[i].ay_ });
 			}
 			// state_[1] sets how many workers run at once; a value of 0 or less starts none.
-			int chipMax = (int)apdat_.player_.state_[1];
+			int chipMax = (int)apdat_.player_.state_[Player.STATE_WORKER];
 			for (int i = 0; i < chipMax; i++)
 			{
 				AddWorker();
@@ -180,11 +180,11 @@ namespace game
 						// types keep workLv_ at 0 and get no animation set.
 						if (worker.type_ == 0)
 						{
-							worker.workLv_ = apdat_.player_.CheckEventFlag(0) ? 1 : 0;
+							worker.workLv_ = apdat_.player_.CheckEventFlag(Player.FLAG_CHAIN_SAW) ? 1 : 0;
 						}
 						else if (worker.type_ == 1)
 						{
-							worker.workLv_ = apdat_.player_.CheckEventFlag(1) ? 1 : 0;
+							worker.workLv_ = apdat_.player_.CheckEventFlag(Player.FLAG_ROCK_DRILL) ? 1 : 0;
 						}
 
 						worker.ResetSeb();
@@ -217,7 +217,7 @@ namespace game
 			// is finished here once.
 			if (workers_.Count == 0)
 			{
-				apdat_.player_.count_[0]++;
+				apdat_.player_.count_[Player.COUNT_DEVELOP]++;
 
 				//構築完了
 				MapChip chip = GetChip();
@@ -265,7 +265,7 @@ namespace game
 				if (1 < reserve_.Count)
 				{
 					reserve_.RemoveAt(0);
-					int chipMax = (int)apdat_.player_.state_[1];
+					int chipMax = (int)apdat_.player_.state_[Player.STATE_WORKER];
 					for (int i = 0; i < chipMax; i++)
 					{
 						//掘ってしまったチップにワーカーをセットするため
