@@ -339,7 +339,7 @@ namespace data
 		/// <summary>
 		/// イベント即時実行
 		/// </summary>
-		public bool ExeEvent(int charType = -99, int charIndex = 0, string rep = "")
+		public bool ExeEvent(int charType = Talk.CHAR_NONE, int charIndex = 0, string rep = "")
 		{
 			return ExeTutorial(charType, charIndex, rep);
 		}

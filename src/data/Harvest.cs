@@ -214,8 +214,8 @@ namespace data
 				h.createNew_ = 0;
 				h.createNewDelete_ = 1;
 				form.Push(SubForm.CreateFindProcessSkill(h.id_));
-				if (!apdat_.eventList_[EventData.EV_FIRST_PROCESS_MATERIAL_ADD].ExeEvent(-99, 0, h.name_)) {
-					apdat_.eventList_[EventData.EV_PROCESS_MATERIAL_ADD].ExeEvent(-99, 0, h.name_);
+				if (!apdat_.eventList_[EventData.EV_FIRST_PROCESS_MATERIAL_ADD].ExeEvent(Talk.CHAR_NONE, 0, h.name_)) {
+					apdat_.eventList_[EventData.EV_PROCESS_MATERIAL_ADD].ExeEvent(Talk.CHAR_NONE, 0, h.name_);
 				}
 			}
 		}

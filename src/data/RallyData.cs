@@ -236,7 +236,7 @@ namespace data
 			}
 			int id = resultEvent_[main.AppData.ClampMax(rank, resultEvent_.Length - 1)];
 			if (0 <= id) {
-				apdat_.eventList_[id].StartEvent(-99, 0, name_);
+				apdat_.eventList_[id].StartEvent(Talk.CHAR_NONE, 0, name_);
 			}
 		}
 

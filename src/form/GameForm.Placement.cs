@@ -753,7 +753,7 @@ public partial class GameForm : MapFormBase
                     &&  !apdat_.eventList_[DataKeys.EVSEQ_FIRST_DRAW_PAINTING].CheckEvent()
                 ) {
                     AddCommandWait(20);
-                    AddCommandEvent(DataKeys.EVSEQ_FIRST_DRAW_PAINTING, -99, 0, string.Empty);
+                    AddCommandEvent(DataKeys.EVSEQ_FIRST_DRAW_PAINTING, Talk.CHAR_NONE, 0, string.Empty);
                 }
             }
         );

@@ -38,7 +38,7 @@ public partial class GameForm : MapFormBase
 		// so several calls in one display frame do not speed them up.
 		if (frameCount == 0)
 		{
-			MyFormBase.apdat_.eventList_[data.EventData.EV_FIRST_TALK].ExeEvent(-99, 0, string.Empty);
+			MyFormBase.apdat_.eventList_[data.EventData.EV_FIRST_TALK].ExeEvent(data.Talk.CHAR_NONE, 0, string.Empty);
 			if (this.state_ != STATE_CAPTURE)
 			{
 				MyFormBase.apdat_.UpdataPopup(true);

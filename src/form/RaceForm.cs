@@ -582,7 +582,7 @@ public class RaceForm : MapFormBase {
 					for ( int i = 0; i < 4; i++ ) {
 						startEffect_.Add(new StartEffect(i));
 					}
-					if ( apdat_.eventList_[data.EventData.EV_FIRST_RALLY_START].ExeEvent(-99, 0, "") ) {
+					if ( apdat_.eventList_[data.EventData.EV_FIRST_RALLY_START].ExeEvent(data.Talk.CHAR_NONE, 0, "") ) {
 						return true;
 					}
 					frame_ = 0;

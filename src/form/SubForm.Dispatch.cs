@@ -1008,7 +1008,7 @@ public partial class SubForm : MyFormBase, JRunnable {
 
 	/** イベント id を実行する; 実行中なら true. */
 	bool ExeEvent(int id) {
-		return apdat_.eventList_[id].ExeEvent(-99, 0, string.Empty);
+		return apdat_.eventList_[id].ExeEvent(Talk.CHAR_NONE, 0, string.Empty);
 	}
 
 	/** 施設一覧(44)の全施設. */

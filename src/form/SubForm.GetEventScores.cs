@@ -420,7 +420,7 @@ namespace form
 			if (processStep_ == 0)
 			{
 				processStep_ = 1;
-				apdat_.eventList_[EventData.EV_ENDING_TALK].ExeEvent(-99, 0, "");
+				apdat_.eventList_[EventData.EV_ENDING_TALK].ExeEvent(Talk.CHAR_NONE, 0, "");
 			}
 			else if (processStep_ == 1)
 			{
@@ -469,11 +469,11 @@ namespace form
 					{
 						apdat_.sysSave_.lngs[0] = totalPoint_;
 						apdat_.sysSave_.strs[0] = apdat_.player_.saveName_;
-						apdat_.eventList_[EventData.EV_ENDING_HIGH_SCORE].ExeEvent(-99, 0, main.AppData.CommaSeparate(totalPoint_) + "P");
+						apdat_.eventList_[EventData.EV_ENDING_HIGH_SCORE].ExeEvent(Talk.CHAR_NONE, 0, main.AppData.CommaSeparate(totalPoint_) + "P");
 					}
 					else
 					{
-						apdat_.eventList_[EventData.EV_ENDING_LOW_SCORE].ExeEvent(-99, 0, main.AppData.CommaSeparate(totalPoint_) + "P");
+						apdat_.eventList_[EventData.EV_ENDING_LOW_SCORE].ExeEvent(Talk.CHAR_NONE, 0, main.AppData.CommaSeparate(totalPoint_) + "P");
 					}
 					// The flag, the ticket and SaveNextGame run on both paths before the form
 					// closes.

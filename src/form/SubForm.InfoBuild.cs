@@ -670,7 +670,7 @@ namespace form
 		}
 		private bool ProBuild2()
 		{
-			if (MyFormBase.apdat_.eventList_[EventData.EV_FIRST_OPEN_BUILD].ExeEvent(-99, 0, string.Empty))
+			if (MyFormBase.apdat_.eventList_[EventData.EV_FIRST_OPEN_BUILD].ExeEvent(Talk.CHAR_NONE, 0, string.Empty))
 			{
 				return true;
 			}
@@ -793,7 +793,7 @@ namespace form
 						}
 						MyFormBase.apdat_.frmGame_.BuildLiftMode((LiftModel)selectItem);
 						this.formMan_.ChangeCurrentForm(MyFormBase.apdat_.frmGame_, false);
-						MyFormBase.apdat_.eventList_[EventData.EV_FIRST_BUILD_LIFT].ExeEvent(-99, 0, string.Empty);
+						MyFormBase.apdat_.eventList_[EventData.EV_FIRST_BUILD_LIFT].ExeEvent(Talk.CHAR_NONE, 0, string.Empty);
 					}
 				}
 			}

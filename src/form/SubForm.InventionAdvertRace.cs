@@ -538,7 +538,7 @@ public partial class SubForm : MyFormBase, java.lang.JRunnable {
 
 	bool ProAdvert() {
 		// While the event runs it takes every frame and the list does not take input.
-		if(apdat_.eventList_[EventData.EV_ADVERT_OPEN].ExeEvent(-99, 0, string.Empty)) {
+		if(apdat_.eventList_[EventData.EV_ADVERT_OPEN].ExeEvent(Talk.CHAR_NONE, 0, string.Empty)) {
 			return true;
 		}
 

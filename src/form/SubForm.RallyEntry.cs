@@ -269,7 +269,7 @@ namespace form {
     private bool ProStyleSelect() {
 
       // While the tutorial event runs, it consumes the frame and no input is handled.
-      if (apdat_.eventList_[EventData.EV_FIRST_RALLY_SELECT].ExeEvent(-99, 0, string.Empty)) { return true; }
+      if (apdat_.eventList_[EventData.EV_FIRST_RALLY_SELECT].ExeEvent(Talk.CHAR_NONE, 0, string.Empty)) { return true; }
 
       // A non-null dialog_ means the athlete picker has just closed; its result is applied once,
       // then dialog_ is cleared so this runs only a single time.

@@ -438,7 +438,7 @@ namespace form {
 				//戻る
 				return Pop();
 			}
-			if(apdat_.eventList_[EventData.EV_SPONSOR_OPEN].ExeEvent(-99, 0, string.Empty)) {
+			if(apdat_.eventList_[EventData.EV_SPONSOR_OPEN].ExeEvent(Talk.CHAR_NONE, 0, string.Empty)) {
 				return true;
 			}
 			if(processStep_ == 0) {

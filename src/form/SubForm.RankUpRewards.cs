@@ -534,10 +534,10 @@ namespace form
 			if (this.processStep_ == 0) {
 				this.processStep_ = 1;
 				if (this.IsHalfDay()) {
-					MyFormBase.apdat_.eventList_[EventData.EV_PUMPKIN_SPECIAL_GREETING].ExeEvent(-99, 0, string.Empty);
+					MyFormBase.apdat_.eventList_[EventData.EV_PUMPKIN_SPECIAL_GREETING].ExeEvent(Talk.CHAR_NONE, 0, string.Empty);
 				}
 				else {
-					MyFormBase.apdat_.eventList_[EventData.EV_PUMPKIN_GREETING].ExeEvent(-99, 0, string.Empty);
+					MyFormBase.apdat_.eventList_[EventData.EV_PUMPKIN_GREETING].ExeEvent(Talk.CHAR_NONE, 0, string.Empty);
 				}
 				return true;
 			}
@@ -592,13 +592,13 @@ namespace form
 					if (5 <= this.value1_ || this.list_.Count <= 0) {
 						this.processStep_ = 2;
 					}
-					MyFormBase.apdat_.eventList_[EventData.EV_PUMPKIN_BUY].ExeEvent(-99, 0, string.Empty);
+					MyFormBase.apdat_.eventList_[EventData.EV_PUMPKIN_BUY].ExeEvent(Talk.CHAR_NONE, 0, string.Empty);
 				} else if (apdat_.IsPushSoftLabel(3)) {
 					this.processStep_ = 2;
 				}
 			}
 			else if (this.processStep_ == 2) {
-				MyFormBase.apdat_.eventList_[EventData.EV_PUMPKIN_END].ExeEvent(-99, 0, string.Empty);
+				MyFormBase.apdat_.eventList_[EventData.EV_PUMPKIN_END].ExeEvent(Talk.CHAR_NONE, 0, string.Empty);
 				return Pop();
 			}
 			return true;

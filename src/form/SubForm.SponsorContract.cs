@@ -167,8 +167,8 @@ namespace form
     				}
     			}
     			// The second event only runs when the first one reports it did not execute.
-    			if (!apdat_.eventList_[EventData.EV_NEXT_SPONSOR].ExeEvent(-99, 0, string.Empty)) {
-    				apdat_.eventList_[EventData.EV_NEXT_SPONSOR_2].ExeEvent(-99, 0, string.Empty);
+    			if (!apdat_.eventList_[EventData.EV_NEXT_SPONSOR].ExeEvent(Talk.CHAR_NONE, 0, string.Empty)) {
+    				apdat_.eventList_[EventData.EV_NEXT_SPONSOR_2].ExeEvent(Talk.CHAR_NONE, 0, string.Empty);
     			}
     			// The next form is pushed before this one pops itself.
     			this.Push(new SubForm(26));
@@ -703,7 +703,7 @@ namespace form
     						for (int k = 0; k < advert_.event_.Length; k++) {
     							int[] eventRow = advert_.event_[k];
     							if (eventRow[0] == advert_.exeNum_) {
-    								apdat_.eventList_[eventRow[1]].ExeEvent(-99, 0, string.Empty);
+    								apdat_.eventList_[eventRow[1]].ExeEvent(Talk.CHAR_NONE, 0, string.Empty);
     							}
     						}
     					}

@@ -362,7 +362,7 @@ namespace form
 
                 if (10 < value1_)
                 {
-                    apdat_.eventList_[EventData.EV_MENU_OPEN].ExeEvent(-99, 0, string.Empty);
+                    apdat_.eventList_[EventData.EV_MENU_OPEN].ExeEvent(Talk.CHAR_NONE, 0, string.Empty);
                 }
 
                 return true;

@@ -316,12 +316,12 @@ namespace game {
 					if(!node.IsDestruct()) {
 						return false;
 					}
-					apdat_.frmGame_.AddCommandEvent(20, -99, 0, string.Empty);
+					apdat_.frmGame_.AddCommandEvent(20, Talk.CHAR_NONE, 0, string.Empty);
 					AddCommand(TYPE_INFO, new Command.Func(() => {
 						parent_.Push(SubForm.CreateLiftInfo((game.map.MapChip)obj_));
 					}));
 					AddCommand(TYPE_EDIT, new Command.Func(() => {
-						apdat_.eventList_[EventData.EV_FIRST_BUILD_LIFT].ExeEvent(-99, 0, string.Empty);
+						apdat_.eventList_[EventData.EV_FIRST_BUILD_LIFT].ExeEvent(Talk.CHAR_NONE, 0, string.Empty);
 						parent_.EditLiftMode(node);
 					}));
 					AddCommand(TYPE_DESTRUCT, new Command.Func(() => {

@@ -892,7 +892,7 @@ namespace game
                         }
                         if (20 < apdat_.player_.fewMoneyCustomer_.Count)
                         {
-                            apdat_.eventList_[EventData.EV_GET_ATM].ExeEvent(-99, 0, string.Empty);
+                            apdat_.eventList_[EventData.EV_GET_ATM].ExeEvent(Talk.CHAR_NONE, 0, string.Empty);
                         }
                     }
                 }

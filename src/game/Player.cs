@@ -1251,7 +1251,7 @@ namespace game {
 						Building b = map_.pisteBuild_[i];
 						ChipModel m = b.GetModel();
 						if (m.buildPisteType_ == 0) {
-							apdat_.eventList_[EventData.EV_OPEN_NIGHT].ExeEvent(-99, 0, string.Empty);
+							apdat_.eventList_[EventData.EV_OPEN_NIGHT].ExeEvent(Talk.CHAR_NONE, 0, string.Empty);
 							break;
 						}
 					}

@@ -636,7 +636,7 @@ public partial class AppData {
 
 	/// <summary>イベント id を先頭に積む. rep は文中の &lt;0&gt;.</summary>
 	public void StartEvent(int id, string rep = "") {
-		eventList_[id].StartEvent(-99, 0, rep);
+		eventList_[id].StartEvent(Talk.CHAR_NONE, 0, rep);
 	}
 
 	// ================================================================
