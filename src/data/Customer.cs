@@ -565,7 +565,7 @@ public class Customer : BaseData{
 
 	//5 6 7:ヘアゴム
 	private static int[] HEAD_SET = new int[]{Ski.TYPE_EAR, Ski.TYPE_HEAD, Ski.TYPE_FACE};
-	public static void DrawWearBody(Graphics g, float x, float y, int seb, int frame, int imgHead, int[] equip, int age, int gender, int angle = -1, int equipFrame = 0, bool bib = false, bool winter = true, int headEquip = -1, int spWear = -1){
+	public static void DrawWearBody(Graphics g, float x, float y, int seb, int frame, int imgHead, int[] equip, int age, int gender, int angle = -1, int equipFrame = 0, bool bib = false, bool winter = true, int headEquip = HEAD_EQUIP_NONE, int spWear = -1){
 		// Bib image indexes are read once from the first sprite of each frame: 0 for a man, 1 for
 		// a woman, 2 for a child.
 		if(bibIndex_ == null){
@@ -618,7 +618,7 @@ public class Customer : BaseData{
 				img = apdat_.resHead_.img[imgHead];
 				// A child's head is moved down 3 pixels when wearing wear, except in seb 19 and
 				// seb 200 and above.
-				if(seb != 19 && seb < 200 && equip[Ski.TYPE_WEAR] != -1 && age == 0){	//子供耳隠し
+				if(seb != 19 && seb < 200 && equip[Ski.TYPE_WEAR] != -1 && age == AGE_CHILD){	//子供耳隠し
 					ofsY += 3;
 				}
 			}else if(type == 2 && equip[Ski.TYPE_SKII] != -1){
@@ -666,7 +666,7 @@ public class Customer : BaseData{
 			//ビブ描画
 			if(type == 0 && bib && equip[Ski.TYPE_WEAR] != -1){
 				int biID = bibIndex_[0];
-				if(age == 0){
+				if(age == AGE_CHILD){
 					biID = bibIndex_[2];
 				}else if(gender == GENDER_WOMAN){
 					biID = bibIndex_[1];
@@ -682,7 +682,7 @@ public class Customer : BaseData{
 					int height = set[3];
 					// Ear parts shift the source row down by one or two cell heights, depending on
 					// the head-equipment kind.
-					if(ski[id].type_ == Ski.TYPE_EAR && headEquip != -1){
+					if(ski[id].type_ == Ski.TYPE_EAR && headEquip != HEAD_EQUIP_NONE){
 						if(headEquip == HEAD_EQUIP_SMALL){	//ショッキングピンクウェア
 							height += set[5] * 2;
 						}else if(headEquip == HEAD_EQUIP_BRIRILIN){

@@ -676,7 +676,7 @@ namespace form
 		}
 		public void SetStateSoftLabel(int state)
 		{
-			if (this.fadeType_ != -1)
+			if (this.fadeType_ != FADE_NONE)
 			{
 				return;
 			}

@@ -626,7 +626,7 @@ namespace form
         public void PlayBGM()
         {
             // Season 3 gets track 2, all other seasons track 1.
-            if (apdat_.GetSeason() == 3)
+            if (apdat_.GetSeason() == AppData.SEASON_WINTER)
             {
                 apdat_.PlayBgm(2);
             }

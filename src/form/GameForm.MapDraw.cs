@@ -257,14 +257,14 @@ namespace form {
 					// chip.
 					int flip = seb.IsFlipHorizontal() ? 60 : 0;
 					// For model type 1, only nodes of type 1 draw the main sprite.
-					if (node.type_ != 1 && model.type_ == 1) {
+					if (node.type_ != LiftSet.Node.TYPE_SHAFT && model.type_ == 1) {
 						// ダブルスタートは片方非表示
 					} else {
 						seb.Draw(g, node.x_ + ofsX + flip, node.y_ + ofsY, seb.GetManager().img, -1);
 					}
-					if (node.type_ != 1) {
+					if (node.type_ != LiftSet.Node.TYPE_SHAFT) {
 						int typeEnd = -1;
-						if (node.type_ == 0) {
+						if (node.type_ == LiftSet.Node.TYPE_START) {
 							typeEnd = node.standDir_ == 1 ? model.landingCoverSeb_ : model.landingCoverSebU_;
 						} else if (node.IsTypeEnd()) {
 							typeEnd = node.standDir_ == 1 ? model.getOffCoverSeb_ : model.getOffCoverSebU_;
@@ -304,10 +304,10 @@ namespace form {
 			List<MapChip> entPosList = null;
 
 			if (state_ == STATE_REPLACE
-					&& replaceModel_ != null && replaceModel_.type_ == 6) {
+					&& replaceModel_ != null && replaceModel_.type_ == ChipModel.Type.HOTEL) {
 				entPosList = map.GetEntranceBuildPos(replaceModel_, buildRotate_);
 			} else if (state_ == STATE_BUILD
-					&& (apdat_.chipModelList_[buildNo_].type_ == 6)) {
+					&& (apdat_.chipModelList_[buildNo_].type_ == ChipModel.Type.HOTEL)) {
 				entPosList = map.GetEntranceBuildPos(apdat_.chipModelList_[buildNo_], buildRotate_);
 			} else if (state_ == STATE_SET_LIFT && 0 < editLift_.node_.Count) {
 				entPosList = GetLiftSetPos(map, curChip, editLift_, liftReverse_, liftEnd_, false);
@@ -477,7 +477,7 @@ namespace form {
 											state_ == STATE_REPLACE ? replaceModel_.id_ : buildNo_];
 										// For type 6, the cursor is valid only on one of the
 										// listed entrance positions.
-										if (model.type_ == 6) {
+										if (model.type_ == ChipModel.Type.HOTEL) {
 											List<MapChip> stationEntrance = map.GetEntranceBuildPos(model, buildRotate_);
 											if (!stationEntrance.Contains(curChip)) {
 												frame = 1;
@@ -582,9 +582,9 @@ namespace form {
 			if (buildCommand_ != null && buildCommand_.obj_ is MapChip) {
 				MapChip chip = (MapChip)buildCommand_.obj_;
 				if (chip.building_ is LiftSet.Node
-						&& ((LiftSet.Node)chip.building_).type_ != 1) {
+						&& ((LiftSet.Node)chip.building_).type_ != LiftSet.Node.TYPE_SHAFT) {
 					LiftSet.Node lNode = (LiftSet.Node)chip.building_;
-					DrawLiftLink(g, lNode.liftSet_, ofsX, ofsY, chip, map, lNode.type_ == 0);
+					DrawLiftLink(g, lNode.liftSet_, ofsX, ofsY, chip, map, lNode.type_ == LiftSet.Node.TYPE_START);
 				}
 			}
 
@@ -592,7 +592,7 @@ namespace form {
 			int[] sc = GetFirstScript();
 			if (sc != null) {
 				// 台本用の描画　指で隠れないように上に表示
-				if (sc[0] == 5) {
+				if (sc[0] == SCRIPT_POINT) {
 					DrawChipFrame(g, curChip, ofsX, ofsY, true);
 					apdat_.resGame_.DrawSeb(g, sc[1] + ofsX, sc[2] + ofsY, 12, sc[3]);
 				}
@@ -682,7 +682,7 @@ namespace form {
 							continue;
 						}
 					} else {
-						if (node.type_ != 0) {
+						if (node.type_ != LiftSet.Node.TYPE_START) {
 							continue;
 						}
 					}

@@ -845,7 +845,7 @@ public partial class GameForm : MapFormBase
             bool pull = !sceneMode_;
 
             // While a fade is running, pull is turned off.
-            if (fadeType_ != -1)
+            if (fadeType_ != FADE_NONE)
             {
                 pull = false;
 

@@ -681,8 +681,8 @@ public partial class GameForm : MapFormBase
 								// state_[8] is measured in units of 64800. The meter shows the
 								// remainder, and the count of full units is drawn as a multiplier
 								// of the count plus 1.
-								Lib.DrawMater(g, MyFormBase.apdat_.resGame_, 53, feverX, feverY, Lib.GetRatio((int)MyFormBase.apdat_.player_.state_[Player.STATE_FEVER] % 64800, 64800L), null);
-								int feverUnits = (int)MyFormBase.apdat_.player_.state_[Player.STATE_FEVER] / 64800;
+								Lib.DrawMater(g, MyFormBase.apdat_.resGame_, 53, feverX, feverY, Lib.GetRatio((int)MyFormBase.apdat_.player_.state_[Player.STATE_FEVER] % Player.FEVER_MAX, Player.FEVER_MAX), null);
+								int feverUnits = (int)MyFormBase.apdat_.player_.state_[Player.STATE_FEVER] / Player.FEVER_MAX;
 								g.SetColor(111, 0, 0);
 								g.PushFont(12);
 								g.DrawStringBold((0 < feverUnits) ? MyFormBase.LF("11,,-1") : null, "fever", feverX + boundingRect[2] / 2 + ((0 < feverUnits) ? -10 : 0), feverY + boundingRect[3] / 2, Graphics.GetColorOfRGB(255, 255, 255), 34);
@@ -773,9 +773,9 @@ public partial class GameForm : MapFormBase
 			int weatherY = MapFormBase.VIEW_Y + 10 - 6;
 			// For the first 30 weather frames, the current and next icons scroll up 22 pixels
 			// inside a 22x22 clip.
-			if (MyFormBase.apdat_.player_.weatherFrame_ < 30)
+			if (MyFormBase.apdat_.player_.weatherFrame_ < Player.WEATHER_FRAME)
 			{
-				int weatherScroll = Graph.Easing(0, -22, 30, MyFormBase.apdat_.player_.weatherFrame_, 80);
+				int weatherScroll = Graph.Easing(0, -22, Player.WEATHER_FRAME, MyFormBase.apdat_.player_.weatherFrame_, 80);
 				g.PushClip(weatherX, weatherY, 22f, 22f);
 				for (int n = 0; n < 2; n++)
 				{

@@ -54,7 +54,7 @@ namespace game
                     equip_[5] = instructor.instructorInfo_[2][winter ? 0 : 1];
                     equip_[6] = instructor.instructorInfo_[3][winter ? 0 : 1];
                     equip_[7] = instructor.instructorInfo_[4][winter ? 0 : 1];
-                    Customer.DrawWearBody(g, px, py, ret[0], ret[1], instructor.instructorHeadImg_, equip_, instructor_customer.age_, instructor_customer.gender_, -1, (equipFrame_/1000)%2, false, apdat_.IsWinter(), -1, -1);
+                    Customer.DrawWearBody(g, px, py, ret[0], ret[1], instructor.instructorHeadImg_, equip_, instructor_customer.age_, instructor_customer.gender_, -1, (equipFrame_/1000)%2, false, apdat_.IsWinter(), Customer.HEAD_EQUIP_NONE, -1);
                 }
                 else
                 {
@@ -228,13 +228,13 @@ namespace game
 			}
 
 			//リフト中盤くらいまで
-			if (timing == 2)
+			if (timing == LiftSet.Lift.TIMING_RIDE)
 			{
 				overwriteSeb_ = seb_lift_out;
 				frame_ = lift.dir_ == 1 ? 0 : 1;
 			}
 			//リフト降り時
-			else if (next_timing == 4)
+			else if (next_timing == LiftSet.Lift.TIMING_GET_OFF_SOON)
 			{
 				//足をどっちに出しているか
 				float ratio = lift.GetNextRootRatio();
@@ -312,7 +312,7 @@ namespace game
 				{
 					LiftSet.Node node = chip.building_ as LiftSet.Node;
 					data.LiftModel model = node.liftSet_.GetModel();
-					if (node.type_ == 0 && model.type_ == 1)
+					if (node.type_ == LiftSet.Node.TYPE_START && model.type_ == 1)
 					{
 						lift = true;
 					}
@@ -362,7 +362,7 @@ namespace game
 			}
 			else if (bag_ != -1)
 			{
-				return GetModel().age_ == 3 ? 79 : 16;
+				return GetModel().age_ == Customer.AGE_AGED ? 79 : 16;
 			}
 			else if (currentFood_ != null)
 			{
@@ -814,14 +814,14 @@ namespace game
 				return;
 			}
 
-			if (type_ == 0)//客.
+			if (type_ == TYPE_CUSTOMER)//客.
 			{
 				if (state_ == 0)
 				{
 					SelectBuild();
 				}
 			}
-			else if (type_ == 1)//講師.
+			else if (type_ == TYPE_INSTRUCTOR)//講師.
 			{
 				AddCommandInstructorWait();
 			}

@@ -328,7 +328,7 @@ internal override bool Script( int thisIndex )
 					if( under != null && under.building_ != null ) {
 						if( under.building_ is LiftSet.Node ) {
 							var node = ( LiftSet.Node )under.building_;
-							if( node.type_ != 1 ) {
+							if( node.type_ != LiftSet.Node.TYPE_SHAFT ) {
 								isRail = true;
 							}
 						}
@@ -1958,7 +1958,7 @@ internal override bool Script( int thisIndex )
 									hu.AddCommandWait( 20 );
 									hu.AddCommandEquipDress();
 									if( i != 0 )
-										hu.AddCommandFukidashi( 134, 20 );
+										hu.AddCommandFukidashi( BalloonData.START_SKI, 20 );
 									hu.AddCommandWait( 20 );
 									// Each member waits 10 more ticks than the one before, so they
 									// leave in a file.
@@ -3193,7 +3193,7 @@ internal override bool Script( int thisIndex )
 
 				human.AddCommandWait( 20 );
 				human.AddCommandEquipDress();
-				human.AddCommandFukidashi( 134, 20 );
+				human.AddCommandFukidashi( BalloonData.START_SKI, 20 );
 				human.AddCommandWait( 20 );
 				human.AddCommandWait( 20 + ( i * 10 ) );
 

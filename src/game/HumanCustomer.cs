@@ -538,7 +538,7 @@ public partial class HumanCustomer : HumanBase
     /// </summary>
     public void UseMoney(int money, bool effect = true)
     {
-        apdat_.player_.AddMoney(0, money);
+        apdat_.player_.AddMoney(Player.MONEY_TYPE_GUEST, money);
         money_ -= money;
         if (money_ < 0)
             money_ = 0;

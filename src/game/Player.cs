@@ -951,7 +951,7 @@ namespace game {
 		}
 
 		public void AddMoney(int type, long val) {
-			if (type == -1) {
+			if (type == MONEY_TYPE_DEBUG) {
 				money_ = (SecureLong)((long)money_ + val);
 				return;
 			}

@@ -362,7 +362,7 @@ namespace game.map
 				} else {
 					// On the last node, timing 4 (TIMING_GET_OFF_SOON) marks the point just before
 					// the exit station's sprite-defined points.
-					AddLiftRoot(node_[num], x1, y1, 0, (num == node_.Count - 1) ? 4 : 0);
+					AddLiftRoot(node_[num], x1, y1, 0, (num == node_.Count - 1) ? Lift.TIMING_GET_OFF_SOON : Lift.TIMING_NONE);
 				}
 				
 				if (node_[num].type_ == Node.TYPE_END || node_[num].type_ == Node.TYPE_END_2) {
@@ -426,7 +426,7 @@ namespace game.map
 				int y3 = posArr[3][1];
 				
 				if (rev) {
-					AddLiftRoot(node_[ii], x3, y3, 0, (ii == node_.Count - 1) ? 4 : 0);
+					AddLiftRoot(node_[ii], x3, y3, 0, (ii == node_.Count - 1) ? Lift.TIMING_GET_OFF_SOON : Lift.TIMING_NONE);
 				} else {
 					AddLiftRoot(node_[ii], x3, y3, 1, 0);
 				}
