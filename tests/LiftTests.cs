@@ -192,6 +192,27 @@ public class LiftTests {
 	}
 
 	/// <summary>
+	/// Three lifts, each leading up to the next: a rank counts when the next lift up ends at it,
+	/// and each call of GetLink gives the whole chain from the lowest, a second call too.
+	/// </summary>
+	[Fact]
+	public void LinkedLiftsCountTheNextOneUpAndLeadFromTheLowest() {
+		GameRun.NewGame();
+		LiftSet low = LiftSet.UnPack(CurrentMap, "20,24,1;20,20,1");
+		LiftSet middle = LiftSet.UnPack(CurrentMap, "20,16,1;20,12,1");
+		LiftSet high = LiftSet.UnPack(CurrentMap, "20,8,1;20,4,1");
+		foreach (LiftSet set in new[] { low, middle, high }) CurrentMap.liftSet_.Add(set);
+		CurrentMap.UpdataMapInfo();
+		Assert.Equal(new[] { middle }, low.riseLink_);
+		Assert.Equal(new[] { high }, middle.riseLink_);
+		int rank = high.GetGetOffNode().parent_.GetElevationRank() + 1;
+		Assert.True(middle.GetGetOffNode().parent_.GetElevationRank() + 1 < rank);
+		Assert.True(middle.CheckRank(rank));
+		Assert.Equal(new[] { low, middle, high }, high.GetLink());
+		Assert.Equal(new[] { low, middle, high }, high.GetLink());
+	}
+
+	/// <summary>
 	/// Taking a lift down (as removing, editing and changing the model do) sends every guest seated
 	/// on it home at once, two in one chair as well.
 	/// </summary>

@@ -161,7 +161,11 @@ namespace game.map
 			
 			bool check = false;
 			for (int i = 0; i < riseLink_.Count; i++) {
-				_CheckRank(ref check, riseLink_[i], rank);
+				LiftSet val = riseLink_[i];
+				if (ColRank(val.node_[val.node_.Count - 1].parent_.GetElevationRank(), rank)) {
+					return true;
+				}
+				_CheckRank(ref check, val, rank);
 			}
 			return check;
 		}
@@ -207,10 +211,9 @@ namespace game.map
 			MinLinkSearch search = new MinLinkSearch();
 			search.min_ = node_[0].parent_.GetElevation();
 			search.link_ = this;
-			// Clears the visited flags on direct down links only. Deeper sets keep older flags and
-			// can be skipped by GetMinLink.
-			for (int i = 0; i < downLink_.Count; i++) {
-				LiftSet val = downLink_[i];
+			// Clears the visited flags on every set of the map, so GetMinLink skips none.
+			for (int i = 0; i < node_[0].parent_.map_.liftSet_.Count; i++) {
+				LiftSet val = node_[0].parent_.map_.liftSet_[i];
 				val.linkSearch_ = false;
 			}
 			GetMinLink(this, search);
