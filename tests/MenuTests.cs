@@ -362,6 +362,20 @@ public class MenuTests {
 
 	//== The rules the jobs rest on
 
+	/// <summary>With no resource in stock the add-resource list is empty, and a count key there changes nothing.</summary>
+	[Fact]
+	public void AnEmptyAddResourceListTakesTheCountKeys() {
+		GameRun.NewGame();
+		Building shop = CurrentMap.buildAll_.First(b => b.GetModel().IsInterestChip(false));
+		foreach (Harvest harvest in Apdat.harvestList_) harvest.num_ = 0;
+		OpenInfo(shop);
+		GameRun.Key(GameRun.KEY_OK);
+		GameRun.Key(1 << 2);	// 投入個数 -1
+		GameRun.Key(1 << 3);	// 投入個数 +1
+		Assert.Equal(SubForm.TYPE_CHIP_ADD_RESOURCE, Assert.IsType<SubForm>(GameRun.Top).type_);
+		Close();
+	}
+
 	/// <summary>A research is refused, with nothing paid, without enough points or with every research slot busy.</summary>
 	[Fact]
 	public void AResearchIsRefusedWithoutPointsOrAFreeSlot() {

@@ -285,7 +285,7 @@ namespace form
 			if(page_ == 0) {
 				bool bUp = canvas_.CheckKeyRepeat(4);
 				bool bDown = canvas_.CheckKeyRepeat(8);
-				if(bUp || bDown) {
+				if((bUp || bDown) && 0 < scrollList_.list_.Count) {
 					var add = scrollList_.GetSelectItem<object[]>();
 					int num = 0;
 					if(add[0] is data.Harvest) {
