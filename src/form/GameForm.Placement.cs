@@ -792,7 +792,7 @@ public partial class GameForm : MapFormBase
         // 960 at scale 50 gives 960 * 100 / 50 + 1 = 1921.
         width = MyFormBase.view_.GetGameWidth() * 100 / GetScaleMin() + 1;
         height = MyFormBase.view_.GetGameHeight() * 100 / GetScaleMin() + 1;
-        format = Image.Format.A8;
+        format = Image.Format.RGBA5555;
         filterMode = Image.Filter.NEAREST;
     }
 

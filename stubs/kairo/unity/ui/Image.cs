@@ -4,7 +4,7 @@ using kairo.unity.graphics;
 
 namespace kairo.unity.ui {
 public class Image {
-    public enum Format { A8, FORMAT_RGB565, RGBA5555 }
+    public enum Format { FORMAT_RGB565, RGBA5555 }
     public enum Filter { NEAREST, LINEAR_MIPMAP_NEAREST, Cheap }
 
     readonly int width_;
