@@ -160,13 +160,7 @@ namespace game.map
 			}
 			
 			bool check = false;
-			for (int i = 0; i < riseLink_.Count; i++) {
-				LiftSet val = riseLink_[i];
-				if (ColRank(val.node_[val.node_.Count - 1].parent_.GetElevationRank(), rank)) {
-					return true;
-				}
-				_CheckRank(ref check, val, rank);
-			}
+			_CheckRank(ref check, this, rank);
 			return check;
 		}
 		
@@ -211,14 +205,13 @@ namespace game.map
 			MinLinkSearch search = new MinLinkSearch();
 			search.min_ = node_[0].parent_.GetElevation();
 			search.link_ = this;
+			List<LiftSet> liftLink = node_[0].parent_.map_.liftSet_;
 			// Clears the visited flags on every set of the map, so GetMinLink skips none.
-			for (int i = 0; i < node_[0].parent_.map_.liftSet_.Count; i++) {
-				LiftSet val = node_[0].parent_.map_.liftSet_[i];
-				val.linkSearch_ = false;
+			for (int i = 0; i < liftLink.Count; i++) {
+				liftLink[i].linkSearch_ = false;
 			}
 			GetMinLink(this, search);
 			LiftSet start = search.link_;
-			List<LiftSet> liftLink = node_[0].parent_.map_.liftSet_;
 			for (int i = 0; i < liftLink.Count; i++) {
 				liftLink[i].linkCost_ = int.MaxValue;
 				liftLink[i].linkFlag_ = false;
